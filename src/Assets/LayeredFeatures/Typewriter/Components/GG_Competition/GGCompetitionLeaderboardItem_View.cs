@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace BrataRen.MergeDragons.Components.GGCompetition
+{
+	public class GGCompetitionLeaderboardItem_View : MonoBehaviour
+	{
+		public UILabel labelName;
+		public UILabel labelScore;
+
+		public GameObject bgNormal;
+		public GameObject bgPlayer;
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GGGoalSpeechBubble : MonoBehaviour
+{
+	public Component_NGUI_DrawnObjectIcon icon;
+	public UILabel countLabel;
+	
+	
+	public void SetInfo(string objPrefabName, int count)
+	{
+		DrawnObject.CreateIcon_ForNGUI(Game.Instance.CurrentLevel.Data.LevelCompletion_PrefabName, icon, false, true, RenderQueueModifierID.FRONT, true, Component_NGUI_DrawnObjectIcon.SortOrderTransferTypeID.CollapseToZ);
+		this.countLabel.text = count.ToString();
+	}
+}

@@ -1,0 +1,9 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_ObjectLabelComponent : GGSyncObject
+{
+	public enum Keys
+	{
+		LabelText,		// string
+	}
+}

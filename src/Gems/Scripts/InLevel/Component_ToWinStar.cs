@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class Component_ToWinStar : MonoBehaviour
+{
+	// UI EVENT!!
+	void OnHover(bool isOver)
+	{
+		if(isOver)
+		{
+			Singleton<InLevel_UIEventHandler>.Instance.ShowToWinInfoPanel();
+		}
+		else
+		{
+			Singleton<InLevel_UIEventHandler>.Instance.HideToWinInfoPanel();
+		}
+	}
+}

@@ -1,0 +1,76 @@
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Initialization;
+using BrataRen.MergeDragons.Services;
+using BrataRen.MergeDragons.Utilities;
+using I2.Loc;
+using UnityEngine;
+
+public class Component_NGUI_ModalChallengeCountdown : MonoBehaviour
+{
+    public UILabel CountdownText;
+    
+	private UIWidget m_widget;
+
+	private Timer m_timer = new Timer(1.0f);
+	private bool m_madeVisible = false;
+
+	private int m_count = 3;
+
+	private void Awake()
+	{
+		m_widget = this.GetComponent<UIWidget>();
+	}
+
+	private void Start()
+	{
+		UpdateCountdownText();
+	}
+
+	private void UpdateCountdownText()
+	{
+		if (m_count == 0)
+		{
+			CountdownText.text = ScriptLocalization.Script.Challenge_Start_Go;
+		}
+		else
+		{
+			CountdownText.text = string.Format("{0}!", m_count);
+		}
+	}
+
+	private void Update()
+	{
+		if (TomeTip.AnyTutorialShowing()) return;
+
+		if (!m_madeVisible)
+		{
+			m_widget.alpha = 1.0f;
+			m_madeVisible = true;
+		}
+
+		m_timer.Update(Time.deltaTime);
+		if (m_timer.Done)
+		{
+			m_timer.Reset();
+			m_count--;
+			UpdateCountdownText();
+		}
+		if (m_count == 0)
+		{
+			Hide();
+		}
+	}
+
+	private void Hide()
+	{
+		var transitioner = GetComponent<Component_NGUI_UITransition>();
+		if (transitioner != null)
+		{
+			transitioner.Hide();
+		}
+		else
+		{
+			gameObject.SetActive(false);
+		}
+	}
+}

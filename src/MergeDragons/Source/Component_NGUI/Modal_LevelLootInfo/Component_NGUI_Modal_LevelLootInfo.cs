@@ -1,0 +1,23 @@
+using System;
+using BrataRen.MergeDragons;
+using I2.Loc;
+using UnityEngine;
+
+public class Component_NGUI_Modal_LevelLootInfo : MonoBehaviour
+{
+    public UILabel m_labelCount;
+    public UILabel m_labelBody;
+    public Component_NGUI_UITransition m_transitioner;
+
+    private void OnEnable()
+    {
+        var bodyText = ScriptLocalization.Script.Dialog_LevelLootInfo_Body;
+        m_labelCount.text = Component_NGUI_LevelLootWorldButton.CurrentLevelRewardCount.ToString();
+        m_labelBody.text = bodyText.Replace("{0}", m_labelCount.text);
+    }
+
+    public void Event_Close()
+    {
+        m_transitioner.Hide();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TimescaleOverride: MonoBehaviour
+{
+	public bool ShouldLogTime = false;
+}

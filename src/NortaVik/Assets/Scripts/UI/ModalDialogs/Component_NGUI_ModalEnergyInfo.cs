@@ -1,0 +1,61 @@
+using UnityEngine;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Components;
+
+public class Component_NGUI_ModalEnergyInfo : MonoBehaviour
+{
+    //Defined in Unity
+    public UILabel EnergyCount;
+    public UILabel EnergyCountdown;
+    public UIButton ButtonRefill;
+    public Component_NGUI_UITransition m_transitioner;
+
+    // Update is called once per frame
+    void Update()
+    {
+        UpdateState();
+    }
+
+    void UpdateState()
+    {
+        EnergyCount.text = Currencies.Energy.ToString();
+
+        if (Currencies.IsFull(CurrencyID.Energy))
+        {
+            EnergyCountdown.text = I2.Loc.ScriptLocalization.Script.Dialog_Energy_Full;
+
+            if (ButtonRefill.isEnabled)
+            {
+                ButtonRefill.isEnabled = false;
+            }
+        }
+        else
+        {
+            EnergyCountdown.text = Currencies.s_nextEnergyTime.GetDisplayStringOfCountdown(false, 2);
+
+            if (!ButtonRefill.isEnabled)
+            {
+                ButtonRefill.isEnabled = true;
+            }
+        }
+    }
+
+    public void Event_OkayClicked()
+    {
+        gmTerminator.gm.gmst_sendMsgToAndroid("u3dToJava_msg", "108");
+        GGAnalyticsHelper.SendUIEvent("EnergyInfo", "Okay");
+        m_transitioner.Hide();
+    }
+
+    public void Event_RefillClicked()
+    {
+        GGAnalyticsHelper.SendUIEvent("EnergyInfo", "Refill");
+        m_transitioner.Hide();
+        Currencies.ShowRefillEnergyDialog();
+    }
+
+    public void Event_Show()
+    {
+        m_transitioner.Show();
+    }
+}

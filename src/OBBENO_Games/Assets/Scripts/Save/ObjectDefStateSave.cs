@@ -1,0 +1,11 @@
+using BrataRen.MergeDragons;
+
+public class SyncData_ObjectDefState : GGSyncObject
+{
+	public enum Keys
+	{
+		DiscoveredItems,
+		JustDiscoveredItems,
+		EverTappedForTapArrows,
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using Nakama;
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Server.Singletons;
+using BrataRen;
+using BrataRen.Framework.Services.AssetBundles.Implementation;
+using BrataRen.Framework.Services.AssetBundles;
+
+namespace BrataRen.MergeDragons {
+	public class GGDragonInfo {
+		public Monster monster;
+		public string prefabName;
+		public string firstName;
+		public int level;
+		public int power;
+		public bool isSummoned;
+		public string levelId;
+	}
+}

@@ -1,0 +1,29 @@
+using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.UI;
+using com.adjust.sdk;
+using UnityEngine;
+
+public class AdManager 
+{
+	public const int k_hoursBetweenAds = 24;
+	public const int k_daysTimeoutFromSpendToAd = 14;
+	public const int k_daysTimeoutFromGameStart = 8;
+
+	public static bool AdIsPlaying;
+
+	private static GameObject m_nextRewardPrefab1, m_nextRewardPrefab2;
+
+	public static bool Ready
+	{
+		get { return false; }
+	}
+
+	public static void TryShowRewardedAd(GameObject rewardPrefab1, GameObject rewardPrefab2 = null)
+	{
+	}
+
+	public static bool MeetsCriteriaForShowingAd()
+	{
+		return false;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ProgressionDupe : MonoBehaviour
+{
+    public SpriteRenderer glass;
+    public SpriteRenderer cracks;
+
+    public GameObject explosionParent;
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace BrataRen.MergeDragons
+{
+    public class GGAppRateUtils
+    {
+        public GGAppRateUtils()
+        {
+        }
+
+        public static bool SupportsInsideAppReview()
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using UnityEngine;
+
+namespace BrataRen.MergeDragons
+{
+	public class GGSaveMetaData
+	{
+		public DateTime date;
+		public int stars;
+		public int dragonPower;
+		public string appVersion;
+	    public string friendTag;
+
+		public GGSaveMetaData()
+		{
+
+		}
+
+	    public override string ToString()
+	    {
+	        return string.Format("[GGSaveMetaData: date={0}, stars={1}, dragonPower={2}, appVersion={3}]", date, stars, dragonPower, appVersion);
+	    }
+	}
+}

@@ -1,0 +1,7 @@
+namespace BrataRen.MergeDragons.Components
+{
+	public interface IModalDialog
+	{
+		void InitFromDefinition(ModalDialogDefinition def);
+	}
+}
