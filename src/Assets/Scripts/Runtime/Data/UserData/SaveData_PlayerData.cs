@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using BrataRen.MergeDragons;
+
+// player-wide data: currencies, event data, daily quest, challenge level time boost
+public class SaveData_PlayerData : IBinarySerialization, ISyncObject
+{
+	public const int Format = 1;
+
+	static readonly CurrencyID[] s_currencies = { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy, CurrencyID.Life };
+	static readonly SyncData_Player.Keys[] s_amountKeys = { SyncData_Player.Keys.Emblems, SyncData_Player.Keys.Stone, SyncData_Player.Keys.Premium, SyncData_Player.Keys.Energy, SyncData_Player.Keys.Life };
+	static readonly SyncData_Player.Keys[] s_capKeys = { SyncData_Player.Keys.CapEmblems, SyncData_Player.Keys.CapStone, SyncData_Player.Keys.CapPremium, SyncData_Player.Keys.CapEnergy, SyncData_Player.Keys.CapLife };
+
+	public int[] m_amounts = new int[s_currencies.Length];
+	public int[] m_caps = new int[s_currencies.Length];
+	public int eventCurrencyValue;
+	public bool HasReceivedFreeTimeBoost;
+	public List<SaveData_Event> eventsData = new List<SaveData_Event>();
+	public SaveData_DailyQuest m_dailyQuestData;
+
+	public static SaveData_PlayerData GetSaveDataObject()
+	{
+		var data = new SaveData_PlayerData();
+		for (int i = 0; i < s_currencies.Length; ++i)
+		{
+			data.m_amounts[i] = Currencies.GetCurrencyAmount(s_currencies[i]);
+			data.m_caps[i] = Currencies.CurrencyCaps[s_currencies[i]];
+		}
+		GGCurrencyManager.OnSave(data);
+		GGEventManager.OnSave(data);
+		GGChallengeLevelController.OnSave(data);
+		if (Game.Instance != null && Game.Instance.DailyQuestManager != null)
+			data.m_dailyQuestData = Game.Instance.DailyQuestManager.GetSaveDataObject();
+		return data;
+	}
+
+	public void InitGameWithLoadedPlayerData()
+	{
+		for (int i = 0; i < s_currencies.Length; ++i)
+		{
+			Currencies.CurrencyCaps[s_currencies[i]] = m_caps[i];
+			Currencies.SetCurrencyAmount(s_currencies[i], m_amounts[i], true);
+		}
+		Currencies.s_nextEnergyTime = new TimeStamp(Currencies.k_energyEveryNSeconds);
+		Currencies.s_nextLifeTime = new TimeStamp(Currencies.k_lifeEveryNSeconds);
+		if (eventsData == null)
+			eventsData = new List<SaveData_Event>();
+		GGCurrencyManager.OnLoad(this);
+		GGEventManager.OnLoad(this);
+		GGChallengeLevelController.OnLoad(this);
+	}
+
+	#region ISyncObject
+
+	public GGSyncObject Export()
+	{
+		SyncData_Player save = new SyncData_Player();
+		for (int i = 0; i < s_currencies.Length; ++i)
+		{
+			save.SetValue((int)s_amountKeys[i], m_amounts[i]);
+			save.SetValue((int)s_capKeys[i], m_caps[i]);
+		}
+		save.SetValue((int)SyncData_Player.Keys.EventCurrencyValue, eventCurrencyValue);
+		save.SetValue((int)SyncData_Player.Keys.HasReceivedFreeTimeBoost, HasReceivedFreeTimeBoost);
+		save.SetValue((int)SyncData_Player.Keys.EventsData, GGSyncUtils.SerializeSyncObjectList(eventsData));
+		if (m_dailyQuestData != null)
+			save.SetValue((int)SyncData_Player.Keys.DailyQuestData, m_dailyQuestData.Export());
+		return save;
+	}
+
+	public void Import(GGSyncObject syncData)
+	{
+		for (int i = 0; i < s_currencies.Length; ++i)
+		{
+			m_amounts[i] = syncData.GetInt((int)s_amountKeys[i]);
+			m_caps[i] = syncData.GetInt((int)s_capKeys[i]);
+		}
+		eventCurrencyValue = syncData.GetInt((int)SyncData_Player.Keys.EventCurrencyValue);
+		HasReceivedFreeTimeBoost = syncData.GetBool((int)SyncData_Player.Keys.HasReceivedFreeTimeBoost);
+		eventsData = new List<SaveData_Event>();
+		foreach (GGSyncObject eventSync in GGSyncUtils.TryDeserializeSyncObjectList<GGSyncObject>(syncData, (int)SyncData_Player.Keys.EventsData))
+		{
+			var eventData = new SaveData_Event();
+			eventData.Import(eventSync);
+			eventsData.Add(eventData);
+		}
+		GGSyncObject questSync;
+		m_dailyQuestData = null;
+		if (syncData.TryGetSyncObject((int)SyncData_Player.Keys.DailyQuestData, out questSync))
+		{
+			m_dailyQuestData = new SaveData_DailyQuest();
+			m_dailyQuestData.Import(questSync);
+		}
+	}
+
+	#endregion
+
+	#region IBinarySerialization
+
+	public void Write(GGBinaryWriter w)
+	{
+		w.Write(Format);
+		for (int i = 0; i < s_currencies.Length; ++i)
+		{
+			w.Write(m_amounts[i]);
+			w.Write(m_caps[i]);
+		}
+		w.Write(eventCurrencyValue);
+		w.Write(HasReceivedFreeTimeBoost);
+		w.Write(eventsData == null ? 0 : eventsData.Count);
+		if (eventsData != null)
+		{
+			foreach (SaveData_Event eventData in eventsData)
+				eventData.Write(w);
+		}
+		w.Write(m_dailyQuestData != null);
+		if (m_dailyQuestData != null)
+			m_dailyQuestData.Write(w);
+	}
+
+	public void Read(GGBinaryReader r)
+	{
+		int formatRead = r.Read<int>();
+		if (formatRead >= 1)
+		{
+			for (int i = 0; i < s_currencies.Length; ++i)
+			{
+				m_amounts[i] = r.Read<int>();
+				m_caps[i] = r.Read<int>();
+			}
+			eventCurrencyValue = r.Read<int>();
+			HasReceivedFreeTimeBoost = r.Read<bool>();
+			int eventCount = r.Read<int>();
+			eventsData = new List<SaveData_Event>(eventCount);
+			for (int i = 0; i < eventCount; ++i)
+				eventsData.Add(new SaveData_Event(r));
+			if (r.Read<bool>())
+				m_dailyQuestData = new SaveData_DailyQuest(r);
+		}
+	}
+
+	#endregion
+}
