@@ -1,0 +1,7 @@
+namespace BrataRen.MergeDragons
+{
+    public interface ISyncCommand
+    {
+        SyncCommandType ActionID { get; }
+    }
+}
