@@ -1,0 +1,5 @@
+namespace BrataRen.Framework.Services.SQLite {
+	public interface ISubSelect<T> {
+		T End();
+	}
+}

@@ -1,0 +1,8 @@
+namespace BrataRen.Framework.Services.SQLite {
+	public enum SqliteFieldType {
+		Undefined,
+		String,
+		Int,
+		Float
+	}
+}

@@ -1,0 +1,6 @@
+namespace BrataRen.Framework.Services.SQLite {
+	public enum SqliteOrderType {
+		Ascending,
+		Descending
+	}
+}
