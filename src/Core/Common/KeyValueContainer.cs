@@ -5,15 +5,14 @@ namespace BrataRen.Framework.Common {
     public class KeyValueContainer<TKey, TValue> {
 
         private readonly Dictionary<TKey, TValue> map = new Dictionary<TKey, TValue>();
+        private readonly TKey name;
 
         public KeyValueContainer() {
         }
 
         public KeyValueContainer(TKey name) {
-            Name = name;
+            this.name = name;
         }
-
-        public TKey Name { get; private set; }
 
         public bool Contains(TKey key) {
             return map.ContainsKey(key);

@@ -45,11 +45,14 @@ public class SaveData_PurchaseHistory : IBinarySerialization, ISyncObject
     public void Read(GGBinaryReader r)
     {
         int formatRead = r.Read<int>();
-        int count = r.Read<int>();
-        for (int i = 0; i < count; ++i)
+        if (formatRead >= 1)
         {
-            string name = r.Read<string>();
-            PurchaseHistoryManager.SetPurchaseCount(name, r.Read<int>());
+            int count = r.Read<int>();
+            for (int i = 0; i < count; ++i)
+            {
+                string name = r.Read<string>();
+                PurchaseHistoryManager.SetPurchaseCount(name, r.Read<int>());
+            }
         }
     }
 }
