@@ -32,6 +32,16 @@ namespace BrataRen.Framework.Services.Database {
 			}
 		}
 
+		public void Awake() {
+		}
+
+		public void Start() {
+		}
+
+		public void Destroy() {
+			PersistData();
+		}
+
 		public bool HasKey(string key) {
 			lock (_lock) {
 				return _values.ContainsKey(key);
