@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine: UnityWebRequest, its download handlers and WWW. Real HTTP through System.Net.Http, run in the
+// background and observed through isDone (each frame waits up to 20 ms for requests in flight, so a local server answers within a frame or two).
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+	public class DownloadHandler
+	{
+		internal byte[] m_data;
+		public string text => m_data == null ? null : System.Text.Encoding.UTF8.GetString(m_data);
+	}
+
+	public class DownloadHandlerBuffer : DownloadHandler { }
+
+	public class DownloadHandlerAssetBundle : DownloadHandler
+	{
+		/// <summary>Bundles are not read here: no bundle.</summary>
+		public static AssetBundle GetContent(UnityWebRequest www) => null;
+	}
+
+	public class UnityWebRequestAsyncOperation : AsyncOperation
+	{
+		public UnityWebRequest webRequest { get; internal set; }
+	}
+
+	public class UnityWebRequest : IDisposable
+	{
+		static readonly HttpClient s_client = new HttpClient();
+		static readonly List<Task> s_pending = new List<Task>();
+		UnityWebRequestAsyncOperation m_op;
+
+		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+		public string url { get; set; }
+		public string method { get; set; }
+		public int timeout { get; set; }
+		public DownloadHandler downloadHandler { get; set; }
+		public bool isDone => m_op != null && m_op.isDone;
+		public string error { get; private set; }
+		public bool isNetworkError { get; private set; }
+		public bool isHttpError => responseCode >= 400;
+		public long responseCode { get; private set; }
+		public ulong downloadedBytes => (ulong)(downloadHandler?.m_data?.Length ?? 0);
+		public float downloadProgress => isDone ? 1f : 0f;
+
+		public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
+
+		public UnityWebRequestAsyncOperation SendWebRequest()
+		{
+			m_op = new UnityWebRequestAsyncOperation { webRequest = this };
+			Task task = Task.Run(Send);
+			lock (s_pending) s_pending.Add(task);
+			return m_op;
+		}
+
+		async Task Send()
+		{
+			try
+			{
+				using var request = new HttpRequestMessage(new HttpMethod(method), url);
+				using var cts = timeout > 0 ? new System.Threading.CancellationTokenSource(timeout * 1000) : new System.Threading.CancellationTokenSource();
+				using HttpResponseMessage response = await s_client.SendAsync(request, cts.Token);
+				responseCode = (long)response.StatusCode;
+				byte[] data = await response.Content.ReadAsByteArrayAsync(cts.Token);
+				if (downloadHandler != null) downloadHandler.m_data = data;
+				if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+			}
+			catch (Exception e)
+			{
+				isNetworkError = true;
+				error = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host: " + e.Message;
+			}
+			m_op.m_done = true;
+		}
+
+		/// <summary>Waits up to ms milliseconds for requests in flight, then forgets the finished ones.</summary>
+		internal static void AwaitPending(int ms)
+		{
+			Task[] tasks;
+			lock (s_pending) { s_pending.RemoveAll(t => t.IsCompleted); tasks = s_pending.ToArray(); }
+			if (tasks.Length > 0) Task.WaitAll(tasks, ms);
+		}
+
+		public void Dispose() { }
+	}
+
+	public static class UnityWebRequestAssetBundle
+	{
+		public static UnityWebRequest GetAssetBundle(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() };
+	}
+}
+
+namespace UnityEngine
+{
+	public class WWW : CustomYieldInstruction
+	{
+		readonly Networking.UnityWebRequest m_request;
+		public WWW(string url) { m_request = Networking.UnityWebRequest.Get(url); m_request.SendWebRequest(); }
+		public bool isDone => m_request.isDone;
+		public override bool keepWaiting => !isDone;
+		public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
+	}
+}
