@@ -55,12 +55,13 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>The fields Unity serializes on a type, base classes' included (up to UnityEngine's own classes).</summary>
+		/// <summary>The fields Unity serializes on a type, base classes' included: public or [SerializeField] ones, and every field of a
+		/// stand-in type (this assembly: the engine keeps their state), down to MonoBehaviour.</summary>
 		internal static IEnumerable<FieldInfo> SerializedFields(Type type)
 		{
-			for (Type t = type; t != null && t != typeof(object) && t.Namespace != "UnityEngine"; t = t.BaseType)
+			for (Type t = type; t != null && t != typeof(object) && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly && Serializable(f.FieldType))
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField)) || t.Assembly == typeof(Object).Assembly) && !f.IsNotSerialized && !f.IsInitOnly && Serializable(f.FieldType))
 						yield return f;
 		}
 
