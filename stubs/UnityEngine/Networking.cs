@@ -94,12 +94,13 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction
+	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		readonly Networking.UnityWebRequest m_request;
 		public WWW(string url) { m_request = Networking.UnityWebRequest.Get(url); m_request.SendWebRequest(); }
 		public bool isDone => m_request.isDone;
 		public override bool keepWaiting => !isDone;
+		public void Dispose() { }
 		public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
 	}
 }

@@ -19,6 +19,7 @@ namespace UnityEngine
 			return xn || yn ? xn && yn : ReferenceEquals(x, y);
 		}
 		public static bool operator !=(Object x, Object y) => !(x == y);
+		public static implicit operator bool(Object exists) => exists != null;
 		public override bool Equals(object other) => (other is null || other is Object) && this == (Object)other;
 		public override int GetHashCode() => m_id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";

@@ -23,6 +23,7 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider => null;
+		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
 	public static class Physics2D
