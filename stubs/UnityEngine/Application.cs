@@ -10,7 +10,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		/// <summary>Env UNITY_PERSISTENT_DATA_PATH, or Frames.PersistentDataPath set by the host; default ~/.unity-player/persistent.</summary>
+		/// <summary>Frames.PersistentDataPath if the host set it, else env UNITY_PERSISTENT_DATA_PATH, else ~/.unity-player/persistent.</summary>
 		public static string persistentDataPath => Frames.PersistentDataPath;
 		public static string streamingAssetsPath => System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static RuntimePlatform platform => RuntimePlatform.Android;

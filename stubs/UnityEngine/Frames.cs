@@ -8,9 +8,11 @@
 //   Frames.Exceptions        exceptions thrown by scripts called from the engine (they are logged and the frame goes on, as in Unity)
 //   Frames.QuitRequested     set by Application.Quit
 //   Frames.OnLoadScene       called with the scene name when SceneManager.LoadScene switches scenes, to create the new scene's objects
+//   Frames.SceneNames        the build's scene list (a scene's buildIndex is its place there); SceneManager.SetFirstScene(name) names the first
 //   Frames.Tap / Press / Release / PressKey   input for the next frame (see Input.cs); Screen.width/height and Camera map screen to world
-// Settings: Application.persistentDataPath = env UNITY_PERSISTENT_DATA_PATH or Frames.PersistentDataPath (default ~/.unity-player/persistent);
-// Resources folder = env UNITY_RESOURCES_PATH or Frames.ResourcesPath (default "Resources" beside the running assembly).
+// Settings (what code sets wins, else the environment variable, else the default):
+//   Frames.PersistentDataPath = Application.persistentDataPath: env UNITY_PERSISTENT_DATA_PATH, default ~/.unity-player/persistent
+//   Frames.ResourcesPath, the folder Resources.Load reads: env UNITY_RESOURCES_PATH, default "Resources" beside the running assembly
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +26,7 @@ namespace UnityEngine
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		public static bool QuitRequested;
 		public static Action<string> OnLoadScene;
+		public static string[] SceneNames = new string[0];
 		public static string PersistentDataPath
 		{
 			get => s_dataPath ??= Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") is string e && e != ""
@@ -91,7 +94,7 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
-			foreach (MonoBehaviour mb in All()) Call(mb, "OnApplicationQuit");
+			foreach (MonoBehaviour mb in Live()) Call(mb, "OnApplicationQuit");
 			foreach (GameObject go in s_objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			PlayerPrefs.Save();
 			Reset();
@@ -289,6 +292,7 @@ namespace UnityEngine
 			}
 			c.m_done = true;
 			s_coroutines.Remove(c);
+			foreach (Coroutine waiter in s_coroutines.ToArray()) if (waiter.m_wait == c && !waiter.m_done) Advance(waiter);
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: scenes. There are no scene files: LoadScene switches at the start of the next frame,
 // destroying every object not kept by DontDestroyOnLoad, then Frames.OnLoadScene(name) lets the host create the new scene's objects,
-// then sceneLoaded, activeSceneChanged and the OnLevelWasLoaded message follow.
+// then sceneLoaded, activeSceneChanged and the OnLevelWasLoaded(buildIndex) message follow; buildIndex is the name's place in
+// Frames.SceneNames (the host's build list), -1 when absent.
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -18,7 +19,6 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		static Scene s_active;
-		static int s_count;
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
@@ -26,9 +26,9 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName) => Frames.s_pendingScene = sceneName;
 
 		/// <summary>Host hook: names the scene the host built first (no objects are destroyed).</summary>
-		public static void SetFirstScene(string sceneName) => s_active = new Scene { m_name = sceneName };
+		public static void SetFirstScene(string sceneName) => s_active = new Scene { m_name = sceneName, m_index = System.Array.IndexOf(Frames.SceneNames, sceneName) };
 
-		internal static void Reset() { s_active = default; s_count = 0; }
+		internal static void Reset() => s_active = default;
 
 		internal static void Switch()
 		{
@@ -37,7 +37,7 @@ namespace UnityEngine.SceneManagement
 			foreach (GameObject go in Frames.s_objects.ToArray())
 				if (!go.m_destroyed && go.transform.parent == null && !go.m_keepOnLoad) Frames.DestroyNow(go);
 			Scene old = s_active;
-			s_active = new Scene { m_name = name, m_index = ++s_count };
+			s_active = new Scene { m_name = name, m_index = System.Array.IndexOf(Frames.SceneNames, name) };
 			Frames.OnLoadScene?.Invoke(name);
 			sceneLoaded?.Invoke(s_active, LoadSceneMode.Single);
 			activeSceneChanged?.Invoke(old, s_active);

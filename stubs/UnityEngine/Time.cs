@@ -11,19 +11,21 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 
+		static double s_time, s_unscaled;
+
 		internal static void Advance(float step)
 		{
 			frameCount++;
 			unscaledDeltaTime = step;
 			deltaTime = step * timeScale;
-			time += deltaTime;
-			unscaledTime += step;
-			realtimeSinceStartup += step;
+			time = (float)(s_time += deltaTime);
+			unscaledTime = realtimeSinceStartup = (float)(s_unscaled += step);
 		}
 
 		internal static void Reset()
 		{
 			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0;
+			s_time = s_unscaled = 0;
 			frameCount = 0;
 			timeScale = 1f;
 		}
