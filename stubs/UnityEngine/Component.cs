@@ -4,6 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
 	public class Component : Object
 	{
 		internal GameObject m_gameObject;
@@ -60,12 +62,13 @@ namespace UnityEngine
 
 		/// <summary>Calls the method of that name on every MonoBehaviour of this GameObject.</summary>
 		public void SendMessage(string methodName) => SendMessage(methodName, null);
-		public void SendMessage(string methodName, object value)
+		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool found = false;
 			foreach (Component c in m_gameObject.m_components.ToArray())
 				if (c is MonoBehaviour mb && Frames.Send(mb, methodName, value)) found = true;
-			if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 	}
 

@@ -77,6 +77,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() => m_transform.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => m_transform.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => m_transform.GetComponentInParent<T>();
-		public void SendMessage(string methodName, object value = null) => m_transform.SendMessage(methodName, value);
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_transform.SendMessage(methodName, value, options);
 	}
 }

@@ -188,7 +188,8 @@ namespace UnityEngine
 			}
 			if (v.ValueKind == JsonValueKind.String) return type == typeof(string) || type == typeof(object) ? v.GetString() : Convert.ChangeType(v.GetString(), type, System.Globalization.CultureInfo.InvariantCulture);
 			if (v.ValueKind == JsonValueKind.True || v.ValueKind == JsonValueKind.False) return v.GetBoolean();
-			return Convert.ChangeType(v.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
+			object n = type != typeof(float) && type != typeof(double) && v.TryGetInt64(out long l) ? l : v.GetDouble();
+			return Convert.ChangeType(n, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 }
