@@ -176,7 +176,7 @@ namespace UnityEngine
 				else
 				{
 					if (mb.m_enabled && mb.m_awoken) Call(mb, "OnDisable");
-					StopCoroutines(k => k.m_owner == mb);
+					StopCoroutines(k => (object)k.m_owner == mb);
 				}
 			}
 			foreach (Transform child in go.transform.m_children.ToArray())
@@ -226,7 +226,7 @@ namespace UnityEngine
 
 		static void Forget(MonoBehaviour mb)
 		{
-			StopCoroutines(k => k.m_owner == mb);
+			StopCoroutines(k => (object)k.m_owner == mb);
 			s_invokes.RemoveAll(i => i.owner == (object)mb);
 		}
 

@@ -11,9 +11,9 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName)
 			=> Frames.StartCoroutine(this, Frames.Invoke(this, Frames.Method(GetType(), methodName, 0), null) as IEnumerator, methodName);
 		public void StopCoroutine(Coroutine routine) => Frames.StopCoroutines(c => c == routine);
-		public void StopCoroutine(IEnumerator routine) => Frames.StopCoroutines(c => c.m_owner == this && c.m_root == routine);
-		public void StopCoroutine(string methodName) => Frames.StopCoroutines(c => c.m_owner == this && c.m_method == methodName);
-		public void StopAllCoroutines() => Frames.StopCoroutines(c => c.m_owner == this);
+		public void StopCoroutine(IEnumerator routine) => Frames.StopCoroutines(c => (object)c.m_owner == this && c.m_root == routine);
+		public void StopCoroutine(string methodName) => Frames.StopCoroutines(c => (object)c.m_owner == this && c.m_method == methodName);
+		public void StopAllCoroutines() => Frames.StopCoroutines(c => (object)c.m_owner == this);
 
 		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0);
 		public void InvokeRepeating(string methodName, float time, float repeatRate)

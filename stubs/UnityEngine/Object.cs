@@ -20,7 +20,7 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object x, Object y) => !(x == y);
 		public static implicit operator bool(Object exists) => exists != null;
-		public override bool Equals(object other) => (other is null || other is Object) && this == (Object)other;
+		public override bool Equals(object other) => other is null ? this == null : ReferenceEquals(this, other);
 		public override int GetHashCode() => m_id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
