@@ -1,10 +1,8 @@
-using BrataRen.GoHubCore.Backup;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 
 using I2.Loc;
 
-using MergeDragons;
 
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
-using UnityEngine.Assertions;
 using BrataRen.MergeDragons;
 
 public class Component_NGUI_ModalLiveEvent_DoubleItems : Component_NGUI_ModalLiveEvent {

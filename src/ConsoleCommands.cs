@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.Purchasing;
 using UnityEngine;
 
-using BrataRen.MergeDragons.Achievements;
-using BrataRen.MergeDragons.BrataRen.UI;
 using BrataRen.MergeDragons.UI;
 
 using GDaily  = BrataRen.MergeDragons.GGDailyChestsManager;
@@ -12,10 +10,8 @@ using GServ2  = BrataRen.MergeDragons.LorraVex;
 using G2      = BrataRen.MergeDragons.GGSaveLoad;
 
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.BrataRen.Game.Overlays;
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests;
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
-using BrataRen.MergeDragons.BrataRen.Utility.Services;
 
 /// <summary>
 /// Contains methods that can be called at a console or commandline to

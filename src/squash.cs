@@ -1,5 +1,4 @@
 namespace BrataRen.VelteNor {
-    using BrataRen.Framework.Graph;
 
     public static class IdLinkEvent
     {

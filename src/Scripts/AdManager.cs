@@ -1,6 +1,5 @@
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
-using com.adjust.sdk;
 using UnityEngine;
 
 public class AdManager 

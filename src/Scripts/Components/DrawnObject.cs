@@ -8,7 +8,6 @@ using BrataRen.Framework.Services;
 using UnityEngine.Purchasing;
 using I2.Loc;
 using BrataRen.MergeDragons.UI;
-using FENSABEX;
 using BrataRen.MergeDragons;
 using Script = I2.Loc.ScriptLocalization.Script;
 

@@ -1,6 +1,5 @@
 using I2.Loc;
 using JetBrains.Annotations;
-using SimpleJSON;
 using SRF;
 using System;
 using System.Collections.Generic;

@@ -14,7 +14,6 @@ using BrataRen.Framework.Services.CRMService;
 using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.ID;
 using BrataRen.Framework.Services.DataPolicy;
-using BrataRen.Framework.Services.SNS;
 using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.CRMService.WellezoEOS;
 using BrataRen.Framework.Services.AssetBundles;
@@ -32,7 +31,6 @@ using BrataRen.Framework.Services.InstrumentsSDK;
 using BrataRen.Framework.PushNotification;
 using BrataRen.Framework.Services.OFACIntegrationSDK;
 using BrataRen.Framework.Logger;
-using BrataRen.Framework.GGAnalytics.SDK;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using UnityEngine;
 

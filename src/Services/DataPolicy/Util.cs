@@ -2,7 +2,6 @@ using System;
 using CommonMark;
 using CommonMark.Syntax;
 using BrataRen.Framework.Core;
-using BrataRen.Framework.Services.DataPolicy.Manager;
 using BrataRen.Framework.Services.DataPolicy.Plugin;
 using UnityEngine;
 

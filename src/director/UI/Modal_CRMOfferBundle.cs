@@ -6,7 +6,6 @@ using BrataRen.Framework.Core.EventSystem;
 using BrataRen.Framework.Logger;
 using BrataRen.MergeDragons;
 
-using BrataRen.Framework.Core.Time;
 using I2.Loc;
 using BrataRen.MergeDragons.UI;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BrataRen.Framework.Utilities;
 using BrataRen.MergeDragons;
 using UnityEngine;
 

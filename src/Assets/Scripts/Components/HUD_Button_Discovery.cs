@@ -1,7 +1,6 @@
 using UnityEngine;
 using BrataRen.MergeDragons.UI;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.DI;
 
 public class HUD_Button_Discovery : MonoBehaviour
 {

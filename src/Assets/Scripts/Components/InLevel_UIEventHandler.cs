@@ -7,16 +7,10 @@ using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.Instogram;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.Cosmetic;
-using BrataRen.MergeDragons.Data_Payload;
 using BrataRen.MergeDragons.Debug;
-using BrataRen.MergeDragons.GachaSale;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
-using BrataRen.MergeDragons.Services;
-using BrataRen.MergeDragons.Services.Timer;
 using BrataRen.MergeDragons.UI;
-using BrataRen.MergeDragons.Util.Extensions;
 using I2.Loc;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Fabric.Crashlytics;
 using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Analytics;
 using BrataRen.MergeDragons.Saving;
 
 #region Level

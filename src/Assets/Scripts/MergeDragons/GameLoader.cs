@@ -2,7 +2,6 @@ using UnityEngine;
 using I2.Loc;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Services;
 
 public class GameLoader : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using BrataRen.MergeDragons.UI;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.CrossPromotion;
 using GameSparks.Core;
 using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Core.App;

@@ -1,4 +1,3 @@
-using Foundation.NotificationCenter;
 using BrataRen.MergeDragons;
 using System.Collections.Generic;
 using I2.Loc;

@@ -1,6 +1,5 @@
 using BrataRen.MergeDragons;
 
-using UnityEngine.Assertions;
 
 // sync data
 public class SyncData_DeathComponent : GGSyncObject

@@ -1,7 +1,6 @@
 using BrataRen.MergeDragons;
 
 using UnityEngine;
-using UnityEngine.Assertions;
 
 // sync data
 

@@ -3,22 +3,8 @@ using System.Collections.Generic;
 using BrataRen.MergeDragons.Saving;
 using BrataRen.MergeDragons;
 
-using BrataRen.MergeDragons.Zoning;
 using BrataRen.MergeDragons.UI;
-using BrataRen.MergeDragons.DailyRewards;
-using BrataRen.MergeDragons.Gifting;
-using BrataRen.MergeDragons.Missions;
-using BrataRen.MergeDragons.Allegiance;
-using BrataRen.MergeDragons.Feedback;
-using BrataRen.MergeDragons.Quests;
 using System;
-using BrataRen.MergeDragons.Story;
-using BrataRen.MergeDragons.Auth;
-using BrataRen.MergeDragons.Tutorial;
-using BrataRen.MergeDragons.Invasion;
-using BrataRen.MergeDragons.Email;
-using BrataRen.MergeDragons.PushNotifications;
-using BrataRen.MergeDragons.BringHome;
 
 public class SaveLoad
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BrataRen.MergeDragons;
-using TowerLoot;
 using UnityEngine;
 
 using MergeDragons = BrataRen.MergeDragons;

@@ -1,7 +1,6 @@
 using System.Collections;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.Services;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using BrataRen.MergeDragons.Analytics;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;

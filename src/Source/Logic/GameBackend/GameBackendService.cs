@@ -1,5 +1,4 @@
 using Nakama;
-using Stores;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

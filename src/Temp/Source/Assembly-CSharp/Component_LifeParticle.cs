@@ -1,4 +1,3 @@
-using BrataRen.MergeDragons.LogicServices;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BrataRen.MergeDragons.LogicServices;
 
 public class Component_MagicEmblem : MonoBehaviour {
     public void Event_EmblemHitUI()

@@ -3,7 +3,6 @@ using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Saving;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
-using Matchstick.Extensions;
 using System;
 using System.Collections.Generic;
 

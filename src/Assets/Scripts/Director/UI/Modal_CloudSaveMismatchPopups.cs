@@ -1,8 +1,6 @@
 using BrataRen.MergeDragons;
 using I2.Loc;
 using UnityEngine;
-using BrataRen.Framework.Services.CloudSave;
-using BrataRen.Framework.Services.Core;
 using BrataRen.Framework.Services.SocialNetwork.Facebook;
 
 public class CloudSaveMismatchPopupDefinition : ModalDialogDefinition

@@ -1,5 +1,4 @@
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Services.MatchService;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons.BrataRen.Friends

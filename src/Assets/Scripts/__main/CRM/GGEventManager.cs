@@ -13,7 +13,6 @@ using BrataRen.Framework.Util.SerializableDictionary;
 using BrataRen.MergeDragons.Goals;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.DragonBook;
-using Framework.Util.EncryptedPlayerPrefs;
 using SRF;
 
 namespace BrataRen.MergeDragons

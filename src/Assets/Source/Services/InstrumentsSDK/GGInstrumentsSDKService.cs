@@ -5,7 +5,6 @@ using UnityEngine;
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Logger;
-using BrataRen.Framework.Config;
 
 namespace BrataRen.Framework.Services.InstrumentsSDK
 {

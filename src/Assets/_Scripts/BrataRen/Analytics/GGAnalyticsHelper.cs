@@ -1,4 +1,3 @@
-using BrataRen.Framework.GGAnalytics.SDK;
 
 namespace BrataRen.MergeDragons
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.LiveOps;
 using I2.Loc;
 
 using UnityObject = UnityEngine.Object;

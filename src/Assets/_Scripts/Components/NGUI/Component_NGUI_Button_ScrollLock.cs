@@ -1,5 +1,4 @@
 using UnityEngine;
-using BrataRen.MergeDragons.LiveOps;
 
 public class Component_NGUI_Button_ScrollLock : MonoBehaviour
 {

@@ -1,7 +1,4 @@
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.Initialization;
-using BrataRen.MergeDragons.Services;
-using BrataRen.MergeDragons.Utilities;
 using I2.Loc;
 using UnityEngine;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.MergeDragons;
-using MergeDragonsCore;
-using MergeDragonsCore.GameData;
 using UnityEngine;
 
 #pragma warning disable 0067   // disable events not being used warning for this file

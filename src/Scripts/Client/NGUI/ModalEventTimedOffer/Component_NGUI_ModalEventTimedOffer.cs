@@ -6,7 +6,6 @@ using UnityEngine;
 
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.Promotions;
 
 
 public class Component_NGUI_ModalEventTimedOffer : MonoBehaviour, IModalDialog

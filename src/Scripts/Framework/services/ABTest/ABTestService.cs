@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using BrataRen.Framework.Context;
-using BrataRen.Framework.Context.Commands;
-using BrataRen.Framework.Context.Core;
 using BrataRen.Framework.Core.EventSystem;
 using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.User;
 using BrataRen.Framework.Core;
-using BrataRen.Framework.Core.GameObjectWrapper;
 using BrataRen.Framework.Core.App;
-using BrataRen.Framework.Core.Logger;
-using BrataRen.Framework.Core.Coroutine;
 using BrataRen.Framework.Services.Analytics;
 
 namespace BrataRen.Framework.Services.ABTest

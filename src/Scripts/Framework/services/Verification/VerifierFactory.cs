@@ -2,7 +2,6 @@ using BrataRen.Framework.Core.App;
 using BrataRen.Framework.CoroutineController;
 using BrataRen.Framework.Http;
 using BrataRen.Framework.Services.Verification;
-using BrataRen.Framework.Services.Social;
 
 namespace BrataRen.Framework.Services.Verification {
 	public class VerifierFactory {

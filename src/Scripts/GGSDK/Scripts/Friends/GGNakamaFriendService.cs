@@ -10,7 +10,6 @@ using I2.Loc;
 using Newtonsoft.Json;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
-using BrataRen.MergeDragons.BrataRen.Social;
 using BrataRen.MergeDragons.BrataRen.Friends;
 
 namespace BrataRen.MergeDragons.BrataRen.Friends

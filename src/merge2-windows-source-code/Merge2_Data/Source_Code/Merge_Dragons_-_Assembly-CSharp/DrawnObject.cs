@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.AudioKit;
-using BrataRen.MergeDragons.Debugging;
 using BrataRen.MergeDragons.Goals;
 
 public partial class DrawnObject : MonoBehaviour, IComparable

@@ -1,5 +1,4 @@
 using BrataRen.MergeDragons;
-using Fabric.Answers;
 using Fabric.Crashlytics;
 using System.Collections.Generic;
 using Fabric;

@@ -1,5 +1,4 @@
 using System;
-using ArabicSupport;
 using BrataRen;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.Services.Database;

@@ -5,7 +5,6 @@ using BrataRen.MergeDragons.UI;
 using I2.Loc;
 using UnityEngine;
 using System.Collections.Generic;
-using Components;
 using BrataRen.MergeDragons.Components;
 using Mono.Data.Sqlite;
 

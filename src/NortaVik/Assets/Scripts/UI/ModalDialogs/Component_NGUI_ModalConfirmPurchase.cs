@@ -3,7 +3,6 @@ using System;
 using I2.Loc;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.DataClasses;
 
 public class Component_NGUI_ModalConfirmPurchase : MonoBehaviour,IModalDialog
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using I2.Loc;
-using Elephant;
 using BrataRen.MergeDragons.Goals;
 using BrataRen.MergeDragons;
 

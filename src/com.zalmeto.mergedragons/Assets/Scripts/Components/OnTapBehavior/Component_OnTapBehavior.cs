@@ -4,15 +4,11 @@ using System.Linq;
 using I2.Loc;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
-using BrataRen.MergeDragons.Flags;
-using BrataRen.MergeDragons.FTUE;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using BrataRen.MergeDragons.Goals;
 using BrataRen.MergeDragons.KeySystem;
-using BrataRen.MergeDragons.MergeTile;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.Purchasing;
 using Object = UnityEngine.Object;
 

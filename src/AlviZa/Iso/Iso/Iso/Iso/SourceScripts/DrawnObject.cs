@@ -3,10 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using BrataRen.CommonGui;
-using BrataRen.CommonGui.Boards;
 using BrataRen.MergeDragons.DragonBook;
-using BrataRen.Utility;
 
 public partial class DrawnObject : MonoBehaviour, IComparable
 {

@@ -4,7 +4,6 @@ using System.Text;
 
 using BrataRen.Framework.Context;
 using BrataRen.Framework.Core;
-using BrataRen.Framework.Core.HealthCheck;
 using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.User;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Framework;
 using BrataRen.MergeDragons;
 using I2.Loc;
-using BrataRen.Analytics;
 
 [System.Serializable]
 public class TomeTip

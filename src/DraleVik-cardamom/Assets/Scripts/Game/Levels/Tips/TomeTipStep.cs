@@ -1,5 +1,4 @@
 using UnityEngine;
-using Framework;
 using BrataRen.MergeDragons;
 using I2.Loc;
 

@@ -1,4 +1,3 @@
-using BrataRen.Analytics;
 using BrataRen.Framework.Services.Advertising;
 using System.Collections.Generic;
 using System;

@@ -1,4 +1,3 @@
-using BrataRen.Analytics;
 using BrataRen.Framework.Services.Analytics;
 using UnityEngine;
 

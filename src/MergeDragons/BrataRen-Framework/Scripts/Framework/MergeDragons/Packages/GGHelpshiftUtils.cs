@@ -1,5 +1,4 @@
 using BrataRen.Framework.Services.Analytics;
-using BrataRen.MergeDragons.Analytics;
 using System.Collections.Generic;
 using UnityEngine;
 using Helpshift;

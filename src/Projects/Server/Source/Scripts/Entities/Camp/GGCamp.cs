@@ -6,9 +6,6 @@ using Nakama;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using BrataRen.MergeDragons.Goals;
-using BrataRen.Lib.Zeno.Logging;
-using BrataRen.MergeDragons.BrataRen.Server.Singletons;
-using BrataRen.Lib.Zeno.Server.CloudScript;
 using BrataRen.Framework.Services.AssetBundles;
 
 namespace BrataRen.MergeDragons {

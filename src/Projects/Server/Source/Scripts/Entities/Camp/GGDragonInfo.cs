@@ -1,9 +1,7 @@
 using UnityEngine;
 using Nakama;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.BrataRen.Server.Singletons;
 using BrataRen;
-using BrataRen.Framework.Services.AssetBundles.Implementation;
 using BrataRen.Framework.Services.AssetBundles;
 
 namespace BrataRen.MergeDragons {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System;
-using BrataRen.MergeDragons.BrataRen.Utils;
-using BrataRen.Lib.Zeno.Logging;
-using BrataRen.Lib.Zeno.Server.CloudScript;
 using Nakama;
 
 namespace BrataRen.MergeDragons {

@@ -1,5 +1,4 @@
 using System;
-using Framework.SocialsAgent;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
