@@ -326,7 +326,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends {
 
     public async Task<IApiFriend[]> GetFriends () {
       try {
-        IApiFriends result = await _sessionApi.client.ListFriendsAsync (_sessionApi.session);
+        IApiFriendList result = await _sessionApi.client.ListFriendsAsync (_sessionApi.session);
         return result.Friends.ToArray ();
       } catch (Exception e) {
         Debug.LogError ("[Nakama] get friends failed: " + e);
