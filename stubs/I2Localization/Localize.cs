@@ -1,0 +1,16 @@
+// Stand-in for I2 Localization's Localize component: when enabled, sets the NGUI label on its object to its term's translation.
+using UnityEngine;
+
+namespace I2.Loc
+{
+    public class Localize : MonoBehaviour
+    {
+        public string Term;
+
+        void OnEnable()
+        {
+            UILabel label = GetComponent<UILabel>();
+            if (label != null && !string.IsNullOrEmpty(Term)) label.text = LocalizationManager.GetTermTranslation(Term);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+// Stand-in for NGUI's controls (UIWidgetContainer, UIButtonColor, UIButton, UIToggle, UIPopupList, UIProgressBar, UISlider, UIGrid): state is kept, a click runs the button's onClick list, a grid places its children.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIWidgetContainer : MonoBehaviour
+{
+}
+
+public class UIButtonColor : UIWidgetContainer
+{
+    public enum State { Normal, Hover, Pressed, Disabled }
+
+    protected State mState = State.Normal;
+
+    public void SetState(State state, bool immediate) { mState = state; }
+}
+
+public class UIButton : UIButtonColor
+{
+    bool m_isEnabled = true;
+
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+
+    public string normalSprite { get; set; }
+
+    public bool isEnabled
+    {
+        get { return m_isEnabled; }
+        set { m_isEnabled = value; SetState(value ? State.Normal : State.Disabled, true); }
+    }
+
+    // Sent by a tap on the button's object.
+    protected virtual void OnClick()
+    {
+        if (isEnabled && enabled) EventDelegate.Execute(onClick);
+    }
+}
+
+public class UIToggle : UIWidgetContainer
+{
+    public bool value;
+
+    public void Set(bool state) { value = state; }
+}
+
+public class UIPopupList : UIWidgetContainer
+{
+    // The list whose value is changing, while its change is handled.
+    public static UIPopupList current;
+
+    public string value { get; set; }
+}
+
+public class UIProgressBar : UIWidgetContainer
+{
+    float m_value = 1f;
+
+    public float value { get { return m_value; } set { m_value = Mathf.Clamp01(value); } }
+
+    public void ForceUpdate() { }
+}
+
+public class UISlider : UIProgressBar
+{
+}
+
+public class UIGrid : UIWidgetContainer
+{
+    public float cellWidth = 200f;
+    public float cellHeight = 200f;
+    // Cells in a row before the next row starts; 0 puts every cell in one row.
+    public int maxPerLine;
+
+    void Start() { Reposition(); }
+
+    // Places the active children in rows of cellWidth by cellHeight, in child order.
+    public void Reposition()
+    {
+        int i = 0;
+        foreach (Transform child in transform)
+        {
+            if (!child.gameObject.activeSelf) continue;
+            int x = maxPerLine > 0 ? i % maxPerLine : i;
+            int y = maxPerLine > 0 ? i / maxPerLine : 0;
+            child.localPosition = new Vector3(x * cellWidth, -y * cellHeight, child.localPosition.z);
+            i++;
+        }
+    }
+}
