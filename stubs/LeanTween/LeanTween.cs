@@ -54,7 +54,7 @@ public class LeanTween : MonoBehaviour
             if (d.orientToPath2d)
             {
                 Vector3 dir = p - tr.position;
-                if (dir.x != 0f || dir.y != 0f) tr.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
+                if (dir.x != 0f || dir.y != 0f) tr.eulerAngles = new Vector3(0f, 0f, (float)Math.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
             }
             tr.position = p;
         }));

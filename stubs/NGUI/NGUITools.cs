@@ -38,10 +38,10 @@ public static class NGUITools
     {
         return new[]
         {
-            cam.ViewportToWorldPoint(new Vector3(0f, 0f, 0f)),
-            cam.ViewportToWorldPoint(new Vector3(0f, 1f, 0f)),
-            cam.ViewportToWorldPoint(new Vector3(1f, 1f, 0f)),
-            cam.ViewportToWorldPoint(new Vector3(1f, 0f, 0f)),
+            cam.ScreenToWorldPoint(new Vector3(0f, 0f, 0f)),
+            cam.ScreenToWorldPoint(new Vector3(0f, Screen.height, 0f)),
+            cam.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0f)),
+            cam.ScreenToWorldPoint(new Vector3(Screen.width, 0f, 0f)),
         };
     }
 }

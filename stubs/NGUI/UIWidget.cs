@@ -63,6 +63,6 @@ public class UITexture : UIBasicSprite
 public class UILabel : UIWidget
 {
     public string text { get; set; } = "";
-    public Color effectColor { get; set; } = Color.black;
+    public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 1f);
     public int fontSize { get; set; } = 16;
 }
