@@ -1,0 +1,10 @@
+namespace BrataRen.Framework.Services.AssetBundles
+{
+	public enum AssetBundlePlatform
+	{
+		Undefined,
+		Android,
+		iOS,
+		Amazon
+	}
+}

@@ -1,0 +1,4 @@
+namespace BrataRen.Framework.Services.AssetBundles
+{
+	public delegate void AssetBundleProgressEvent(AssetBundleProgressEventData progressEvent);
+}

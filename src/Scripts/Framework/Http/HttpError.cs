@@ -1,0 +1,9 @@
+namespace BrataRen.Framework.Http
+{
+    public enum HttpError
+    {
+        None,
+        Timeout,
+        Client
+    }
+}

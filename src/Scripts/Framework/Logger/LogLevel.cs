@@ -1,0 +1,12 @@
+namespace BrataRen.Framework.Logger
+{
+    public enum LogLevel
+    {
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Critical,
+        Custom
+    }
+}
