@@ -1,0 +1,7 @@
+namespace BrataRen.Framework.Services.Advertising
+{
+    public enum AdType
+    {
+        REWARDED_VIDEO
+    }
+}
