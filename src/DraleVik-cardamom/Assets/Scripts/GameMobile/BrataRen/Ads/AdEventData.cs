@@ -1,10 +1,9 @@
 namespace BrataRen.Framework.Services.Advertising
 {
     /// <summary>
-    /// What an ad event is about: the ad unit it concerns.
+    /// What comes with an ad event.
     /// </summary>
     public class AdEventData
     {
-        public string AdUnitID;
     }
 }
