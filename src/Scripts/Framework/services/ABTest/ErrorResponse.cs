@@ -1,16 +1,13 @@
 using Newtonsoft.Json;
 
-namespace BrataRen.Framework.Services.ABTest
+/// <summary>
+/// The error a backend call answered with.
+/// </summary>
+public class ErrorResponse
 {
-	/// <summary>
-	/// The error a backend call answered with.
-	/// </summary>
-	public class ErrorResponse
-	{
-		[JsonProperty(PropertyName = "errorCode")]
-		public int ErrorCode;
-		
-		[JsonProperty(PropertyName = "errorMessage")]
-		public string ErrorMessage;
-	}
+	[JsonProperty(PropertyName = "errorCode")]
+	public int ErrorCode;
+	
+	[JsonProperty(PropertyName = "errorMessage")]
+	public string ErrorMessage;
 }
