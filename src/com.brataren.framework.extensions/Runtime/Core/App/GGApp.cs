@@ -49,7 +49,6 @@ namespace BrataRen.Framework.Core.App {
                 { typeof(IGDPRClientService),  new GDPRClientService(i_config.OnDeleteDataFromDeviceCallback) },
             }, null);
 
-            GGAppVersionTracker.Init();
             GGAppVersionTracker.Track();
 
             EventDispatcher.DispatchEvent(EVENT__INIT_COMPLETE, new Dictionary<string, object> {

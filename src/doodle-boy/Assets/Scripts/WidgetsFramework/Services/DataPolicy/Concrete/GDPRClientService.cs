@@ -317,7 +317,7 @@ namespace BrataRen.Framework.Services.DataPolicy
 
         private void completeProcess()
         {
-            dialogController.OnQueueCompleted -= completeProcess;
+            if (dialogController != null) dialogController.OnQueueCompleted -= completeProcess;
 
             if (isInternetReachable())
             {
