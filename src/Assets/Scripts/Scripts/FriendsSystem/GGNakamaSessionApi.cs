@@ -87,7 +87,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 
 		private static string Setting(string i_name, string i_default)
 		{
-			string value = Environment.GetEnvironmentVariable(i_name);
+			string value = System.Environment.GetEnvironmentVariable(i_name);
 			return string.IsNullOrEmpty(value) ? i_default : value;
 		}
 	}
