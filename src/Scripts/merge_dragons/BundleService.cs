@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using BrataRen.MergeDragons;
@@ -26,10 +25,7 @@ namespace BrataRen.Framework.ServiceUtils
 
         public BundleService() : base(null) { }
 
-        public void Awake()
-        {
-            des = GGLogger.GetLogWriter(GetType(), false);
-        }
+        public void Awake() { }
 
         public void Start() { }
 

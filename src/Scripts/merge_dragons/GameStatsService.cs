@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using GameSparks.Api.Requests;
@@ -21,10 +20,7 @@ namespace BrataRen.Framework.ServiceUtils
 
         public GameStatsService() : base(null) { }
 
-        public void Awake()
-        {
-            des = GGLogger.GetLogWriter(GetType(), false);
-        }
+        public void Awake() { }
 
         public void Start() { }
 

@@ -1,7 +1,6 @@
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Http;
-using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.Instogram;
@@ -34,8 +33,6 @@ namespace BrataRen.Framework.ServiceUtils {
         public InstogramService() : base(null) { }
 
         public void Awake() {
-            des = GGLogger.GetLogWriter(GetType(), false);
-
             var context = Context.Context.GetInstance();
             object reasons = context.GetData("InstogramService", "userreport_reasons");
             InstogramServiceConsts.Config.USER_REPORT_REASONS = reasons as ReportReason[]

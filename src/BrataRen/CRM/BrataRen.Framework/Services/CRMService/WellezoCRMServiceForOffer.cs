@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.CRMService;
 using BrataRen.Framework.Services.CRMService.WellezoEOS;
@@ -30,8 +29,6 @@ namespace BrataRen.Framework.ServiceUtils
 
         public void Awake()
         {
-            des = GGLogger.GetLogWriter(GetType(), false);
-
             string appID = Context.Context.GetInstance().GetData("ctx/crmservice", "zyngaappid") as string;
             eosAdapter = new WellezoEOSAdapter(appID, EOS_API_VERSION, null, EOS_TIMEOUT_SECONDS);
         }

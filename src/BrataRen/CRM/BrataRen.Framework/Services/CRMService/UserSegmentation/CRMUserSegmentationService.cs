@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.User;
 using GameSparks.Api.Requests;
@@ -26,10 +25,7 @@ namespace BrataRen.Framework.Services.CRMService.UserSegmentation
 
         public CRMUserSegmentationService() : base(null) { }
 
-        public void Awake()
-        {
-            des = GGLogger.GetLogWriter(GetType(), false);
-        }
+        public void Awake() { }
 
         public void Start() { }
 

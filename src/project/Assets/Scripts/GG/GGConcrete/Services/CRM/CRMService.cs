@@ -33,8 +33,6 @@ namespace BrataRen.Framework.ServiceUtils
 
         public void Awake()
         {
-            des = GGLogger.GetLogWriter(GetType(), false);
-
             var context = Context.Context.GetInstance();
             redeemCodeImpls = context.GetData(CONTEXT_KEY, "redeemcodeimpl") as Dictionary<string, ICRMServiceRedeemCodeImpl> ?? new Dictionary<string, ICRMServiceRedeemCodeImpl>();
             redeemGiftImpl = context.GetData(CONTEXT_KEY, "redeemgiftimpl") as ICRMServiceRedeemGiftImpl;
