@@ -11,8 +11,8 @@ using Newtonsoft.Json;
 namespace BrataRen.Framework.Services.CRMService.WellezoEOS
 {
     /// <summary>
-    /// Client of the Wellezo EOS (experiments and offers) backend. Its address is the setting WELLEZO_EOS_URL
-    /// (default http://127.0.0.1:8089/eos); an assignments call is POST {url}/v{version}/apps/{appID}/assignments.
+    /// Client of the Wellezo EOS (experiments and offers) backend. Its address is the setting WELLEZO_EOS_URL, else the
+    /// framework's backend setting (GGEnvironment); an assignments call is POST {url}/eos/v{version}/apps/{appID}/assignments.
     /// </summary>
     public class WellezoEOSAdapter
     {
@@ -39,7 +39,7 @@ namespace BrataRen.Framework.Services.CRMService.WellezoEOS
                                          Action<string, EOSGetAssignmentsResponse, string> i_onSuccess,
                                          Action<string, ErrorResponse, string> i_onError)
         {
-            string url = getEndpoint() + "/v" + apiVersion + "/apps/" + appID + "/assignments";
+            string url = getEndpoint() + "/eos/v" + apiVersion + "/apps/" + appID + "/assignments";
             string body = JsonConvert.SerializeObject(new
             {
                 requestId = i_requestID,
@@ -85,8 +85,10 @@ namespace BrataRen.Framework.Services.CRMService.WellezoEOS
 
         private static string getEndpoint()
         {
-            string url = System.Environment.GetEnvironmentVariable("WELLEZO_EOS_URL");
-            return (string.IsNullOrEmpty(url) ? "http://127.0.0.1:8089/eos" : url).TrimEnd('/');
+            string url = System.Environment.GetEnvironmentVariable("WELLEZO_EOS_URL")
+                         ?? System.Environment.GetEnvironmentVariable(GGEnvironment.BACKEND_URL_SETTING)
+                         ?? GGEnvironment.DEFAULT_BACKEND_URL;
+            return url.TrimEnd('/');
         }
     }
 }
