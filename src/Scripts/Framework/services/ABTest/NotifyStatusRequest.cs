@@ -1,24 +1,13 @@
 using Newtonsoft.Json;
+using BrataRen.Framework.Core;
 
 namespace BrataRen.Framework.Services.ABTest
 {
 	/// <summary>
-	/// Body of the A/B test notify-status call: tells whether the user accepted or rejected the test instance.
+	/// Tells the A/B test backend whether the user accepted or rejected a test instance.
 	/// </summary>
-	public class NotifyStatusRequest
+	public class NotifyStatusRequest : GGRESTBaseRequest
 	{
-		[JsonProperty(PropertyName = "appId")]
-		public string AppID;
-
-		[JsonProperty(PropertyName = "appVersion")]
-		public string AppVersion;
-
-		[JsonProperty(PropertyName = "platform")]
-		public string Platform;
-
-		[JsonProperty(PropertyName = "userId")]
-		public string UserID;
-
 		[JsonProperty(PropertyName = "testKey")]
 		public string TestKey;
 
@@ -30,13 +19,13 @@ namespace BrataRen.Framework.Services.ABTest
 
 		public NotifyStatusRequest(string i_appID, string i_appVersion, string i_platform, string i_userID, string i_testKey, string i_testInstanceStatus, string i_rejectReason)
 		{
-			AppID = i_appID;
-			AppVersion = i_appVersion;
-			Platform = i_platform;
-			UserID = i_userID;
-			TestKey = i_testKey;
-			TestInstanceStatus = i_testInstanceStatus;
-			RejectReason = i_rejectReason;
+			AppID				= i_appID;
+			AppVersion			= i_appVersion;
+			Platform			= i_platform;
+			UserID				= i_userID;
+			TestKey				= i_testKey;
+			TestInstanceStatus	= i_testInstanceStatus;
+			RejectReason		= i_rejectReason;
 		}
 	}
 }

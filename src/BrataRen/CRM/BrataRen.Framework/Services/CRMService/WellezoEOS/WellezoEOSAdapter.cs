@@ -4,6 +4,7 @@ using BrataRen.Framework.Core;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Http;
 using BrataRen.Framework.Logger;
+using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.CRMService.WellezoEOS.Request;
 using BrataRen.Framework.Services.CRMService.WellezoEOS.Response;
 using Newtonsoft.Json;
