@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using BrataRen.Framework.Core;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Http;
 using BrataRen.Framework.Logger;
