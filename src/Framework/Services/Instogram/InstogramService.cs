@@ -13,11 +13,10 @@ using System.Threading.Tasks;
 
 namespace BrataRen.Framework.ServiceUtils {
 
-    // Sends player reports and keeps the moderation state of the current player, through the Instogram adapter.
+    // Sends player reports and keeps the moderation state of the current player (fetched at start), through the Instogram adapter.
     public class InstogramService : AbstractService, IInstogramService {
 
         private const string PERSISTENCY__USER_STATE = "instogram_user_state";
-        private const double USER_STATE_REFRESH_SECONDS = 300;
 
         [ServiceDependency(typeof(IUserService))]
         private IUserService userService;
@@ -27,8 +26,6 @@ namespace BrataRen.Framework.ServiceUtils {
 
         private IInstogramAdapter adapter;
         private UserStateData userState = new UserStateData("CLEAR");
-        private DateTime lastUserStateRefresh = DateTime.MinValue;
-        private bool isRefreshing;
 
         public InstogramService() : base(null) { }
 
@@ -82,9 +79,6 @@ namespace BrataRen.Framework.ServiceUtils {
         }
 
         public UserStateData GetUserState() {
-            if ((DateTime.UtcNow - lastUserStateRefresh).TotalSeconds > USER_STATE_REFRESH_SECONDS) {
-                refreshUserState();
-            }
             return userState;
         }
 
@@ -107,11 +101,6 @@ namespace BrataRen.Framework.ServiceUtils {
         }
 
         private async void refreshUserState() {
-            if (isRefreshing || adapter == null) {
-                return;
-            }
-            isRefreshing = true;
-            lastUserStateRefresh = DateTime.UtcNow;
             try {
                 UserStateResponse response = await adapter.GetUserStateAsync(fill(new UserStateRequest()));
                 if (response != null && response.Validate()) {
@@ -119,8 +108,6 @@ namespace BrataRen.Framework.ServiceUtils {
                 }
             } catch (Exception e) {
                 des.Warning("GetUserState failed: " + e.Message);
-            } finally {
-                isRefreshing = false;
             }
         }
 
