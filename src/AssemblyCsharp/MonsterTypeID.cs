@@ -1,0 +1,9 @@
+public enum MonsterTypeID
+{
+    NONE,
+    RANDOM,
+    Harvester,
+    Trophy,
+    Defender,
+    Zoomer,
+}

@@ -1,0 +1,11 @@
+public enum RarityID
+{
+    Common,
+    Uncommon,
+    Rare,
+    Epic,
+    Legendary,
+    Mythical,
+    Premium,
+    Event,
+}

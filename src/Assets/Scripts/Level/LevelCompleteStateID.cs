@@ -1,0 +1,16 @@
+public enum LevelCompleteStateID
+{
+    None,
+    PauseBeforeHealDeadLand,
+    HealDeadLand,
+    BringDeadThingsToLife,
+    CreateLifeOnEmptyTiles,
+    UnSummon,
+    LevelWinBanner,
+    PauseBeforeLevelStatsScreen,
+    StarTally,
+    TimeTally,
+    PointsTally,
+    BringHomeMenu,
+    ReturnToWorldMap,
+}

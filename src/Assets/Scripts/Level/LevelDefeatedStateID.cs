@@ -1,0 +1,8 @@
+public enum LevelDefeatedStateID
+{
+    None,
+    SummonOnslaught,
+    ShowDefeatHeadline,
+    CameraFade,
+    ReturnToWorldMap,
+}

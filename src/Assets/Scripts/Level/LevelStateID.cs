@@ -1,0 +1,8 @@
+public enum LevelStateID
+{
+    None,
+    Playing,
+    Complete,
+    Defeat,
+    Resetting,
+}

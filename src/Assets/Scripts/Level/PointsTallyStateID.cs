@@ -1,0 +1,10 @@
+public enum PointsTallyStateID
+{
+    NONE,
+    PlayerScoreTickUp,
+    SpeedBonusTickUp,
+    SpeedBonusQualityStamp,
+    PlayerScoreQualityStamp,
+    NewHighScoreRecord,
+    WaitForContinueTap,
+}

@@ -1,0 +1,7 @@
+public enum ResettingStateID
+{
+    None,
+    StartReset,
+    PauseBeforeExit,
+    ResetAndExit,
+}

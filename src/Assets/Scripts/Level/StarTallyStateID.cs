@@ -1,0 +1,6 @@
+public enum StarTallyStateID
+{
+    Star1,
+    Star2,
+    Star3,
+}

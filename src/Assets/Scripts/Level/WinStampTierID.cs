@@ -1,0 +1,7 @@
+public enum WinStampTierID
+{
+    NONE,
+    Good,
+    Great,
+    Epic,
+}

@@ -1,0 +1,8 @@
+public enum EnumLevelEndStatus
+{
+    SUCCESS,
+    LOSE,
+    LEAVE,
+    CAMP,
+    RESTART,
+}

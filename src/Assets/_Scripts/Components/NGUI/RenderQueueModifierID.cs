@@ -1,0 +1,5 @@
+public enum RenderQueueModifierID
+{
+    FRONT,
+    BACK,
+}

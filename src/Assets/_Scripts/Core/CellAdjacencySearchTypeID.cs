@@ -1,0 +1,5 @@
+public enum CellAdjacencySearchTypeID
+{
+	AllowAll,
+	MustMatch,
+}

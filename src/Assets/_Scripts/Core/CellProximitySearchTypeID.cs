@@ -1,0 +1,5 @@
+public enum CellProximitySearchTypeID
+{
+	PreferCloser,
+	IgnoreDist,
+}

@@ -1,0 +1,5 @@
+public enum ObjectPlacementMoveTypeID
+{
+	Swoop,
+	Jump,
+}

@@ -1,0 +1,11 @@
+public enum GameStateID
+{
+    NotInitialized,
+    LoadingWorldMap,
+    WorldMap,
+    LoadingLevel,
+    InLevel,
+    LoadingFriendCamp,
+    InFriendCamp,
+    Error,
+}

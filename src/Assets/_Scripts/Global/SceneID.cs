@@ -1,0 +1,8 @@
+public enum SceneID
+{
+    APP_LOADER,
+    GAME_LOADER,
+    SCENE_SWITCH,
+    Scene_WorldMap,
+    Scene_Level,
+}

@@ -1,0 +1,8 @@
+public enum NeighborHealStateID
+{
+	Inactive,
+	CountDownBeforeVFX,
+	PlayVFX,
+	CountDownToHeal,
+	Done,
+}

@@ -1,0 +1,8 @@
+public enum MapTileLayerID
+{
+    Ground,
+    Death,
+    Fog,
+    Entities,
+    Keys,
+}

@@ -1,0 +1,7 @@
+public enum FacingDirectionID
+{
+	Right,
+	Left,
+	FlippingLeft,
+	FlippingRight,
+}

@@ -1,0 +1,5 @@
+public enum EnumTestImplPolicy
+{
+	WEAK,
+	STRICT,
+}

@@ -1,0 +1,5 @@
+public enum EnumAction
+{
+	FRESH,
+	UPDATE,
+}
