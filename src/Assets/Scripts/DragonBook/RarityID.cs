@@ -1,5 +1,6 @@
 public enum RarityID
 {
+    Unknown,
     Common,
     Uncommon,
     Rare,

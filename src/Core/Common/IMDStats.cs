@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a set of gameplay statistics.
+/// </summary>
+public interface IMDStats
+{
+}
