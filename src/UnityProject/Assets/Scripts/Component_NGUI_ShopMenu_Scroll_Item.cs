@@ -216,7 +216,7 @@ public class Component_NGUI_ShopMenu_Scroll_Item : MonoBehaviour
 			m_unlockText.text = ScriptLocalization.Script.TapToUnlock;
 		}
 		
-		m_rays.SetActive(m_itemDefinition.Unlocked && m_itemDefinition.ObjectDef.Rarity.Rareness >= MatchObjectDefinition.Rareness.Rare);
+		m_rays.SetActive(m_itemDefinition.Unlocked && m_itemDefinition.ObjectDef.Rarity.Rareness >= RarityID.Rare);
 
 		m_currentShopFilter = shopFilter;
 		

@@ -21,8 +21,8 @@ public class MonsterDefinition : BeingDefinition
 			if ( prefabName == string.Empty )
 				continue;
 
-			MonsterDefinition def;
-			if ( !MatchObjectDefinition.Definitions.ContainsKey( prefabName ) || ( def = MatchObjectDefinition.Definitions[prefabName] as MonsterDefinition ) == null )
+			MonsterDefinition def = MatchObjectDefinition.Definitions.ContainsKey( prefabName ) ? MatchObjectDefinition.Definitions[prefabName] as MonsterDefinition : null;
+			if ( def == null )
 			{
 				GuiManager.ErrorMessage( "Monster data names " + prefabName + ", which is not an object definition of Type Monster." );
 				continue;
