@@ -1,4 +1,5 @@
 public enum MatchObjectDefinitionTypeID
 {
-    Monster,
+	None,
+	Monster,
 }

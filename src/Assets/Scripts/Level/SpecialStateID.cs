@@ -1,4 +1,5 @@
 public enum SpecialStateID
 {
+    None,
     ResetIsASuccess,
 }
