@@ -59,7 +59,7 @@ public partial class DrawnObject : MonoBehaviour, System.IComparable
     {
         if ( DragonPowerHeadlineStyle == DragonPowerHeadline.Instant )
         {
-            StartCoroutine( Co_ThrowDragonPowerFloatingText() );
+            StartCoroutine( ShowDragonPowerIncreased() );
         }
     }
     void AddDragonPower( int amount )
@@ -340,7 +340,7 @@ public partial class DrawnObject : MonoBehaviour, System.IComparable
     void TryShowCreationDialog()
     {
         if ( Definition.OnCreatedDialogID != string.Empty )
-            StartCoroutine( Coroutine_ShowCreationDialog() );
+            StartCoroutine( ShowDragonTomeOnNewObjectCreated() );
     }
     void DropBonusPoints()
     {
@@ -783,8 +783,8 @@ public partial class DrawnObject : MonoBehaviour, System.IComparable
                 BrataRen.MergeDragons.GGAnalyticsHelper.SendChestEvent( "get", Game.Instance.CurrentLevel.ID, Definition, (long)GUID );
             }
 
-            if ( OnRestored != null )
-                OnRestored( this );
+            if ( OnBecomeAlive != null )
+                OnBecomeAlive( this );
         }
     }
 

@@ -910,7 +910,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
 
 		if (!m_destroyedImmediately)
 		{	// used for everything but meta objects being destroyed during a board shuffle (there is a tween exception to this)
-			any?.Invoke(this);
+			OnObjectDestroy?.Invoke(this);
 		}
 
 

@@ -112,8 +112,8 @@ public partial class DrawnObject : MonoBehaviour, IComparable
 
     SetMatchState(MatchStateID.Matching);
 
-    if (testObjectSetToMatchingState != null)
-      testObjectSetToMatchingState(this);
+    if (OnMergeStart != null)
+      OnMergeStart(this);
   }
 
   private void Update_Matching()
