@@ -1,0 +1,11 @@
+namespace BrataRen.MergeDragons
+{
+    /// <summary>
+    ///     State of a timer kept by the TimerService.
+    /// </summary>
+    public enum EnumTimerStatus
+    {
+        STARTED,
+        EXPIRED
+    }
+}
