@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
 

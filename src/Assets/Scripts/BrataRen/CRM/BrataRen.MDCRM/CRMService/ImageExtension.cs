@@ -1,0 +1,9 @@
+/// <summary>
+/// Image file types the CRM image downloader saves.
+/// </summary>
+public enum ImageExtension
+{
+    PNG,
+    JPG,
+    Unknown
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Steps of the win screen's time tally.
+/// </summary>
+public enum TimeTallySateID
+{
+    PlayerTimeTickUp,
+    TimeQualityStamp,
+    NewTimeRecord,
+    DelayBeforeTransToPoints,
+    NONE
+}

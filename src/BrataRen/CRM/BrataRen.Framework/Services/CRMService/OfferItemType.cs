@@ -1,0 +1,7 @@
+/// <summary>
+/// Kinds of item a CRM offer gives.
+/// </summary>
+public enum OfferItemType
+{
+    GEM
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kinds of live event.
+/// </summary>
+public enum GGEventType
+{
+    Grinding,
+    Merge5,
+    MergeCombo
+}
