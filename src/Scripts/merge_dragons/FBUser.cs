@@ -1,0 +1,7 @@
+/// <summary>
+/// The signed-in Facebook user.
+/// </summary>
+public class FBUser
+{
+    public string Id { get; set; }
+}
