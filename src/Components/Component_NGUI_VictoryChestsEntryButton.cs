@@ -1,0 +1,27 @@
+using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
+using UnityEngine;
+
+/// <summary>
+/// The HUD button to the victory chest room; shown only while the feature is on.
+/// </summary>
+public class Component_NGUI_VictoryChestsEntryButton : MonoBehaviour
+{
+    private static Component_NGUI_VictoryChestsEntryButton s_instance;
+
+    private void Awake()
+    {
+        s_instance = this;
+    }
+
+    private void OnDestroy()
+    {
+        if (s_instance == this)
+            s_instance = null;
+    }
+
+    public static void ShowChestHUD(bool show)
+    {
+        if (s_instance != null)
+            s_instance.gameObject.SetActive(show && VictoryChestManager.FeatureIsActive());
+    }
+}
