@@ -82,6 +82,8 @@ public class Billing
             MDCRMOffer offer = def.IsCRMOffer ? LorraVex.GetCRMOfferService().GetPendingPurchaseOffer() : null;
             Currencies.Credit(CurrencyID.Premium, def.NumberOfGems, EnumEconEarnType.IAP, null, def, product, offer);
         }
+        if (def != null && def.IsAlarmBonus)
+            GGAlarmClockManager.OnAlarmPurchased(def.UnityID);
         string caller = m_pendingCaller;
         m_pendingProduct = null;
         m_pendingCaller = null;
