@@ -139,9 +139,19 @@ namespace BrataRen.MergeDragons
         //--------
         // LOOK UP & CONVERT
         //--------
+        public bool HasKey<T>(T key) where T : struct, IConvertible
+        {
+            return HasKey(key.ToInt32(null));
+        }
+
         public bool HasKey(int key)
         {
             return _data.ContainsKey(IntToString.Get(key));
+        }
+
+        public string GetString<T>(T key) where T : struct, IConvertible
+        {
+            return GetString(IntToString.Get(key.ToInt32(null)));
         }
 
         public string GetString(int key)
@@ -168,6 +178,11 @@ namespace BrataRen.MergeDragons
         public int GetInt(string key)
         {
             return Convert.ToInt32(GetValue(key));
+        }
+
+        public long GetLong<T>(T key) where T : struct, IConvertible
+        {
+            return GetLong(IntToString.Get(key.ToInt32(null)));
         }
 
         public long GetLong(int key)
@@ -233,6 +248,11 @@ namespace BrataRen.MergeDragons
             return list;
         }
 
+        public GGSyncObject GetSyncObject<T>(T key) where T : struct, IConvertible
+        {
+            return GetSyncObject(IntToString.Get(key.ToInt32(null)));
+        }
+
         public GGSyncObject GetSyncObject(int key)
         {
             return GetSyncObject(IntToString.Get(key));
@@ -269,6 +289,11 @@ namespace BrataRen.MergeDragons
         }
 
         //  for two-return C# style
+        public bool TryGetSyncObject<TKey, T>(TKey key, out T obj) where TKey : struct, IConvertible where T : GGSyncObject, new()
+        {
+            return TryGetSyncObject(IntToString.Get(key.ToInt32(null)), out obj);
+        }
+
         public bool TryGetSyncObject<T>(int key, out T obj) where T : GGSyncObject, new()
         {
             return TryGetSyncObject(IntToString.Get(key), out obj);
@@ -352,6 +377,11 @@ namespace BrataRen.MergeDragons
         public void SetValue(string key, object value)
         {
             _data[key] = value;
+        }
+
+        public void SetValue<T>(T key, object value) where T : struct, IConvertible
+        {
+            SetValue(IntToString.Get(key.ToInt32(null)), value);
         }
 
         public void SetValue<T>(T key, GGSyncObject value) where T : struct, IConvertible

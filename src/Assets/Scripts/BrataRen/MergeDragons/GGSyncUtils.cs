@@ -8,7 +8,7 @@ namespace BrataRen.MergeDragons
     public interface ISyncObject
     {
         GGSyncObject Export();
-        void Load(GGSyncObject exportedObject);
+        void Import(GGSyncObject exportedObject);
     }
 
     public static class GGSyncUtils
@@ -27,7 +27,7 @@ namespace BrataRen.MergeDragons
             return syncData;
         }
 
-        public static GGSyncObject SerializeList<T>(List<T> list)
+        public static GGSyncObject SerializeList<T>(this List<T> list)
         {
             var syncData = new GGSyncObject();
             if (list != null)
@@ -60,7 +60,17 @@ namespace BrataRen.MergeDragons
             return list == null ? new T[0] : list.ToArray();
         }
 
-        public static List<T> TryDeserializeList<T>(GGSyncObject syncData, int key)
+        public static T[] TryDeserializeArray<T>(GGSyncObject syncData, System.Enum key)
+        {
+            return TryDeserializeArray<T>(syncData, System.Convert.ToInt32(key));
+        }
+
+        public static List<T> TryDeserializeList<T>(GGSyncObject syncData, System.Enum key)
+        {
+            return TryDeserializeList<T>(syncData, System.Convert.ToInt32(key));
+        }
+
+        public static List<T> TryDeserializeList<T>(this GGSyncObject syncData, int key)
         {
             var list = new List<T>();
             if (syncData != null && syncData.TryGetSyncObject(key, out GGSyncObject arrayObj))
