@@ -9,6 +9,6 @@ public class SyncData_Camera : GGSyncObject
     public enum Keys
     {
         Position,
-        OrthoSize,
+        OrthographicSize,
     }
 }

@@ -248,11 +248,6 @@ namespace BrataRen.MergeDragons
             return list;
         }
 
-        public GGSyncObject GetSyncObject<T>(T key) where T : struct, IConvertible
-        {
-            return GetSyncObject(IntToString.Get(key.ToInt32(null)));
-        }
-
         public GGSyncObject GetSyncObject(int key)
         {
             return GetSyncObject(IntToString.Get(key));
@@ -261,6 +256,11 @@ namespace BrataRen.MergeDragons
         public GGSyncObject GetSyncObject(string key)
         {
             return GetSyncObject<GGSyncObject>(key);
+        }
+
+        public T GetSyncObject<T>(Enum key) where T : GGSyncObject, new()
+        {
+            return GetSyncObject<T>(IntToString.Get(Convert.ToInt32(key)));
         }
 
         public T GetSyncObject<T>(int key) where T : GGSyncObject, new()

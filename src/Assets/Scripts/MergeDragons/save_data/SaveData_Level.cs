@@ -5,7 +5,7 @@ public class SyncData_Level : GGSyncObject
     public enum Keys
     {
         CurrentPoints = 0,
-        BoardData = 1,
+        Board = 1,
         DrawnObjects = 2,
         Camera = 3,
         Goals = 4,
@@ -13,7 +13,7 @@ public class SyncData_Level : GGSyncObject
         EnemyDirector = 6,
         RewardsSavedToFile = 7,
         MapVersion = 8,
-        IsLevelComplete = 9,
+        LevelComplete = 9,
         TimeRemaining = 10,     // for timer saving on re-log
         NumTimePurchases = 11,     // record how many time purchases have been made on current level
         AssetMapVersion = 12,

@@ -68,7 +68,7 @@ public class SaveData_Level : IBinarySerialization, ISyncObject
 					drawnObjectsSync.SetValue((int)drawnObjData.m_guid, drawnObjData.Export());
 				}
 			}
-			sync.SetValue((int)SyncData_Level.Keys.Drawn, drawnObjectsSync);
+			sync.SetValue((int)SyncData_Level.Keys.DrawnObjects, drawnObjectsSync);
 		}
 
 		if (m_cameraData != null)
@@ -121,7 +121,7 @@ public class SaveData_Level : IBinarySerialization, ISyncObject
 		}
 
 		GGSyncObject drawnObjectsSync;
-		if (syncData.TryGetSyncObject((int)SyncData_Level.Keys.Drawn, out drawnObjectsSync))
+		if (syncData.TryGetSyncObject((int)SyncData_Level.Keys.DrawnObjects, out drawnObjectsSync))
 		{
 			m_drawnObjectsData = new List<SaveData_DrawnObject>();
 			List<SyncData_DrawnObject> unorderedList = drawnObjectsSync.GetUnorderedList<SyncData_DrawnObject>();

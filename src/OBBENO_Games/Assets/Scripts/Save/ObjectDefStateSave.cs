@@ -4,8 +4,8 @@ public class SyncData_ObjectDefState : GGSyncObject
 {
 	public enum Keys
 	{
-		DiscoveredItems,
-		JustDiscoveredItems,
-		EverTappedForTapArrows,
+		DISCOVERED_ITEMS,
+		JUST_DISCOVERED_ITEMS,
+		EVER_TAPPED_FOR_TAPARROWS,
 	}
 }

@@ -64,6 +64,9 @@ public class SyncData_Player : GGSyncObject
 		ShopSaveData,
 	}
 
+	public const string KEY_IS_NEW_USER = "is_new_user";
+	public const string KEY_SPAWN_POINT = "spawn_point";
+
 	public SyncData_Player()
 	{
 	}

@@ -17,10 +17,10 @@ public class SyncData_Event : GGSyncObject {
         EventName,                      // string
         RewardIds,                      // list<string>
         RewardProgressThresholds,       // list<int>
-        HasUserSeenEventOverPopup,      // bool
+        HasUserSeenEventUpSellPopup,    // bool
         HasUserSeenDoubleOffer,         // bool
         EventAtlasName,                 // string
         EventIconName,                  // string
-        HasUserReceivedFinalMissionReward // bool
+        UserReceivedFinalMissionReward  // bool
     }
 }
