@@ -1,5 +1,4 @@
 using System;
-using Game;
 using BrataRen.MergeDragons;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -17,7 +17,6 @@ namespace BrataRen.VelteNor {
     using BrataRen.Framework.Services.CRMService.GSCRMService;
     using BrataRen.Framework.Common;
     using BrataRen.Framework.GGAnalytics.SDK;
-    using BrataRen.Framework.Services.GDPRClientService;
     using UnityEngine;
     using System.Collections;
     

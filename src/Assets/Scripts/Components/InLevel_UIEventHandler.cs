@@ -2,14 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Game;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.Instogram;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.Cosmetic;
 using BrataRen.MergeDragons.Data_Payload;
-using BrataRen.MergeDragons.Debug;
 using BrataRen.MergeDragons.GachaSale;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
@@ -283,7 +281,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
     public void CurrentLevelReady()
     {
-      bool isHomeLevel = Game.Game.Instance.CurrentLevel.Data.IsAHomeArea;
+      bool isHomeLevel = Game.Instance.CurrentLevel.Data.IsAHomeArea;
 
       Obj_HomeArea_ExitToWorldButton.SetActive( isHomeLevel );
       Obj_NormalLevel_ExitButton.SetActive( !isHomeLevel );
@@ -321,10 +319,10 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
       UpdateEventUIState(true);
       StartCoroutine(EventStatusChecker());
 
-      if (Game.Game.InHomeCampArea && LorraVex.GetFriendService().IsSocialModuleEnabled() && LorraVex.GetFriendService().HasCampProfileBeenSet()) {
+      if (Game.InHomeCampArea && LorraVex.GetFriendService().IsSocialModuleEnabled() && LorraVex.GetFriendService().HasCampProfileBeenSet()) {
          ShowBanner(LorraVex.GetFriendService().GetMyUserModel().CampName);
       } else {
-         ShowBanner(Game.Game.Instance.CurrentLevel.Data.LevelBanner);
+         ShowBanner(Game.Instance.CurrentLevel.Data.LevelBanner);
       }
 
       /* DRAGON BOOK */
@@ -358,16 +356,16 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
          ScrollLockButton.gameObject.SetActive(false);
       }
 
-      _isChallengeLevel = Game.Game.Instance.CurrentLevel.Data.IsChallenge;
+      _isChallengeLevel = Game.Instance.CurrentLevel.Data.IsChallenge;
 
       if (_isChallengeLevel)
       {
-         Singleton<GGChallengeLevelController>.Instance.Init(Game.Game.Instance.CurrentLevel.Data.GetChallengeV2Data().TimeLimit);
+         Singleton<GGChallengeLevelController>.Instance.Init(Game.Instance.CurrentLevel.Data.GetChallengeV2Data().TimeLimit);
          PopupManager.Show(ModalDialogDefinition.Create("ModalChallengeIntro").SetCallbacks(null, OnChallengeIntroClose),PopupAdditionMode.STACK);
 
          UberShopButton.gameObject.SetActive(true);
 
-         GGAnalyticsHelper.SendChallengeFunnelEvent(Game.Game.Instance.CurrentLevel.ID, "start",
+         GGAnalyticsHelper.SendChallengeFunnelEvent(Game.Instance.CurrentLevel.ID, "start",
              Singleton<GGChallengeLevelController>.Instance.TimeLeftInSeconds, MergeDragonsAppConfig.CHALLENGE_LEVELS_OPTIONAL);
 
       }
@@ -376,18 +374,18 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
          LevelTimer.gameObject.SetActive(false);
          Singleton<GGChallengeLevelController>.Instance.SetAsDisabled();
 
-          bool tipStarted = Game.Game.Instance.CurrentLevel.ShowLevelStartTipAndStartMusic();
+          bool tipStarted = Game.Instance.CurrentLevel.ShowLevelStartTipAndStartMusic();
 
-          if (tipStarted == false && Game.Game.Instance.CurrentLevel.Data.IsEventLevel == false)
+          if (tipStarted == false && Game.Instance.CurrentLevel.Data.IsEventLevel == false)
           {
-              var data = Game.Game.Instance.CurrentLevel.Data;
+              var data = Game.Instance.CurrentLevel.Data;
               ezraHud.ShowGoalBubble(data.LevelCompletion_PrefabName, data.LevelCompletion_PrefabAmount);
               didShowEzraHudQuestDialog = true;
           }
       }
 
       // If the level is the event level check more conditions
-      if (Game.Game.Instance.CurrentLevel.Data.IsEventLevel_Type2_ScorePuzzle)
+      if (Game.Instance.CurrentLevel.Data.IsEventLevel_Type2_ScorePuzzle)
       {
          Debug.LogError("Competition events are deprecated!");
       }
@@ -404,7 +402,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
       progressBarPool = new ObjectPool(Board.InWorldUIRoot.transform,
           PrefabDB.GetPrefab("NGUI_InWorld_ProgressMeter_HealLand"), initialSize);
 
-      if (Game.Game.InHomeCampArea)
+      if (Game.InHomeCampArea)
       {
           ModalHype.Show(LorraVex.GetCRMUserSegmentationService().GetUserSegments());
       }
@@ -413,7 +411,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
     private void OnChallengeIntroClose()
    {
       var definition = ModalDialogDefinition.Create("ModalChallengeCountdown").SetExternalTapClose(false).SetObscureScreen(false); 
-      bool tipStarted = Game.Game.Instance.CurrentLevel.ShowLevelStartTipAndStartMusic();
+      bool tipStarted = Game.Instance.CurrentLevel.ShowLevelStartTipAndStartMusic();
 
       // if story dialogue hasn't started yet, show the countdown popup, otherwise queue it up for after the tome tip dialog closes
       if (tipStarted == false)
@@ -459,8 +457,8 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
             }
 
             // New Event Level Init Popup
-            if (!Game.Game.TriggeredEventEntryPopup && GGEventManager.ShouldShowEventPromo()) {
-                Game.Game.TriggeredEventEntryPopup = true;
+            if (!Game.TriggeredEventEntryPopup && GGEventManager.ShouldShowEventPromo()) {
+                Game.TriggeredEventEntryPopup = true;
                 PopupManager.Show("ModalDialog_LiveEvent".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.ENQUEUE);
             }
         }
@@ -496,7 +494,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
              .SetExternalTapClose(false);
          PopupManager.Show(definition, PopupAdditionMode.STACK);
 
-         GGAnalyticsHelper.SendChallengeFunnelEvent(Game.Game.Instance.CurrentLevel.ID, "add_time",
+         GGAnalyticsHelper.SendChallengeFunnelEvent(Game.Instance.CurrentLevel.ID, "add_time",
              Singleton<GGChallengeLevelController>.Instance.TimeLeftInSeconds, MergeDragonsAppConfig.CHALLENGE_LEVELS_OPTIONAL);
       }
    }
@@ -505,7 +503,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
    {
       PopupManager.Show(new ChallengeExitDefinition(OnBuyItemsClicked_ChallengeExit, OnGetMoreTimeClicked_ChallengeExit, ExitAnyway), PopupAdditionMode.STACK);
       PopupManager.RemoveFromQueue("ModalChallengeCountdown");
-      GGAnalyticsHelper.SendChallengeFunnelEvent(Game.Game.Instance.CurrentLevel.ID, "stuck",
+      GGAnalyticsHelper.SendChallengeFunnelEvent(Game.Instance.CurrentLevel.ID, "stuck",
           Singleton<GGChallengeLevelController>.Instance.TimeLeftInSeconds, MergeDragonsAppConfig.CHALLENGE_LEVELS_OPTIONAL);
    }
    
@@ -551,7 +549,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
     public void SkipQuest()
     {
         Goal currentGoal =
-            Game.Game.Instance.CurrentLevel.Data.ActiveStarGoals[this.m_activeGoalInfoPanel];
+            Game.Instance.CurrentLevel.Data.ActiveStarGoals[this.m_activeGoalInfoPanel];
         if (!currentGoal.CanPayToSkip)
         {
             return;
@@ -571,7 +569,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
     public void OnNextQuestClick()
     {
-        LevelData levelData = Game.Game.Instance.CurrentLevel.Data;
+        LevelData levelData = Game.Instance.CurrentLevel.Data;
         Goal currentGoal = levelData.ActiveStarGoals[this.m_activeGoalInfoPanel];
         if (currentGoal.Complete)
         {
@@ -633,7 +631,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
     private IEnumerator TryToStartLandOfferChecker()
     {
-        if (!Game.Game.InAHomeArea) {
+        if (!Game.InAHomeArea) {
             yield break;
         }
 
@@ -687,7 +685,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
             var currentEvent = GGEventManager.GetCurrentEvent();
             if (currentEvent != null) {
                 // Check if our healed cells gave us more features
-                if (GGEventManager.IsPlayerInEventLevelAndEventIsPlayable(Game.Game.Instance.CurrentLevel.ID)) {
+                if (GGEventManager.IsPlayerInEventLevelAndEventIsPlayable(Game.Instance.CurrentLevel.ID)) {
                     CheckHealedCellsTriggers(_initialCheck);
                     _initialCheck = false;
                 }
@@ -699,18 +697,18 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
                         ModalGeneric1ButtonDefinition.Presets.Simple1Button(string.Format(ScriptLocalization.Script.Event_Title, currentEvent.EventName),
                             ScriptLocalization.Script.Event_Event_Over_Popup_Desc,
                             ScriptLocalization.Script.Button_Okay, true);
-                    var eventType = Game.Game.Instance.CurrentLevel?.Data?.EventType;
+                    var eventType = Game.Instance.CurrentLevel?.Data?.EventType;
                     if (eventType != EventTypeID.NONE || eventType == null) {
-                        eventOverPopup.CloseCallback = Game.Game.Instance.Request_LoadWorldMap;
+                        eventOverPopup.CloseCallback = Game.Instance.Request_LoadWorldMap;
                     }
                     PopupManager.Show(eventOverPopup, PopupAdditionMode.STACK);
                 }
 
                 // If player is online, let them know it's not reducing movements if they're in Resource Collection event level
-                if (Game.Game.Instance.CurrentLevel?.Data?.IsEventLevel_Type1_ResourceCollection == true && LorraVex.GetTimerService().isDirty) {
+                if (Game.Instance.CurrentLevel?.Data?.IsEventLevel_Type1_ResourceCollection == true && LorraVex.GetTimerService().isDirty) {
                     PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(string.Format(ScriptLocalization.Script.Event_Title, currentEvent.EventName),
                         ScriptLocalization.Script.Event_Offline_Popup_Desc,
-                        ScriptLocalization.Script.Button_Okay, true, Game.Game.Instance.Request_LoadWorldMap),
+                        ScriptLocalization.Script.Button_Okay, true, Game.Instance.Request_LoadWorldMap),
                         PopupAdditionMode.STACK);
                     GGAnalyticsHelper.SendEventFunnelEvent(currentEvent.GetEventName(), "offline");
                     yield break;
@@ -726,14 +724,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
    private void UpdateEventUIState(bool force = false)
     {
-        var isEventNow = GGEventManager.IsPlayerInEventLevelAndEventIsPlayable(Game.Game.Instance.CurrentLevel.ID);
+        var isEventNow = GGEventManager.IsPlayerInEventLevelAndEventIsPlayable(Game.Instance.CurrentLevel.ID);
         if ( _isEvent == isEventNow && !force ) {
             return;
         }
 
         // Gacha was updated to get rect properly. Also, the GachaButton is anchored by default for some reason, this hack can probably be removed one day.
         UISprite gachaButtonAnchoredBg = GachaButton.GetComponent<UISprite>();
-        if (gachaButtonAnchoredBg != null && gachaButtonAnchoredBg.isAnchored && Game.Game.InAHomeArea) {
+        if (gachaButtonAnchoredBg != null && gachaButtonAnchoredBg.isAnchored && Game.InAHomeArea) {
             gachaButtonAnchoredBg.bottomAnchor.absolute = 85;
             gachaButtonAnchoredBg.topAnchor.absolute = 185;
         }
@@ -752,7 +750,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
         Obj_ChalicesEnergy.gameObject.SetActive(!isEventNow);
 
         // Star Goal
-        ToWinGoalStar.SetActive(Game.Game.Instance.CurrentLevel.Data.HasWinCondition && !isEventNow);
+        ToWinGoalStar.SetActive(Game.Instance.CurrentLevel.Data.HasWinCondition && !isEventNow);
 
         // Score - we may want to add this back at some later stage
         ScoreLabel.gameObject.SetActive(!isEventNow);
@@ -821,7 +819,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
                 PopupManager.Show("ModalEventEntry".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.STACK);
                 break;
             case GGEventDefinition.EventState.Live:
-                Game.Game.TriggeredEventEntryPopup = true;
+                Game.TriggeredEventEntryPopup = true;
                 PopupManager.Show("ModalDialog_LiveEvent".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.STACK);
                 break;
             case GGEventDefinition.EventState.Finished:
@@ -871,8 +869,8 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
         gmTerminator.gm.gmst_sendMsgToAndroid("u3dToJava_msg", "124");
 
         GGAnalyticsHelper.SendUIEvent( "InLevel", "WorldMapButton" );
-        AndroidBackPathItem.AddLevel(Game.Game.Instance.CurrentLevel.Data.LevelID);
-        Game.Game.Instance.Request_LoadWorldMap();
+        AndroidBackPathItem.AddLevel(Game.Instance.CurrentLevel.Data.LevelID);
+        Game.Instance.Request_LoadWorldMap();
    }
 
    public void LevelOptionsButtonClicked(bool challengePurchaseRejected = false)
@@ -913,7 +911,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
         GGAnalyticsHelper.SendUIEvent( "event", "event_info" );
 
         GGEventDefinition currentEvent = GGEventManager.GetCurrentEvent();
-        LevelData currentLevelData = Game.Game.Instance.CurrentLevel?.Data;
+        LevelData currentLevelData = Game.Instance.CurrentLevel?.Data;
         if (currentEvent == null || currentLevelData == null) {
             return;
         }
@@ -984,7 +982,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
    public void CompletePremiumLandPurchase()
    {
-      if (Game.Game.InAHomeArea)
+      if (Game.InAHomeArea)
       {
          Component_FogArea premiumFogArea = Board.Instance.m_fogMap.GetPremiumFogArea();
          if ( premiumFogArea != null )
@@ -1000,7 +998,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
    public void CompletePremiumLandPurchase2()
    {
-      if (Game.Game.InAHomeArea)
+      if (Game.InAHomeArea)
       {
          Component_FogArea premiumFogArea2 = Board.Instance.m_fogMap.GetPremiumFogArea2();
          if ( premiumFogArea2 != null )
@@ -1016,7 +1014,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
    public void CompletePremiumLandPurchase3()
    {
-      if (Game.Game.InAHomeArea)
+      if (Game.InAHomeArea)
       {
          Component_FogArea premiumFogArea3 = Board.Instance.m_fogMap.GetPremiumFogArea3();
 
@@ -1178,7 +1176,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
       if ( goal != null )
       {
-         if ( Game.Game.Instance.CurrentLevel.State != LevelStateID.Complete )
+         if ( Game.Instance.CurrentLevel.State != LevelStateID.Complete )
          {
             GoalButtons_Full[ uiIndex ].SetActive( true );
             GoalButtons_Empty[ uiIndex ].SetActive( false );
@@ -1193,14 +1191,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
             Globals.CreateUIParticles( "ParticleRoot_GoalCompleteUI", GoalButtons_Full[ uiIndex ] );
          }
 
-         if(!String.IsNullOrEmpty(Game.Game.Instance.CurrentLevel.Data.GoalRewardPrefab))
+         if(!String.IsNullOrEmpty(Game.Instance.CurrentLevel.Data.GoalRewardPrefab))
          {
             yield return new WaitForSeconds( 1.5f );
 
             goal.DropReward();            
          }
 
-         if ( Game.Game.InAHomeArea )
+         if ( Game.InAHomeArea )
          {
             yield return new WaitForSeconds( 1.5f );
 
@@ -1236,14 +1234,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
       }
       else
       {
-         Game.Game.Instance.CurrentLevel.BringHomeMenuDone();
+         Game.Instance.CurrentLevel.BringHomeMenuDone();
       }
    }
 
    private static bool ShouldShowBringHomeMenu()
    {
       // current level has no pick&choose rewards
-      if (Game.Game.Instance.CurrentLevel.Data.HasPickAndChooseRewards == false )
+      if (Game.Instance.CurrentLevel.Data.HasPickAndChooseRewards == false )
       {
          return false;
       }
@@ -1263,14 +1261,14 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
       else
       {
          Component_NGUI_LevelLootWorldButton.CurrentLevelRewardCount = saveDataObject.m_drawnObjectsData.Count;
-         Game.Game.Instance.CurrentLevel.RewardsSavedToFile = true;
+         Game.Instance.CurrentLevel.RewardsSavedToFile = true;
          GGSaveLoad.SaveBringHomeData( saveDataObject );
       }
       
       Component_NGUI_BringHomeMenu.TrackSelectedPurchases();
       Component_NGUI_BringHomeMenu.HideMenu();
 
-      Game.Game.Instance.CurrentLevel.BringHomeMenuDone();
+      Game.Instance.CurrentLevel.BringHomeMenuDone();
    }
 
    #endregion BRING_HOME_MENU
@@ -1355,7 +1353,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
    private void TryUpdateHomeStarTally( bool playFeedback = false )
    {
-      if ( Game.Game.InAHomeArea == false || LevelDataManager.TotalStarsEarned == 0 )
+      if ( Game.InAHomeArea == false || LevelDataManager.TotalStarsEarned == 0 )
       {
          StarTally_Obj.SetActive( false );
          return;
@@ -1376,7 +1374,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
    {
       yield return new WaitForSeconds( delay );
 
-      if ( Game.Game.InAHomeArea )
+      if ( Game.InAHomeArea )
       {
          LevelDataManager.ReTallyNumStarsEarned();
       }
@@ -1417,7 +1415,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
             return;
         }
 
-        if (!Game.Game.InHomeCampArea) {
+        if (!Game.InHomeCampArea) {
             return;
         }
 
@@ -1433,7 +1431,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
     public void RefreshUberShop()
     {
       int cntShopItems = Component_NGUI_TimedShopMenu.TimedShopCount + Component_NGUI_BuildMenu.BuildShopCount + Component_NGUI_ShopMenu.ShopCount + Component_NGUI_ShopMenu.EggShopCount;
-      bool isTimedShopEnabled = Game.Game.Instance.DailyQuestManager.IsEnabled();
+      bool isTimedShopEnabled = Game.Instance.DailyQuestManager.IsEnabled();
       int cntShopNewItems = isTimedShopEnabled ? Component_NGUI_TimedShopMenu.TimedShopNewItemCount : 0;
       int cntReadyToUnlockItems = cntShopNewItems+ Component_NGUI_BuildMenu.BuildShopUnlockCount + Component_NGUI_ShopMenu.ShopReadyToUnlockCount + Component_NGUI_ShopMenu.EggShopReadyToUnlockCount;
       Singleton<InLevel_UIEventHandler>.Instance.UberShop.RefreshAllPips();
@@ -1452,7 +1450,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
         }
 
         if (didShowEzraHudQuestDialog) { return; }
-        var data = Game.Game.Instance.CurrentLevel.Data;
+        var data = Game.Instance.CurrentLevel.Data;
         ezraHud.ShowGoalBubble(data.LevelCompletion_PrefabName, data.LevelCompletion_PrefabAmount);
     }
 
@@ -1462,7 +1460,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
 
     public void PlayFirstDragonAnimation()
     {
-        if (Game.Game.InAHomeArea) {
+        if (Game.InAHomeArea) {
             firstDragonAnim.Show(() => PopupManager.Show(new SetDragonNamePopupDefinition(true, Monster.Monsters.First(), null),
                 PopupAdditionMode.STACK));
         }
@@ -1480,7 +1478,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
         for (var i = 0; i < 2; i++) {
             yield return new WaitForSeconds(Globals.Random(0.2f, 0.4f));
 
-            if (Game.Game.InLevelOrHome) {
+            if (Game.InLevelOrHome) {
                 PlaySingleFirework(true);
             }
         }

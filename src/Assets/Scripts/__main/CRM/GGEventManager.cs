@@ -9,7 +9,6 @@ using BrataRen.Framework.Services.CRMService.WellezoEOS;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.GameBackend;
-using BrataRen.Framework.Util.SerializableDictionary;
 using BrataRen.MergeDragons.Goals;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.DragonBook;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BrataRen.MergeDragons.Game.Scripts;
 using Nakama;
 using UnityEngine;
 using Facebook.Unity;

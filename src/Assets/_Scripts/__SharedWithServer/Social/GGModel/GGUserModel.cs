@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrataRen.MergeDragons;
-using BrataRen.MergeDragons.BrataRen.Friends.GGNakamaFriendApi.Payload;
+using static BrataRen.MergeDragons.BrataRen.Friends.GGNakamaFriendApi.Payload;
 using Nakama;
 using UnityEngine;
 using Payload = BrataRen.MergeDragons.BrataRen.Friends.GGNakamaFriendApi.Payload;
