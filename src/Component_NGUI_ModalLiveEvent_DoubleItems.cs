@@ -5,6 +5,7 @@ using BrataRen.MergeDragons.UI;
 using I2.Loc;
 using UnityEngine.Assertions;
 using BrataRen.MergeDragons;
+using BrataRen.VelteNor;
 
 public class Component_NGUI_ModalLiveEvent_DoubleItems : Component_NGUI_ModalLiveEvent {
     

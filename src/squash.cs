@@ -1,5 +1,6 @@
 namespace BrataRen.VelteNor {
     using BrataRen.Framework.Graph;
+    using BrataRen.MergeDragons;
 
     public static class IdLinkEvent
     {

@@ -4,6 +4,7 @@ using System.Linq;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.Framework.Services.GameBackend.Persistency;
+using BrataRen.VelteNor;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons

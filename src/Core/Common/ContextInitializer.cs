@@ -17,6 +17,7 @@ namespace BrataRen.VelteNor {
     using BrataRen.Framework.Services.CRMService.GSCRMService;
     using BrataRen.Framework.Common;
     using BrataRen.Framework.GGAnalytics.SDK;
+    using BrataRen.MergeDragons;
     using UnityEngine;
     using System.Collections;
     

@@ -5,6 +5,7 @@ using Facebook.Unity;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
+using BrataRen.VelteNor;
 using I2.Loc;
 
 public class WorldMap_UIEventHandler : Singleton<WorldMap_UIEventHandler> {

@@ -29,6 +29,7 @@ using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.ServiceUtils;
 using BrataRen.Framework.Services.Instogram;
 using BrataRen.Framework.Services.InstrumentsSDK;
+using BrataRen.VelteNor;
 using BrataRen.Framework.PushNotification;
 using BrataRen.Framework.Services.OFACIntegrationSDK;
 using BrataRen.Framework.Logger;

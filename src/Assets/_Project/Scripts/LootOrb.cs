@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using BrataRen.MergeDragons;
 
 public class LootOrb : MonoBehaviour {
   private const float k_lootCycleScalePunch = 0.1f;

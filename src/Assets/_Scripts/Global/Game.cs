@@ -16,6 +16,7 @@ using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.Framework.Services.GameBackend.Common;
+using BrataRen.VelteNor;
 public class Game : MonoBehaviour
 {
     public delegate void Delegate_VoidNoParams();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrataRen.MergeDragons.Saving;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons.DragonBook

@@ -11,6 +11,7 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
 using BrataRen.MergeDragons.BrataRen.Social;
 using BrataRen.MergeDragons.BrataRen.Friends;
+using BrataRen.VelteNor;
 
 namespace BrataRen.MergeDragons.BrataRen.Friends
 {

@@ -6,6 +6,7 @@ using BrataRen.Framework.Services.Database;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using BrataRen.MergeDragons.Saving;
+using BrataRen.VelteNor;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons

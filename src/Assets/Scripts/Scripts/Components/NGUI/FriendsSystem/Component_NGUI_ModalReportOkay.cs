@@ -1,5 +1,6 @@
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
+using BrataRen.MergeDragons.UI;
 
 public class Component_NGUI_ModalReportOkay : UnityEngine.MonoBehaviour, IModalDialog
 {

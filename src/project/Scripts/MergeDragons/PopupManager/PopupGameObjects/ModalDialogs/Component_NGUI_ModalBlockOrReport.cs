@@ -1,5 +1,6 @@
 using System;
 using Framework.SocialsAgent;
+using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
