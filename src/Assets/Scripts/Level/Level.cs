@@ -378,7 +378,7 @@ public class Level
                 }
             }
 
-            foreach (var shopItem in BrataRen.MergeDragons.Saving.ShopSaveManager.SmartTimedShopEntries)
+            foreach (var shopItem in ShopSaveManager.SmartTimedShopEntries)
             {
                 if (!string.IsNullOrEmpty(shopItem?.m_prefabId))
                 {
@@ -391,7 +391,7 @@ public class Level
                 var bringHomeData = GGSyncManager.Instance.GetGameState("_BringHome");
                 if (bringHomeData != null)
                 {
-                    var saveData = new BrataRen.MergeDragons.Saving.SaveData_BringHome(bringHomeData);
+                    var saveData = new SaveData_BringHome(bringHomeData);
                     if (saveData.m_drawnObjectsData != null)
                     {
                         foreach (var bringHomeObjectsData in saveData.m_drawnObjectsData)
