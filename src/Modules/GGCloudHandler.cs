@@ -123,7 +123,7 @@ namespace BrataRen.MergeDragons
             metaData.date        = DateTime.Now;
             metaData.stars       = LevelDataManager.TotalStarsEarned;
             metaData.dragonPower = LevelDataManager.GetTotalDragonPowerInAllCamps();
-            metaData.appVersion  = BrataRen.Framework.Core.App.GGApp.AppVersion;
+            metaData.appVersion  = global::BrataRen.Framework.Core.App.GGApp.AppVersion;
             metaData.friendTag   = LorraVex.GetDB().GetString("FRIEND_TAG", null);
             return metaData;
         }

@@ -12,7 +12,7 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EventsKind2
 
         public GGBoosterType state;
         public DrawnObject firstSelectionForSwap;
-        public MergeDragons.MatchObjectDefinition secondSelectionForSwap;
+        public MatchObjectDefinition secondSelectionForSwap;
 
         private void Awake()
         {

@@ -9,7 +9,7 @@ namespace BrataRen.MergeDragons
 {
     public static class GGTimedEventOfferManager
     {
-        static BrataRen.Framework.Services.Database.IPersistencyService _db;
+        static global::BrataRen.Framework.Services.Database.IPersistencyService _db;
         private static bool? _offerShown;
         private static GGEventRewardItem[] _offerData;
         private static string _offerKey;

@@ -133,7 +133,7 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EggBank
             var max = UnityEngine.Mathf.Min(listEggs.Count, MaxEggs);
             for (var i = 0; i < max; i++)
             {
-                if (MergeDragons.MatchObjectDefinition.Definitions.ContainsKey(listEggs[i]))
+                if (MatchObjectDefinition.Definitions.ContainsKey(listEggs[i]))
                 {
                     CollectedEggs.Add(new GGEggBankItemDefinition
                     {

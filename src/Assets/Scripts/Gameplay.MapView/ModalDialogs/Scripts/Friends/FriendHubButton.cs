@@ -37,13 +37,13 @@ namespace BrataRen.MergeDragons.BrataRen.Friends.UI
         {
             if (!_didLoadLevel)
             {
-                if (Game.Instance.CurrentLevel == null)
+                if (global::Game.Instance.CurrentLevel == null)
                 {
                     return;
                 }
 
                 _didLoadLevel = true;
-                if (Game.InHomeCampArea &&
+                if (global::Game.InHomeCampArea &&
                     LorraVex.GetFriendService().IsSocialModuleEnabled() &&
                     GGFriendUtils.IsFriendModeRequirementMet())
                 {
