@@ -397,7 +397,7 @@ namespace BrataRen.MergeDragons
         public string GetFormattedGiftCooldown()
         {
             float remainingTime = (float)(TimeUntilGiftingCooldownEnds()).TotalSeconds;
-            return string.Format(I2.Loc.ScriptLocalization.Script.Event_Camp_Side_Button_Before, "\n" + global::BrataRen.MergeDragons.Timer.GetDisplayString(remainingTime, false));
+            return string.Format(I2.Loc.ScriptLocalization.Script.Event_Camp_Side_Button_Before, "\n" + global::Timer.GetDisplayString(remainingTime, false));
         }
 
         private TimeSpan TimeUntilGiftingCooldownEnds()
