@@ -10,8 +10,6 @@ using BrataRen.Utility;
 
 public partial class DrawnObject : MonoBehaviour, IComparable
 {
-	public delegate void DrawnObjectHandler(DrawnObject obj);
-
 	public static int TotalDragonPower = 0;
 	public static DragonPowerHeadlineStyleID DragonPowerHeadlineStyle = DragonPowerHeadlineStyleID.OverallDelta;
 
