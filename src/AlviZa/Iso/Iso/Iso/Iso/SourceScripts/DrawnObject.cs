@@ -10,6 +10,7 @@ using BrataRen.Utility;
 
 public partial class DrawnObject : MonoBehaviour, IComparable
 {
+
 	public static int TotalDragonPower = 0;
 	public static DragonPowerHeadlineStyleID DragonPowerHeadlineStyle = DragonPowerHeadlineStyleID.OverallDelta;
 
