@@ -24,7 +24,7 @@ namespace BrataRen.MergeDragons {
 			LoadedXmlData baseLandXml = new LoadedXmlData("Levels/Level_Home");
 			
 			List<string> additons = new List<string>();
-			if(MergeDragonsAppConfig.PREMIUM_LAND_2_STATE != MergeDragonsAppConfig.PremiumLand2State.Disabled){
+			if(MergeDragonsAppConfig.PREMIUM_LAND_2_STATE != LandConstants.PremiumLand2.UNUSED){
 			additons.Add("Levels/Level_Home - Add PL2");
 
 			}
