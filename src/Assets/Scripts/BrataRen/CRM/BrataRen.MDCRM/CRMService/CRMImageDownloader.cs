@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.MergeDragons;
 using BrataRen.Framework.Services.Database;
 using Newtonsoft.Json;
 using UnityEngine;
+using UnityEngine.Networking;
 
 public partial class CRMImageDownloader
 {
@@ -98,6 +100,34 @@ public partial class CRMImageDownloader
         }
 
         PersistLastUsageDictionary();
+    }
+
+    private IEnumerator DownloadImage(string url, Action<Texture2D> callback)
+    {
+        string imageName = GetImageNameFromURL(url);
+
+        while (downloadAttempts[imageName] < MAX_ATTEMPT)
+        {
+            downloadAttempts[imageName]++;
+
+            using (UnityWebRequest request = UnityWebRequest.Get(url))
+            {
+                yield return request.SendWebRequest();
+
+                if (!request.isNetworkError && !request.isHttpError)
+                {
+                    Texture2D texture2D = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+                    if (texture2D.LoadImage(request.downloadHandler.data))
+                    {
+                        callback(texture2D);
+                        yield break;
+                    }
+                    GameObject.Destroy(texture2D);
+                }
+
+                Debug.LogWarning(string.Format("CRMImageDownloader: attempt {0} to download {1} failed: {2}", downloadAttempts[imageName], url, request.error));
+            }
+        }
     }
 
 
