@@ -68,7 +68,7 @@ public class ConfirmationDialog : MonoBehaviour, IGDPRControllerAware
     {
         if (options == null || !options.ContainsKey(DialogOptions.CONFIRMATION_EMAIL) || string.IsNullOrEmpty((string)options[DialogOptions.CONFIRMATION_EMAIL]))
         {
-            dialogController.ShowDialog(GDPRDialogController.DialogType.EnterEmail, new Dictionary<DialogOptions, System.Object>{
+            dialogController.ShowDialog(GDPRDialogController.DialogType.ShowMyData, new Dictionary<DialogOptions, System.Object>{
                 {DialogOptions.SHOW_ENTER_EMAIL_ERROR, true}
             });
             return false;

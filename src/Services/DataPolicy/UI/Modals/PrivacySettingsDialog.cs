@@ -110,7 +110,7 @@ public class PrivacySettingsDialog : MonoBehaviour, IGDPRControllerAware
 	}
 
 	private void OnChangeConsentStatus() {
-		dialogController.ShowDialog(GDPRDialogController.DialogType.ChangeConsent, new Dictionary<DialogOptions, object>{
+		dialogController.ShowDialog(GDPRDialogController.DialogType.Consent, new Dictionary<DialogOptions, object>{
 					{ DialogOptions.CONSENT_STATUS, consentStatus }
 				});
 	}

@@ -616,7 +616,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                             !getUserDataRESTResponse.userdata.ContainsKey("email") ||
                             getUserDataRESTResponse.userdata["email"] == null)
                         {
-                            dialogController.ShowDialog(GDPRDialogController.DialogType.EnterEmail,
+                            dialogController.ShowDialog(GDPRDialogController.DialogType.ShowMyData,
                                 new Dictionary<DialogOptions, object>()
                                 {
                                     {DialogOptions.SHOW_ENTER_EMAIL_ERROR, true}
