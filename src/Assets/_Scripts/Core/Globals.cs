@@ -7,6 +7,7 @@ using BrataRen.MergeDragons;
 
 public class Globals : Singleton<Globals> {
 	public const string k_homeLevelID = "Level_Home";
+	public const string k_PLACEHOLDER_REPLACE_FOR_ZERO = "{0}";
 
 	public static float k_minDragonPowerMultiplierToDropT2ProxyChest { get { return MergeDragonsAppConfig.LOCKED_CHEST_TIER_CONST * MergeDragonsAppConfig.LOCKED_CHEST_APPEARANCE_MULTIPLIER; } }
 
