@@ -521,7 +521,7 @@ public class Component_NGUI_LevelInfoPanel : MonoBehaviour
             return;
         }
         // Dialog is ugly when title is the only text and there's no stripe at the bottom colored to the reward rarity.
-        bool hasStripe = (drawnObj.Definition.Rarity.Rareness > Rarity.RARENESS.COMMON);
+        bool hasStripe = (drawnObj.Definition.Rarity.Rareness > RarityID.Common);
         PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(
             drawnObj.Definition.Name,
             drawnObj.Definition.DescriptionShort_Base,

@@ -8,7 +8,7 @@ public class GGGoalSpeechBubble : MonoBehaviour
 	
 	public void SetInfo(string objPrefabName, int count)
 	{
-		DrawnObject.CreateIcon_ForNGUI(Game.Instance.CurrentLevel.Data.LevelCompletion_PrefabName, icon, false, true, RenderQueueModifierID.FRONT, true, Component_NGUI_DrawnObjectIcon.SortOrderTransferTypeID.CollapseToZ);
+		DrawnObject.CreateIcon_ForNGUI(Game.Instance.CurrentLevel.Data.LevelCompletion_PrefabName, icon, false, true, RenderQueueModifierID.FRONT, true, SortOrderTransferTypeID.CollapseToZ);
 		this.countLabel.text = count.ToString();
 	}
 }
