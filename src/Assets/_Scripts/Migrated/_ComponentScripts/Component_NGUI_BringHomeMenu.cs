@@ -240,7 +240,7 @@ public class Component_NGUI_BringHomeMenu : MonoBehaviour
 		}
 		
 		if(monstersToAdd.Count > 0)
-			AddMenuItem(grid, monstersToAdd.RandomElement<DrawnObject>(), false);
+			AddMenuItem(grid, Globals.RandomElement<DrawnObject>(monstersToAdd), false);
 		
 		foreach(DrawnObject obj in list)
 			AddMenuItem(grid, obj, false);
