@@ -459,7 +459,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
             // New Event Level Init Popup
             if (!Game.TriggeredEventEntryPopup && GGEventManager.ShouldShowEventPromo()) {
                 Game.TriggeredEventEntryPopup = true;
-                PopupManager.Show("ModalDialog_LiveEvent".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.ENQUEUE);
+                PopupManager.Show(ModalDialogDefinition.Create("ModalDialog_LiveEvent").SetExternalTapClose(false), PopupAdditionMode.ENQUEUE);
             }
         }
     }
@@ -816,11 +816,11 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
         switch (gameEvent.GetEventState()) {
             case GGEventDefinition.EventState.Countdown:
                 GGAnalyticsHelper.SendEventFunnelEvent(gameEvent.GetEventName(), "pre_event");
-                PopupManager.Show("ModalEventEntry".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.STACK);
+                PopupManager.Show(ModalDialogDefinition.Create("ModalEventEntry").SetExternalTapClose(false), PopupAdditionMode.STACK);
                 break;
             case GGEventDefinition.EventState.Live:
                 Game.TriggeredEventEntryPopup = true;
-                PopupManager.Show("ModalDialog_LiveEvent".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.STACK);
+                PopupManager.Show(ModalDialogDefinition.Create("ModalDialog_LiveEvent").SetExternalTapClose(false), PopupAdditionMode.STACK);
                 break;
             case GGEventDefinition.EventState.Finished:
                 GGAnalyticsHelper.SendEventFunnelEvent(gameEvent.GetEventName(), "over");
@@ -926,7 +926,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
             return;
         }
         
-        PopupManager.Show("ModalDialog_LiveEvent".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.STACK);
+        PopupManager.Show(ModalDialogDefinition.Create("ModalDialog_LiveEvent").SetExternalTapClose(false), PopupAdditionMode.STACK);
    }
 
     public void Goal1_InfoPanelToggle()
@@ -1339,7 +1339,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
       message = message.Replace( "{1}", LevelDataManager.TotalStarsPossible.ToString() );
 
       PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Script.Dialog_LevelStarsEarned_Title,
-          message, ScriptLocalization.Script.Button_Okay, true, "Tutorial_GoalStar".MatchObjectDefinition(true)), PopupAdditionMode.STACK);
+          message, ScriptLocalization.Script.Button_Okay, true, MatchObjectDefinition.Definitions["Tutorial_GoalStar"], true), PopupAdditionMode.STACK);
    }
 
    public void ForceUpdateHomeStarTally(bool playFeedback = false)

@@ -109,7 +109,7 @@ public class ModalGeneric1ButtonDefinition : ModalDialogDefinition
             bool obscureScreen,
             MatchObjectDefinition focalObject,
             bool showSpinningRaysForFocalObject,
-            Action modalClosedCallback,
+            Action modalClosedCallback = null,
             Action confirmCallback = null)
         {
             return ModalGeneric1ButtonDefinition.Create()

@@ -52,10 +52,10 @@ public class ModalGeneric2ButtonDefinition : ModalGeneric1ButtonDefinition
             string greenButtonText,
             string redButtonText,
             Action greenButtonCallback,
-            Action redButtonCallback,
-            Action closedCallback,
-            bool closeWithExternalTap,
-            bool obscureScreen)
+            Action redButtonCallback = null,
+            Action closedCallback = null,
+            bool closeWithExternalTap = true,
+            bool obscureScreen = true)
         {
             return ModalGeneric2ButtonDefinition.Create()
                 .SetDeclineLabel(redButtonText)
@@ -78,7 +78,7 @@ public class ModalGeneric2ButtonDefinition : ModalGeneric1ButtonDefinition
             bool closeWithExternalTap,
             bool obscureScreen,
             MatchObjectDefinition focalObject,
-            bool showSpinningRaysForFocalObject)
+            bool showSpinningRaysForFocalObject = false)
         {
             return ModalGeneric2ButtonDefinition.Create()
                 .SetDeclineLabel(redButtonText)
