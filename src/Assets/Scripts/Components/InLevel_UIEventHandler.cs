@@ -563,7 +563,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
         }
         else
         {
-            Currencies.ShowNotEnoughPremiumCurrency(isConsumable: false);
+            Currencies.ShowNotEnoughPremiumCurrency(false);
         }
     }
 

@@ -352,7 +352,7 @@ public static class Currencies
     /// <param name="i_itemIID"></param>
     /// <param name="i_objectName"></param>
     /// <param name="i_objectFID"></param>
-    public static void Charge(CurrencyID i_currency, int i_delta, BrataRen.MergeDragons.EnumEconSpendType i_creditType, MatchObjectDefinition i_source, long i_itemIID = -1 /*used for iids*/, string i_objectName = null /*used for iids*/, string i_objectFID = null /*used for iids*/)
+    public static void Charge(CurrencyID i_currency, int i_delta, BrataRen.MergeDragons.EnumEconSpendType i_creditType, MatchObjectDefinition i_source = null, long i_itemIID = -1 /*used for iids*/, string i_objectName = null /*used for iids*/, string i_objectFID = null /*used for iids*/)
     {
         // Charge
         Charge(i_currency, i_delta);
@@ -380,7 +380,7 @@ public static class Currencies
     /// <param name="i_creditType"></param>
     /// <param name="i_source"></param>
     /// <param name="i_premiumPackDef"></param>
-    public static int Credit(CurrencyID i_currency, int i_delta, BrataRen.MergeDragons.EnumEconEarnType i_creditType, DrawnObject i_source, PremiumCurrencyPackDefinition i_premiumPackDef = null, UnityEngine.Purchasing.Product i_product = null, BrataRen.MergeDragons.MDCRMOffer offer = null)
+    public static int Credit(CurrencyID i_currency, int i_delta, BrataRen.MergeDragons.EnumEconEarnType i_creditType, DrawnObject i_source = null, PremiumCurrencyPackDefinition i_premiumPackDef = null, UnityEngine.Purchasing.Product i_product = null, BrataRen.MergeDragons.MDCRMOffer offer = null)
     {
         // Currency
         int currentOverflow = Credit(i_currency, i_delta);
@@ -495,7 +495,7 @@ public static class Currencies
 
     #region Cheat Codes
     // Raises cap - due to cheat codes, currency amount sometimes exceeds cap
-    public static void SetCurrencyAmount(CurrencyID currencyType, int newAmount, bool allowOverflowOfCap)
+    public static void SetCurrencyAmount(CurrencyID currencyType, int newAmount, bool forceUlt)
     {
         if (CurrencyAmounts.ContainsKey(currencyType))
         {
@@ -510,7 +510,7 @@ public static class Currencies
                 {
                     CurrencyCaps[CurrencyID.Premium] = newAmount;
                 }
-                else if(!allowOverflowOfCap)
+                else if(!forceUlt)
                 {
                     newAmount = CurrencyCaps[currencyType];
                     GuiManager.ErrorMessage("Requesting a currency amount of : " + currencyType + " that exceeds the current cap: " + CurrencyCaps[currencyType]);
