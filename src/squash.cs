@@ -1,4 +1,5 @@
 namespace BrataRen.VelteNor {
+    using BrataRen.MergeDragons;
 
     public static class IdLinkEvent
     {

@@ -7,7 +7,6 @@ using BrataRen.MergeDragons.DragonBook;
 
 public partial class DrawnObject : MonoBehaviour, IComparable
 {
-	public delegate void DrawnObjectHandler(DrawnObject obj);
 
 	public static int TotalDragonPower = 0;
 	public static DragonPowerHeadlineStyleID DragonPowerHeadlineStyle = DragonPowerHeadlineStyleID.OverallDelta;
