@@ -9,6 +9,7 @@
 //   Frames.QuitRequested     set by Application.Quit
 //   Frames.OnLoadScene       called with the scene name when SceneManager.LoadScene switches scenes, to create the new scene's objects
 //   Frames.SceneNames        the build's scene list (a scene's buildIndex is its place there); SceneManager.SetFirstScene(name) names the first
+//   Frames.Sync              the SynchronizationContext Step installs on its thread: awaits resume in the frame loop, as in Unity
 //   Frames.Tap / Press / Release / PressKey   input for the next frame (see Input.cs); Screen.width/height and Camera map screen to world
 // Settings (what code sets wins, else the environment variable, else the default):
 //   Frames.PersistentDataPath = Application.persistentDataPath: env UNITY_PERSISTENT_DATA_PATH, default ~/.unity-player/persistent
@@ -20,6 +21,22 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+	/// <summary>Runs what async code posts (an await's continuation) on the frame loop's thread, once a frame.</summary>
+	public sealed class FrameSyncContext : System.Threading.SynchronizationContext
+	{
+		readonly System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)> m_posted = new System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)>();
+		public override void Post(System.Threading.SendOrPostCallback d, object state) => m_posted.Enqueue((d, state));
+		public override void Send(System.Threading.SendOrPostCallback d, object state) => d(state);
+		internal void RunPosted()
+		{
+			for (int n = m_posted.Count; n > 0 && m_posted.TryDequeue(out var item); n--)
+			{
+				try { item.Item1(item.Item2); }
+				catch (Exception e) { Frames.Report(e); }
+			}
+		}
+	}
+
 	public static class Frames
 	{
 		public static float DeltaTime = 1f / 30f;
@@ -56,8 +73,11 @@ namespace UnityEngine
 			return condition();
 		}
 
+		public static readonly FrameSyncContext Sync = new FrameSyncContext();
+
 		public static void Step()
 		{
+			if (System.Threading.SynchronizationContext.Current != Sync) System.Threading.SynchronizationContext.SetSynchronizationContext(Sync);
 			Time.Advance(DeltaTime);
 			Input.BeginFrame();
 			if (s_pendingScene != null) SceneManagement.SceneManager.Switch();
@@ -71,6 +91,7 @@ namespace UnityEngine
 				if (inv.rate > 0) inv.due += inv.rate; else s_invokes.Remove(inv);
 				Call(inv.owner, inv.method);
 			}
+			Sync.RunPosted();
 			Resume(false);
 			foreach (MonoBehaviour mb in Live()) if (mb.m_started) Call(mb, "LateUpdate");
 			Resume(true);
