@@ -3,7 +3,7 @@
 /// </summary>
 public enum BundlePlayTypeID
 {
-    Random,
-    Sequential,
-    BasedOnItemLevel
+	Random,
+	Sequential,
+	BasedOnItemLevel
 }

@@ -3,5 +3,5 @@
 /// </summary>
 public static class EnumBundleKeys
 {
-    public const int SHOW_POPUP = (int)BundleState.SHOW_POPUP;
+	public const int SHOW_POPUP = (int)BundleState.SHOW_POPUP;
 }
