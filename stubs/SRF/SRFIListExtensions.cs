@@ -13,10 +13,10 @@ namespace SRF
             return item;
         }
 
-        // A random item of the list.
+        // A random item of the list, drawn by the engine's Random.
         public static T Random<T>(this IList<T> list)
         {
-            return list[System.Random.Shared.Next(list.Count)];
+            return list[UnityEngine.Random.Range(0, list.Count)];
         }
     }
 }
