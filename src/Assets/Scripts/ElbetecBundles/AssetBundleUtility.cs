@@ -114,7 +114,7 @@ namespace BrataRen.Framework.Services.AssetBundles
 			get {
 				if (string.IsNullOrEmpty(_endpointUrl)) {
 					var endpointUrlCtx = BrataRen.Framework.Context.Context.GetInstance().GetData("ctx/assetbundleservice", "endpointurl");
-					var endpointUrl = (endpointUrlCtx == null) ? "https://assetbundles.example" : (endpointUrlCtx as string);
+					var endpointUrl = (endpointUrlCtx == null) ? BrataRen.Framework.Http.GGEnvironment.ResolveUrl("https://assetbundles.example") : (endpointUrlCtx as string);
 					_endpointUrl = endpointUrl + "/" + GetPlatformName();
 				}
 

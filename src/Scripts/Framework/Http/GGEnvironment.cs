@@ -7,7 +7,7 @@ namespace BrataRen.Framework.Http
     /// The environments an app can run in, and where its backends are.
     /// Every backend host the code names ends in ".example"; ResolveUrl points such an address at the
     /// base URL in the setting GG_URL_&lt;HOST&gt; (the host upper-cased, other characters as '_'), else
-    /// GG_BACKEND_URL, else http://127.0.0.1:8780, keeping the path and query.
+    /// GG_BACKEND_URL, else http://127.0.0.1:8780, keeping what follows the host.
     /// </summary>
     public static class GGEnvironment
     {
@@ -31,7 +31,7 @@ namespace BrataRen.Framework.Http
             string baseUrl = System.Environment.GetEnvironmentVariable(hostSetting)
                              ?? System.Environment.GetEnvironmentVariable(BACKEND_URL_SETTING)
                              ?? DEFAULT_BACKEND_URL;
-            return baseUrl.TrimEnd('/') + uri.PathAndQuery;
+            return baseUrl.TrimEnd('/') + i_url.Substring(i_url.IndexOf(uri.Host, StringComparison.OrdinalIgnoreCase) + uri.Host.Length);
         }
     }
 }
