@@ -1,5 +1,5 @@
 namespace BrataRen.VelteNor {
-    using BrataRen.Framework.Graph;
+    using BrataRen.MergeDragons;
 
     public static class IdLinkEvent
     {

@@ -4,20 +4,11 @@ namespace BrataRen.VelteNor {
     using System.Collections.Generic;
     using BrataRen.Framework.Context;
     using BrataRen.Framework.Services.ABTest;
-    using BrataRen.Framework.Graph;
-    using BrataRen.Framework.Services.BackgroundExecutionService;
     using BrataRen.Framework.Services.CRMService;
-    using BrataRen.Framework.Services.InstogramService;
-    using BrataRen.Framework.Services.SocialNetworkService;
     using BrataRen.Framework.Services.GameBackend.Persistency;
-    using BrataRen.Framework.Services.GameService;
     using BrataRen.Framework.Services.GameBackend.PushNotification;
-    using BrataRen.VelteNor.SAMan.Services.GameBackend.Stores;
-    using BrataRen.VelteNor.SAMan;
-    using BrataRen.Framework.Services.CRMService.GSCRMService;
     using BrataRen.Framework.Common;
-    using BrataRen.Framework.GGAnalytics.SDK;
-    using BrataRen.Framework.Services.GDPRClientService;
+    using BrataRen.MergeDragons;
     using UnityEngine;
     using System.Collections;
     

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BrataRen.MergeDragons.Game.Scripts;
 using Nakama;
 using UnityEngine;
 using Facebook.Unity;
@@ -10,8 +9,8 @@ using I2.Loc;
 using Newtonsoft.Json;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.GameBackend;
-using BrataRen.MergeDragons.BrataRen.Social;
 using BrataRen.MergeDragons.BrataRen.Friends;
+using BrataRen.VelteNor;
 
 namespace BrataRen.MergeDragons.BrataRen.Friends
 {

@@ -1,11 +1,11 @@
 using System;
-using ArabicSupport;
 using BrataRen;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.Services.Database;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using BrataRen.MergeDragons.Saving;
+using BrataRen.VelteNor;
 using UnityEngine;
 
 namespace BrataRen.MergeDragons

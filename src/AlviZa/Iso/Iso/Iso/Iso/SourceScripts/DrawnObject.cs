@@ -3,14 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using BrataRen.CommonGui;
-using BrataRen.CommonGui.Boards;
 using BrataRen.MergeDragons.DragonBook;
-using BrataRen.Utility;
 
 public partial class DrawnObject : MonoBehaviour, IComparable
 {
-	public delegate void DrawnObjectHandler(DrawnObject obj);
 
 	public static int TotalDragonPower = 0;
 	public static DragonPowerHeadlineStyleID DragonPowerHeadlineStyle = DragonPowerHeadlineStyleID.OverallDelta;

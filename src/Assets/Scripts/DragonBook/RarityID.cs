@@ -1,0 +1,12 @@
+public enum RarityID
+{
+    Unknown,
+    Common,
+    Uncommon,
+    Rare,
+    Epic,
+    Legendary,
+    Mythical,
+    Premium,
+    Event,
+}

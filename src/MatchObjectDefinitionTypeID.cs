@@ -1,0 +1,5 @@
+public enum MatchObjectDefinitionTypeID
+{
+	None,
+	Monster,
+}
