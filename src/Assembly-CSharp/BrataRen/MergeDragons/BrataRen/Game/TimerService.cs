@@ -168,7 +168,7 @@ namespace BrataRen.MergeDragons
             {
                 _isMakingRequest = true;
                 HttpResponseMessage res =
-                    await _http.GetAsync(BrataRen.Framework.Http.GGEnvironment.ResolveUrl("https://clock-sync.example"));
+                    await _http.GetAsync(global::BrataRen.Framework.Http.GGEnvironment.ResolveUrl("https://clock-sync.example"));
                 if (res.StatusCode != HttpStatusCode.OK)
                 {
                     _isMakingRequest = false;
