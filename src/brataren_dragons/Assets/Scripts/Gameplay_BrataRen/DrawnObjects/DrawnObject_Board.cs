@@ -371,7 +371,7 @@ public partial class DrawnObject
 			return;
 		Component_MonsterHome home = target.GetComponent<Component_MonsterHome>();
 		if (home != null && home.HasSleepSpace)
-			home.EnterHome(AsMonster, HomeEnterReasonID.Dropped, false);
+			home.EnterHome(AsMonster, HomeEnterReasonID.Sleep, false);
 	}
 	#endregion CELLS
 
@@ -577,6 +577,7 @@ public partial class DrawnObject
 
 	public void CheckForMatchPartners()
 	{
+		ClearMatchPartners();
 		SetMatchPartners(FindMatchPartnersFrom(m_targetMetaCell ?? m_metaCell));
 	}
 
@@ -588,6 +589,7 @@ public partial class DrawnObject
 	// Off the grid, objects touch when they lie in the same or neighbouring cells.
 	public void CheckForMatchPartners_OffGrid()
 	{
+		ClearMatchPartners();
 		List<DrawnObject> partners = new List<DrawnObject>();
 		Board board = Singleton<Board>.Instance;
 		Cell start = board.GetCell(X, Y);
