@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
-using UnityEngine.Assertions;
 using BrataRen.MergeDragons;
+using BrataRen.VelteNor;
 
 public class Component_NGUI_ModalLiveEvent_DoubleItems : Component_NGUI_ModalLiveEvent {
     
