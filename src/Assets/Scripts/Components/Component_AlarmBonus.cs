@@ -14,7 +14,7 @@ public class Component_AlarmBonus : MonoBehaviour
     {
         alarmClock = alarm;
         startingTime = (long)TimeStamp.Current;
-        alarmClock.attachedDrawnObjectGuid = GetComponent<DrawnObject>().GUID;
+        alarmClock.attachedDrawnObjectGuid = GetComponent<DrawnObject>().GUID.ToString();
     }
 
     public void InitFromSave(SaveData_DrawnObject data)
@@ -22,7 +22,7 @@ public class Component_AlarmBonus : MonoBehaviour
         alarmClock = GGAlarmClockManager.GetAlarmClock(data.m_alarmBonusId);
         startingTime = data.m_alarmBonusStartingTime;
         if (alarmClock != null)
-            alarmClock.attachedDrawnObjectGuid = GetComponent<DrawnObject>().GUID;
+            alarmClock.attachedDrawnObjectGuid = GetComponent<DrawnObject>().GUID.ToString();
     }
 
     public float GetTimeRemaining()
