@@ -133,7 +133,7 @@ public class Timer
         if ( m_timeRange != null )
         {
             data.m_timeRange = new SaveData_RangeF();
-            data.m_timeRange.m_min = m_timeRange.GetValueAtPercentOfRange( 0f );
+            data.m_timeRange.m_min = m_timeRange.Min;
             data.m_timeRange.m_max = m_timeRange.Max;
         }
         return data;
