@@ -154,7 +154,7 @@ public partial class DrawnObject : MonoBehaviour, System.IComparable
         m_lock.transform.parent = transform;
         m_lock.transform.localPosition = new Vector3( 0.0f, m_lock.transform.localPosition.y, -2.0f );
     }
-    public void TryRemoveLock( bool playUnlockVFXandAudio )
+    public void TryRemoveLock( bool playUnlockVFXandAudio = false )
     {
         if ( m_lock == null )
         {
@@ -898,7 +898,7 @@ public partial class DrawnObject : MonoBehaviour, System.IComparable
     {
         UpdateZ( true );
     }
-    public void UpdateZ( bool forceUpdate )
+    public void UpdateZ( bool forceUpdate = false )
     {
         if ( !forceUpdate )
         {

@@ -45,7 +45,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
         SetLabel(string.Empty);
     }
 
-    public Component_ProgressMeter AttachProgressBar(string barPrefabName, bool searchForLabelToUpdate, float verticalOffset = 0, GameObject overrideRelativePosition = null)
+    public Component_ProgressMeter AttachProgressBar(string barPrefabName, bool searchForLabelToUpdate = false, float verticalOffset = 0, GameObject overrideRelativePosition = null)
 	{
 		m_meter = GetComponent<Component_ProgressMeter>();
 		if (m_meter != null)
@@ -345,7 +345,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
     }
 	#endregion
 	#region Create from/for NGUI **************************************************************************
-		  public static DrawnObject CreateIcon_ForNGUI(string prefabName, Component_NGUI_DrawnObjectIcon NGUI_Container, bool anchorToBottomOfBounds)
+		  public static DrawnObject CreateIcon_ForNGUI(string prefabName, Component_NGUI_DrawnObjectIcon NGUI_Container, bool anchorToBottomOfBounds = false)
        {
         return CreateIcon_ForNGUI(prefabName, NGUI_Container, anchorToBottomOfBounds, false, RenderQueueModifierID.FRONT);
        }
@@ -624,7 +624,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
 		return LorraVex.GetAssetBundleService().IsAssetBundleLoaded(assetBundleInfo.name);
 	}
 
-	public static DrawnObject CreateInFreeCell(string prefabName, GameObject particlesPrefab, bool shakeCameraVerticalImpact, bool allowLootOrb = true, bool specifySearchCenter = false, Vector3 searchCenterOverride = default(Vector3), float particleZPush = -0.5f, bool forceLootOrb = false)
+	public static DrawnObject CreateInFreeCell(string prefabName, GameObject particlesPrefab, bool shakeCameraVerticalImpact = false, bool allowLootOrb = true, bool specifySearchCenter = false, Vector3 searchCenterOverride = default(Vector3), float particleZPush = -0.5f, bool forceLootOrb = false)
 	{
 		MatchObjectDefinition def = MatchObjectDefinition.Definitions[prefabName];
 
@@ -789,7 +789,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
 	}
 
 
-	public DrawnObject DestroyAndReplaceWith(MatchObjectDefinition definitionOfObjectToCreate, bool wasConstructed)
+	public DrawnObject DestroyAndReplaceWith(MatchObjectDefinition definitionOfObjectToCreate, bool wasConstructed = false)
 	{
 		if (definitionOfObjectToCreate.WidthInTiles > Definition.WidthInTiles || definitionOfObjectToCreate.HeightInTiles > Definition.HeightInTiles)
 		{

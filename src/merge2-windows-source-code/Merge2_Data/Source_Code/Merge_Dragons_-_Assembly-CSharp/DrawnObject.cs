@@ -829,7 +829,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
         m_originalHeightOffsetToTop = Renderer.bounds.max.y - m_root.transform.position.y;
     }
 
-    private void InitAsIcon(IconOptions options)
+    private void InitAsIcon(IconOptions options = default(IconOptions))
     {
         this.SetMatchState(MatchStateID.Icon);        
         this.IsIcon = true;
