@@ -740,7 +740,7 @@ public class Board : Singleton<Board>
 		}
 		return Globals.RandomElement<Cell>(this.EmptyCells);
 	}
-	public Cell GetRandomLivingCell(bool preferEmpty)
+	public Cell GetRandomLivingCell(bool preferEmpty = false)
 	{
 		if (preferEmpty && this.EmptyLivingCells.Count > 0)
 		{
@@ -1105,7 +1105,7 @@ public class Board : Singleton<Board>
 		}
 		return new MetaCell(boardX, boardY, metaCellWidth, metaCellHeight);
 	}
-	public MetaCell GetMetaCell_CenteredOn(float worldX, float worldY, int metaWidth, int metaHeight, bool errorIfOverNullCell)
+	public MetaCell GetMetaCell_CenteredOn(float worldX, float worldY, int metaWidth, int metaHeight, bool errorIfOverNullCell = false)
 	{
 		Vector2 vector = Board.MapWorldToGrid(new Vector2(worldX, worldY));
 		int num = this.GetLowerLeftMetaCellCornerIndex(vector.x, metaWidth);
@@ -1144,7 +1144,7 @@ public class Board : Singleton<Board>
 		}
 		return new MetaCell(num, num2, metaWidth, metaHeight);
 	}
-	public MetaCell GetMetaCell_CenteredOn(float worldX, float worldY, DrawnObject forObject, bool errorIfOverNullCell)
+	public MetaCell GetMetaCell_CenteredOn(float worldX, float worldY, DrawnObject forObject, bool errorIfOverNullCell = false)
 	{
 		return this.GetMetaCell_CenteredOn(worldX, worldY, forObject.Definition.WidthInTiles, forObject.Definition.HeightInTiles, errorIfOverNullCell);
 	}
@@ -1179,13 +1179,13 @@ public class Board : Singleton<Board>
 		}
 		return result;
 	}
-	public MetaCell GetEmptyMetaCellNear(MetaCell searchAround, bool allowOverlapOfCenter, int searchCellRadius, int metaWidth, int metaHeight, CellProximitySearchTypeID searchType, CellAdjacencySearchTypeID adjacencyPreference, bool allowDeadCells, bool allowStickyCells = true)
+	public MetaCell GetEmptyMetaCellNear(MetaCell searchAround, bool allowOverlapOfCenter, int searchCellRadius, int metaWidth, int metaHeight, CellProximitySearchTypeID searchType = CellProximitySearchTypeID.PreferCloser, CellAdjacencySearchTypeID adjacencyPreference = CellAdjacencySearchTypeID.AllowAll, bool allowDeadCells = false, bool allowStickyCells = true)
 	{
 		return this.GetEmptyMetaCellNear(searchAround.Anchor.Center, searchAround.m_widthInCells, searchAround.m_heightInCells, allowOverlapOfCenter, searchCellRadius, metaWidth, metaHeight, searchType, adjacencyPreference, allowDeadCells, allowStickyCells);
 	}
-	public MetaCell GetEmptyMetaCellNear(Vector2 lowerLeftCellSearchAnchorWorld, int innerCellWidth, int innerCellHeight, bool allowOverlapOfCenter, int maxSearchCellRadius, int metaWidth, int metaHeight, CellProximitySearchTypeID searchType, CellAdjacencySearchTypeID adjacencyPreference, bool allowDeadCells, bool allowStickyCells)
+	public MetaCell GetEmptyMetaCellNear(Vector2 lowerLeftCellSearchAnchorWorld, int innerCellWidth, int innerCellHeight, bool allowUnmatchableCells, int groupToExcludeFromSearch, int xTilesNeeded, int yTilesNeeded, CellProximitySearchTypeID proximityType = CellProximitySearchTypeID.PreferCloser, CellAdjacencySearchTypeID adjacencyType = CellAdjacencySearchTypeID.AllowAll, bool onlySearchTopHalfOfBoard = false, bool allowStickyCells = true)
 	{
-		return this.GetMetaCellNear(lowerLeftCellSearchAnchorWorld, innerCellWidth, innerCellHeight, allowOverlapOfCenter, maxSearchCellRadius, metaWidth, metaHeight, searchType, adjacencyPreference, allowDeadCells, false, allowStickyCells);
+		return this.GetMetaCellNear(lowerLeftCellSearchAnchorWorld, innerCellWidth, innerCellHeight, allowUnmatchableCells, groupToExcludeFromSearch, xTilesNeeded, yTilesNeeded, proximityType, adjacencyType, onlySearchTopHalfOfBoard, false, allowStickyCells);
 	}
 	public MetaCell GetMetaCellNear(Vector2 lowerLeftCellSearchAnchorWorld, int innerCellWidth, int innerCellHeight, bool allowOverlapOfCenter, int maxSearchCellRadius, int metaWidth, int metaHeight, CellProximitySearchTypeID searchType, CellAdjacencySearchTypeID adjacencyPreference, bool allowDeadCells, bool allowOccupiedCells, bool allowStickyCells)
 	{
@@ -1535,7 +1535,7 @@ public class Board : Singleton<Board>
 		Vector2 vector = Board.MapWorldToGrid(new Vector2(xWorld, yWorld));
 		return this.InBounds(vector.x, vector.y, alsoCheckForNullInternalCells);
 	}
-	public bool InBounds_WorldSpace(Vector2 pos, bool alsoCheckForNullInternalCells)
+	public bool InBounds_WorldSpace(Vector2 pos, bool alsoCheckForNullInternalCells = false)
 	{
 		Vector2 vector = Board.MapWorldToGrid(pos);
 		return this.InBounds(vector.x, vector.y, alsoCheckForNullInternalCells);

@@ -70,8 +70,8 @@ public class Component_LifeParticle : MonoBehaviour
     {
         //--A list of the closest Cells
         List<Cell> cells = Singleton<Board>.Instance.GetDeadCellsClosestTo(m_drawnObject.Position2D, 
-            numCellsToReturn: k_numTargetsToChooseFrom, 
-            searchType: DeadCellSearchID.NeedsHealing);
+            numToFind: k_numTargetsToChooseFrom, 
+            deadSearchType: DeadCellSearchID.NeedsHealing);
 
         if (cells == null || cells.Count == 0)
             return;
