@@ -1622,7 +1622,7 @@ namespace BrataRen.MergeDragons
     // End Chest Event
 
     // Start Royal Egg Bank Event
-    public static void SendEggBankEvent(string i_eventStep, string i_level, MatchObjectDefinition i_objectDef, long i_itemIID)
+    public static void SendEggBankEvent(string i_eventStep, string i_level, MatchObjectDefinition i_objectDef = null, long i_itemIID = -1)
     {
       var data = new System.Collections.Generic.Dictionary<string, string>()
         {
@@ -1810,7 +1810,7 @@ namespace BrataRen.MergeDragons
     }
     //End HYPE Event
 
-    public static void SendClaimIAPEvent(string sku, string payload, string transactionId)
+    public static void SendClaimIAPEvent(string sku, string payload, string transactionId = null)
     {
       var data = new System.Collections.Generic.Dictionary<string, string>()
         {

@@ -37,7 +37,7 @@ public class Modal_CloudSaveFound : MonoBehaviour, IModalDialog
 
 	public void InitFromDefinition(ModalDialogDefinition definition)
 	{
-		GGAnalyticsHelper.SendCloudSaveEvent("save_found", "cloud_save_found", null, isFunnelGood: true);
+		GGAnalyticsHelper.SendCloudSaveEvent("save_found", "cloud_save_found", null, true);
 		mismatchData = (definition as CloudSaveMismatchPopupDefinition)?.Mismatch;
 		RefreshDynamicText();
 		if (m_transitioner == null)

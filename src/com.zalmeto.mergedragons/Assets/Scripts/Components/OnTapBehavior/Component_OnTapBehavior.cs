@@ -71,7 +71,7 @@ public class Component_OnTapBehavior : MonoBehaviour
 				m_owner.m_tapVisualizer.TapAmountChanged();
 			if (m_owner.Definition.Rarity.Rareness != RarityID.Common)
 			{
-				GGAnalyticsHelper.SendUseEvent(Game.Instance.CurrentLevel.ID, m_owner.Definition, m_owner.GUID, Game.InAHomeArea);
+				GGAnalyticsHelper.SendUseEvent(Game.Instance.CurrentLevel.ID, m_owner.Definition, (long)m_owner.GUID, Game.InAHomeArea);
 			}
 		}
 		CheckForDoneWithAllTaps();
@@ -501,7 +501,7 @@ public class Component_OnTapBehavior : MonoBehaviour
 		m_owner.TryFlyToUIAtScreenLocation( InLevel_UIEventHandler.Instance.Egg_Bank.gameObject, OnJeweledEggReachedUI );
 		Flasher.FlashWhite( m_owner );
 
-		GGAnalyticsHelper.SendEggBankEvent( "collect", Game.Instance.CurrentLevel.ID, m_owner.Definition, m_owner.GUID );
+		GGAnalyticsHelper.SendEggBankEvent( "collect", Game.Instance.CurrentLevel.ID, m_owner.Definition, (long)m_owner.GUID );
 
 		if ( m_actionSuccess )
 		{

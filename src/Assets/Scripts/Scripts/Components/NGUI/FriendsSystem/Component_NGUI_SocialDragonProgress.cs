@@ -72,7 +72,7 @@ public class Component_NGUI_SocialDragonProgress : MonoBehaviour
 					UpdateUI();
 
 					// Analytics
-					GGAnalyticsHelper.SendFriendsEvent("get_social_dragon");
+					GGAnalyticsHelper.SendFriendsEvent("get_social_dragon", null, null);
 				}
 				// Failure
 				else
