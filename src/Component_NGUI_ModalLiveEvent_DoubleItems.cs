@@ -4,6 +4,7 @@ using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
 using BrataRen.MergeDragons;
+using BrataRen.VelteNor;
 
 public class Component_NGUI_ModalLiveEvent_DoubleItems : Component_NGUI_ModalLiveEvent {
     

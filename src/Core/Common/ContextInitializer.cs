@@ -8,7 +8,7 @@ namespace BrataRen.VelteNor {
     using BrataRen.Framework.Services.GameBackend.Persistency;
     using BrataRen.Framework.Services.GameBackend.PushNotification;
     using BrataRen.Framework.Common;
-    using BrataRen.Framework.Services.GDPRClientService;
+    using BrataRen.MergeDragons;
     using UnityEngine;
     using System.Collections;
     

@@ -1,4 +1,5 @@
 using System;
+using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
