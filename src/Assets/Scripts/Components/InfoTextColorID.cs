@@ -1,0 +1,7 @@
+// The colours of FloatingText's info texts.
+public enum InfoTextColorID
+{
+    Red,
+    Green,
+    Blue
+}

@@ -1,0 +1,6 @@
+// Where a FloatingText info text appears beside the object it is about.
+public enum TextAppearLocationID
+{
+    Above,
+    Right
+}

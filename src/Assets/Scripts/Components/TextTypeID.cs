@@ -1,0 +1,5 @@
+// What a FloatingText shows.
+public enum TextTypeID
+{
+    Text
+}
