@@ -1,0 +1,41 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Flashes a tapped object: its sprites light up to the flash colour and return to their own colour over a short time.
+/// </summary>
+public static class Flasher
+{
+	public const float k_flashSeconds = 0.2f;
+	public static readonly Color k_flashColor = new Color(1f, 1f, 1f, 1f);
+
+	public static void FlashWhite(DrawnObject drawnObject)
+	{
+		if (drawnObject == null || !drawnObject.isActiveAndEnabled)
+			return;
+		drawnObject.StartCoroutine(Flash(drawnObject.GetComponentsInChildren<SpriteRenderer>()));
+	}
+
+	private static IEnumerator Flash(SpriteRenderer[] sprites)
+	{
+		Color[] own = new Color[sprites.Length];
+		for (int i = 0; i < sprites.Length; i++)
+			own[i] = sprites[i].color;
+
+		for (float t = 0f; t < k_flashSeconds; t += Time.deltaTime)
+		{
+			for (int i = 0; i < sprites.Length; i++)
+			{
+				if (sprites[i] != null)
+					sprites[i].color = Color.Lerp(k_flashColor, own[i], t / k_flashSeconds);
+			}
+			yield return null;
+		}
+
+		for (int i = 0; i < sprites.Length; i++)
+		{
+			if (sprites[i] != null)
+				sprites[i].color = own[i];
+		}
+	}
+}
