@@ -26,8 +26,11 @@ public static class Flasher
 		{
 			for (int i = 0; i < sprites.Length; i++)
 			{
-				if (sprites[i] != null)
-					sprites[i].color = Color.Lerp(k_flashColor, own[i], t / k_flashSeconds);
+				if (sprites[i] == null)
+					continue;
+				float f = t / k_flashSeconds;
+				sprites[i].color = new Color(k_flashColor.r + (own[i].r - k_flashColor.r) * f, k_flashColor.g + (own[i].g - k_flashColor.g) * f,
+					k_flashColor.b + (own[i].b - k_flashColor.b) * f, k_flashColor.a + (own[i].a - k_flashColor.a) * f);
 			}
 			yield return null;
 		}

@@ -21,7 +21,7 @@ public class Localization_TextObjectToggler : MonoBehaviour
         get
         {
             if (m_label == null)
-                m_label = GetComponentInChildren<UILabel>(true);
+                m_label = GetComponentInChildren<UILabel>();
             return m_label;
         }
     }

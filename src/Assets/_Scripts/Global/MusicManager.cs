@@ -94,7 +94,7 @@ public class MusicManager : Singleton<MusicManager>
         float from = m_volume;
         for (float t = 0f; t < seconds; t += Time.unscaledDeltaTime)
         {
-            m_volume = Mathf.Lerp(from, toVolume, t / seconds);
+            m_volume = from + (toVolume - from) * (t / seconds);
             yield return null;
         }
         m_fade = null;

@@ -163,7 +163,7 @@ public class Component_NGUI_EventBar : Singleton<Component_NGUI_EventBar>
         LeanTween.pause(tweenId);
 
         MatchObjectDefinition reward = MatchObjectDefinition.Definitions[rewardId];
-        ModalGeneric1ButtonDefinition modalDefinition = ModalGeneric1ButtonDefinition.Presets.Simple1Button(
+        ModalDialogDefinition modalDefinition = ModalGeneric1ButtonDefinition.Presets.Simple1Button(
             I2.Loc.ScriptLocalization.Script.Event_Reward_Title,
             string.Format(I2.Loc.ScriptLocalization.Script.Event_Reward_Description, 1, reward.Name),
             I2.Loc.ScriptLocalization.Script.Button_Okay,

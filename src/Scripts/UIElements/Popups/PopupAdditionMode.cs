@@ -1,7 +1,10 @@
-// How PopupManager.Show places a new popup among those waiting.
-public enum PopupAdditionMode
+namespace BrataRen.MergeDragons.UI
 {
-	STACK,      // shown now; the one showing is hidden and comes back after
-	REPLACE,    // shown now instead of the one showing
-	ENQUEUE     // shown after every popup already waiting
+	// How PopupManager.Show places a new popup among those waiting.
+	public enum PopupAdditionMode
+	{
+		STACK,      // shown now; the one showing is hidden and comes back after
+		REPLACE,    // shown now instead of the one showing
+		ENQUEUE     // shown after every popup already waiting
+	}
 }

@@ -80,7 +80,7 @@ public class Component_NGUI_UITransition : MonoBehaviour
     {
         for (float t = 0f; t < m_duration; t += Time.unscaledDeltaTime)
         {
-            transform.localScale = m_shownScale * Mathf.Lerp(from, to, t / m_duration);
+            transform.localScale = m_shownScale * (from + (to - from) * (t / m_duration));
             yield return null;
         }
         transform.localScale = m_shownScale * to;
