@@ -129,7 +129,7 @@ public class FloatingText : MonoBehaviour
     }
 
     // Shows this text over a piece of UI instead of its place in the world.
-    public FloatingText OverUI(GameObject uiObject)
+    public FloatingText OverUI(Component uiObject)
     {
         if (uiObject != null)
         {

@@ -28,7 +28,7 @@ public class ModalDialogDefinition
 		return new ModalDialogDefinition(prefabName);
 	}
 
-	public ModalDialogDefinition SetCallbacks(Action confirmCallback, Action closeCallback)
+	public ModalDialogDefinition SetCallbacks(Action confirmCallback, Action closeCallback = null)
 	{
 		ConfirmCallback = confirmCallback;
 		CloseCallback = closeCallback;
