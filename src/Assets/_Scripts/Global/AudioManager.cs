@@ -45,6 +45,11 @@ public class AudioManager : Singleton<AudioManager>
 
     readonly Dictionary<AudioClip[], int> m_nextInSequence = new Dictionary<AudioClip[], int>();
 
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+
     public void SoundToggled(bool isOn)
     {
         IsSoundOn = isOn;

@@ -15,6 +15,11 @@ public class MusicManager : Singleton<MusicManager>
     float m_volume = 1f;
     Coroutine m_fade;
 
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+
     // The player of the track, whose volume the level and popups fade.
     public static MusicManager AudioPlayer
     {
