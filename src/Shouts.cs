@@ -20,7 +20,8 @@ public static class Shouts
             for (int n = 1; ; n++)
             {
                 string term = "Shouts/" + category + "_" + n;
-                if (LocalizationManager.GetTermTranslation(term) == term)
+                string text = LocalizationManager.GetTermTranslation(term);
+                if (string.IsNullOrEmpty(text) || text == term)
                     break;
                 terms.Add(term);
             }
