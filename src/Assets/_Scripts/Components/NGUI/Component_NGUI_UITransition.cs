@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Shows and hides a piece of UI (a popup, a menu, a headline) over a few frames: it grows in from a smaller scale when shown,
 /// shrinks away when hidden, and its object is deactivated once hidden (which is when popups run their closed callbacks).
-/// IsShowing holds from Show until the hide has finished.
+/// IsShowing holds from Show until Hide: a hiding popup no longer takes taps, and PopupManager moves on to the next.
 /// </summary>
 public class Component_NGUI_UITransition : MonoBehaviour
 {
@@ -46,9 +46,9 @@ public class Component_NGUI_UITransition : MonoBehaviour
     // fireHiddenEventToo: the dialog-closed sound is played as the UI goes away.
     public void HideWithParams(bool fireHiddenEventToo)
     {
+        IsShowing = false;
         if (!gameObject.activeInHierarchy)
         {
-            IsShowing = false;
             gameObject.SetActive(false);
             return;
         }
@@ -89,7 +89,6 @@ public class Component_NGUI_UITransition : MonoBehaviour
         if (deactivateAtEnd)
         {
             transform.localScale = m_shownScale;
-            IsShowing = false;
             gameObject.SetActive(false);
         }
     }
