@@ -80,6 +80,8 @@ public class UIRoot : MonoBehaviour
 
 public class UICamera : MonoBehaviour
 {
+    // The object under the pointer: none, since nothing is drawn.
+    public static GameObject hoveredObject;
     // The camera of the first UICamera in the scene, else the main camera.
     public static Camera mainCamera
     {

@@ -20,6 +20,7 @@ namespace UnityEngine
 		public Material(Material source) { shader = source.shader; renderQueue = source.renderQueue; name = source.name; }
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; }
+		public Color color { get; set; } = Color.white;
 	}
 	public class AudioClip : Object { }
 	public class Texture : Object

@@ -7,6 +7,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize { get; set; } = 5f;
+		public bool orthographic { get; set; } = true;
 		public float aspect { get; set; } = (float)Screen.width / Screen.height;
 		/// <summary>The first enabled camera on an active object tagged MainCamera, else the first such camera.</summary>
 		public static Camera main

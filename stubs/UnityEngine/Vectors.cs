@@ -12,7 +12,9 @@ namespace UnityEngine
 		public static Vector2 one => new Vector2(1, 1);
 		public float sqrMagnitude => x * x + y * y;
 		public float magnitude => (float)Math.Sqrt(sqrMagnitude);
+		public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
@@ -25,6 +27,17 @@ namespace UnityEngine
 		public override bool Equals(object other) => other is Vector2 o && Equals(o);
 		public override int GetHashCode() => HashCode.Combine(x, y);
 		public override string ToString() => $"({x:F1}, {y:F1})";
+	}
+
+	[Serializable]
+	public struct Vector2Int : IEquatable<Vector2Int>
+	{
+		public int x, y;
+		public Vector2Int(int x, int y) { this.x = x; this.y = y; }
+		public bool Equals(Vector2Int o) => x == o.x && y == o.y;
+		public override bool Equals(object other) => other is Vector2Int o && Equals(o);
+		public override int GetHashCode() => HashCode.Combine(x, y);
+		public override string ToString() => $"({x}, {y})";
 	}
 
 	[Serializable]

@@ -1,3 +1,4 @@
+using BrataRen.Framework.GGAnalytics.SDK;
 
 namespace BrataRen.MergeDragons
 {

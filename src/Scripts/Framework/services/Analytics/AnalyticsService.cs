@@ -70,12 +70,12 @@ namespace BrataRen.Framework.Services.Analytics
         {
             Dictionary<string, object> payload = createPayload(i_parameters);
             payload["revenue"] = i_revenueInCents;
-            return new Dictionary<string, object>
+            return new GGAnalytics.SDK.Event
             {
-                { "source", i_source },
-                { "event", "revenue" },
-                { "timestamp", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
-                { "payload", payload }
+                source = i_source,
+                name = "revenue",
+                timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+                payload = payload
             };
         }
 
