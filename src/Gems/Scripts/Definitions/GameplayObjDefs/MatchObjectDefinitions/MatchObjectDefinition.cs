@@ -83,7 +83,8 @@ public class MatchObjectDefinition
 	public bool InstaDeathOnDie;
 	public bool IsDecayObject;
 	public bool TrackCreationInHomeLevels;
-	public int FloatRegister2;
+	public float FloatRegister2;
+	public float FloatRegister3;
 	public int TimedUnlockSeconds;
 	public MethodInfo Event_CreatedFunction;
 	public MethodInfo Event_DestroyedFunction;
@@ -191,7 +192,8 @@ public class MatchObjectDefinition
 		InstaDeathOnDie = Bool( row, "Insta Death On Die" );
 		IsDecayObject = Bool( row, "Decay Object" );
 		TrackCreationInHomeLevels = Bool( row, "Track Creation In Home Levels" );
-		FloatRegister2 = Int( row, "Register 2" );
+		FloatRegister2 = Float( row, "Register 2" );
+		FloatRegister3 = Float( row, "Register 3" );
 		TimedUnlockSeconds = Int( row, "Timed Unlock Seconds" );
 		Event_CreatedFunction = CustomCall( row, "Event Created" );
 		Event_DestroyedFunction = CustomCall( row, "Event Destroyed" );
@@ -398,6 +400,8 @@ public class MatchObjectDefinition
 	{
 		return inEventArea ? m_sellValueInEvents : m_sellValue;
 	}
+
+	public int OnTapGemCost { get { return TapBehavior == null ? 0 : TapBehavior.OnTapGemCost; } }
 
 	public bool HasDupeChance( bool inEventArea )
 	{

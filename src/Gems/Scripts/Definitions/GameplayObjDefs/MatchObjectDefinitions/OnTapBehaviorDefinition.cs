@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -72,6 +74,25 @@ public class OnTapBehaviorDefinition
 			if ( Event_CustomTapFunction == null )
 				GuiManager.ErrorMessage( "Tap Custom Call names a method that Component_OnTapBehavior does not have: " + customCall );
 		}
+	}
+
+	/// <summary>
+	/// The prefab names a tap can give: every entry of its loot tables and of its loot list.
+	/// </summary>
+	public IEnumerable<string> ScrapePrefabNames()
+	{
+		List<string> names = new List<string>();
+		foreach ( LootTable table in new LootTable[] { CreateOnTap, BonusLoot, BonusLoot_2 } )
+		{
+			if ( table != null )
+				names.AddRange( table.GetAllLoots() );
+		}
+		if ( BonusLootList != null )
+		{
+			foreach ( ItemAmountPair pair in BonusLootList.Items )
+				names.Add( pair.ItemID );
+		}
+		return names.Distinct();
 	}
 
 	static bool Has( ExcelRow row, string column )
