@@ -73,21 +73,58 @@ public class Billing
         OnPurchaseFailed(m_pendingProduct, "PaymentDeclined");
     }
 
-    // The store's answer for a paid purchase: credit what the pack holds and tell the caller.
+    // The store's answer for a paid purchase: give what the pack holds and tell the caller.
     public void ProcessPurchase(Product product)
     {
-        PremiumCurrencyPackDefinition def = PremiumCurrencyPackDefinition.DefinitionMap.ContainsKey(product.definition.id) ? PremiumCurrencyPackDefinition.DefinitionMap[product.definition.id] : null;
-        if (def != null && def.NumberOfGems > 0)
-        {
-            MDCRMOffer offer = def.IsCRMOffer ? LorraVex.GetCRMOfferService().GetPendingPurchaseOffer() : null;
-            Currencies.Credit(CurrencyID.Premium, def.NumberOfGems, EnumEconEarnType.IAP, null, def, product, offer);
-        }
-        if (def != null && def.IsAlarmBonus)
-            GGAlarmClockManager.OnAlarmPurchased(def.UnityID);
         string caller = m_pendingCaller;
         m_pendingProduct = null;
         m_pendingCaller = null;
+
+        PremiumCurrencyPackDefinition def = PremiumCurrencyPackDefinition.DefinitionMap.ContainsKey(product.definition.id) ? PremiumCurrencyPackDefinition.DefinitionMap[product.definition.id] : null;
+        if (def != null)
+        {
+            Award(def, product);
+        }
         Answer(caller, k_codeSuccess);
+    }
+
+    private static void Award(PremiumCurrencyPackDefinition def, Product product)
+    {
+        ShopSaveManager.HardCoinPurchaseMade(def);
+        InnerMetrics.NumPurchasesMade++;
+
+        if (def.IsCRMOffer)
+        {
+            MDCRMOffer offer = LorraVex.GetCRMOfferService().GetPendingPurchaseOffer();
+            if (offer != null)
+            {
+                CRMOfferManager.Instance.OnPurchaseCRMOffer(offer);
+                LorraVex.GetCRMOfferService().ExpireOffer(offer.Id);
+                LorraVex.GetCRMOfferService().OnOfferPurchased(offer.Id);
+            }
+            LorraVex.GetCRMOfferService().SetPendingPurchaseOffer(null);
+        }
+        else
+        {
+            if (def.NumberOfGems > 0)
+            {
+                Currencies.Credit(CurrencyID.Premium, def.NumberOfGems, EnumEconEarnType.IAP, null, def, product);
+                InnerMetrics.GemsPurchased += def.NumberOfGems;
+            }
+            BundleData bundle = def.BundleItems.Count > 0 ? LorraVex.GetBundleService().GetBundle(def.UnityID) : null;
+            if (bundle != null)
+                BrataRen.MergeDragons.Components.Modal_TimedBundle.AwardPremiumBundleContents(bundle);
+        }
+
+        ShopSaveManager.DidPurchasePremiumLand |= def.IsPremiumLand;
+        ShopSaveManager.DidPurchasePremiumLand2 |= def.IsPremiumLand2;
+        ShopSaveManager.DidPurchasePremiumLand3 |= def.IsPremiumLand3;
+        ShopSaveManager.DidPurchaseStarterPack |= def.IsStarterPack;
+        if (def.IsAlarmBonus)
+            GGAlarmClockManager.OnAlarmPurchased(def.UnityID);
+
+        GGAnalyticsHelper.SendRevenueEvent(def, product);
+        GGSaveLoad.SaveEssentials();
     }
 
     private void OnPurchaseFailed(Product product, string reason)
@@ -96,6 +133,8 @@ public class Billing
         string caller = m_pendingCaller;
         m_pendingProduct = null;
         m_pendingCaller = null;
+        if (LorraVex.GetCRMOfferService().GetPendingPurchaseOffer() != null)
+            LorraVex.GetCRMOfferService().SetPendingPurchaseOffer(null);
         Answer(caller, k_codeFailed);
     }
 
