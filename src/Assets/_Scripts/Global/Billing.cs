@@ -36,12 +36,13 @@ public class Billing
         if (Instance == null)
             Instance = new Billing();
 
+        // The catalog's products, priced in US dollars as the catalog lists them.
         List<Product> products = new List<Product>();
         foreach (PremiumCurrencyPackDefinition def in PremiumCurrencyPackDefinition.Definitions)
         {
             string storeId = Application.platform == RuntimePlatform.IPhonePlayer ? def.AppleProductID : def.GooglePlayProductID;
             products.Add(new Product(new ProductDefinition(def.UnityID, storeId, def.ProductType),
-                                     new ProductMetadata(def.Cost.ToString("0.00"), def.UnityID, "USD", (decimal)def.Cost)));
+                                     new ProductMetadata("$" + def.Cost.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), def.UnityID, "USD", (decimal)def.Cost)));
         }
         RemoteStoreProducts = new StoreProducts { all = products.ToArray() };
 
