@@ -1,30 +1,22 @@
 using System.Collections.Generic;
+using BrataRen.Framework.Context;
+using BrataRen.VelteNor;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
-/// Store helpers: which catalog entries this build's store sells, and reading a Unity IAP receipt.
+/// Store helpers: which catalog entries are on sale for this player, and reading a Unity IAP receipt.
 /// </summary>
 public static class GGIAPStoreHelper
 {
-#if UNITY_ANDROID
-    private const string k_storeTag = "android";
-#else
-    private const string k_storeTag = "ios";
-#endif
-
-    // An entry without tags is sold everywhere; a tagged one only in the stores it names.
+    // An untagged entry is always sold; a tagged one when it carries the store tag of the player's A/B test ("default" outside a test).
     public static bool IsValidTag(List<string> tags)
     {
         if (tags == null || tags.Count == 0)
             return true;
 
-        foreach (string tag in tags)
-        {
-            if (string.Equals(tag.Trim(), k_storeTag, System.StringComparison.OrdinalIgnoreCase))
-                return true;
-        }
-        return false;
+        string activeTag = Context.GetInstance().GetData(MDConsts.SETTINGS__CONTEXT_KEY, MDConsts.IAP_AB_TEST_DATA_KEY) as string;
+        return tags.Contains(string.IsNullOrEmpty(activeTag) ? MDConsts.TAG_FIELD_DEFAULT : activeTag);
     }
 
     // Null when the receipt is empty or not a Unity IAP receipt.
