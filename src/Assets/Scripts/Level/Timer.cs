@@ -18,7 +18,7 @@ public class Timer
         m_time = seconds;
     }
 
-    public Timer( int hours, float minutes, int seconds ) : this( GetSeconds( hours, minutes, seconds ) ) { }
+    public Timer( int minutes, float seconds, int milliseconds ) : this( minutes * 60f + seconds + milliseconds / 1000f ) { }
 
     // A lifetime picked at random in the range, picked again on each Reset().
     public Timer( RangeF range ) : this( range.Random() )
