@@ -16,10 +16,10 @@ public class Component_WindCarried : MonoBehaviour
 		
 		// position ourselves at a random place above the top of the board
 		Rect spawnArea = GuiManager.GetWorldSpaceRectOfScreenByRatio(
-			k_min_XValue: -0.3f,
-			k_max_XValue: 0.75f,
-			k_minYValue: -0.1f,
-			k_maxYValue: 0.45f
+			ratioStartX: -0.3f,
+			ratioEndX: 0.75f,
+			ratioStartY: -0.1f,
+			ratioEndY: 0.45f
 		);
 
 		float heightOfThingInOrbitalSpace = m_drawnObject.transform.localPosition.y + m_drawnObject.Renderer.bounds.size.y;

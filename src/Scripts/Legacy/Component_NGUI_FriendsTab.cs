@@ -236,7 +236,7 @@ public class Component_NGUI_FriendsTab : MonoBehaviour
 
 		_isSendingGift = true;
 
-		friendService.SendGiftToUser(user, new GGGiftModel(user.Id, GGGiftManager.GetRandomGift().rewardId), () =>
+		friendService.SendGiftToUser(user, new GGGiftModel(user.Id, GGGiftManager.GetRandomGift().rewardId, null), () =>
 		{
 			GGAnalyticsHelper.SendFriendsEvent("send_gift", user.ServogramId, user.Tag);
 			RefreshGiftsLeftLabel();

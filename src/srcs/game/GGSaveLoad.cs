@@ -243,7 +243,7 @@ namespace BrataRen.MergeDragons
             }
         }
 
-        public static void CloudSaveAll(Action<bool> callback)
+        public static void CloudSaveAll(Action<bool> callback = null)
         {
             if (cloudManager.CanSave())
             {

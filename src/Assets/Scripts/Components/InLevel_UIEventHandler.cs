@@ -1508,7 +1508,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
     /// <param name="victoryTextLocKey"></param>
     public void ShowVictoryAnimation(string victoryTextLocKey)
     {
-        victoryPopup.Show(victoryTextLocKey);
+        victoryPopup.Show(victoryTextLocKey, null);
         Singleton<AudioManager>.Instance.Play(Singleton<AudioManager>.Instance.SFX_MediumCelebration_7);
 
         Singleton<Globals>.Instance.PlayFireworks(2);

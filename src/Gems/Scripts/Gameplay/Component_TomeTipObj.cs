@@ -73,7 +73,7 @@ public class Component_TomeTipObj : MonoBehaviour
 			return;
 		}
 
-		m_tomeTip.Show(this, alreadyWentPublic:true, viaPlayerTapOnObject:true);
+		m_tomeTip.Show(this, true, true);
 
         BouncingArrow.Disable(HelpArrowTypeID.TomeTipPointer);
 	}

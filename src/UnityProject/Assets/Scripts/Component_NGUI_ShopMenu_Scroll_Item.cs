@@ -296,7 +296,7 @@ public class Component_NGUI_ShopMenu_Scroll_Item : MonoBehaviour
 		{
 			if (m_itemDrawnObject != null)
 			{
-				Globals.SetMaterialOnAll(m_itemDrawnObject.Root, Globals.HSV_BLACK_Material);
+				Globals.SetMaterialOnAll(m_itemDrawnObject.Root, Globals.HSV_BLACK_Material, MaterialTypeID.InstancedMaterial, MaterialTypeID.InstancedMaterial);
 			}
 			m_buttonScaler.enabled = false;
 		}

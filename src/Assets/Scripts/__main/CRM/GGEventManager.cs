@@ -547,7 +547,7 @@ namespace BrataRen.MergeDragons
 			GGEventDefinition def = GetCurrentEvent ();
 			string levelData = def.GetLevelId ();
 
-			WorldMapManager.TryEnterLevelAndChargeProperEnergyCost (levelData);
+			WorldMapManager.TryEnterLevelAndChargeProperEnergyCost (levelData, true);
 		}
 
 		private static SaveData_Event GetEventSaveData(GGEventDefinition def)

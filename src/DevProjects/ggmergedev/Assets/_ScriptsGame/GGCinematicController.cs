@@ -116,7 +116,7 @@ public class GGCinematicController : MonoBehaviour
         return TryStartCinematic(Vector3.one, onTransitionComplete, false, 1, 0);
     }
 
-    public bool TryStartCinematic(Vector3 position, Action onTransitionComplete, bool shouldMoveCamera = true, float transitionTime = 1f, float zoom = 0)
+    public bool TryStartCinematic(Vector3 position, Action onTransitionComplete = null, bool shouldMoveCamera = true, float transitionTime = 1f, float zoom = 0)
     {
         // A cinematic that is already running is not interrupted
         if (_isInCinematicMode)
