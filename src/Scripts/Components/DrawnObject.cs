@@ -8,7 +8,6 @@ using BrataRen.Framework.Services;
 using UnityEngine.Purchasing;
 using I2.Loc;
 using BrataRen.MergeDragons.UI;
-using FENSABEX;
 using BrataRen.MergeDragons;
 using Script = I2.Loc.ScriptLocalization.Script;
 
@@ -910,7 +909,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
 
 		if (!m_destroyedImmediately)
 		{	// used for everything but meta objects being destroyed during a board shuffle (there is a tween exception to this)
-			any?.Invoke(this);
+			OnObjectDestroy?.Invoke(this);
 		}
 
 

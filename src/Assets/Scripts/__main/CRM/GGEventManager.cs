@@ -12,7 +12,6 @@ using BrataRen.Framework.Services.GameBackend;
 using BrataRen.MergeDragons.Goals;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.DragonBook;
-using Framework.Util.EncryptedPlayerPrefs;
 using SRF;
 
 namespace BrataRen.MergeDragons
