@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BrataRen.MergeDragons;
 
 public class SyncData_Tutorial : BrataRen.MergeDragons.GGSyncObject {
   public SyncData_Tutorial () : base() {}

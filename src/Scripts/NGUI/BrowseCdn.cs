@@ -5,11 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using AssetBundleManager = BrataRen.MergeDragons.UI.AssetBundleManager;
-using AssetBundlePath = BrataRen.MergeDragons.UI.AssetBundlePath;
-using Environment = BrataRen.MergeDragons.Environment;
 using IOPath = System.IO.Path;
-using Logger = BrataRen.MergeDragons.Logger;
 using Object = UnityEngine.Object;
 
 namespace BrowseCdn

@@ -72,7 +72,7 @@ public class Level
     private List< Monster > m_monstersToUnSummon;
 
     public bool LoadComplete            { get; private set; }   // all these static data setup stages (and internet pauses btw them) might be handled better with an enum instead of a bunch of bools
-    public bool RewardsSavedToFile      { get; private set; }
+    public bool RewardsSavedToFile      { get; set; }
     public bool LevelComplete           { get; private set; }
     public bool ReloadIntoLevelAllowed  { get { return RewardsSavedToFile == false && LevelComplete == false; } }
 

@@ -389,7 +389,7 @@ public static class Currencies
         String levelID = (Game.Instance.CurrentLevel == null) ? string.Empty : Game.Instance.CurrentLevel.ID;
 
         // Get the Current Destination (transactionItem) - Source will act as gem pack purchases
-        String destinationID = (i_source != null) ? i_source.GUID : String.Empty;
+        String destinationID = (i_source != null) ? i_source.GUID_String : String.Empty;
 
         // Get the the source type - From where are they earning the currency. Start with bucket itemID
         var sourceID = default(object);

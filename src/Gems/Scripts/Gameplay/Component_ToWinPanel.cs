@@ -39,13 +39,13 @@ public class Component_ToWinPanel : MonoBehaviour
 		}
 
 		DrawnObject drawnObject = DrawnObject.CreateIcon_ForNGUI(
-			inputCategoryName: Game.Instance.CurrentLevel.Data.LevelCompletion_PrefabName,
-			prefab2DForNGUI: m_drawnIcon_winObject,
-			showsDepletedState: false,
-			ignoreNonStationaryObjectsPoolCounts: true,
+			prefabName: Game.Instance.CurrentLevel.Data.LevelCompletion_PrefabName,
+			NGUI_Container: m_drawnIcon_winObject,
+			anchorToBottomOfBounds: false,
+			removeParticleSystems: true,
 			renderQueueModifier: RenderQueueModifierID.FRONT,
-			parentUnderOrbital: true,
-			sortOrderTransferType: SortOrderTransferTypeID.CollapseToZ
+			changeSortingLayer: true,
+			sortOrderRemapType: SortOrderTransferTypeID.CollapseToZ
 		);
 
 		if(drawnObject.IsABeing)

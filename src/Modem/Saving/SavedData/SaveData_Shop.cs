@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using BrataRen.MergeDragons;
 
 public class SyncData_Shop : BrataRen.MergeDragons.GGSyncObject {
   public SyncData_Shop () : base() {}

@@ -83,7 +83,7 @@ public class SaveData_Level : IBinarySerialization, ISyncObject
 			{
 				if (goalData != null)
 				{
-					goalsSync.SetValue((int)goalData.m_localID, goalData.Export());
+					goalsSync.SetValue(goalData.m_localID, goalData.Export());
 				}
 			}
 			sync.SetValue((int)SyncData_Level.Keys.Goals, goalsSync);

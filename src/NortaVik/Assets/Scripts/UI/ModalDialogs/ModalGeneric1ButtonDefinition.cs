@@ -108,7 +108,7 @@ public class ModalGeneric1ButtonDefinition : ModalDialogDefinition
             string closeButtonText,
             bool obscureScreen,
             MatchObjectDefinition focalObject,
-            bool showSpinningRaysForFocalObject,
+            bool showSpinningRaysForFocalObject = false,
             Action modalClosedCallback = null,
             Action confirmCallback = null)
         {
