@@ -35,7 +35,7 @@ public class Component_NGUI_ModalLiveEvent_DoubleItems : Component_NGUI_ModalLiv
         RespinText.SetActive(false);
         spinCount = 0;
 
-        progressFullWidth = (float)(progressContainer.width - 26);
+        progressFullWidth = progressContainer.width - 26;
         eventSaveData = (definition as EventRewardPopupDefinition)?.EventSave;
         eventName = eventSaveData.m_eventName;
         InitProgressDividers(eventSaveData.m_rewardProgressThresholds, false);

@@ -21,7 +21,7 @@ public class Component_NGUI_ModalLiveEvent_Upsell : Component_NGUI_ModalLiveEven
     
     public override void InitFromDefinition(ModalDialogDefinition definition) {
         eventSaveData = (definition as EventRewardPopupDefinition)?.EventSave;
-        progressFullWidth = (float)(progressContainer.width - 26);
+        progressFullWidth = progressContainer.width - 26;
         InitProgressDividers(eventSaveData.m_rewardProgressThresholds, true);
         InitRewards(eventSaveData.m_rewardIds, false, false);
         
@@ -51,9 +51,9 @@ public class Component_NGUI_ModalLiveEvent_Upsell : Component_NGUI_ModalLiveEven
 
 
         rewardId = eventSaveData.m_rewardIds[levelReached];
-        MatchObjectDefinition definition = MatchObjectDefinition.Definitions[rewardId];
+        MatchObjectDefinition rewardDefinition = MatchObjectDefinition.Definitions[rewardId];
         EventOverItemDescription.text = string.Format(ScriptLocalization.Script.Thanksgiving_End_of_Event_Offer1, 
-            definition.Name);
+            rewardDefinition.Name);
         purchaseCost = Mathf.CeilToInt((progressPointsBase - progressPointsTotal) * 0.15f);
         ButtonDescription.text = purchaseCost.ToString();
 

@@ -63,7 +63,7 @@ public class Component_NGUI_EventBar : Singleton<Component_NGUI_EventBar>
 
             if (!string.IsNullOrEmpty(atlasName))
             {
-                PrefabDB.GetPrefabAsync(atlasName, (atlasObj) =>
+                PrefabDB.GetPrefabAsync<GameObject>(atlasName, (atlasObj) =>
                 {
                     if (atlasObj != null && resourceIcon != null)
                     {

@@ -72,7 +72,7 @@ public class Component_NGUI_Gacha : MonoBehaviour, IModalDialog
 
         if (!string.IsNullOrEmpty(atlasName))
         {
-            PrefabDB.GetPrefabAsync(atlasName, (atlasObj) =>
+            PrefabDB.GetPrefabAsync<GameObject>(atlasName, (atlasObj) =>
             {
                 if (atlasObj != null)
                 {
@@ -107,7 +107,7 @@ public class Component_NGUI_Gacha : MonoBehaviour, IModalDialog
             }
         }
 
-        PrefabDB.GetPrefabsAsync(prefabNames, (assets) => {
+        PrefabDB.GetPrefabsAsync<GameObject>(prefabNames, (assets) => {
 
             LiveEventGachaTierRO smallGacha = gachaDefinition.GachaTierMap["small"];
             LiveEventGachaTierRO mediumGacha = gachaDefinition.GachaTierMap["medium"];
