@@ -10,6 +10,7 @@ namespace UnityEngine.Networking
 	public class DownloadHandler
 	{
 		internal byte[] m_data;
+		public byte[] data => m_data;
 		public string text => m_data == null ? null : System.Text.Encoding.UTF8.GetString(m_data);
 	}
 
