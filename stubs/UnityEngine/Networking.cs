@@ -12,7 +12,6 @@ namespace UnityEngine.Networking
 		internal byte[] m_data;
 		public byte[] data => m_data;
 		public string text => m_data == null ? null : System.Text.Encoding.UTF8.GetString(m_data);
-		public byte[] data => m_data;
 	}
 
 	public class DownloadHandlerBuffer : DownloadHandler { }
