@@ -15,7 +15,7 @@ public class Component_FilledWithDeath : MonoBehaviour
 	private GameObject m_drawnTarget;
 	private bool m_isCell;
 	private float m_healCountdown = -1f;
-	private Dictionary<Renderer, Color> m_originalColors = new Dictionary<Renderer, Color>();
+	private Dictionary<SpriteRenderer, Color> m_originalColors = new Dictionary<SpriteRenderer, Color>();
 
 	public DeadLevel DeadLevel { get { return this.m_deadLevel; } }
 	public bool NeedsMoreHealing { get { return this.m_healCountdown < 0f && !this.IsImmune() && this.m_HP_Target > 0f; } }
@@ -113,10 +113,10 @@ public class Component_FilledWithDeath : MonoBehaviour
 
 	public void RemoveAllDeathComponents()
 	{
-		foreach (KeyValuePair<Renderer, Color> pair in this.m_originalColors)
+		foreach (KeyValuePair<SpriteRenderer, Color> pair in this.m_originalColors)
 		{
 			if (pair.Key != null)
-				pair.Key.material.color = pair.Value;
+				pair.Key.color = pair.Value;
 		}
 		this.m_originalColors.Clear();
 		Cell cell = this.m_isCell ? GetComponent<Cell>() : null;
@@ -131,12 +131,12 @@ public class Component_FilledWithDeath : MonoBehaviour
 		this.m_drawnTarget = drawnTarget;
 		if (drawnTarget == null)
 			return;
-		foreach (Renderer renderer in drawnTarget.GetComponentsInChildren<Renderer>())
+		foreach (SpriteRenderer renderer in drawnTarget.GetComponentsInChildren<SpriteRenderer>())
 		{
 			if (this.m_originalColors.ContainsKey(renderer))
 				continue;
-			this.m_originalColors[renderer] = renderer.material.color;
-			renderer.material.color = this.m_deadLevel.Tint;
+			this.m_originalColors[renderer] = renderer.color;
+			renderer.color = this.m_deadLevel.Tint;
 		}
 	}
 }

@@ -30,17 +30,18 @@ public class DeadLevel
 		}
 	}
 
+	// One shared copy of the sprite's material per dead level, its tint applied to the sprite that uses it.
 	public static Material GetSharedMaterialForSpriteAtDeadLevel(SpriteRenderer renderer, DeadLevel deadLevel)
 	{
-		string key = renderer.sharedMaterial.name + "_" + deadLevel.Level;
+		string key = ((renderer.sharedMaterial != null) ? renderer.sharedMaterial.name : "Sprite") + "_DeadLevel" + deadLevel.Level;
 		Material material;
 		if (!s_materials.TryGetValue(key, out material))
 		{
-			material = new Material(renderer.sharedMaterial);
+			material = (renderer.sharedMaterial != null) ? new Material(renderer.sharedMaterial) : new Material(Shader.Find("Sprites/Default"));
 			material.name = key;
-			material.color = deadLevel.Tint;
 			s_materials[key] = material;
 		}
+		renderer.color = deadLevel.Tint;
 		return material;
 	}
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.Goals;
 
 // One fogged region of the board (a fog group): its fog pieces, the goal that clears it, and the label that shows that goal.
 public class Component_FogArea : MonoBehaviour
@@ -47,24 +48,24 @@ public class Component_FogArea : MonoBehaviour
         UpdateCountText();
     }
 
-    private IEnumerable<Vector2Int> FogCells()
+    private IEnumerable<IntCoordinate2D> FogCells()
     {
         foreach (DrawnObject fog in m_fogObjects)
         {
             Vector2 grid = Board.MapWorldToGrid(fog.Position2D);
-            yield return new Vector2Int(Mathf.FloorToInt(grid.x), Mathf.FloorToInt(grid.y));
+            yield return new IntCoordinate2D(Mathf.FloorToInt(grid.x), Mathf.FloorToInt(grid.y));
         }
     }
 
-    private static readonly Vector2Int[] s_sides = { new Vector2Int(1, 0), new Vector2Int(-1, 0), new Vector2Int(0, 1), new Vector2Int(0, -1) };
+    private static readonly IntCoordinate2D[] s_sides = { new IntCoordinate2D(1, 0), new IntCoordinate2D(-1, 0), new IntCoordinate2D(0, 1), new IntCoordinate2D(0, -1) };
 
     public void FindNeighborFogAreas()
     {
         m_neighbors.Clear();
         FogMap fogMap = Singleton<Board>.Instance.m_fogMap;
-        foreach (Vector2Int cell in FogCells())
+        foreach (IntCoordinate2D cell in FogCells())
         {
-            foreach (Vector2Int side in s_sides)
+            foreach (IntCoordinate2D side in s_sides)
             {
                 Component_FogArea other = fogMap.GetFogAreaAt(cell.x + side.x, cell.y + side.y);
                 if (other != null && other != this && !m_neighbors.Contains(other))
@@ -78,9 +79,9 @@ public class Component_FogArea : MonoBehaviour
     {
         Board board = Singleton<Board>.Instance;
         bool bordersClearLand = false;
-        foreach (Vector2Int cell in FogCells())
+        foreach (IntCoordinate2D cell in FogCells())
         {
-            foreach (Vector2Int side in s_sides)
+            foreach (IntCoordinate2D side in s_sides)
             {
                 int x = cell.x + side.x;
                 int y = cell.y + side.y;
@@ -128,13 +129,13 @@ public class Component_FogArea : MonoBehaviour
             return;
         m_unfogged = true;
         Board board = Singleton<Board>.Instance;
-        List<Vector2Int> cells = new List<Vector2Int>(FogCells());
-        foreach (Vector2Int cell in cells)
+        List<IntCoordinate2D> cells = new List<IntCoordinate2D>(FogCells());
+        foreach (IntCoordinate2D cell in cells)
             board.m_fogMap.Set(cell.x, cell.y, FogGroupID.NONE);
         foreach (DrawnObject fog in m_fogObjects)
             fog.DestroyDrawnObject();
         m_fogObjects.Clear();
-        foreach (Vector2Int cell in cells)
+        foreach (IntCoordinate2D cell in cells)
         {
             if (board.m_mapData.Ground[cell.x][cell.y] != null)
                 board.LoadCellDuringGameplay_Unfogged(cell.x, cell.y);

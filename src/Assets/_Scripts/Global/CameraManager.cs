@@ -64,7 +64,6 @@ public class CameraManager : MonoBehaviour
                 GameObject go = new GameObject("Main Camera");
                 go.tag = "MainCamera";
                 camera = go.AddComponent<Camera>();
-                camera.orthographic = true;
                 camera.orthographicSize = k_referenceZoom;
                 go.transform.position = new Vector3(0f, 0f, -10f);
             }
@@ -208,7 +207,7 @@ public class CameraManager : MonoBehaviour
         {
             m_swoopElapsed += Time.deltaTime;
             float f = Mathf.Clamp01(m_swoopElapsed / m_swoopSeconds);
-            t.position = Vector3.Lerp(m_swoopFrom, m_swoopTo, Mathf.SmoothStep(0f, 1f, f));
+            t.position = Vector3.Lerp(m_swoopFrom, m_swoopTo, f * f * (3f - 2f * f));
             if (f >= 1f)
             {
                 m_swooping = false;

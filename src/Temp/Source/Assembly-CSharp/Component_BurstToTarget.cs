@@ -14,8 +14,7 @@ public class Component_BurstToTarget : MonoBehaviour
     public void Init(GameObject target, Vector3 startPosition)
     {
         transform.position = startPosition;
-        Vector2 burst = Random.insideUnitCircle.normalized * k_burstSpeed;
-        m_velocity = new Vector3(burst.x, burst.y, 0f);
+        m_velocity = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0f).normalized * k_burstSpeed;
         m_speed = 0f;
         SetNewTarget(target);
     }

@@ -34,6 +34,6 @@ public class Component_DragMomentum : MonoBehaviour
 			return;
 		Vector2 pos = m_drawnObject.Position2D + m_velocity * Time.deltaTime;
 		m_drawnObject.SetRootPosition(pos.x, pos.y);
-		m_velocity = Vector2.Lerp(m_velocity, Vector2.zero, Mathf.Clamp01(k_friction * Time.deltaTime));
+		m_velocity = m_velocity * (1f - Mathf.Clamp01(k_friction * Time.deltaTime));
 	}
 }

@@ -41,7 +41,7 @@ public partial class DrawnObject
 
 	public void MoveRootPositionAtSpeedInDirection(Vector2 direction, float speed)
 	{
-		Vector2 step = direction.normalized * speed * Time.deltaTime;
+		Vector3 step = ((Vector3)direction).normalized * speed * Time.deltaTime;
 		SetRootPosition(X + step.x, Y + step.y);
 	}
 
@@ -70,7 +70,7 @@ public partial class DrawnObject
 		m_lastHarvestTapChargeTotalForShrink = total;
 
 		float fraction = Mathf.Clamp01((float)total / starting);
-		transform.localScale = m_restingScale * Mathf.Lerp(k_MIN_SHRINK_SCALE_FROM_TAP_AND_HARVEST, 1f, fraction);
+		transform.localScale = m_restingScale * (k_MIN_SHRINK_SCALE_FROM_TAP_AND_HARVEST + (1f - k_MIN_SHRINK_SCALE_FROM_TAP_AND_HARVEST) * fraction);
 	}
 
 	public void MoveOffGridObjInBoundsIfNeeded()
@@ -83,7 +83,9 @@ public partial class DrawnObject
 
 	public bool Intersects(Enemy enemy)
 	{
-		return Renderer.bounds.Intersects(enemy.Renderer.bounds);
+		Bounds a = Renderer.bounds;
+		Bounds b = enemy.Renderer.bounds;
+		return a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
 	}
 
 	public bool HasSavablePosition()
@@ -485,7 +487,7 @@ public partial class DrawnObject
 			ReachedUI();
 			return;
 		}
-		Vector2 pos = Position2D + offset.normalized * step;
+		Vector2 pos = Position2D + offset * (step / offset.magnitude);
 		SetRootPosition(pos.x, pos.y);
 	}
 
