@@ -4,7 +4,7 @@ using I2.Loc;
 // Refuses names with rude words in them (dragon names, camp names).
 public static class ProfanityCheck
 {
-    private static readonly string[] s_words = { "fuck", "shit", "cunt", "bitch", "bastard", "asshole", "dick", "cock", "pussy", "slut", "whore", "nigger", "fag" };
+    private static readonly string[] s_words = { "fuck", "shit", "cunt", "bitch", "bastard", "asshole", "dick", "cock", "pussy", "slut", "whore" };
 
     public static bool IsProfane(string text)
     {

@@ -507,7 +507,7 @@ public partial class DrawnObject
 	// Starts the object's death: it shrinks away over the given time (or at once when instakilled), then is gone.
 	public bool TrySetToSetToDying(DeathReasonID reason, bool instaKill = false, float secondsToDie = -1f)
 	{
-		if (!IsInAKillableState() && MatchState != MatchStateID.Matching)
+		if (!IsInAKillableState())
 			return false;
 		m_deathReason = reason;
 		m_instakillOverride = instaKill;
