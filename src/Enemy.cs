@@ -31,6 +31,7 @@ public class Enemy : DrawnObject
         {
             Killed = true;
             TrySetToSetToDying(DeathReasonID.NoHPLeft);
+            GoalManager.ZomblinKilled();
         }
     }
 

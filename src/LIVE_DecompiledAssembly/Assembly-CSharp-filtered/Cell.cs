@@ -146,6 +146,9 @@ public class Cell : MonoBehaviour
 			if (neighbor != null && neighbor.Occupied)
 				neighbor.Occupant.NeighborCellJustRevived(this);
 		}
+		GoalManager.HealLandCell();
+		if (this.m_board.DeadCells.Count == 0)
+			GoalManager.AllLandHealed();
 	}
 
 	public void TryRemovePendingKeyholeParticles()

@@ -321,16 +321,28 @@ public partial class DrawnObject
 		m_targetMetaCell = metaCell;
 	}
 
+	// Leaving its cells because it merged heals the dead land under it.
 	public void VacateMetaCell()
 	{
 		if (m_metaCell == null)
 			return;
+		bool merged = m_deathReason == DeathReasonID.SlaveMatched || m_deathReason == DeathReasonID.MasterMatched;
+		bool healedLand = false;
 		foreach (Cell cell in m_metaCell.Cells)
 		{
-			if (cell != null && cell.Occupant == this)
+			if (cell == null)
+				continue;
+			if (cell.Occupant == this)
 				cell.Occupant = null;
+			if (merged && cell.Dead)
+			{
+				cell.DeathComponent.InstantHeal(0f);
+				healedLand = true;
+			}
 		}
 		m_metaCell = null;
+		if (healedLand)
+			GoalManager.MatchOnDeadLand(this);
 	}
 
 	public void TryOccupyTargetCell()
@@ -525,10 +537,10 @@ public partial class DrawnObject
 	#endregion DEATH
 
 	#region MATCH PARTNERS
-	// A partner is an object of the same definition, in place on the board and free to merge.
+	// A partner is an object of the same definition, in place on the board and free to merge (dead ones too: merging heals).
 	private bool IsMatchPartnerFor(DrawnObject other)
 	{
-		if (other == null || other == this || other.Definition != Definition || other.Dead)
+		if (other == null || other == this || other.Definition != Definition)
 			return false;
 		return other.MatchState == MatchStateID.Idle || other.MatchState == MatchStateID.PostSwoopStillSelected;
 	}
