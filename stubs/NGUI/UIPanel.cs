@@ -92,9 +92,6 @@ public class UICamera : MonoBehaviour
             return cam != null ? cam : Camera.main;
         }
     }
-
-    // The UI object under the touch: nothing is drawn here, so no touch lands on the UI.
-    public static GameObject hoveredObject;
 }
 
 public class UIButtonScale : MonoBehaviour
