@@ -192,7 +192,8 @@ public partial class DrawnObject
 		if (m_highlight == null)
 		{
 			m_highlight = Globals.CreateFromPrefabAt(GetBlueHighlightPrefabName(), Root.transform.position);
-			m_highlight.transform.parent = Root.transform;
+			if (m_highlight != null)
+				m_highlight.transform.parent = Root.transform;
 		}
 		if (InLevel_UIEventHandler.Exists)
 			InLevel_UIEventHandler.Instance.ObjectInfoBar.ShowFor(this);
@@ -231,6 +232,8 @@ public partial class DrawnObject
 	{
 		RemoveGreenArrow();
 		m_greenDownArrow = Create("GreenDownArrow_Root");
+		if (m_greenDownArrow == null)
+			return;
 		m_greenDownArrow.InitAsDrawOnly();
 		m_greenDownArrow.SetRootPosition(position.x, position.y);
 	}
