@@ -41,7 +41,7 @@ public partial class DrawnObject
 
 	public void MoveRootPositionAtSpeedInDirection(Vector2 direction, float speed)
 	{
-		Vector2 step = direction.normalized * speed * Time.deltaTime;
+		Vector3 step = ((Vector3)direction).normalized * speed * Time.deltaTime;
 		SetRootPosition(X + step.x, Y + step.y);
 	}
 
@@ -70,7 +70,7 @@ public partial class DrawnObject
 		m_lastHarvestTapChargeTotalForShrink = total;
 
 		float fraction = Mathf.Clamp01((float)total / starting);
-		transform.localScale = m_restingScale * Mathf.Lerp(k_MIN_SHRINK_SCALE_FROM_TAP_AND_HARVEST, 1f, fraction);
+		transform.localScale = m_restingScale * (k_MIN_SHRINK_SCALE_FROM_TAP_AND_HARVEST + (1f - k_MIN_SHRINK_SCALE_FROM_TAP_AND_HARVEST) * fraction);
 	}
 
 	public void MoveOffGridObjInBoundsIfNeeded()
@@ -83,7 +83,9 @@ public partial class DrawnObject
 
 	public bool Intersects(Enemy enemy)
 	{
-		return Renderer.bounds.Intersects(enemy.Renderer.bounds);
+		Bounds a = Renderer.bounds;
+		Bounds b = enemy.Renderer.bounds;
+		return a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
 	}
 
 	public bool HasSavablePosition()
@@ -190,7 +192,8 @@ public partial class DrawnObject
 		if (m_highlight == null)
 		{
 			m_highlight = Globals.CreateFromPrefabAt(GetBlueHighlightPrefabName(), Root.transform.position);
-			m_highlight.transform.parent = Root.transform;
+			if (m_highlight != null)
+				m_highlight.transform.parent = Root.transform;
 		}
 		if (InLevel_UIEventHandler.Exists)
 			InLevel_UIEventHandler.Instance.ObjectInfoBar.ShowFor(this);
@@ -229,6 +232,8 @@ public partial class DrawnObject
 	{
 		RemoveGreenArrow();
 		m_greenDownArrow = Create("GreenDownArrow_Root");
+		if (m_greenDownArrow == null)
+			return;
 		m_greenDownArrow.InitAsDrawOnly();
 		m_greenDownArrow.SetRootPosition(position.x, position.y);
 	}
@@ -319,16 +324,28 @@ public partial class DrawnObject
 		m_targetMetaCell = metaCell;
 	}
 
+	// Leaving its cells because it merged heals the dead land under it.
 	public void VacateMetaCell()
 	{
 		if (m_metaCell == null)
 			return;
+		bool merged = m_deathReason == DeathReasonID.SlaveMatched || m_deathReason == DeathReasonID.MasterMatched;
+		bool healedLand = false;
 		foreach (Cell cell in m_metaCell.Cells)
 		{
-			if (cell != null && cell.Occupant == this)
+			if (cell == null)
+				continue;
+			if (cell.Occupant == this)
 				cell.Occupant = null;
+			if (merged && cell.Dead)
+			{
+				cell.DeathComponent.InstantHeal(0f);
+				healedLand = true;
+			}
 		}
 		m_metaCell = null;
+		if (healedLand)
+			GoalManager.MatchOnDeadLand(this);
 	}
 
 	public void TryOccupyTargetCell()
@@ -485,7 +502,7 @@ public partial class DrawnObject
 			ReachedUI();
 			return;
 		}
-		Vector2 pos = Position2D + offset.normalized * step;
+		Vector2 pos = Position2D + offset * (step / offset.magnitude);
 		SetRootPosition(pos.x, pos.y);
 	}
 
@@ -505,7 +522,7 @@ public partial class DrawnObject
 	// Starts the object's death: it shrinks away over the given time (or at once when instakilled), then is gone.
 	public bool TrySetToSetToDying(DeathReasonID reason, bool instaKill = false, float secondsToDie = -1f)
 	{
-		if (!IsInAKillableState() && MatchState != MatchStateID.Matching)
+		if (!IsInAKillableState())
 			return false;
 		m_deathReason = reason;
 		m_instakillOverride = instaKill;
@@ -523,10 +540,10 @@ public partial class DrawnObject
 	#endregion DEATH
 
 	#region MATCH PARTNERS
-	// A partner is an object of the same definition, in place on the board and free to merge.
+	// A partner is an object of the same definition, in place on the board and free to merge (dead ones too: merging heals).
 	private bool IsMatchPartnerFor(DrawnObject other)
 	{
-		if (other == null || other == this || other.Definition != Definition || other.Dead)
+		if (other == null || other == this || other.Definition != Definition)
 			return false;
 		return other.MatchState == MatchStateID.Idle || other.MatchState == MatchStateID.PostSwoopStillSelected;
 	}
