@@ -7,6 +7,9 @@ namespace BrataRen.Framework.Services.Instogram {
 
         void SubmitReport(string i_reportedUserID, ReportReason i_reason, string i_language);
 
+        // False once the player has reported this user.
+        bool CanReport(string i_userID);
+
         UserStateData GetUserState();
 
         void SetUserInformed();

@@ -17,6 +17,7 @@ namespace BrataRen.Framework.ServiceUtils {
     public class InstogramService : AbstractService, IInstogramService {
 
         private const string PERSISTENCY__USER_STATE = "instogram_user_state";
+        private const string PERSISTENCY__REPORTED_USERS = "instogram_reported_users";
 
         [ServiceDependency(typeof(IUserService))]
         private IUserService userService;
@@ -73,9 +74,21 @@ namespace BrataRen.Framework.ServiceUtils {
             try {
                 await adapter.SubmitReportAsync(request);
                 des.Info("SubmitReport: reported user " + i_reportedUserID);
+                HashSet<string> reported = reportedUsers();
+                reported.Add(i_reportedUserID);
+                persistencyService.SetString(PERSISTENCY__REPORTED_USERS, JsonConvert.SerializeObject(reported), true);
             } catch (Exception e) {
                 des.Warning("SubmitReport failed: " + e.Message);
             }
+        }
+
+        public bool CanReport(string i_userID) {
+            return !reportedUsers().Contains(i_userID);
+        }
+
+        private HashSet<string> reportedUsers() {
+            string persisted = persistencyService.GetString(PERSISTENCY__REPORTED_USERS, null);
+            return string.IsNullOrEmpty(persisted) ? new HashSet<string>() : JsonConvert.DeserializeObject<HashSet<string>>(persisted);
         }
 
         public UserStateData GetUserState() {
