@@ -20,7 +20,7 @@ public static class IssueReporter
 
     private static string BaseUrl
     {
-        get { return (Environment.GetEnvironmentVariable("JIRA_URL") ?? "https://issue-tracker.example").TrimEnd('/'); }
+        get { return (Environment.GetEnvironmentVariable("JIRA_URL") ?? BrataRen.Framework.Http.GGEnvironment.ResolveUrl("https://issue-tracker.example")).TrimEnd('/'); }
     }
 
     public static void SetAccountCredentials(string username, string password)
