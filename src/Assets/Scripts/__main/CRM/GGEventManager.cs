@@ -618,8 +618,8 @@ namespace BrataRen.MergeDragons
 					if (Singleton<Component_NGUI_EventBar>.Exists)
 					{
 						Singleton<Component_NGUI_EventBar>.Instance.AnimateIncrease(
-							from: eventDefinition.GetEventProgress(prevProgress),
-							to: eventDefinition.GetEventProgress(prevProgress + rewardValue),
+							oldProgress: eventDefinition.GetEventProgress(prevProgress),
+							newProgress: eventDefinition.GetEventProgress(prevProgress + rewardValue),
 							rewards: eventDefinition.GetRewardTiers()
 						);
 					}
