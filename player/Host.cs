@@ -23,13 +23,29 @@ namespace Player
 			Frames.Reset();
 			Frames.SceneNames = new[] { FirstScene, SceneID.Scene_WorldMap.ToString(), SceneID.Scene_Level.ToString() };
 			UnityEngine.SceneManagement.SceneManager.SetFirstScene(FirstScene);
+			Frames.OnLoadScene = LoadSceneObjects;
 			CreateFirstScene();
+		}
+
+		/// <summary>A scene's objects, from its description src/Resources/Scenes/&lt;scene&gt;.prefab.json (a root whose children are the scene's objects).</summary>
+		static void LoadSceneObjects(string scene)
+		{
+			var content = Resources.Load<GameObject>("Scenes/" + scene);
+			if (content == null) { CreateCamera(); return; }
+			var root = UnityEngine.Object.Instantiate(content);
+			root.name = scene;
+		}
+
+		/// <summary>Each scene has its main camera.</summary>
+		static void CreateCamera()
+		{
+			var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
+			cameraObject.AddComponent<Camera>();
 		}
 
 		static void CreateFirstScene()
 		{
-			var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
-			cameraObject.AddComponent<Camera>();
+			CreateCamera();
 
 			// Created inactive, wired, then woken: Awake sees its fields set, as in a loaded scene.
 			var loaderObject = new GameObject("GameLoader");
@@ -51,6 +67,7 @@ namespace Player
 			var gameObject = new GameObject("Game");
 			gameObject.SetActive(false);
 			var game = gameObject.AddComponent<Game>();
+			gameObject.AddComponent<Component_SurvivesBetweenScenes>();
 			var fatalFailurePopup = new GameObject("FatalFailurePopup");
 			fatalFailurePopup.transform.parent = gameObject.transform;
 			fatalFailurePopup.SetActive(false);

@@ -166,6 +166,7 @@ public static class Currencies
 
         s_nextEnergyTime    = new TimeStamp(k_energyEveryNSeconds);
         s_nextLifeTime      = new TimeStamp(k_lifeEveryNSeconds);
+        BrataRen.MergeDragons.GGCurrencyManager.SetNewGameData();
     }
     public static void SetNewGameData_IndividualCurrency(CurrencyID currencyType)
     {
