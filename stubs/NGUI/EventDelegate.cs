@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
@@ -14,31 +15,54 @@ public class EventDelegate
 
     const BindingFlags k_Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-    readonly Callback m_callback;
-    readonly MonoBehaviour m_target;
-    readonly MethodInfo m_method;
+    // What a prefab or scene sets on a button: the script and the name of its method to call.
+    public MonoBehaviour target;
+    public string methodName;
 
-    public EventDelegate(Callback call) { m_callback = call; parameters = new Parameter[0]; }
+    readonly Callback m_callback;
+    Parameter[] m_parameters;
+
+    public EventDelegate() { }
+
+    public EventDelegate(Callback call) { m_callback = call; m_parameters = new Parameter[0]; }
 
     public EventDelegate(MonoBehaviour target, string methodName)
     {
-        m_target = target;
-        for (System.Type t = target.GetType(); t != null && m_method == null; t = t.BaseType)
-            m_method = t.GetMethod(methodName, k_Flags | BindingFlags.DeclaredOnly);
-        int count = m_method == null ? 0 : m_method.GetParameters().Length;
-        parameters = new Parameter[count];
-        for (int i = 0; i < count; i++) parameters[i] = new Parameter();
+        this.target = target;
+        this.methodName = methodName;
     }
 
-    public Parameter[] parameters { get; }
+    MethodInfo Method()
+    {
+        MethodInfo method = null;
+        if (target == null || methodName == null) return null;
+        for (System.Type t = target.GetType(); t != null && method == null; t = t.BaseType)
+            method = t.GetMethod(methodName, k_Flags | BindingFlags.DeclaredOnly);
+        return method;
+    }
+
+    public Parameter[] parameters
+    {
+        get
+        {
+            if (m_parameters == null)
+            {
+                MethodInfo method = Method();
+                m_parameters = new Parameter[method == null ? 0 : method.GetParameters().Length];
+                for (int i = 0; i < m_parameters.Length; i++) m_parameters[i] = new Parameter();
+            }
+            return m_parameters;
+        }
+    }
 
     public void Execute()
     {
         if (m_callback != null) { m_callback(); return; }
-        if (m_method == null || m_target == null) return;
-        var args = new object[parameters.Length];
-        for (int i = 0; i < args.Length; i++) args[i] = parameters[i].value;
-        m_method.Invoke(m_target, args);
+        MethodInfo method = Method();
+        if (method == null) return;
+        var args = new object[method.GetParameters().Length];
+        for (int i = 0; i < args.Length && i < parameters.Length; i++) args[i] = parameters[i].value;
+        method.Invoke(target, args);
     }
 
     public static void Set(List<EventDelegate> list, EventDelegate del)
