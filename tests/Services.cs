@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;
+using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.Framework.Services.Database;
 
 namespace Tests
@@ -16,11 +17,18 @@ namespace Tests
 			ServiceLocator.Instance.LoadServices(map, null);
 		}
 
-		/// <summary>The key-value store (on this test's persistentDataPath) and analytics, which most jobs reach.</summary>
+		/// <summary>The key-value store (on this test's persistentDataPath), analytics and the asset bundles (the asset map
+		/// from src/Resources: no bundle, every asset a resource), which most jobs reach.</summary>
 		public static PersistencyService LoadCore()
 		{
 			var store = new PersistencyService();
-			Load((typeof(IPersistencyService), store), (typeof(IAnalyticsService), new AnalyticsService()));
+			Load((typeof(IPersistencyService), store), (typeof(IAnalyticsService), new AnalyticsService()), (typeof(IAssetBundleService), new AssetBundleService()));
+			if (!AssetMap.IsLoaded())
+			{
+				AssetBundleUtility.ForceDisableDownloads(true);
+				AssetMap.Load();
+				AssetBundleUtility.ForceDisableDownloads(false);
+			}
 			return store;
 		}
 	}

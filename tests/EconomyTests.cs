@@ -1,0 +1,81 @@
+using BrataRen.Framework.Services.AssetBundles;
+using BrataRen.Framework.Services.CRMService;
+using BrataRen.Framework.ServiceUtils;
+using BrataRen.Framework.Services.CRMService.WellezoEOS;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class EconomyTests : EngineTest
+	{
+		static void Wallet(CurrencyID currency, int amount, int cap)
+		{
+			Currencies.CurrencyCaps[currency] = cap;
+			Currencies.CurrencyAmounts[currency] = amount;
+		}
+
+		[Fact]
+		public void CurrenciesCreditUpToTheCapAndChargeDownToZero()
+		{
+			Services.LoadCore();
+			Wallet(CurrencyID.Emblems, 90, 100);
+			Assert.Equal(5, Currencies.Credit(CurrencyID.Emblems, 15)); // 5 spill over the cap
+			Assert.Equal(100, Currencies.Emblems);
+			Assert.True(Currencies.IsFull(CurrencyID.Emblems));
+			Assert.Equal(7, Currencies.Credit(CurrencyID.Emblems, 7)); // full: all of it spills
+
+			Currencies.Charge(CurrencyID.Emblems, 30);
+			Assert.Equal(70, Currencies.Emblems);
+			Assert.True(Currencies.CanAfford(CurrencyID.Emblems, 70));
+			Assert.False(Currencies.CanAfford(CurrencyID.Emblems, 71)); // not enough
+			Currencies.Charge(CurrencyID.Emblems, 500);
+			Assert.Equal(0, Currencies.Emblems);
+
+			// gems have no cap: it rises with them
+			Wallet(CurrencyID.Premium, 90, 100);
+			Assert.Equal(0, Currencies.Credit(CurrencyID.Premium, 50));
+			Assert.Equal((140, 140), (Currencies.Premium, Currencies.CurrencyCaps[CurrencyID.Premium]));
+		}
+
+		class Buyer : MonoBehaviour
+		{
+			public string Answer;
+			void PurchasesCallBack(string code) { Answer = code; }
+		}
+
+		[Fact]
+		public void BillingAnswersUnpaidAndGrantsNothing()
+		{
+			Services.LoadCore();
+			Services.Load((typeof(ITimerService), new TimerService()),
+				(typeof(ICRMServiceForOffer), new WellezoCRMServiceForOffer()), (typeof(ICRMOfferManagementService), new CRMOfferManagementService()));
+			// the shipped gem catalog is empty: one pack, as a catalog row
+			string resources = Frames.ResourcesPath, dir = System.IO.Path.Combine(DataPath, "Resources");
+			System.IO.Directory.CreateDirectory(dir);
+			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "_Data_Catalog - Dragon Gems.txt"), "Num Columns: 22\nSave ID,\nAppleID,\nGooglePlayID,\nUnity ID,\n"
+				+ "Analytics Name,\nType,\nAmount,\nCost,\nCurrency Pack?,\nIcon Prefab,\nKey - Sizzle,\nLimite to One?,\nParticle on Buy,\nSubscription Days,\nTag,\n"
+				+ "Value Sticker Multiple,\nBundle Item 1,\nBundle Item 1 Count,\nBundle Item 2,\nBundle Item 2 Count,\nBundle Item 3,\nBundle Item 3 Count,\nROW:1,\nd:gems_test,\nd:ios.gems_test,\nd:android.gems_test,\nd:gems_test,\nd:Test Gems,\ne:1,\nd:120,\nd:1.99,\nd:TRUE,\ne:13,\n");
+			try { Frames.ResourcesPath = dir; PremiumCurrencyPackDefinition.LoadDefinitions(); }
+			finally { Frames.ResourcesPath = resources; }
+			Billing.Initialize();
+			PremiumCurrencyPackDefinition pack = PremiumCurrencyPackDefinition.DefinitionMap["gems_test"];
+			Assert.Equal(120, pack.NumberOfGems);
+			Assert.True(pack.updatedWithRemote); // the store lists it
+			Wallet(CurrencyID.Premium, 10, 100);
+			int purchases = InnerMetrics.NumPurchasesMade;
+
+			var buyer = new GameObject("Buyer").AddComponent<Buyer>();
+			Billing.Instance.TryMakePurchase(pack, "Buyer");
+			Assert.Equal(Billing.k_codeFailed, buyer.Answer);
+			Billing.Instance.TryMakePurchase(null, "Buyer");
+			Assert.Equal(Billing.k_codeNotReady, buyer.Answer);
+
+			Frames.Run(3);
+			Assert.Equal(10, Currencies.Premium);
+			Assert.Equal(purchases, InnerMetrics.NumPurchasesMade);
+			Assert.Empty(Frames.Exceptions);
+		}
+	}
+}
