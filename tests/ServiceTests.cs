@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using BrataRen.Framework.Core.App;
+using BrataRen.Framework.Core.App.VersionTracker;
+using BrataRen.Framework.Services.Instogram;
+using BrataRen.Framework.ServiceUtils;
+using BrataRen.MergeDragons;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class ServiceTests : EngineTest
+	{
+		static TimerService StartTimers()
+		{
+			var timers = new TimerService();
+			Services.Load((typeof(ITimerService), timers));
+			return timers;
+		}
+
+		[Fact]
+		public void TimerCountsDownOverFramesExpiresAndIsKeptAcrossRuns()
+		{
+			var store = Services.LoadCore();
+			TimerService timers = StartTimers();
+			timers.AddTimer(new TimerData("egg", DateTime.UtcNow, 3), true);
+			timers.AddTimer(new TimerData("idle", DateTime.UtcNow, 60));
+			Assert.False(timers.AddListener("none", (id, d, r, s) => { }));
+
+			var heard = new List<(double remaining, EnumTimerStatus status)>();
+			Assert.True(timers.AddListener("egg", (id, duration, remaining, status) => heard.Add((remaining, status))));
+			Frames.Run(45); // 1.5 s
+			Assert.Equal(EnumTimerStatus.STARTED, heard[^1].status);
+			Assert.InRange(heard[^1].remaining, 1.5, 2.5);
+			Assert.True(Frames.RunUntil(() => heard[^1].status == EnumTimerStatus.EXPIRED, 150));
+			Assert.Equal(0, heard[^1].remaining);
+			Assert.False(timers.HasListener("egg"));
+			Assert.Empty(Frames.Exceptions);
+
+			store.PersistData();
+			Frames.Reset();
+			Services.LoadCore();
+			timers = StartTimers();
+			Assert.Equal(new[] { "egg", "idle" }, timers.GetTimerIDList().ToArray());
+			Assert.Equal(EnumTimerStatus.EXPIRED, timers.GetTimer("egg").Status);
+			Assert.InRange(timers.GetTimer("idle").Duration, 60, 60);
+			timers.StopTimer("idle");
+			Assert.Null(timers.GetTimer("idle"));
+		}
+	
+		// the framework's start (as LorraVex.Init runs it): the core services, the version tracking
+		static void InitApp(string version, GGMode mode = GGMode.PRODUCTION)
+		{
+			Application.version = version;
+			GGApp.Init(new GGAppConfig("mergedragonsa", data => { }, (code, message) => { }, (key, payload) => { }, () => { }, () => { }, mode));
+		}
+
+		[Fact]
+		public void AppVersionTrackerRecordsAVersionChange()
+		{
+			string version = Application.version;
+			try
+			{
+				InitApp("1.0.0");
+				Assert.Equal("1.0.0", GGAppVersionTracker.TrackData.LastTrackedVersion);
+				int index = GGAppVersionTracker.TrackData.CurrentIndex, records = GGAppVersionTracker.TrackData.VersionChangeHistory.Count;
+
+				Frames.Reset();
+				InitApp("1.1.0"); // the next run is an update
+				VersionTrackData data = GGAppVersionTracker.TrackData;
+				Assert.Equal(("1.1.0", index + 1, records + 1), (data.LastTrackedVersion, data.CurrentIndex, data.VersionChangeHistory.Count));
+				VersionChangeRecord update = data.VersionChangeHistory[^1];
+				Assert.Equal((EnumAction.UPDATE, "1.0.0", "1.1.0", index + 1), (update.Action, update.FromVersion, update.ToVersion, update.Index));
+
+				Frames.Reset();
+				InitApp("1.1.0"); // the same version again: nothing new
+				Assert.Equal(records + 1, GGAppVersionTracker.TrackData.VersionChangeHistory.Count);
+			}
+			finally { Application.version = version; }
+		}
+
+		[Fact]
+		public void InstogramKeepsWhoThePlayerReported()
+		{
+			InitApp(Application.version, GGMode.TEST); // off production, reports go to the mock moderation service
+			var instogram = new InstogramService();
+			Services.Load((typeof(IInstogramService), instogram));
+			Assert.True(instogram.CanReport("friend-1"));
+
+			instogram.SubmitReport("friend-1", new ReportReason("spam", "Spam", "Spam"), "en");
+			instogram.SubmitReport("friend-2", new ReportReason("", "None"), "en"); // no reason: not sent
+			Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(5); return !instogram.CanReport("friend-1"); }, 200));
+			Frames.Run(60);
+			Assert.True(instogram.CanReport("friend-2"));
+			Assert.Empty(Frames.Exceptions);
+
+			LorraVex.GetDB().PersistData();
+			Frames.Reset();
+			InitApp(Application.version, GGMode.TEST);
+			var again = new InstogramService();
+			Services.Load((typeof(IInstogramService), again));
+			Assert.False(again.CanReport("friend-1"));
+		}
+	}
+}
