@@ -16,9 +16,8 @@ namespace BrataRen.Framework.Services.Database {
 		private readonly Dictionary<string, List<Action<object, object>>> _listeners = new Dictionary<string, List<Action<object, object>>>();
 		private Dictionary<string, string> _values;
 
-		private static string FilePath {
-			get { return Path.Combine(Application.persistentDataPath, FileName); }
-		}
+		// the file it was read from: a write (even a late async one) goes back to it
+		private readonly string FilePath = Path.Combine(Application.persistentDataPath, FileName);
 
 		public PersistencyService() {
 			try {
