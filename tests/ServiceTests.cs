@@ -49,6 +49,31 @@ namespace Tests
 			Assert.Null(timers.GetTimer("idle"));
 		}
 	
+		[Fact]
+		public void CameraCountsAsStillHalfASecondAfterItStopsMoving()
+		{
+			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+			camera.AddComponent<Camera>();
+			camera.transform.position = new Vector3(0, 0, -10);
+			var accelerometer = new GameObject("Accelerometer").AddComponent<Accelerometer>();
+			Frames.Run(10); // a third of a second
+			Assert.False(accelerometer.CameraConsideredStill);
+			Frames.Run(6);
+			Assert.True(accelerometer.CameraConsideredStill);
+
+			camera.transform.position = new Vector3(1, 0, -10); // moving: the wait starts again
+			Frames.Step();
+			Assert.False(accelerometer.CameraConsideredStill);
+			Frames.Acceleration = new Vector3(0.5f, 0, 0); // the device tilts while the camera rests
+			Frames.Run(14);
+			Assert.False(accelerometer.CameraConsideredStill);
+			Assert.Equal(0.5f, accelerometer.CameraRestDelta.x);
+			Frames.Run(2);
+			Assert.True(accelerometer.CameraConsideredStill);
+			Assert.Equal(0f, accelerometer.CameraRestDelta.x); // its new rest point
+			Assert.Empty(Frames.Exceptions);
+		}
+
 		// the framework's start (as LorraVex.Init runs it): the core services, the version tracking
 		static void InitApp(string version, GGMode mode = GGMode.PRODUCTION)
 		{
