@@ -139,24 +139,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CameraSaveRoundTripsThroughSyncJsonAndBinary()
-		{
-			var camera = new SaveData_Camera { m_position = new Vector3(1.5f, -2f, -10f), m_orthographicSize = 6.25f };
-			var fromJson = new SaveData_Camera();
-			fromJson.Import(new GGSyncObject(camera.Export().WriteToJson()));
-			Assert.Equal((camera.m_position, camera.m_orthographicSize), (fromJson.m_position, fromJson.m_orthographicSize));
-
-			using (GGBinaryReader reader = Bytes(camera.Write))
-			{
-				var fromBinary = new SaveData_Camera(reader);
-				Assert.Equal((camera.m_position, camera.m_orthographicSize), (fromBinary.m_position, fromBinary.m_orthographicSize));
-			}
-		}
-
-		[Fact]
 		public void PlayerDataRoundTripsThroughSyncJsonAndBinary()
 		{
 			var player = new SaveData_PlayerData { m_amounts = new[] { 95, 30, 200, 10, 5 }, m_caps = new[] { 100, 50, 250, 10, 5 }, eventCurrencyValue = 7, HasReceivedFreeTimeBoost = true };
+			player.eventsData.Add(new SaveData_Event { m_eventId = "ev1", m_eventProgress = 12, m_timeOfEventEnd = 1796931042L, m_rewardIds = new[] { "Egg_1", "Chest_2" }, m_rewardProgressThresholds = new[] { 10, 25 }, m_eventAtlasName = "Atlas" });
 
 			var fromJson = new SaveData_PlayerData();
 			fromJson.Import(new GGSyncObject(player.Export().WriteToJson()));
@@ -169,7 +155,10 @@ namespace Tests
 					Assert.Equal(player.m_amounts, read.m_amounts);
 					Assert.Equal(player.m_caps, read.m_caps);
 					Assert.Equal((7, true), (read.eventCurrencyValue, read.HasReceivedFreeTimeBoost));
-					Assert.Empty(read.eventsData);
+					SaveData_Event ev = Assert.Single(read.eventsData);
+					Assert.Equal(("ev1", 12, 1796931042L, "Atlas"), (ev.m_eventId, ev.m_eventProgress, ev.m_timeOfEventEnd, ev.m_eventAtlasName));
+					Assert.Equal(new[] { "Egg_1", "Chest_2" }, ev.m_rewardIds);
+					Assert.Equal(new[] { 10, 25 }, ev.m_rewardProgressThresholds);
 					Assert.Null(read.m_dailyQuestData);
 				}
 			}

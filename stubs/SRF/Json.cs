@@ -1,4 +1,4 @@
-// Stand-in for SRF.Json (SRDebugger's MiniJSON): JSON text <-> Dictionary<string, object>, List<object>, string, long, double, bool, null.
+// Stand-in for SRF.Json (SRDebugger's MiniJSON): JSON text <-> Dictionary<string, object>, List<object>, string, int (long when too big), double, bool, null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -78,7 +78,8 @@ namespace SRF
             while (i < s.Length && "+-0123456789.eE".IndexOf(s[i]) >= 0) i++;
             string num = s.Substring(start, i - start);
             if (num.Length == 0) throw new FormatException();
-            if (num.IndexOfAny(new[] { '.', 'e', 'E' }) < 0 && long.TryParse(num, NumberStyles.Integer, CultureInfo.InvariantCulture, out long n)) return n;
+            // an integer reads as an int (the game casts it so: GGSyncObject.GetValue<int>), as a long when too big for one
+            if (num.IndexOfAny(new[] { '.', 'e', 'E' }) < 0 && long.TryParse(num, NumberStyles.Integer, CultureInfo.InvariantCulture, out long n)) return n >= int.MinValue && n <= int.MaxValue ? (object)(int)n : n;
             return double.Parse(num, NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
