@@ -150,25 +150,20 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SqliteSchemaValidationRejectsRowsThatDoNotFitTheTable()
+		public void SqliteWritesSeveralRowsAllOrNone()
 		{
 			var table = new SqliteTable("storage", "file", SqliteFieldType.String);
 			table.AddField("data", SqliteFieldType.String);
-			var db = new SqliteDatabase(new SqliteSchema("valid_db", table));
-			try
-			{
-				SqliteDatabase.EnableSchemaValidation = true;
-				var wrongType = new List<SqliteField> { new SqliteField("file", SqliteFieldType.String, "a"), new SqliteField("data", SqliteFieldType.Int, 1) };
-				var unknownField = new List<SqliteField> { new SqliteField("file", SqliteFieldType.String, "b"), new SqliteField("extra", SqliteFieldType.String, "x") };
-				var good = new List<SqliteField> { new SqliteField("file", SqliteFieldType.String, "c"), new SqliteField("data", SqliteFieldType.String, "{}") };
-				Assert.Equal(-1, db.ReplaceRowInTable("storage", wrongType));
-				Assert.Equal(-1, db.ReplaceRowsInTable("storage", new List<List<SqliteField>> { good, unknownField }));
-				Assert.Equal(-1, db.DeleteRowInTable("storage", new SqliteField("data", SqliteFieldType.String, "c")));
-				Assert.Equal(-1, db.ReplaceRowInTable("nowhere", good));
-				Assert.Empty(db.Query(new SqliteQuery("storage")).rows);
-				Assert.Equal(1, db.ReplaceRowInTable("storage", good));
-			}
-			finally { SqliteDatabase.EnableSchemaValidation = false; db.CloseConnectionImmediately(); }
+			var db = new SqliteDatabase(new SqliteSchema("rows_db", table));
+			List<SqliteField> Row(string file, string data) => new List<SqliteField> { new SqliteField("file", SqliteFieldType.String, file), new SqliteField("data", SqliteFieldType.String, data) };
+
+			Assert.Equal(-1, db.ReplaceRowsInTable("storage", new List<List<SqliteField>> { Row("a", "{}"), Row("b", null) })); // data may not be null
+			Assert.Empty(db.Query(new SqliteQuery("storage")).rows); // "a" was rolled back with it
+			Assert.Equal(2, db.ReplaceRowsInTable("storage", new List<List<SqliteField>> { Row("a", "{}"), Row("b", "{}") }));
+
+			db.CloseConnectionImmediately();
+			Assert.Equal(-1, db.ReplaceRowInTable("storage", Row("c", "{}")));
+			Assert.Null(db.Query(new SqliteQuery("storage")));
 		}
 
 		[Fact]

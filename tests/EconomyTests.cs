@@ -39,6 +39,23 @@ namespace Tests
 			Assert.Equal((140, 140), (Currencies.Premium, Currencies.CurrencyCaps[CurrencyID.Premium]));
 		}
 
+		[Fact]
+		public void LootTablesDropTheirItemsAtTheirChances()
+		{
+			Services.LoadCore();
+			if (!LootTable.LootTables.ContainsKey("Loot_Chest_Gold")) LootTable.LoadLootTables();
+			var drops = new System.Collections.Generic.Dictionary<string, int> { { "Coin_1", 0 }, { "Coin_2", 0 }, { "Flower_1", 0 }, { "Premium_1_Root", 0 } };
+			for (int i = 0; i < 4000; i++) drops[LootTable.LootTables["Loot_Chest_Gold"].DropPrefab()]++; // an unknown drop throws
+			// Coin_2 at 0.3, else Flower_1 at 0.3, else Premium at 0.05, else the default Coin_1
+			Assert.InRange(drops["Coin_2"], 1050, 1350);
+			Assert.InRange(drops["Flower_1"], 700, 980);
+			Assert.InRange(drops["Premium_1_Root"], 50, 160);
+			Assert.InRange(drops["Coin_1"], 1700, 2020);
+
+			Assert.Equal("Coin_1", LootTable.LootTables["Loot_COINS_1"].DropPrefab()); // a table of one item
+			Assert.Equal("Flower_2", LootTable.GetLoot_CreateIfNecessary("Flower_2").DropPrefab()); // a prefab is its own loot
+		}
+
 		class Buyer : MonoBehaviour
 		{
 			public string Answer;
