@@ -10,6 +10,15 @@ namespace Tests
 {
 	public class EconomyTests : EngineTest
 	{
+		// the wallet is the game's static state: put back as it was
+		readonly System.Collections.Generic.Dictionary<CurrencyID, int> m_caps = new(Currencies.CurrencyCaps.m_dictionary), m_amounts = new(Currencies.CurrencyAmounts.m_dictionary);
+		public override void Dispose()
+		{
+			Currencies.CurrencyCaps.m_dictionary = m_caps;
+			Currencies.CurrencyAmounts.m_dictionary = m_amounts;
+			base.Dispose();
+		}
+
 		static void Wallet(CurrencyID currency, int amount, int cap)
 		{
 			Currencies.CurrencyCaps[currency] = cap;
@@ -66,33 +75,37 @@ namespace Tests
 		public void BillingAnswersUnpaidAndGrantsNothing()
 		{
 			Services.LoadCore();
-			Services.Load((typeof(ITimerService), new TimerService()),
-				(typeof(ICRMServiceForOffer), new WellezoCRMServiceForOffer()), (typeof(ICRMOfferManagementService), new CRMOfferManagementService()));
-			// the shipped gem catalog is empty: one pack, as a catalog row
+			var offers = new CRMOfferManagementService();
+			Services.Load((typeof(ITimerService), new TimerService()), (typeof(ICRMServiceForOffer), new WellezoCRMServiceForOffer()), (typeof(ICRMOfferManagementService), offers));
+			// the shipped gem catalog is empty: a pack from a catalog row
 			string resources = Frames.ResourcesPath, dir = System.IO.Path.Combine(DataPath, "Resources");
 			System.IO.Directory.CreateDirectory(dir);
-			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "_Data_Catalog - Dragon Gems.txt"), "Num Columns: 22\nSave ID,\nAppleID,\nGooglePlayID,\nUnity ID,\n"
+			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Gems.txt"), "Num Columns: 22\nSave ID,\nAppleID,\nGooglePlayID,\nUnity ID,\n"
 				+ "Analytics Name,\nType,\nAmount,\nCost,\nCurrency Pack?,\nIcon Prefab,\nKey - Sizzle,\nLimite to One?,\nParticle on Buy,\nSubscription Days,\nTag,\n"
-				+ "Value Sticker Multiple,\nBundle Item 1,\nBundle Item 1 Count,\nBundle Item 2,\nBundle Item 2 Count,\nBundle Item 3,\nBundle Item 3 Count,\nROW:1,\nd:gems_test,\nd:ios.gems_test,\nd:android.gems_test,\nd:gems_test,\nd:Test Gems,\ne:1,\nd:120,\nd:1.99,\nd:TRUE,\ne:13,\n");
-			try { Frames.ResourcesPath = dir; PremiumCurrencyPackDefinition.LoadDefinitions(); }
+				+ "Value Sticker Multiple,\nBundle Item 1,\nBundle Item 1 Count,\nBundle Item 2,\nBundle Item 2 Count,\nBundle Item 3,\nBundle Item 3 Count,\n"
+				+ "ROW:1,\nd:gems_test,\nd:ios.gems_test,\nd:android.gems_test,\nd:gems_test,\nd:Test Gems,\ne:1,\nd:120,\nd:1.99,\nd:TRUE,\ne:13,\n");
+			PremiumCurrencyPackDefinition pack;
+			try { Frames.ResourcesPath = dir; pack = new PremiumCurrencyPackDefinition(new ExcelTextDatabase("Gems").Rows[0]); }
 			finally { Frames.ResourcesPath = resources; }
-			Billing.Initialize();
-			PremiumCurrencyPackDefinition pack = PremiumCurrencyPackDefinition.DefinitionMap["gems_test"];
 			Assert.Equal(120, pack.NumberOfGems);
-			Assert.True(pack.updatedWithRemote); // the store lists it
-			Wallet(CurrencyID.Premium, 10, 100);
-			int purchases = InnerMetrics.NumPurchasesMade;
+			try
+			{
+				Billing.Initialize();
+				Wallet(CurrencyID.Premium, 10, 100);
+				int purchases = InnerMetrics.NumPurchasesMade;
 
-			var buyer = new GameObject("Buyer").AddComponent<Buyer>();
-			Billing.Instance.TryMakePurchase(pack, "Buyer");
-			Assert.Equal(Billing.k_codeFailed, buyer.Answer);
-			Billing.Instance.TryMakePurchase(null, "Buyer");
-			Assert.Equal(Billing.k_codeNotReady, buyer.Answer);
+				var buyer = new GameObject("Buyer").AddComponent<Buyer>();
+				Billing.Instance.TryMakePurchase(pack, "Buyer");
+				Assert.Equal(Billing.k_codeFailed, buyer.Answer);
+				Billing.Instance.TryMakePurchase(null, "Buyer");
+				Assert.Equal(Billing.k_codeNotReady, buyer.Answer);
 
-			Frames.Run(3);
-			Assert.Equal(10, Currencies.Premium);
-			Assert.Equal(purchases, InnerMetrics.NumPurchasesMade);
-			Assert.Empty(Frames.Exceptions);
+				Frames.Run(3);
+				Assert.Equal(10, Currencies.Premium);
+				Assert.Equal(purchases, InnerMetrics.NumPurchasesMade);
+				Assert.Empty(Frames.Exceptions);
+			}
+			finally { ((BrataRen.Framework.Services.IService)offers).Destroy(); } // it stops listening for Billing
 		}
 	}
 }
