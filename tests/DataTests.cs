@@ -3,6 +3,7 @@ using System.IO;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.SQLite;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.DragonBook;
 using UnityEngine;
 using Xunit;
 
@@ -30,23 +31,21 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ExcelTextDatabaseReadsMultilineCellsAndAppendsTablesWithTheSameHeaders()
+		public void DragonBreedsLoadFromTheMainAndTheEventTableTogether()
 		{
-			string dir = Path.Combine(DataPath, "Resources");
+			// the shipped event table has no row yet: one here, beside the shipped main table
+			string resources = Frames.ResourcesPath, dir = Path.Combine(DataPath, "Resources");
 			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "A.txt"), "Num Columns: 3\nName,\nText,\nCount,\nROW:1,\nd:first,\nm:2,\nline one\nline two,\nd:3,\nROW:2,\nd:second,\ne:2,\n");
-			File.WriteAllText(Path.Combine(dir, "B.txt"), "Num Columns: 3\nName,\nText,\nCount,\nROW:1,\nd:third,\nd:plain,\nd:7,\n");
-			string resources = Frames.ResourcesPath;
+			File.Copy(Path.Combine(resources, "_Data_Breeds.txt"), Path.Combine(dir, "_Data_Breeds.txt"));
+			File.WriteAllText(Path.Combine(dir, "_Data_Breeds_Event.txt"), File.ReadAllText(Path.Combine(resources, "_Data_Breeds_Event.txt"))
+				+ "ROW:1,\nd:Chains/Dragon_Frost,\nd:Harvester,\nd:Rare,\nd:40,\ne:1,\n");
 			try
 			{
 				Frames.ResourcesPath = dir;
-				var db = new ExcelTextDatabase("A", "B");
-				Assert.Equal(new[] { "first", "second", "third" }, db.Rows.ConvertAll(r => r["Name"].String()));
-				Assert.Equal("line one\nline two", db.Rows[0]["Text"].String());
-				Assert.Equal(3, db.Rows[0]["Count"].Int32());
-				Assert.False(db.Rows[1]["Text"].HasValue);
-				Assert.False(db.Rows[1]["Count"].HasValue);
-				Assert.Equal(7, db.Rows[2]["Count"].Int32());
+				var breeds = DragonBreedLoader.Load(DragonBreedLoader.FILE_MAIN, DragonBreedLoader.FILE_EVENT);
+				Assert.Equal(new[] { "Chains/Dragon_Crimson", "Chains/Dragon_Frost" }, System.Array.ConvertAll(breeds, b => b.id));
+				Assert.Equal((MonsterTypeID.Harvester, RarityID.Common, 1, "Breeds/Crimson_Short"), (breeds[0].type, breeds[0].rarity, breeds[0].sortOrder, breeds[0].shortNameKey));
+				Assert.Equal((RarityID.Rare, 40, ""), (breeds[1].rarity, breeds[1].sortOrder, breeds[1].shortNameKey));
 			}
 			finally { Frames.ResourcesPath = resources; }
 		}
