@@ -9,6 +9,7 @@ namespace Tests
 		[Fact]
 		public void BootReachesTheWorldMapAndATypedCommandChangesTheWallet()
 		{
+			using var servers = Servers.BackendServers.Start();
 			var host = new Player.Host();
 			host.Start();
 			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
