@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +20,39 @@ namespace Tests
 			Assert.Equal("ok", host.Execute("SetCoins 500"));
 			Assert.Equal(500, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
 			Assert.StartsWith("unknown command", host.Execute("NoSuchCommand"));
+		}
+
+		[Fact]
+		public void WhatIsSavedSurvivesARestart()
+		{
+			// A user's session: set the wallet, go into the camp (entering a level saves the player's data), quit.
+			string session = RunPlayer("frames 1500", "SetCoins 500", "tap CampButton", "tap PlayButton", "frames 300", "quit");
+			Assert.Contains("tapped PlayButton", session);
+
+			Currencies.CurrencyAmounts[CurrencyID.Emblems] = 0;
+			using var servers = Servers.BackendServers.Start();
+			new Player.Host().Start(); // a new engine on the same persistentDataPath
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
+			Assert.Equal("Level_Home", Game.Instance.CurrentLevel.ID);
+			Assert.Equal(500, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
+		}
+
+		/// <summary>The player program, as a user starts it, on this test's persistentDataPath.</summary>
+		string RunPlayer(params string[] lines)
+		{
+			var start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll"))
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+			};
+			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
+			using var process = Process.Start(start);
+			foreach (string line in lines) process.StandardInput.WriteLine(line);
+			process.StandardInput.Close();
+			var errors = process.StandardError.ReadToEndAsync();
+			string output = process.StandardOutput.ReadToEnd();
+			Assert.True(process.WaitForExit(120000));
+			errors.Wait();
+			return output;
 		}
 	}
 }

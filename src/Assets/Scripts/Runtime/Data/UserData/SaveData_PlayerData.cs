@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using BrataRen.MergeDragons;
 
-// player-wide data: currencies, event data, daily quest, challenge level time boost
+// player-wide data: currencies, event data, daily quest, challenge level time boost, the level the game was left in and the most recent home
 public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 {
-	public const int Format = 1;
+	public const int Format = 2;
 
 	static readonly CurrencyID[] s_currencies = { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy, CurrencyID.Life };
 	static readonly SyncData_Player.Keys[] s_amountKeys = { SyncData_Player.Keys.Emblems, SyncData_Player.Keys.Stone, SyncData_Player.Keys.Premium, SyncData_Player.Keys.Energy, SyncData_Player.Keys.Life };
@@ -16,6 +16,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 	public bool HasReceivedFreeTimeBoost;
 	public List<SaveData_Event> eventsData = new List<SaveData_Event>();
 	public SaveData_DailyQuest m_dailyQuestData;
+	public string m_savedInLevelID = string.Empty;	// the level the game was saved in, when it was saved inside one (not on the way out)
+	public string m_mostRecentHomeID = string.Empty;
 
 	public static SaveData_PlayerData GetSaveDataObject()
 	{
@@ -30,6 +32,12 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		GGChallengeLevelController.OnSave(data);
 		if (Game.Instance != null && Game.Instance.DailyQuestManager != null)
 			data.m_dailyQuestData = Game.Instance.DailyQuestManager.GetSaveDataObject();
+		if (Game.Instance != null)
+		{
+			if (Game.Instance.CurrentLevel != null && !Game.IsChangingScenes)
+				data.m_savedInLevelID = Game.Instance.CurrentLevel.ID;
+			data.m_mostRecentHomeID = Game.Instance.m_mostRecentHomeID;
+		}
 		return data;
 	}
 
@@ -44,6 +52,11 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		Currencies.s_nextLifeTime = new TimeStamp(Currencies.k_lifeEveryNSeconds);
 		if (eventsData == null)
 			eventsData = new List<SaveData_Event>();
+		if (Game.Instance != null)
+		{
+			Game.Instance.GamePreviouslyExitedOnLevelID = m_savedInLevelID ?? string.Empty;
+			Game.Instance.m_mostRecentHomeID = m_mostRecentHomeID ?? string.Empty;
+		}
 		GGCurrencyManager.OnLoad(this);
 		GGEventManager.OnLoad(this);
 		GGChallengeLevelController.OnLoad(this);
@@ -64,6 +77,9 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		save.SetValue((int)SyncData_Player.Keys.EventsData, GGSyncUtils.SerializeSyncObjectList(eventsData));
 		if (m_dailyQuestData != null)
 			save.SetValue((int)SyncData_Player.Keys.DailyQuestData, m_dailyQuestData.Export());
+		save.SetValue((int)SyncData_Player.Keys.WasSavedInLevel, !string.IsNullOrEmpty(m_savedInLevelID));
+		save.SetValue((int)SyncData_Player.Keys.SavedInLevelId, m_savedInLevelID);
+		save.SetValue((int)SyncData_Player.Keys.MostRecentHomeId, m_mostRecentHomeID);
 		return save;
 	}
 
@@ -76,6 +92,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		}
 		eventCurrencyValue = syncData.GetInt((int)SyncData_Player.Keys.EventCurrencyValue);
 		HasReceivedFreeTimeBoost = syncData.GetBool((int)SyncData_Player.Keys.HasReceivedFreeTimeBoost);
+		m_savedInLevelID = syncData.GetBool((int)SyncData_Player.Keys.WasSavedInLevel) ? syncData.GetString((int)SyncData_Player.Keys.SavedInLevelId) : string.Empty;
+		m_mostRecentHomeID = syncData.GetString((int)SyncData_Player.Keys.MostRecentHomeId) ?? string.Empty;
 		eventsData = new List<SaveData_Event>();
 		foreach (GGSyncObject eventSync in GGSyncUtils.TryDeserializeSyncObjectList<GGSyncObject>(syncData, (int)SyncData_Player.Keys.EventsData))
 		{
@@ -115,6 +133,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		w.Write(m_dailyQuestData != null);
 		if (m_dailyQuestData != null)
 			m_dailyQuestData.Write(w);
+		w.Write(m_savedInLevelID ?? string.Empty);
+		w.Write(m_mostRecentHomeID ?? string.Empty);
 	}
 
 	public void Read(GGBinaryReader r)
@@ -135,6 +155,11 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 				eventsData.Add(new SaveData_Event(r));
 			if (r.Read<bool>())
 				m_dailyQuestData = new SaveData_DailyQuest(r);
+		}
+		if (formatRead >= 2)
+		{
+			m_savedInLevelID = r.Read<string>();
+			m_mostRecentHomeID = r.Read<string>();
 		}
 	}
 
