@@ -65,7 +65,7 @@ namespace BrataRen.VelteNor {
                 .EndContext()
 
                 .BeginContext("ctx/gamebackend")
-                    .PutData("gameBackendAdapter", "Gamesparks")
+                    .PutData("gameBackendAdapter", "Mock")
                     .PutData("enabledModules", new List<Type>() {
                         typeof(PersistencyGBSModule),
                         typeof(PushNotificationGBSModule),
