@@ -136,12 +136,14 @@ namespace Player
 			}
 		}
 
-		/// <summary>The tap a finger makes on an object: NGUI's camera sends it OnClick.</summary>
+		/// <summary>The tap a finger makes on an object: the screen is pressed and released there, and NGUI's camera sends it OnClick.</summary>
 		static string Tap(string name)
 		{
 			GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
 				.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
 			if (target == null) return "no active object named " + name;
+			Camera camera = Camera.main;
+			Frames.Tap(camera != null ? camera.WorldToScreenPoint(target.transform.position) : Input.mousePosition);
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			Frames.Run(2);
 			return "tapped " + name;

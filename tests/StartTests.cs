@@ -16,6 +16,8 @@ namespace Tests
 			host.Start();
 			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
 			Assert.True(Game.Instance.m_gameDataLoaded);
+			Frames.Run(60);
+			Assert.Empty(Frames.Exceptions);
 
 			Assert.Equal("ok", host.Execute("SetCoins 500"));
 			Assert.Equal(500, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
