@@ -6,6 +6,7 @@ using BrataRen.Framework.Http;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.Advertising;
+using BrataRen.Framework.Services.SocialNetwork.Facebook;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.DataPolicy;
@@ -45,6 +46,7 @@ namespace BrataRen.Framework.Core.App {
                 { typeof(IAnalyticsService),   new AnalyticsService() },
                 { typeof(IIDService),          new IDService() },
                 { typeof(IAdvertising),        new AdvertisingService() },
+                { typeof(IFacebook),           new FacebookService() },
                 { typeof(IABTestService),      new ABTestService(i_config.OnABTestRegisterSuccessCallback, i_config.OnABTestRegisterFailCallback, i_config.OnABTestExitTestCallback, i_config.OnABTestBootFlowCompletedCallback) },
                 { typeof(IGDPRClientService),  new GDPRClientService(i_config.OnDeleteDataFromDeviceCallback) },
             }, null);
