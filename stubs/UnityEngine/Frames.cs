@@ -10,7 +10,7 @@
 //   Frames.OnLoadScene       called with the scene name when SceneManager.LoadScene switches scenes, to create the new scene's objects
 //   Frames.SceneNames        the build's scene list (a scene's buildIndex is its place there); SceneManager.SetFirstScene(name) names the first
 //   Frames.Sync              the SynchronizationContext Step installs on its thread: awaits resume in the frame loop, as in Unity
-//   Frames.Tap / Press / Release / PressKey   input for the next frame (see Input.cs); Screen.width/height and Camera map screen to world
+//   Frames.Tap / Press / Move / Release / PressKey   input for the next frame (see Input.cs); Screen.width/height and Camera map screen to world
 // Settings (what code sets wins, else the environment variable, else the default):
 //   Frames.PersistentDataPath = Application.persistentDataPath: env UNITY_PERSISTENT_DATA_PATH, default ~/.unity-player/persistent
 //   Frames.ResourcesPath, the folder Resources.Load reads: env UNITY_RESOURCES_PATH, default "Resources" beside the running assembly
@@ -127,6 +127,7 @@ namespace UnityEngine
 		public static void Tap(Vector3 screenPosition) => Input.Tap(screenPosition);
 		public static void Press(Vector3 screenPosition) => Input.Press(screenPosition);
 		public static void Release(Vector3 screenPosition) => Input.Release(screenPosition);
+		public static void Move(Vector3 screenPosition) => Input.Move(screenPosition);
 		public static void PressKey(KeyCode key) => Input.PressKey(key);
 		public static Vector3 Acceleration { get => Input.acceleration; set => Input.s_acceleration = value; }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Input. No device: the host queues what a finger or key would do with Frames.Tap(screen point)
-// (press in the next frame, release in the one after), Frames.Press / Frames.Release (one per frame, in order),
+// (press in the next frame, release in the one after), Frames.Press / Frames.Move / Frames.Release (one per frame, in order;
+// a move carries the pointer, held or not),
 // Frames.PressKey(key) (GetKeyUp true in the next frame) and Frames.Acceleration. Screen points are pixels, origin bottom left.
 using System.Collections.Generic;
 
@@ -27,6 +28,7 @@ namespace UnityEngine
 		internal static void Press(Vector3 pos) => s_queue.Enqueue((0, pos, KeyCode.None));
 		internal static void Release(Vector3 pos) => s_queue.Enqueue((1, pos, KeyCode.None));
 		internal static void PressKey(KeyCode key) => s_queue.Enqueue((2, default, key));
+		internal static void Move(Vector3 pos) => s_queue.Enqueue((3, pos, KeyCode.None));
 
 		internal static void BeginFrame()
 		{
@@ -34,6 +36,7 @@ namespace UnityEngine
 			var (kind, pos, key) = s_queue.Dequeue();
 			if (kind == 2) { s_keyUp[key] = Time.frameCount; return; }
 			s_mouse = pos;
+			if (kind == 3) return;
 			s_held = kind == 0;
 			if (kind == 0) s_downFrame = Time.frameCount; else s_upFrame = Time.frameCount;
 		}

@@ -301,6 +301,9 @@ public partial class DrawnObject
 		}
 		m_metaCell = metaCell;
 		m_targetMetaCell = metaCell;
+		// A new object placed in its cells is at rest there (one on its way swoops and rests when it arrives).
+		if (MatchState == MatchStateID.None)
+			SetMatchState(MatchStateID.Idle);
 
 		if (m_initialized || !MakeImmuneToDeathOnCreation)
 		{

@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The board's jobs in Level_1 (Flower_1 in cells [0,0], [1,0] and [3,0], a gold chest in [4,4]), done as a finger does them.</summary>
+	public class GameplayTests : EngineTest
+	{
+		[Fact]
+		public void ThreeTouchingFlowersMergeIntoTheNextOfTheirChain()
+		{
+			using var servers = Servers.BackendServers.Start();
+			EnterLevel1();
+			Cell between = Board.GetCell(2, 0, false, false);
+
+			Drag(Objects("Flower_1").Single(f => CellOf(f).XIndex == 3), between);
+
+			Assert.Empty(Objects("Flower_1"));
+			Assert.Single(Objects("Flower_2"), f => CellOf(f) == between);
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void AnObjectDraggedToAFreeCellStaysThere()
+		{
+			using var servers = Servers.BackendServers.Start();
+			EnterLevel1();
+			DrawnObject flower = Objects("Flower_1").Single(f => CellOf(f).XIndex == 3);
+			Cell free = Board.GetCell(3, 3, false, false);
+
+			Drag(flower, free);
+
+			Assert.Equal(flower, free.Occupant);
+			Assert.Equal(free, CellOf(flower));
+			Assert.Null(Board.GetCell(3, 0, false, false).Occupant);
+			Assert.Equal(3, Objects("Flower_1").Count);
+		}
+
+		[Fact]
+		public void TappingAChestDropsItsLoot()
+		{
+			using var servers = Servers.BackendServers.Start();
+			EnterLevel1();
+			DrawnObject chest = Objects("Chest_Gold_1").Single();
+			OnTapBehaviorDefinition tap = chest.Definition.TapBehavior;
+			List<DrawnObject> before = DrawnObject.GetAllDrawnObjects().ToList();
+			int taps = chest.m_tapsLeft;
+
+			Frames.Tap(Screen(chest.Root.transform.position));
+			Frames.Run(90);
+
+			List<DrawnObject> dropped = DrawnObject.GetAllDrawnObjects().Except(before).ToList();
+			Assert.InRange(dropped.Count, tap.CreationCount_Range.Min, tap.CreationCount_Range.Max);
+			Assert.All(dropped, d => Assert.Contains(d.Definition.PrefabName, tap.CreateOnTap.GetAllLoots()));
+			Assert.All(dropped, d => Assert.Equal(d, CellOf(d).Occupant));
+			Assert.Equal(taps - 1, chest.m_tapsLeft);
+		}
+
+		static Board Board => Singleton<Board>.Instance;
+		static Cell CellOf(DrawnObject o) => Board.GetCell(o.X, o.Y);
+		static List<DrawnObject> Objects(string prefab) => DrawnObject.GetAllDrawnObjects().Where(o => o.Definition.PrefabName == prefab).ToList();
+		static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+		static void EnterLevel1()
+		{
+			var host = new Player.Host();
+			host.Start();
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			host.Execute("tap Level_1");
+			Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+			Frames.Run(30);
+		}
+
+		/// <summary>The finger presses on the object, moves to the cell over ten frames, lets go there; then the object settles.</summary>
+		static void Drag(DrawnObject o, Cell to)
+		{
+			Vector3 from = Screen(o.Root.transform.position), target = Screen(new Vector3(to.X, to.Y, 0f));
+			Frames.Press(from);
+			for (int i = 1; i <= 10; i++) Frames.Move(Vector3.Lerp(from, target, i / 10f));
+			Frames.Release(target);
+			Frames.Run(90);
+		}
+	}
+}
