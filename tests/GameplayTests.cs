@@ -40,7 +40,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TappingAChestDropsItsLoot()
+		public void EachTapOnAChestDropsItsLootAndItGoesWithItsLastTap()
 		{
 			using var servers = Servers.BackendServers.Start();
 			EnterLevel1();
@@ -48,15 +48,20 @@ namespace Tests
 			OnTapBehaviorDefinition tap = chest.Definition.TapBehavior;
 			List<DrawnObject> before = DrawnObject.GetAllDrawnObjects().ToList();
 			int taps = chest.m_tapsLeft;
+			Vector3 at = Screen(chest.Root.transform.position);
 
-			Frames.Tap(Screen(chest.Root.transform.position));
-			Frames.Run(90);
+			for (int i = 1; i <= taps; i++)
+			{
+				Frames.Tap(at);
+				Frames.Run(60);
+				Assert.InRange(DrawnObject.GetAllDrawnObjects().Except(before).Count(), i * tap.CreationCount_Range.Min, i * tap.CreationCount_Range.Max);
+			}
 
 			List<DrawnObject> dropped = DrawnObject.GetAllDrawnObjects().Except(before).ToList();
-			Assert.InRange(dropped.Count, tap.CreationCount_Range.Min, tap.CreationCount_Range.Max);
 			Assert.All(dropped, d => Assert.Contains(d.Definition.PrefabName, tap.CreateOnTap.GetAllLoots()));
 			Assert.All(dropped, d => Assert.Equal(d, CellOf(d).Occupant));
-			Assert.Equal(taps - 1, chest.m_tapsLeft);
+			Assert.Empty(Objects("Chest_Gold_1"));
+			Assert.Empty(Frames.Exceptions);
 		}
 
 		static Board Board => Singleton<Board>.Instance;
