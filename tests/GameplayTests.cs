@@ -57,6 +57,7 @@ namespace Tests
 				Assert.InRange(DrawnObject.GetAllDrawnObjects().Except(before).Count(), i * tap.CreationCount_Range.Min, i * tap.CreationCount_Range.Max);
 			}
 
+			Frames.Run(90); // the last drops land
 			List<DrawnObject> dropped = DrawnObject.GetAllDrawnObjects().Except(before).ToList();
 			Assert.All(dropped, d => Assert.Contains(d.Definition.PrefabName, tap.CreateOnTap.GetAllLoots()));
 			Assert.All(dropped, d => Assert.Equal(d, CellOf(d).Occupant));
