@@ -51,6 +51,15 @@ public class Monster : DrawnObject
         s_monsters.Clear();
     }
 
+    // A dragon new to the board (not one back from a save) belongs to the level it appears in; in a camp that is its home.
+    public override void MainInitialization()
+    {
+        bool isNew = !m_initialized && !LoadedFromSave;
+        base.MainInitialization();
+        if (isNew && Game.Instance.CurrentLevel != null)
+            InitLevelIDs();
+    }
+
     public void InitLevelIDs()
     {
         m_currentLevelID = Game.Instance.CurrentLevel.ID;
