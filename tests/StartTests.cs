@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +40,25 @@ namespace Tests
 			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
 			Assert.Equal("Level_Home", Game.Instance.CurrentLevel.ID);
 			Assert.Equal(500, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
+		}
+
+		[Fact]
+		public void TheCampsObjectsSurviveARestart()
+		{
+			// A user's session in the camp: an egg and a dragon join what the camp has, then the user quits.
+			string session = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300",
+				"SpawnObjectType Dragon_Crimson_0 1", "SpawnObjectType Dragon_Crimson_1 1", "frames 100", "screen", "quit");
+			List<string> before = Regex.Matches(session, @"^\w+ \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value).ToList();
+			Assert.Contains(before, o => o.StartsWith("Dragon_Crimson_1 "));
+			Assert.Equal(2, before.Count(o => o.StartsWith("Dragon_Crimson_0 ")));
+
+			using var servers = Servers.BackendServers.Start();
+			new Player.Host().Start();
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
+			Frames.Run(60);
+			List<DrawnObject> after = DrawnObject.GetAllDrawnObjects();
+			Assert.All(before, o => Assert.Contains(o, after.Select(d => d.Root.name)));
+			Assert.Single(after, d => d.Definition.PrefabName == "Kala_Ship"); // the daily quest's ship sails in on the second visit
 		}
 
 		/// <summary>The player program, as a user starts it, on this test's persistentDataPath.</summary>
