@@ -59,6 +59,7 @@ namespace Tests
 			List<DrawnObject> after = DrawnObject.GetAllDrawnObjects();
 			Assert.All(before, o => Assert.Contains(o, after.Select(d => d.Root.name)));
 			Assert.Single(after, d => d.Definition.PrefabName == "Kala_Ship"); // the daily quest's ship sails in on the second visit
+			Assert.Empty(Frames.Exceptions);
 		}
 
 		/// <summary>The player program, as a user starts it, on this test's persistentDataPath.</summary>
