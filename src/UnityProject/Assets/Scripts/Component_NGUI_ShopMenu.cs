@@ -17,14 +17,15 @@ public class Component_NGUI_ShopMenu
 	public static int ShopReadyToUnlockCount = 0;
 	public static int EggShopReadyToUnlockCount = 0;
 
+	// Whether the current level's shop tags give this shop anything to offer (the uber shop's tab is open to it).
 	public static bool IsShopActive
 	{
-		get { return InLevel_UIEventHandler.Instance.ShopMenu_Container.gameObject.activeSelf; }
+		get { return GetItemsForShop(ShopButtonID.ChestShop).Count > 0; }
 	}
 
 	public static bool IsEggShopActive
 	{
-		get { return InLevel_UIEventHandler.Instance.EggMenu_Container.gameObject.activeSelf; }
+		get { return GetItemsForShop(ShopButtonID.EggShop).Count > 0; }
 	}
 
 	public static void SceneChangeCleanup()

@@ -12,9 +12,10 @@ public static class Component_NGUI_BuildMenu
     public static int BuildShopCount = 0;
     public static int BuildShopUnlockCount = 0;
 
+    // Whether this area offers anything to build (the uber shop's tab is open to it).
     public static bool IsBuildShopActive
     {
-        get { return InLevel_UIEventHandler.Instance.BuildMenu_Container.gameObject.activeSelf; }
+        get { return GetItemsForArea().Count > 0; }
     }
 
     public static void SceneChangeCleanup()
