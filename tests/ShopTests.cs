@@ -38,7 +38,10 @@ namespace Tests
 
 			Assert.Contains("Header: \"Not Enough Gems\"", Player.Host.Screen());
 			Assert.Equal("no active object named ConfirmButton", host.Execute("tap ConfirmButton"));
+			host.Execute("tap Button"); // the dialog's button: on to the gem menu, in place of the shop
 			Frames.Run(60);
+			Assert.True(InLevel_UIEventHandler.Instance.PremiumMenu_Menu.activeSelf);
+			Assert.False(InLevel_UIEventHandler.Instance.UberShop.gameObject.activeSelf);
 			Assert.Equal(3, Currencies.GetCurrencyAmount(CurrencyID.Premium));
 			Assert.Equal(eggs, EggsOnBoard());
 			Assert.Empty(Frames.Exceptions);
