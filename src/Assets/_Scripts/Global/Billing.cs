@@ -37,6 +37,7 @@ public class Billing
             Instance = new Billing();
 
         // The catalog's products, priced in US dollars as the catalog lists them.
+        PremiumCurrencyPackDefinition.LoadDefinitions();
         List<Product> products = new List<Product>();
         foreach (PremiumCurrencyPackDefinition def in PremiumCurrencyPackDefinition.Definitions)
         {
