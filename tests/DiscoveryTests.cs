@@ -1,0 +1,86 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The discovery job: the first Flower_2 a player makes (Level_1 holds only Flower_1) becomes a discovery, shown and saved.</summary>
+	public class DiscoveryTests : EngineTest
+	{
+		[Fact]
+		public void TheFirstFlower2MadeIsDiscoveredShownAndKeptAcrossARestart()
+		{
+			MatchObjectDefinition daisy;
+			using (Servers.BackendServers.Start())
+			{
+				var host = new Player.Host();
+				host.Start();
+				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+				host.Execute("tap Level_1");
+				host.Execute("tap PlayButton");
+				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+				Frames.Run(30);
+				daisy = MatchObjectDefinition.Definitions["Flower_2"];
+				Assert.Equal(DiscoveryItemStateID.Undiscovered, daisy.m_discoveryState);
+
+				// Three Flower_1 touch: the finger drags the one in [3,0] to [2,0].
+				Board board = Singleton<Board>.Instance;
+				DrawnObject flower = DrawnObject.GetAllDrawnObjects().Single(o => o.Definition.PrefabName == "Flower_1" && board.GetCell(o.X, o.Y).XIndex == 3);
+				Cell to = board.GetCell(2, 0, false, false);
+				Vector3 from = Camera.main.WorldToScreenPoint(flower.Root.transform.position), target = Camera.main.WorldToScreenPoint(new Vector3(to.X, to.Y, 0f));
+				Frames.Press(from);
+				for (int i = 1; i <= 10; i++) Frames.Move(Vector3.Lerp(from, target, i / 10f));
+				Frames.Release(target);
+				Assert.True(Frames.RunUntil(() => DrawnObject.GetAllDrawnObjects().Any(o => o.Definition == daisy), 300), "no Flower_2 was made");
+				Frames.Run(2);
+
+				Assert.Equal(DiscoveryItemStateID.JustDiscoveredAndUnlockable, daisy.m_discoveryState);
+				Assert.Contains("FloatingText: \"Daisy discovered!\"", host.Execute("screen"));
+				Frames.Run(60);
+
+				// The HUD's discovery button opens the chain's discovery popup; tapping the new item unlocks it.
+				Assert.Equal("tapped DiscoveryButton", host.Execute("tap DiscoveryButton"));
+				Frames.Run(30);
+				string popup = host.Execute("screen");
+				Assert.Contains("HeaderDiscovery: \"New Discovery!\"", popup);
+				Assert.Contains("Chain: \"Flowers\"", popup);
+				ScrollItem_ItemDiscovered item = Object.FindObjectsOfType<ScrollItem_ItemDiscovered>().Single(s => s.m_labelLevel.text == "Level 2");
+				Assert.Equal("You discovered it!", item.m_questionMarks.text);
+				Frames.Tap(Camera.main.WorldToScreenPoint(item.transform.position));
+				item.SendMessage("OnClick");
+				Frames.Run(30);
+				Assert.Equal(DiscoveryItemStateID.Discovered, daisy.m_discoveryState);
+				Assert.Contains("Name: \"Daisy\"", host.Execute("screen"));
+				Assert.Empty(Frames.Exceptions);
+				host.Execute("quit");
+			}
+
+			// A new start of the player program on the same data: the popup of Flower_2's chain shows it discovered.
+			string session = RunPlayer("frames 1500", "ShowDiscoveryPopupForObj Flower_2", "frames 30", "screen", "quit");
+			Assert.Contains("Chain: \"Flowers\"", session);
+			Assert.Contains("Name: \"Daisy\"", session);
+		}
+
+		/// <summary>The player program, as a user starts it, on this test's persistentDataPath.</summary>
+		string RunPlayer(params string[] lines)
+		{
+			using var servers = Servers.BackendServers.Start();
+			var start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll"))
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+			};
+			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
+			using var process = Process.Start(start);
+			foreach (string line in lines) process.StandardInput.WriteLine(line);
+			process.StandardInput.Close();
+			var errors = process.StandardError.ReadToEndAsync();
+			string output = process.StandardOutput.ReadToEnd();
+			Assert.True(process.WaitForExit(120000));
+			errors.Wait();
+			return output;
+		}
+	}
+}
