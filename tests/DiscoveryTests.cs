@@ -13,6 +13,9 @@ namespace Tests
 		[Fact]
 		public void TheFirstFlower2MadeIsDiscoveredShownAndKeptAcrossARestart()
 		{
+			// Definitions outlive an engine in this process: nothing is discovered yet, as in a new program.
+			foreach (MatchObjectDefinition def in MatchObjectDefinition.Definitions.Values) def.m_discoveryState = DiscoveryItemStateID.Undiscovered;
+			Menu_ItemsDiscovered.NewDiscoveryList.Clear();
 			MatchObjectDefinition daisy;
 			using (Servers.BackendServers.Start())
 			{
