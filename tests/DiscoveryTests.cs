@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -65,25 +63,6 @@ namespace Tests
 			string session = RunPlayer("frames 1500", "ShowDiscoveryPopupForObj Flower_2", "frames 30", "screen", "quit");
 			Assert.Contains("Chain: \"Flowers\"", session);
 			Assert.Contains("Name: \"Daisy\"", session);
-		}
-
-		/// <summary>The player program, as a user starts it, on this test's persistentDataPath.</summary>
-		string RunPlayer(params string[] lines)
-		{
-			using var servers = Servers.BackendServers.Start();
-			var start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll"))
-			{
-				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
-			};
-			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
-			using var process = Process.Start(start);
-			foreach (string line in lines) process.StandardInput.WriteLine(line);
-			process.StandardInput.Close();
-			var errors = process.StandardError.ReadToEndAsync();
-			string output = process.StandardOutput.ReadToEnd();
-			Assert.True(process.WaitForExit(120000));
-			errors.Wait();
-			return output;
 		}
 	}
 }

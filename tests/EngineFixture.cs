@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 
@@ -15,6 +16,24 @@ namespace Tests
 			Directory.CreateDirectory(DataPath);
 			Frames.PersistentDataPath = DataPath;
 			Frames.Reset();
+		}
+
+		/// <summary>The player program, as a user starts it, on this test's persistentDataPath.</summary>
+		protected string RunPlayer(params string[] lines)
+		{
+			var start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll"))
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+			};
+			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
+			using var process = Process.Start(start);
+			foreach (string line in lines) process.StandardInput.WriteLine(line);
+			process.StandardInput.Close();
+			var errors = process.StandardError.ReadToEndAsync();
+			string output = process.StandardOutput.ReadToEnd();
+			Xunit.Assert.True(process.WaitForExit(120000));
+			errors.Wait();
+			return output;
 		}
 
 		public virtual void Dispose()

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -60,24 +58,6 @@ namespace Tests
 			Assert.All(before, o => Assert.Contains(o, after.Select(d => d.Root.name)));
 			Assert.Single(after, d => d.Definition.PrefabName == "Kala_Ship"); // the daily quest's ship sails in on the second visit
 			Assert.Empty(Frames.Exceptions);
-		}
-
-		/// <summary>The player program, as a user starts it, on this test's persistentDataPath.</summary>
-		string RunPlayer(params string[] lines)
-		{
-			var start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll"))
-			{
-				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
-			};
-			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
-			using var process = Process.Start(start);
-			foreach (string line in lines) process.StandardInput.WriteLine(line);
-			process.StandardInput.Close();
-			var errors = process.StandardError.ReadToEndAsync();
-			string output = process.StandardOutput.ReadToEnd();
-			Assert.True(process.WaitForExit(120000));
-			errors.Wait();
-			return output;
 		}
 	}
 }
