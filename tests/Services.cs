@@ -12,6 +12,8 @@ namespace Tests
 	{
 		public static void Load(params (Type type, IService service)[] services)
 		{
+			// started on the engine's main thread, as the boot starts them: their awaits resume in the frame loop
+			System.Threading.SynchronizationContext.SetSynchronizationContext(UnityEngine.Frames.Sync);
 			var map = new Dictionary<Type, IService>();
 			foreach (var (type, service) in services) map[type] = service;
 			ServiceLocator.Instance.LoadServices(map, null);

@@ -27,7 +27,6 @@ namespace UnityEngine
 		readonly System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)> m_posted = new System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)>();
 		public override void Post(System.Threading.SendOrPostCallback d, object state) => m_posted.Enqueue((d, state));
 		public override void Send(System.Threading.SendOrPostCallback d, object state) => d(state);
-		internal void Clear() { while (m_posted.TryDequeue(out _)) { } }
 		internal void RunPosted()
 		{
 			for (int n = m_posted.Count; n > 0 && m_posted.TryDequeue(out var item); n--)
@@ -74,7 +73,7 @@ namespace UnityEngine
 			return condition();
 		}
 
-		public static readonly FrameSyncContext Sync = new FrameSyncContext();
+		public static FrameSyncContext Sync { get; private set; } = new FrameSyncContext();
 
 		public static void Step()
 		{
@@ -108,7 +107,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
 			s_objects.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_destroyQueue.Clear(); Exceptions.Clear();
-			s_pendingScene = null; QuitRequested = false; Sync.Clear();
+			s_pendingScene = null; QuitRequested = false; Sync = new FrameSyncContext(); // the old engine's awaits never resume
 			Time.Reset(); Input.Reset(); Random.Reset(); Resources.s_cache.Clear();
 			PlayerPrefs.s_prefs = null;
 			SceneManagement.SceneManager.Reset();
