@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.UI;
 using I2.Loc;
+using UnityEngine.Assertions;
 using BrataRen.MergeDragons;
 using BrataRen.VelteNor;
 

@@ -85,12 +85,10 @@ public class Monster : DrawnObject
         Root.SetActive(active);
     }
 
-    // Out of its home: a dragon set to wander heads for a free spot on the board, otherwise it waits at the door.
+    // Out of its home and active again; the home moves it off its door as its exit movement says.
     public void ExitedHome(bool setToWander, DrawnObject home)
     {
         m_active = true;
-        if (setToWander)
-            Globals.SwoopDropToFreeMetaCell(this);
     }
 
     public void TryEjectFromHome()

@@ -8,6 +8,7 @@ namespace BrataRen.VelteNor {
     using BrataRen.Framework.Services.GameBackend.Persistency;
     using BrataRen.Framework.Services.GameBackend.PushNotification;
     using BrataRen.Framework.Common;
+    using BrataRen.Framework.GGAnalytics.SDK;
     using BrataRen.MergeDragons;
     using UnityEngine;
     using System.Collections;

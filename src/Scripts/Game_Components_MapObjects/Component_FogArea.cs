@@ -9,7 +9,6 @@ public class Component_FogArea : MonoBehaviour
     public FogGroupID m_fogGroup;
     public Goal m_fogGoal;
 
-    private Level m_level;
     private DrawnObject m_drawnObject;
     private readonly List<DrawnObject> m_fogObjects = new List<DrawnObject>();
     private readonly List<Component_FogArea> m_neighbors = new List<Component_FogArea>();
@@ -18,7 +17,6 @@ public class Component_FogArea : MonoBehaviour
     public bool Init(FogGroupID fogGroup, Level level)
     {
         m_fogGroup = fogGroup;
-        m_level = level;
         m_drawnObject = GetComponent<DrawnObject>();
         if (level.FogGoals.ContainsKey(fogGroup))
             m_fogGoal = level.FogGoals[fogGroup];

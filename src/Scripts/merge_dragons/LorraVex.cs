@@ -32,6 +32,7 @@ using BrataRen.VelteNor;
 using BrataRen.Framework.PushNotification;
 using BrataRen.Framework.Services.OFACIntegrationSDK;
 using BrataRen.Framework.Logger;
+using BrataRen.Framework.GGAnalytics.SDK;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using UnityEngine;
 

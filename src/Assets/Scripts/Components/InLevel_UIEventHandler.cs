@@ -1333,7 +1333,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
       message = message.Replace( "{1}", LevelDataManager.TotalStarsPossible.ToString() );
 
       PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Script.Dialog_LevelStarsEarned_Title,
-          message, ScriptLocalization.Script.Button_Okay, true, MatchObjectDefinition.Definitions["Tutorial_GoalStar"], true), PopupAdditionMode.STACK);
+          message, ScriptLocalization.Script.Button_Okay, true, MatchObjectDefinition.Definitions["Tutorial_GoalStar"]), PopupAdditionMode.STACK);
    }
 
    public void ForceUpdateHomeStarTally(bool playFeedback = false)

@@ -1,5 +1,6 @@
 using BrataRen.MergeDragons;
 
+using UnityEngine.Assertions;
 
 // sync data
 public class SyncData_DeathComponent : GGSyncObject

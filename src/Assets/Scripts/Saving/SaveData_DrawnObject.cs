@@ -1,6 +1,7 @@
 using BrataRen.MergeDragons;
 
 using UnityEngine;
+using UnityEngine.Assertions;
 
 // sync data
 

@@ -13,10 +13,5 @@ namespace BrataRen.Framework.CoroutineController
         {
             return SceneAttachment.AttachCoroutine(i_routine);
         }
-
-        public void StopCoroutine(Coroutine i_coroutine)
-        {
-            SceneAttachment.KillCoroutine(i_coroutine);
-        }
     }
 }

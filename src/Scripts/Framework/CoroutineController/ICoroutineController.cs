@@ -9,7 +9,5 @@ namespace BrataRen.Framework.CoroutineController
     public interface ICoroutineController
     {
         Coroutine StartCoroutine(IEnumerator i_routine);
-
-        void StopCoroutine(Coroutine i_coroutine);
     }
 }

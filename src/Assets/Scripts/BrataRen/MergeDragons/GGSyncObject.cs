@@ -139,11 +139,6 @@ namespace BrataRen.MergeDragons
         //--------
         // LOOK UP & CONVERT
         //--------
-        public bool HasKey<T>(T key) where T : struct, IConvertible
-        {
-            return HasKey(key.ToInt32(null));
-        }
-
         public bool HasKey(int key)
         {
             return _data.ContainsKey(IntToString.Get(key));

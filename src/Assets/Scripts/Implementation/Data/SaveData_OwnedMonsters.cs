@@ -4,6 +4,7 @@ using Fabric.Crashlytics;
 using BrataRen.MergeDragons;
 using I2.Loc;
 using UnityEngine;
+using UnityEngine.Assertions;
 
 public static class OwnedMonsterManager
 {

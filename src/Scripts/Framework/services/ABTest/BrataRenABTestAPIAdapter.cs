@@ -42,14 +42,19 @@ namespace BrataRen.Framework.Services.ABTest
 			{
 				if (httpError == HttpError.None)
 				{
+					T response = default(T);
 					try
 					{
-						i_onSuccess(JsonConvert.DeserializeObject<T>(responseAsText), responseAsText);
-						return;
+						response = JsonConvert.DeserializeObject<T>(responseAsText);
 					}
 					catch (JsonException e)
 					{
 						errorPayload = e.Message;
+					}
+					if (errorPayload == null || response != null)
+					{
+						i_onSuccess(response, responseAsText);
+						return;
 					}
 				}
 				ErrorResponse error = null;

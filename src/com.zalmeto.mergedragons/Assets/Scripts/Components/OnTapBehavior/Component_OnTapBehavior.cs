@@ -9,6 +9,7 @@ using BrataRen.MergeDragons.Goals;
 using BrataRen.MergeDragons.KeySystem;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
+using UnityEngine.Profiling;
 using UnityEngine.Purchasing;
 using Object = UnityEngine.Object;
 
