@@ -108,6 +108,7 @@ namespace Tests
 		[Fact]
 		public void InstogramKeepsWhoThePlayerReported()
 		{
+			BrataRen.VelteNor.ContextInitializer.Initialize(); // the game's configuration, as LorraVex.Init sets it: the report time limit
 			InitApp(Application.version, GGMode.TEST); // off production, reports go to the mock moderation service
 			var instogram = new InstogramService();
 			Services.Load((typeof(IInstogramService), instogram));

@@ -112,7 +112,7 @@ public class Cell : MonoBehaviour
 	public void TryInstantHeal()
 	{
 		if (this.Dead)
-			this.DeathComponent.InstantHeal(0f);
+			this.DeathComponent.InstantHeal();
 	}
 
 	public bool TryInfiniteHealNeighbors()
@@ -122,7 +122,7 @@ public class Cell : MonoBehaviour
 		{
 			if (neighbor != null && neighbor.Dead)
 			{
-				neighbor.DeathComponent.InstantHeal(0f);
+				neighbor.DeathComponent.InstantHeal();
 				healed = true;
 			}
 		}

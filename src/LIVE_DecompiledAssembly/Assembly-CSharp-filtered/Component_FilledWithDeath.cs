@@ -88,9 +88,11 @@ public class Component_FilledWithDeath : MonoBehaviour
 			this.Heal();
 	}
 
-	// Heals fully once the given time has run (so that callers walking the dead cells may go on walking them).
-	public void InstantHeal(float duration)
+	// Heals fully once the given time has run (so that callers walking the dead cells may go on walking them),
+	// its revival points counted with the given multiplier (a level's win pays its own).
+	public void InstantHeal(float revivalPointsMultiplier = 1f, float duration = 0f)
 	{
+		this.m_revivalPointsMultiplier = revivalPointsMultiplier;
 		if (this.m_healCountdown < 0f)
 			this.m_healCountdown = Mathf.Max(0f, duration);
 	}

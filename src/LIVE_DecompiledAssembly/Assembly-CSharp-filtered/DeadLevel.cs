@@ -30,7 +30,7 @@ public class DeadLevel
 		}
 	}
 
-	// One shared copy of the sprite's material per dead level, its tint applied to the sprite that uses it.
+	// One shared copy of the sprite's material per dead level, tinted as that level of death.
 	public static Material GetSharedMaterialForSpriteAtDeadLevel(SpriteRenderer renderer, DeadLevel deadLevel)
 	{
 		string key = ((renderer.sharedMaterial != null) ? renderer.sharedMaterial.name : "Sprite") + "_DeadLevel" + deadLevel.Level;
@@ -39,9 +39,9 @@ public class DeadLevel
 		{
 			material = (renderer.sharedMaterial != null) ? new Material(renderer.sharedMaterial) : new Material(Shader.Find("Sprites/Default"));
 			material.name = key;
+			material.color = deadLevel.Tint;
 			s_materials[key] = material;
 		}
-		renderer.color = deadLevel.Tint;
 		return material;
 	}
 }

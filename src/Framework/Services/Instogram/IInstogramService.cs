@@ -7,7 +7,7 @@ namespace BrataRen.Framework.Services.Instogram {
 
         void SubmitReport(string i_reportedUserID, ReportReason i_reason, string i_language);
 
-        // False once the player has reported this user.
+        // False while the player's last report of this user is within the report time limit.
         bool CanReport(string i_userID);
 
         UserStateData GetUserState();

@@ -37,6 +37,7 @@ namespace BrataRen.Framework.ServiceUtils {
                 ?? (reasons as IEnumerable<ReportReason>)?.ToArray()
                 ?? new ReportReason[0];
             InstogramServiceConsts.Config.SECRET_KEY = context.GetData("ctx/common", "shared_s") as string ?? string.Empty;
+            InstogramServiceConsts.Config.USER_REPORT_TIME_LIMIT_SECONDS = context.GetData("InstogramService", "userreporttimelimits_seconds") as int? ?? 0;
 
             // Only the production and staging environments have an Instogram endpoint; the others use the mock.
             adapter = GGApp.Environment == GGEnvironment.PRODUCTION || GGApp.Environment == GGEnvironment.STAGING
@@ -74,21 +75,24 @@ namespace BrataRen.Framework.ServiceUtils {
             try {
                 await adapter.SubmitReportAsync(request);
                 des.Info("SubmitReport: reported user " + i_reportedUserID);
-                HashSet<string> reported = reportedUsers();
-                reported.Add(i_reportedUserID);
+                Dictionary<string, long> reported = reportedUsers();
+                reported[i_reportedUserID] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 persistencyService.SetString(PERSISTENCY__REPORTED_USERS, JsonConvert.SerializeObject(reported), true);
             } catch (Exception e) {
                 des.Warning("SubmitReport failed: " + e.Message);
             }
         }
 
+        // A user may be reported again once the report time limit has passed since the player's last report of them.
         public bool CanReport(string i_userID) {
-            return !reportedUsers().Contains(i_userID);
+            long reportedAt;
+            return !reportedUsers().TryGetValue(i_userID, out reportedAt)
+                || DateTimeOffset.UtcNow.ToUnixTimeSeconds() - reportedAt >= InstogramServiceConsts.Config.USER_REPORT_TIME_LIMIT_SECONDS;
         }
 
-        private HashSet<string> reportedUsers() {
+        private Dictionary<string, long> reportedUsers() {
             string persisted = persistencyService.GetString(PERSISTENCY__REPORTED_USERS, null);
-            return string.IsNullOrEmpty(persisted) ? new HashSet<string>() : JsonConvert.DeserializeObject<HashSet<string>>(persisted);
+            return string.IsNullOrEmpty(persisted) ? new Dictionary<string, long>() : JsonConvert.DeserializeObject<Dictionary<string, long>>(persisted);
         }
 
         public UserStateData GetUserState() {

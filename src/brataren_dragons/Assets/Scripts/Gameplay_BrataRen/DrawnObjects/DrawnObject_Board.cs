@@ -342,7 +342,7 @@ public partial class DrawnObject
 				cell.Occupant = null;
 			if (merged && cell.Dead)
 			{
-				cell.DeathComponent.InstantHeal(0f);
+				cell.DeathComponent.InstantHeal();
 				healedLand = true;
 			}
 		}
