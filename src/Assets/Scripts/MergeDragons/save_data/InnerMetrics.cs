@@ -28,6 +28,7 @@ public static class InnerMetrics
         }
     }
 
+    public static bool MetricsOn { get { return Data.MetricsOn; } set { Data.MetricsOn = value; } }
     public static int GemsSpent { get { return Data.GemsSpent; } set { Data.GemsSpent = value; } }
     public static int GemsPurchased { get { return Data.GemsPurchased; } set { Data.GemsPurchased = value; } }
     public static int NumPurchasesMade { get { return Data.NumPurchasesMade; } set { Data.NumPurchasesMade = value; } }

@@ -6,27 +6,25 @@ using UnityEngine;
 
 /// <summary>
 /// The game's metrics: each call becomes an event handed to the analytics service, unless the player
-/// turned metrics off in the settings (kept in PlayerPrefs).
+/// turned metrics off in the settings (kept with the player's metrics, InnerMetrics, in the save).
 /// </summary>
 public static class Track
 {
-    private const string KEY__ENABLED = "track_metrics_enabled";
-
     public static bool Enabled
     {
-        get { return PlayerPrefs.GetInt(KEY__ENABLED, 1) == 1; }
+        get { return InnerMetrics.MetricsOn; }
     }
 
     public static void Enable()
     {
-        PlayerPrefs.SetInt(KEY__ENABLED, 1);
-        PlayerPrefs.Save();
+        InnerMetrics.MetricsOn = true;
+        GGSaveLoad.SaveEssentials();
     }
 
     public static void Disable()
     {
-        PlayerPrefs.SetInt(KEY__ENABLED, 0);
-        PlayerPrefs.Save();
+        InnerMetrics.MetricsOn = false;
+        GGSaveLoad.SaveEssentials();
     }
 
     public static string GetDrawnObjDisplayName(MatchObjectDefinition i_definition)
