@@ -3,8 +3,7 @@ using UnityEngine;
 
 // Lets zomblins onto a level that has an enemy scenario: one now and then from the lairs (spawn nexuses), and in
 // onslaughts, waves that come quickly one after another.
-public class EnemyDirector : Singleton<EnemyDirector>
-{
+public class EnemyDirector : Singleton<EnemyDirector> {
     private const string k_defaultEnemyPrefab = "Zomblin_1_Root";
     private const float k_rapidSpawnSeconds = 2f;
     private const int k_baseOnslaughtSize = 3;
@@ -24,30 +23,25 @@ public class EnemyDirector : Singleton<EnemyDirector>
     private Timer m_onslaughtRapidSpawnTimer;
     private int m_initialSpawnPointItemLevelTotal;
 
-    private void Awake()
-    {
+    private void Awake() {
         m_spawnTimer = new Timer(m_normalSpawnIntervalSeconds);
         m_onslaughtTimer = new Timer(Random.Range(m_onslaughtTimeRange.m_min, m_onslaughtTimeRange.m_max));
         m_onslaughtRapidSpawnTimer = new Timer(k_rapidSpawnSeconds);
     }
 
-    private bool Running
-    {
-        get
-        {
+    private bool Running {
+        get {
             return Game.Instance != null && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.Data.HasEnemyScenario &&
                    !DEBUG.EnemiesOff && !Game.IsSimulationPaused();
         }
     }
 
-    private void Update()
-    {
+    private void Update() {
         if (!Running)
             return;
 
         m_spawnTimer.Update(Time.deltaTime);
-        if (m_spawnTimer.Done)
-        {
+        if (m_spawnTimer.Done) {
             for (m_numSpawnedThisInterval = 0; m_numSpawnedThisInterval < m_numToSpawnThisInterval; m_numSpawnedThisInterval++)
                 Cheat_SpawnNextEnemy();
             m_spawnTimer.Reset();
@@ -57,11 +51,9 @@ public class EnemyDirector : Singleton<EnemyDirector>
         if (m_onslaughtTimer.Done)
             ForceNextOnslaught();
 
-        if (m_numSpawned_thisOnslaught < m_numToSpawnThisOnslaught)
-        {
+        if (m_numSpawned_thisOnslaught < m_numToSpawnThisOnslaught) {
             m_onslaughtRapidSpawnTimer.Update(Time.deltaTime);
-            if (m_onslaughtRapidSpawnTimer.Done)
-            {
+            if (m_onslaughtRapidSpawnTimer.Done) {
                 ForceAnEnemy();
                 m_numSpawned_thisOnslaught++;
                 m_onslaughtRapidSpawnTimer.Reset();
@@ -69,11 +61,9 @@ public class EnemyDirector : Singleton<EnemyDirector>
         }
     }
 
-    private static List<EnemySpawnNexus> Nexuses(bool onlyUnspawned)
-    {
+    private static List<EnemySpawnNexus> Nexuses(bool onlyUnspawned) {
         List<EnemySpawnNexus> nexuses = new List<EnemySpawnNexus>();
-        foreach (EnemySpawnNexus nexus in FindObjectsOfType<EnemySpawnNexus>())
-        {
+        foreach (EnemySpawnNexus nexus in FindObjectsOfType<EnemySpawnNexus>()) {
             if (!string.IsNullOrEmpty(nexus.m_enemyPrefabName) && (!onlyUnspawned || nexus.CanSpawn))
                 nexuses.Add(nexus);
         }
@@ -81,8 +71,7 @@ public class EnemyDirector : Singleton<EnemyDirector>
     }
 
     // The next zomblin waiting in a lair comes out.
-    public void Cheat_SpawnNextEnemy()
-    {
+    public void Cheat_SpawnNextEnemy() {
         List<EnemySpawnNexus> nexuses = Nexuses(true);
         if (nexuses.Count == 0)
             return;
@@ -91,11 +80,9 @@ public class EnemyDirector : Singleton<EnemyDirector>
     }
 
     // A zomblin comes whether or not a lair is waiting: at a lair if there is one, else at the board's edge.
-    public void ForceAnEnemy()
-    {
+    public void ForceAnEnemy() {
         List<EnemySpawnNexus> nexuses = Nexuses(false);
-        if (nexuses.Count > 0)
-        {
+        if (nexuses.Count > 0) {
             EnemySpawnNexus nexus = nexuses[Random.Range(0, nexuses.Count)];
             DrawnObject.CreateAtPointAndSwoopToFreeCell(nexus.m_enemyPrefabName, nexus.GetComponent<DrawnObject>().Position2D);
             return;
@@ -106,8 +93,7 @@ public class EnemyDirector : Singleton<EnemyDirector>
         DrawnObject.CreateAtPointAndSwoopToFreeCell(k_defaultEnemyPrefab, edge[Random.Range(0, edge.Count)].Center);
     }
 
-    public void ForceNextOnslaught()
-    {
+    public void ForceNextOnslaught() {
         m_onslaughtWave++;
         m_numSpawned_thisOnslaught = 0;
         m_numToSpawnThisOnslaught = k_baseOnslaughtSize + m_onslaughtWave;
@@ -115,8 +101,7 @@ public class EnemyDirector : Singleton<EnemyDirector>
         m_onslaughtTimer = new Timer(Random.Range(m_onslaughtTimeRange.m_min, m_onslaughtTimeRange.m_max));
     }
 
-    public SaveData_EnemyDirector GetSaveDataObject()
-    {
+    public SaveData_EnemyDirector GetSaveDataObject() {
         SaveData_EnemyDirector data = new SaveData_EnemyDirector();
         data.m_spawnState = m_spawnState;
         data.m_onslaughtState = m_onslaughtState;
@@ -135,8 +120,7 @@ public class EnemyDirector : Singleton<EnemyDirector>
         return data;
     }
 
-    public void InitFromSaveData(SaveData_EnemyDirector data)
-    {
+    public void InitFromSaveData(SaveData_EnemyDirector data) {
         m_spawnState = data.m_spawnState;
         m_onslaughtState = data.m_onslaughtState;
         m_normalSpawnIntervalSeconds = data.m_normalSpawnIntervalSeconds;
