@@ -1183,9 +1183,9 @@ public class Board : Singleton<Board>
 	{
 		return this.GetEmptyMetaCellNear(searchAround.Anchor.Center, searchAround.m_widthInCells, searchAround.m_heightInCells, allowOverlapOfCenter, searchCellRadius, metaWidth, metaHeight, searchType, adjacencyPreference, allowDeadCells, allowStickyCells);
 	}
-	public MetaCell GetEmptyMetaCellNear(Vector2 lowerLeftCellSearchAnchorWorld, int innerCellWidth, int innerCellHeight, bool allowUnmatchableCells, int groupToExcludeFromSearch, int xTilesNeeded, int yTilesNeeded, CellProximitySearchTypeID proximityType = CellProximitySearchTypeID.PreferCloser, CellAdjacencySearchTypeID adjacencyType = CellAdjacencySearchTypeID.AllowAll, bool onlySearchTopHalfOfBoard = false, bool allowStickyCells = true)
+	public MetaCell GetEmptyMetaCellNear(Vector2 lowerLeftCellSearchAnchorWorld, int innerCellWidth, int innerCellHeight, bool allowOverlapOfCenter, int maxSearchCellRadius, int metaWidth, int metaHeight, CellProximitySearchTypeID searchType = CellProximitySearchTypeID.PreferCloser, CellAdjacencySearchTypeID adjacencyPreference = CellAdjacencySearchTypeID.AllowAll, bool allowDeadCells = false, bool allowStickyCells = true)
 	{
-		return this.GetMetaCellNear(lowerLeftCellSearchAnchorWorld, innerCellWidth, innerCellHeight, allowUnmatchableCells, groupToExcludeFromSearch, xTilesNeeded, yTilesNeeded, proximityType, adjacencyType, onlySearchTopHalfOfBoard, false, allowStickyCells);
+		return this.GetMetaCellNear(lowerLeftCellSearchAnchorWorld, innerCellWidth, innerCellHeight, allowOverlapOfCenter, maxSearchCellRadius, metaWidth, metaHeight, searchType, adjacencyPreference, allowDeadCells, false, allowStickyCells);
 	}
 	public MetaCell GetMetaCellNear(Vector2 lowerLeftCellSearchAnchorWorld, int innerCellWidth, int innerCellHeight, bool allowOverlapOfCenter, int maxSearchCellRadius, int metaWidth, int metaHeight, CellProximitySearchTypeID searchType, CellAdjacencySearchTypeID adjacencyPreference, bool allowDeadCells, bool allowOccupiedCells, bool allowStickyCells)
 	{

@@ -9,6 +9,7 @@ using BrataRen.MergeDragons.Components;
 using BrataRen.MergeDragons.BrataRen.Friends;
 using BrataRen.MergeDragons.BrataRen.Game.EggBank;
 using BrataRen.MergeDragons.UI;
+using BrataRen.MergeDragons.Util.Extensions;
 using I2.Loc;
 using UnityEngine;
 
@@ -453,7 +454,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
             // New Event Level Init Popup
             if (!Game.TriggeredEventEntryPopup && GGEventManager.ShouldShowEventPromo()) {
                 Game.TriggeredEventEntryPopup = true;
-                PopupManager.Show(ModalDialogDefinition.Create("ModalDialog_LiveEvent").SetExternalTapClose(false), PopupAdditionMode.ENQUEUE);
+                PopupManager.Show("ModalDialog_LiveEvent".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.ENQUEUE);
             }
         }
     }
@@ -810,11 +811,11 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
         switch (gameEvent.GetEventState()) {
             case GGEventDefinition.EventState.Countdown:
                 GGAnalyticsHelper.SendEventFunnelEvent(gameEvent.GetEventName(), "pre_event");
-                PopupManager.Show(ModalDialogDefinition.Create("ModalEventEntry").SetExternalTapClose(false), PopupAdditionMode.STACK);
+                PopupManager.Show("ModalEventEntry".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.STACK);
                 break;
             case GGEventDefinition.EventState.Live:
                 Game.TriggeredEventEntryPopup = true;
-                PopupManager.Show(ModalDialogDefinition.Create("ModalDialog_LiveEvent").SetExternalTapClose(false), PopupAdditionMode.STACK);
+                PopupManager.Show("ModalDialog_LiveEvent".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.STACK);
                 break;
             case GGEventDefinition.EventState.Finished:
                 GGAnalyticsHelper.SendEventFunnelEvent(gameEvent.GetEventName(), "over");
@@ -920,7 +921,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
             return;
         }
         
-        PopupManager.Show(ModalDialogDefinition.Create("ModalDialog_LiveEvent").SetExternalTapClose(false), PopupAdditionMode.STACK);
+        PopupManager.Show("ModalDialog_LiveEvent".ModalDialogDefinition().SetExternalTapClose(false), PopupAdditionMode.STACK);
    }
 
     public void Goal1_InfoPanelToggle()
@@ -1333,7 +1334,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
       message = message.Replace( "{1}", LevelDataManager.TotalStarsPossible.ToString() );
 
       PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button(ScriptLocalization.Script.Dialog_LevelStarsEarned_Title,
-          message, ScriptLocalization.Script.Button_Okay, true, MatchObjectDefinition.Definitions["Tutorial_GoalStar"]), PopupAdditionMode.STACK);
+          message, ScriptLocalization.Script.Button_Okay, true, "Tutorial_GoalStar".MatchObjectDefinition(true)), PopupAdditionMode.STACK);
    }
 
    public void ForceUpdateHomeStarTally(bool playFeedback = false)

@@ -481,13 +481,13 @@ k_pickAndChoose_ChanceOfBasicEggIfNotFree = (float)d["Pick and Choose Rewards: C
 			freeCell							= Singleton<Board>.Instance.GetEmptyMetaCellNear(obj.Position2D,
 																								1,
 																								1,
-																								allowUnmatchableCells:true,
-																								groupToExcludeFromSearch:-1,
-																								xTilesNeeded:obj.Definition.WidthInTiles,
-																								yTilesNeeded:obj.Definition.HeightInTiles,
-																								proximityType:CellProximitySearchTypeID.PreferCloser,
-																								adjacencyType:CellAdjacencySearchTypeID.AllowAll,
-																								onlySearchTopHalfOfBoard:false,
+																								allowOverlapOfCenter:true,
+																								maxSearchCellRadius:-1,
+																								metaWidth:obj.Definition.WidthInTiles,
+																								metaHeight:obj.Definition.HeightInTiles,
+																								searchType:CellProximitySearchTypeID.PreferCloser,
+																								adjacencyPreference:CellAdjacencySearchTypeID.AllowAll,
+																								allowDeadCells:false,
 																								allowStickyCells:allowStickyCells);
 
 			if (freeCell == null)
