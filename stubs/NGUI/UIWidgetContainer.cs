@@ -1,4 +1,4 @@
-// Stand-in for NGUI's controls (UIWidgetContainer, UIButtonColor, UIButton, UIToggle, UIPopupList, UIProgressBar, UISlider, UIGrid): state is kept, a click runs the button's onClick list, a grid places its children.
+// Stand-in for NGUI's controls (UIWidgetContainer, UIButtonColor, UIButton, UIToggle, UIPopupList, UIProgressBar, UISlider, UIGrid): values are kept, a click runs the button's onClick list, a new popup-list value runs its onChange list, a grid places its children.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,9 +10,8 @@ public class UIButtonColor : UIWidgetContainer
 {
     public enum State { Normal, Hover, Pressed, Disabled }
 
-    protected State mState = State.Normal;
-
-    public void SetState(State state, bool immediate) { mState = state; }
+    // The button's tint for the state: nothing is drawn here.
+    public void SetState(State state, bool immediate) { }
 }
 
 public class UIButton : UIButtonColor
@@ -26,7 +25,7 @@ public class UIButton : UIButtonColor
     public bool isEnabled
     {
         get { return m_isEnabled; }
-        set { m_isEnabled = value; SetState(value ? State.Normal : State.Disabled, true); }
+        set { m_isEnabled = value; }
     }
 
     // Sent by a tap on the button's object.
@@ -48,7 +47,24 @@ public class UIPopupList : UIWidgetContainer
     // The list whose value is changing, while its change is handled.
     public static UIPopupList current;
 
-    public string value { get; set; }
+    // What a view sets on the list: the handlers run when the chosen value changes.
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
+    string m_value;
+
+    public string value
+    {
+        get { return m_value; }
+        set
+        {
+            if (m_value == value) return;
+            m_value = value;
+            UIPopupList previous = current;
+            current = this;
+            EventDelegate.Execute(onChange);
+            current = previous;
+        }
+    }
 }
 
 public class UIProgressBar : UIWidgetContainer

@@ -14,13 +14,12 @@ namespace UnityEngine
 		static readonly Dictionary<KeyCode, int> s_keyUp = new Dictionary<KeyCode, int>();
 		static Vector3 s_mouse;
 		static bool s_held;
-		static int s_downFrame = -1, s_upFrame = -1;
+		static int s_downFrame = -1;
 		internal static Vector3 s_acceleration;
 
 		public static Vector3 mousePosition => s_mouse;
 		public static Vector3 acceleration => s_acceleration;
 		public static bool GetMouseButtonDown(int button) => button == 0 && s_downFrame == Time.frameCount;
-		public static bool GetMouseButtonUp(int button) => button == 0 && s_upFrame == Time.frameCount;
 		public static bool GetMouseButton(int button) => button == 0 && s_held;
 		public static bool GetKeyUp(KeyCode key) => s_keyUp.TryGetValue(key, out int f) && f == Time.frameCount;
 
@@ -38,13 +37,13 @@ namespace UnityEngine
 			s_mouse = pos;
 			if (kind == 3) return;
 			s_held = kind == 0;
-			if (kind == 0) s_downFrame = Time.frameCount; else s_upFrame = Time.frameCount;
+			if (kind == 0) s_downFrame = Time.frameCount;
 		}
 
 		internal static void Reset()
 		{
 			s_queue.Clear(); s_keyUp.Clear();
-			s_mouse = s_acceleration = default; s_held = false; s_downFrame = s_upFrame = -1;
+			s_mouse = s_acceleration = default; s_held = false; s_downFrame = -1;
 		}
 	}
 }
