@@ -4,7 +4,7 @@ using BrataRen.MergeDragons;
 // player-wide data: currencies, event data, daily quest, challenge level time boost, the level the game was left in and the most recent home
 public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 {
-	public const int Format = 2;
+	public const int Format = 3;
 
 	static readonly CurrencyID[] s_currencies = { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy, CurrencyID.Life };
 	static readonly SyncData_Player.Keys[] s_amountKeys = { SyncData_Player.Keys.Emblems, SyncData_Player.Keys.Stone, SyncData_Player.Keys.Premium, SyncData_Player.Keys.Energy, SyncData_Player.Keys.Life };
@@ -18,6 +18,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 	public SaveData_DailyQuest m_dailyQuestData;
 	public string m_savedInLevelID = string.Empty;	// the level the game was saved in, when it was saved inside one (not on the way out)
 	public string m_mostRecentHomeID = string.Empty;
+	public ulong m_nextEnergyTimestamp;	// the next energy appointment; 0: none saved
 
 	public static SaveData_PlayerData GetSaveDataObject()
 	{
@@ -27,6 +28,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			data.m_amounts[i] = Currencies.GetCurrencyAmount(s_currencies[i]);
 			data.m_caps[i] = Currencies.CurrencyCaps[s_currencies[i]];
 		}
+		if (Currencies.s_nextEnergyTime != null)
+			data.m_nextEnergyTimestamp = Currencies.s_nextEnergyTime;
 		GGCurrencyManager.OnSave(data);
 		GGEventManager.OnSave(data);
 		GGChallengeLevelController.OnSave(data);
@@ -48,7 +51,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			Currencies.CurrencyCaps[s_currencies[i]] = m_caps[i];
 			Currencies.SetCurrencyAmount(s_currencies[i], m_amounts[i], true);
 		}
-		Currencies.s_nextEnergyTime = new TimeStamp(Currencies.k_energyEveryNSeconds);
+		Currencies.s_nextEnergyTime = m_nextEnergyTimestamp != 0 ? new TimeStamp(new SaveData_TimeStamp { m_timestamp = m_nextEnergyTimestamp }) : new TimeStamp(Currencies.k_energyEveryNSeconds);
 		Currencies.s_nextLifeTime = new TimeStamp(Currencies.k_lifeEveryNSeconds);
 		if (eventsData == null)
 			eventsData = new List<SaveData_Event>();
@@ -80,6 +83,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		save.SetValue((int)SyncData_Player.Keys.WasSavedInLevel, !string.IsNullOrEmpty(m_savedInLevelID));
 		save.SetValue((int)SyncData_Player.Keys.SavedInLevelId, m_savedInLevelID);
 		save.SetValue((int)SyncData_Player.Keys.MostRecentHomeId, m_mostRecentHomeID);
+		save.SetValue((int)SyncData_Player.Keys.SaveDataNextEnergyTimestamp, m_nextEnergyTimestamp.ToString());
 		return save;
 	}
 
@@ -94,6 +98,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		HasReceivedFreeTimeBoost = syncData.GetBool((int)SyncData_Player.Keys.HasReceivedFreeTimeBoost);
 		m_savedInLevelID = syncData.GetBool((int)SyncData_Player.Keys.WasSavedInLevel) ? syncData.GetString((int)SyncData_Player.Keys.SavedInLevelId) : string.Empty;
 		m_mostRecentHomeID = syncData.GetString((int)SyncData_Player.Keys.MostRecentHomeId) ?? string.Empty;
+		m_nextEnergyTimestamp = syncData.GetULong((int)SyncData_Player.Keys.SaveDataNextEnergyTimestamp);
 		eventsData = new List<SaveData_Event>();
 		foreach (GGSyncObject eventSync in GGSyncUtils.TryDeserializeSyncObjectList<GGSyncObject>(syncData, (int)SyncData_Player.Keys.EventsData))
 		{
@@ -135,6 +140,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			m_dailyQuestData.Write(w);
 		w.Write(m_savedInLevelID ?? string.Empty);
 		w.Write(m_mostRecentHomeID ?? string.Empty);
+		w.Write(m_nextEnergyTimestamp);
 	}
 
 	public void Read(GGBinaryReader r)
@@ -161,6 +167,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			m_savedInLevelID = r.Read<string>();
 			m_mostRecentHomeID = r.Read<string>();
 		}
+		if (formatRead >= 3)
+			m_nextEnergyTimestamp = r.Read<ulong>();
 	}
 
 	#endregion

@@ -1,0 +1,69 @@
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The camp's energy, shops and purchases, as a player reaches them from the start.</summary>
+	public class StoreTests : EngineTest
+	{
+		[Fact]
+		public void EnergyComesBackOverFramesAndWhileTheGameIsClosed()
+		{
+			string session = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300",
+				"SetEnergy 5", "SetEnergySecsLeft 0", "frames 30", "screen", "SetEnergySecsLeft 1", "quit");
+			Assert.Matches("Energy\\s+Icon\\s+Label: \"6\"\\s+Countdown: \"[12]:[0-9]{2}\"", session);
+
+			Thread.Sleep(1100); // the next appointment comes due while the game is closed
+			using var servers = Servers.BackendServers.Start();
+			new Player.Host().Start();
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
+			Frames.Run(30);
+			Assert.Equal(7, Currencies.GetCurrencyAmount(CurrencyID.Energy));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void TheTimedShopListsItsItemsAndSellsOne()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(2); // Kala's ship, and her shop, come on the second visit
+			host.Execute("SetPremium 50");
+			host.Execute("tap ShopButton");
+			Assert.Equal("tapped SmartTab", host.Execute("tap SmartTab"));
+			Frames.Run(30);
+			string shop = Player.Host.Screen();
+			Assert.Contains("Name: \"Daisy\"", shop);
+			Assert.Contains("Name: \"Coin Stack\"", shop);
+			int flowers = DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == "Flower_2");
+
+			host.Execute("tap NGUI_TimedShopMenu_Scroll_Item(Clone)"); // the first: the Daisy, 5 gems
+			Assert.Equal("tapped ConfirmButton", host.Execute("tap ConfirmButton"));
+			Frames.Run(90);
+
+			Assert.Equal(45, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			Assert.Equal(flowers + 1, DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == "Flower_2"));
+			Assert.Equal(1, ShopSaveManager.SmartTimedShopEntries[0].m_timesPurchased);
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		/// <summary>Boots and goes into the camp that many times (back to the world map between).</summary>
+		static Player.Host EnterCamp(int visits)
+		{
+			var host = new Player.Host();
+			host.Start();
+			for (int i = 0; i < visits; i++)
+			{
+				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "not at the world map");
+				host.Execute("tap CampButton");
+				host.Execute("tap PlayButton");
+				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel && Game.InAHomeArea, 3000), "the camp did not load");
+				Frames.Run(30);
+				if (i < visits - 1) host.Execute("tap ExitToWorldButton");
+			}
+			return host;
+		}
+	}
+}
