@@ -79,6 +79,8 @@ namespace Tests
 			Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
 			Frames.Run(30);
+			host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed
+			Frames.Run(30);
 		}
 
 		/// <summary>The finger presses on the object, moves to the cell over ten frames, lets go there; then the object settles.</summary>

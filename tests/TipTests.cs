@@ -1,0 +1,70 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The tome tips: the tip window of the world map and of a level, as the player reaches them.</summary>
+	public class TipTests : EngineTest
+	{
+		static Player.Host Boot()
+		{
+			var host = new Player.Host();
+			host.Start();
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			return host;
+		}
+
+		[Fact]
+		public void ShowTutorialShowsEachPageOfTheTipAndAnUnknownIdShowsNothing()
+		{
+			using var servers = Servers.BackendServers.Start();
+			Player.Host host = Boot();
+
+			host.Execute("ShowTutorial Tip_MergeThree");
+			Frames.Run(10);
+			string screen = host.Execute("screen");
+			Assert.Contains("Header: \"Merge!\"", screen);
+			Assert.Contains("Label: \"Drag three matching objects together to merge them.\"", screen);
+			Assert.Contains("Label: \"1/2\"", screen);
+
+			Assert.Equal("tapped TomeTipWindow", host.Execute("tap TomeTipWindow"));
+			Assert.Contains("Label: \"Merged objects become the next object in their chain.\"", host.Execute("screen"));
+			host.Execute("tap TomeTipWindow");
+			Frames.Run(30);
+			Assert.DoesNotContain("TomeTipWindow", host.Execute("screen"));
+			Assert.Contains("Tip_MergeThree", TomeTip.TipsShownBefore);
+
+			Assert.Equal("ok", host.Execute("ShowTutorial Tip_NoSuchTip"));
+			Frames.Run(10);
+			Assert.DoesNotContain("TomeTipWindow", host.Execute("screen"));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void Level1ShowsItsStartTipOnEnteringOnlyUntilItIsRead()
+		{
+			TomeTip.TipsShownBefore.Clear(); // tips outlive an engine in this process: none read yet, as in a new program
+			using (Servers.BackendServers.Start())
+			{
+				Player.Host host = Boot();
+				host.Execute("tap Level_1");
+				host.Execute("tap PlayButton");
+				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+				Frames.Run(30);
+				Assert.Contains("Header: \"Welcome to the Meadow!\"", host.Execute("screen"));
+
+				host.Execute("tap TomeTipWindow");
+				Frames.Run(30);
+				Assert.DoesNotContain("TomeTipWindow", host.Execute("screen"));
+				Assert.Empty(Frames.Exceptions);
+				host.Execute("quit");
+			}
+
+			// A new start on the same data: the read tip stays read.
+			string session = RunPlayer("frames 1500", "tap Level_1", "tap PlayButton", "frames 60", "screen", "quit");
+			Assert.Contains("Headline", session);
+			Assert.DoesNotContain("Welcome to the Meadow!", session);
+		}
+	}
+}
