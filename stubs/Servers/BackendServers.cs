@@ -31,6 +31,10 @@ namespace Servers
 	{
 		readonly List<HttpListener> m_listeners = new List<HttpListener>();
 		readonly TextWriter m_log;
+		readonly GGBackend m_gg = new GGBackend();
+
+		/// <summary>The player reports the moderation route has received.</summary>
+		public IReadOnlyList<JsonObject> Reports => m_gg.Reports;
 
 		BackendServers(TextWriter log) { m_log = log; }
 
@@ -41,7 +45,7 @@ namespace Servers
 			try
 			{
 				string gg = Setting("GG_BACKEND_URL", "http://127.0.0.1:8780");
-				servers.Listen("GG", new GGBackend().Answer, gg, Setting("WELLEZO_EOS_URL", gg));
+				servers.Listen("GG", servers.m_gg.Answer, gg, Setting("WELLEZO_EOS_URL", gg));
 				servers.Listen("Nakama", new NakamaServer(Setting("NAKAMA_SERVER_KEY", null)).Answer,
 					"http://" + Setting("NAKAMA_HOST", "127.0.0.1") + ":" + Setting("NAKAMA_PORT", "7350"));
 			}
@@ -101,14 +105,16 @@ namespace Servers
 			});
 		}
 
+		static string Cut(string text) => text.Length > 300 ? text.Substring(0, 300) + "..." : text;
+
 		void Reply(string name, Func<Request, (int, string)> answer, HttpListenerContext context)
 		{
 			HttpListenerRequest http = context.Request;
 			int status;
-			string body;
+			string body, text = "";
 			try
 			{
-				string text = new StreamReader(http.InputStream, Encoding.UTF8).ReadToEnd();
+				text = new StreamReader(http.InputStream, Encoding.UTF8).ReadToEnd();
 				(status, body) = answer(new Request
 				{
 					Method = http.HttpMethod,
@@ -127,7 +133,7 @@ namespace Servers
 			{
 				(status, body) = (500, ToJson(new { error = e.Message }));
 			}
-			m_log?.WriteLine(name + " " + http.HttpMethod + " " + http.Url.PathAndQuery + " -> " + status + " " + (body.Length > 300 ? body.Substring(0, 300) + "..." : body));
+			m_log?.WriteLine(name + " " + http.HttpMethod + " " + http.Url.PathAndQuery + (text.Length > 0 ? " " + Cut(text) : "") + " -> " + status + " " + Cut(body));
 			try
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes(body);

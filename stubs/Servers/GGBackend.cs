@@ -1,6 +1,9 @@
 // Stand-in for the GG backend hosts the game names (*.example, through GGEnvironment.ResolveUrl) and the Wellezo EOS backend:
-// an empty server that runs no A/B test, no live event and no offer, keeps every player in good standing and verifies no receipt.
+// an empty server that runs no A/B test, no live event and no offer and verifies no receipt. It keeps the player reports it is
+// sent; a player's moderation state (warned, banned) is what the bans file that GG_BANS_FILE names holds for that player.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using static Servers.BackendServers;
@@ -9,6 +12,10 @@ namespace Servers
 {
 	sealed class GGBackend
 	{
+		// the player reports received, and the incidents each player was told of
+		internal readonly List<JsonObject> Reports = new List<JsonObject>();
+		readonly HashSet<string> m_informed = new HashSet<string>();
+
 		public (int, string) Answer(Request r)
 		{
 			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -36,12 +43,23 @@ namespace Servers
 					userdata.Remove("requestTimestamp");
 					return Ok(new { responseTimestamp = now, userdata });
 
-				// player reports (reports-api): nothing held against the player
+				// player reports (reports-api): kept; the state held against a player comes from the bans file
 				case "POST /user/get-state":
-					return Ok(new { responseTimestamp = now, state = "CLEAR", isInformed = false });
+					JsonNode ban = Ban(Field(r, "userId"));
+					if (ban == null) return Ok(new { responseTimestamp = now, state = "CLEAR", isInformed = false });
+					string incident = ban["incidentTag"]?.GetValue<string>();
+					return Ok(new
+					{
+						responseTimestamp = now, state = ban["state"]?.GetValue<string>(), reasonId = ban["reasonId"]?.GetValue<string>(),
+						expireTimestamp = ban["expireTimestamp"]?.GetValue<long>(), incidentTag = incident,
+						isInformed = m_informed.Contains(Field(r, "userId") + "/" + incident)
+					});
 				case "POST /user/informed":
-					return Ok(new { responseTimestamp = now, incidentTag = Field(r, "incidentTag"), previousState = "CLEAR", newState = "CLEAR" });
+					string state = Ban(Field(r, "userId"))?["state"]?.GetValue<string>() ?? "CLEAR";
+					lock (m_informed) m_informed.Add(Field(r, "userId") + "/" + Field(r, "incidentTag"));
+					return Ok(new { responseTimestamp = now, incidentTag = Field(r, "incidentTag"), previousState = state, newState = state });
 				case "POST /user/report":
+					lock (Reports) Reports.Add(r.Body.AsObject());
 					return Ok(new { responseTimestamp = now, status = "ok" });
 
 				// receipts (iap.receipt-check): never verified, so billing stays unpaid
@@ -83,5 +101,13 @@ namespace Servers
 		}
 
 		static string Field(Request r, string name) => r.Body?[name]?.GetValue<string>();
+
+		// what an operator set against a player: GG_BANS_FILE holds {"<userId>": {"state", "reasonId", "expireTimestamp", "incidentTag"}}
+		static JsonNode Ban(string userId)
+		{
+			string file = Setting("GG_BANS_FILE", null);
+			if (userId == null || file == null || !File.Exists(file)) return null;
+			return JsonNode.Parse(File.ReadAllText(file))?[userId];
+		}
 	}
 }

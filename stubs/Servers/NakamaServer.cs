@@ -1,5 +1,6 @@
 // Stand-in for the Nakama server, its REST API as the NakamaClient package calls it for the game: device accounts with JWT
-// sessions, storage objects kept in memory, nobody's friends, no notifications, and the game's RPCs answered as for a new player.
+// sessions, storage objects, friends (requests, accepting, blocking) and notifications (friend requests, gifts) kept in memory,
+// and the game's RPCs answered from what the players stored (profiles and tags, stats, gifts, a friend's camp).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,9 +16,19 @@ namespace Servers
 	{
 		sealed class Account
 		{
-			public string Id, Username, DeviceId, DisplayName, AvatarUrl, Metadata = "{}";
+			public string Id, Username, DeviceId, DisplayName, AvatarUrl;
+			public JsonObject Metadata = new JsonObject();
 			public string Created = Now();
+			public List<string> GiftRecipients = new List<string>();
+			public long GiftReset;
+			public readonly List<JsonObject> Notifications = new List<JsonObject>();
 		}
+
+		// Nakama's friend states, as seen from the first user of an edge: friends, invite sent, invite received, blocked
+		const int k_friend = 0, k_inviteSent = 1, k_inviteReceived = 2, k_blocked = 3;
+		// Nakama's notification codes the game reads: a friend request received, a friend request accepted; the game's gift
+		const int k_codeFriendRequest = -2, k_codeFriendAccepted = -3, k_codeGift = 10;
+		const long k_giftPeriodMs = 24 * 3600 * 1000L;
 
 		// Nakama's default session key: tokens stay valid across restarts of this server, their accounts come back from them
 		static readonly byte[] s_sessionKey = Encoding.UTF8.GetBytes("defaultencryptionkey");
@@ -25,6 +36,7 @@ namespace Servers
 		readonly object m_lock = new object();
 		readonly Dictionary<string, Account> m_accounts = new Dictionary<string, Account>();
 		readonly Dictionary<string, JsonObject> m_storage = new Dictionary<string, JsonObject>();
+		readonly Dictionary<(string, string), int> m_edges = new Dictionary<(string, string), int>();
 
 		public NakamaServer(string serverKey) { m_serverKey = serverKey; }
 
@@ -47,18 +59,68 @@ namespace Servers
 					case "POST /v2/storage":
 						return Ok(new { objects = (r.Body?["object_ids"]?.AsArray() ?? new JsonArray()).Select(id => Read(me, id)).Where(o => o != null).ToArray() });
 					case "GET /v2/friend":
-						return Ok(new { friends = new object[0] });
+						return Ok(new { friends = m_edges.Where(e => e.Key.Item1 == me.Id && m_accounts.ContainsKey(e.Key.Item2))
+							.Select(e => new { user = User(m_accounts[e.Key.Item2]), state = e.Value, update_time = Now() }).ToArray() });
 					case "GET /v2/notification":
-						return Ok(new { notifications = new object[0] });
-					case "POST /v2/friend":
-					case "DELETE /v2/friend":
-					case "POST /v2/friend/block":
+						return Ok(new { notifications = me.Notifications.ToArray(), cacheable_cursor = "" });
 					case "DELETE /v2/notification":
+						string[] consumed = r.Query.GetValues("ids") ?? new string[0];
+						me.Notifications.RemoveAll(n => consumed.Contains(n["id"].GetValue<string>()));
+						return Ok(new { });
+					case "POST /v2/friend":
+						foreach (Account other in Named(r)) AddFriend(me, other);
+						return Ok(new { });
+					case "DELETE /v2/friend":
+						foreach (Account other in Named(r))
+						{
+							m_edges.Remove((me.Id, other.Id));
+							m_edges.Remove((other.Id, me.Id));
+						}
+						return Ok(new { });
+					case "POST /v2/friend/block":
+						foreach (Account other in Named(r))
+						{
+							m_edges[(me.Id, other.Id)] = k_blocked;
+							m_edges.Remove((other.Id, me.Id));
+						}
 						return Ok(new { });
 				}
 				if (r.Path.StartsWith("/v2/rpc/")) return Rpc(me, r.Path.Substring("/v2/rpc/".Length), r.Body);
 				return Error(404, 5, "Not found: " + r.Method + " " + r.Path);
 			}
+		}
+
+		// the accounts a friend call names by id or by username
+		IEnumerable<Account> Named(Request r)
+		{
+			string[] names = (r.Query.GetValues("ids") ?? new string[0]).Concat(r.Query.GetValues("usernames") ?? new string[0]).ToArray();
+			return m_accounts.Values.Where(a => names.Contains(a.Id) || names.Contains(a.Username)).ToList();
+		}
+
+		// A request to someone who asked first makes both friends; else it waits for the other's answer
+		void AddFriend(Account me, Account other)
+		{
+			if (other == me || m_edges.TryGetValue((other.Id, me.Id), out int theirs) && theirs == k_blocked) return;
+			if (m_edges.TryGetValue((me.Id, other.Id), out int mine) && mine == k_inviteReceived)
+			{
+				m_edges[(me.Id, other.Id)] = m_edges[(other.Id, me.Id)] = k_friend;
+				Notify(other, me, k_codeFriendAccepted, "friend request accepted", new JsonObject());
+			}
+			else if (!m_edges.ContainsKey((me.Id, other.Id)))
+			{
+				m_edges[(me.Id, other.Id)] = k_inviteSent;
+				m_edges[(other.Id, me.Id)] = k_inviteReceived;
+				Notify(other, me, k_codeFriendRequest, "friend request", new JsonObject());
+			}
+		}
+
+		static void Notify(Account to, Account from, int code, string subject, JsonObject content)
+		{
+			to.Notifications.Add(new JsonObject
+			{
+				["id"] = Guid.NewGuid().ToString(), ["subject"] = subject, ["content"] = content.ToJsonString(), ["code"] = code,
+				["sender_id"] = from.Id, ["create_time"] = Now(), ["persistent"] = true
+			});
 		}
 
 		(int, string) Authenticate(Request r)
@@ -105,9 +167,17 @@ namespace Servers
 
 		static object User(Account a) => new
 		{
-			id = a.Id, username = a.Username, display_name = a.DisplayName, avatar_url = a.AvatarUrl, metadata = a.Metadata,
+			id = a.Id, username = a.Username, display_name = a.DisplayName, avatar_url = a.AvatarUrl, metadata = a.Metadata.ToJsonString(),
 			create_time = a.Created, update_time = a.Created
 		};
+
+		// a user as the game's RPCs answer it, its metadata an object
+		static JsonObject RpcUser(Account a) => new JsonObject
+		{
+			["id"] = a.Id, ["display_name"] = a.DisplayName, ["avatar_url"] = a.AvatarUrl, ["metadata"] = a.Metadata.DeepClone()
+		};
+
+		object Gifts(Account me) => new { recipients = me.GiftRecipients.ToArray(), reset_timestamp = me.GiftReset };
 
 		object Write(Account me, JsonNode o)
 		{
@@ -143,16 +213,54 @@ namespace Servers
 				case "update_account":
 					me.DisplayName = input?["display_name"]?.GetValue<string>() ?? me.DisplayName;
 					me.AvatarUrl = input?["avatar_url"]?.GetValue<string>() ?? me.AvatarUrl;
-					string tag = me.Id.Replace("-", "").Substring(0, 8).ToUpperInvariant();
-					if (id == "create_profile") me.Metadata = ToJson(new { tag });
-					answer = new { status_code = 0, payload = new { tag } };
+					if (id == "create_profile") me.Metadata["tag"] = me.Id.Replace("-", "").Substring(0, 8).ToUpperInvariant();
+					answer = new { status_code = 0, payload = new { tag = me.Metadata["tag"]?.GetValue<string>() } };
 					break;
 				case "is_child":
+					me.Metadata["servogram_id"] = input?["servogram_id"]?.GetValue<string>();
 					answer = new { status_code = -3 };     // not a child
 					break;
+				case "update_user_stats":
+					foreach (var stat in input?.AsObject() ?? new JsonObject()) me.Metadata[stat.Key] = stat.Value?.DeepClone();
+					answer = new { status_code = 0, payload = new { } };
+					break;
+				case "get_metadata":
+					answer = new { status_code = 0, payload = new { gifts = Gifts(me), invite = new { rewards_claimed = 0, invites_sent = 0, reset_timestamp = 0 } } };
+					break;
 				case "find_user_by_tag":
+					string wanted = input?["tag"]?.GetValue<string>();
+					Account found = m_accounts.Values.FirstOrDefault(a => a.Metadata["tag"] != null && string.Equals(a.Metadata["tag"].GetValue<string>(), wanted, StringComparison.OrdinalIgnoreCase));
+					answer = found == null ? (object)new { status_code = -1 } : new { status_code = 0, payload = new { user = new[] { RpcUser(found) } } };
+					break;
+				case "find_random_suggestions":
+					answer = new { status_code = 0, payload = new { users = m_accounts.Values.Where(a => a != me && a.Metadata["tag"] != null && !m_edges.ContainsKey((me.Id, a.Id))).Take(10).Select(RpcUser).ToArray() } };
+					break;
+				case "send_gift":
+					string to = input?["user_id"]?.GetValue<string>();
+					if (to == null || !m_accounts.TryGetValue(to, out Account receiver) || !m_edges.TryGetValue((me.Id, to), out int state) || state != k_friend)
+					{
+						answer = new { status_code = -1 };     // not a friend
+						break;
+					}
+					long nowMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+					if (nowMs > me.GiftReset)
+					{
+						me.GiftRecipients.Clear();
+						me.GiftReset = nowMs + k_giftPeriodMs;
+					}
+					me.GiftRecipients.Add(to);
+					Notify(receiver, me, k_codeGift, "gift", new JsonObject { ["gift_id"] = input?["gift_id"]?.GetValue<string>() });
+					answer = new { status_code = 0, payload = Gifts(me) };
+					break;
 				case "friend_visit":
-					answer = new { status_code = -1 };     // nobody found
+					// the friend's camp and dragons, as that player uploaded them to its cloud save
+					string owner = input?["userId"]?.GetValue<string>();
+					var camp = new JsonObject();
+					foreach (string key in new[] { "Level_Home", "_ownedMonsters" })
+					{
+						if (m_storage.TryGetValue(owner + "/cloud_save/" + key, out JsonObject o)) camp[key] = JsonNode.Parse(o["value"].GetValue<string>())?["data"]?.DeepClone();
+					}
+					answer = camp.Count == 2 ? (object)new { status_code = 1, payload = camp } : new { status_code = -1 };
 					break;
 				default:
 					answer = new { status_code = 0, payload = new { } };

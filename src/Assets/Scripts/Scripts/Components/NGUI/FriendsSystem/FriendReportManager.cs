@@ -1,23 +1,20 @@
 using BrataRen.Framework.Services.Instogram;
 
 /// <summary>
-/// The reasons a player can report another for, their texts, and the limit on reporting again;
-/// the moderation service (InstogramService) gets them through its context and enforces them.
+/// The reasons a player can report another for (each known by its text's term, as the report dialog sends it), and the
+/// limit on reporting again; the moderation service (InstogramService) gets them through its context and enforces them.
 /// </summary>
 public class FriendReportManager
 {
-	// Seconds a player waits before reporting again.
-	private const int k_reportCooldownSeconds = 24 * 60 * 60;
-
 	public static readonly ReportReason[] REPORT_REASONS = new ReportReason[]
 	{
-		new ReportReason("1", "Dialogs/Report_Option1"),
-		new ReportReason("2", "Dialogs/Report_Option2"),
-		new ReportReason("3", "Dialogs/Report_Option3"),
-		new ReportReason("4", "Dialogs/Report_Option4"),
-		new ReportReason("5", "Dialogs/Report_Option5"),
-		new ReportReason("6", "Dialogs/Report_Option6"),
-		new ReportReason("others", "Dialogs/Report_Option_Others")
+		new ReportReason("Dialogs/Report_Option1", "Dialogs/Report_Option1"),
+		new ReportReason("Dialogs/Report_Option2", "Dialogs/Report_Option2"),
+		new ReportReason("Dialogs/Report_Option3", "Dialogs/Report_Option3"),
+		new ReportReason("Dialogs/Report_Option4", "Dialogs/Report_Option4"),
+		new ReportReason("Dialogs/Report_Option5", "Dialogs/Report_Option5"),
+		new ReportReason("Dialogs/Report_Option6", "Dialogs/Report_Option6"),
+		new ReportReason("Dialogs/Report_Option_Others", "Dialogs/Report_Option_Others")
 	};
 
 	private static FriendReportManager s_instance;
@@ -26,9 +23,10 @@ public class FriendReportManager
 		get { return s_instance ?? (s_instance = new FriendReportManager()); }
 	}
 
+	// The game sets no time a player waits before reporting the same user again.
 	public int GetReportCooldown()
 	{
-		return k_reportCooldownSeconds;
+		return 0;
 	}
 
 	public string GetReasonLocalizationKey(ReportReason reason)
