@@ -1,4 +1,5 @@
-// Stand-in for the GameSparks SDK's requests and responses: with no service, every request answers at once with an error response.
+// Stand-in for the GameSparks SDK's requests and responses: a request is its JSON, sent through GS to the server stand-in; the answer
+// (an error response when the server can't be reached) is read into the typed response.
 using System;
 using System.Collections.Generic;
 using GameSparks.Core;
@@ -23,12 +24,10 @@ namespace GameSparks.Core
 
     public class GSTypedRequest<RequestType, ResponseType> where ResponseType : GSTypedResponse
     {
-        readonly string m_class;
         readonly Func<GSData, ResponseType> m_makeResponse;
 
         protected GSTypedRequest(string requestClass, Func<GSData, ResponseType> makeResponse)
         {
-            m_class = requestClass;
             m_makeResponse = makeResponse;
             JSONData = new Dictionary<string, object> { { "@class", requestClass } };
         }
@@ -37,9 +36,7 @@ namespace GameSparks.Core
 
         public void Send(Action<ResponseType> callback)
         {
-            var error = new Dictionary<string, object> { { "error", "GameSparks is not available" } };
-            var data = new Dictionary<string, object> { { "@class", m_class.Replace("Request", "Response") }, { "error", error } };
-            callback?.Invoke(m_makeResponse(new GSData(data)));
+            GS.Post(JSONData, answer => callback?.Invoke(m_makeResponse(new GSData(answer))));
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers on this machine: the GG backend hosts with the Wellezo EOS backend, and the Nakama server,
-// each an HttpListener at the address the game's settings give (GG_BACKEND_URL, WELLEZO_EOS_URL; NAKAMA_HOST, NAKAMA_PORT).
+// each an HttpListener at the address the game's settings give (GG_BACKEND_URL, WELLEZO_EOS_URL, GAMESPARKS_URL; NAKAMA_HOST, NAKAMA_PORT).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -41,7 +41,11 @@ namespace Servers
 			try
 			{
 				string gg = Setting("GG_BACKEND_URL", "http://127.0.0.1:8780");
-				servers.Listen("GG", new GGBackend().Answer, gg, Setting("WELLEZO_EOS_URL", gg));
+				string gameSparks = Setting("GAMESPARKS_URL", gg.TrimEnd('/') + "/gamesparks");
+				string gameSparksPath = new Uri(gameSparks).AbsolutePath;
+				var backend = new GGBackend();
+				var gameSparksServer = new GameSparksServer(Setting("GAMESPARKS_CONFIG", null));
+				servers.Listen("GG", r => r.Path == gameSparksPath ? gameSparksServer.Answer(r) : backend.Answer(r), gg, Setting("WELLEZO_EOS_URL", gg), gameSparks);
 				servers.Listen("Nakama", new NakamaServer(Setting("NAKAMA_SERVER_KEY", null)).Answer,
 					"http://" + Setting("NAKAMA_HOST", "127.0.0.1") + ":" + Setting("NAKAMA_PORT", "7350"));
 			}

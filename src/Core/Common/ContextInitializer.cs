@@ -66,7 +66,7 @@ namespace BrataRen.VelteNor {
                 .EndContext()
 
                 .BeginContext("ctx/gamebackend")
-                    .PutData("gameBackendAdapter", "Mock")
+                    .PutData("gameBackendAdapter", "Gamesparks")
                     .PutData("enabledModules", new List<Type>() {
                         typeof(PersistencyGBSModule),
                         typeof(PushNotificationGBSModule),

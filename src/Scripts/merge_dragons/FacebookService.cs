@@ -1,4 +1,5 @@
-// Stands in for the Facebook sign-in service: sign-in is outside this app, so nobody is signed in, a login fails and no request is sent.
+// Stands in for the Facebook sign-in service: a login signs in the Facebook user the setting FACEBOOK_USER names (the access
+// token is that user's id), else nobody and the login fails; no request is sent.
 using System;
 using Facebook.Unity;
 
@@ -34,16 +35,24 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
 
         public string GetCurrentAccessToken()
         {
-            return null;
+            return IsLoggedIn() ? AccessToken.CurrentAccessToken.TokenString : null;
         }
 
         public void Login(Action i_onSuccess, Action<bool> i_onFail)
         {
-            if (i_onFail != null) i_onFail(false);
+            string user = Environment.GetEnvironmentVariable("FACEBOOK_USER");
+            if (string.IsNullOrEmpty(user))
+            {
+                if (i_onFail != null) i_onFail(false);
+                return;
+            }
+            AccessToken.CurrentAccessToken = new AccessToken(user, user);
+            if (i_onSuccess != null) i_onSuccess();
         }
 
         public void Logout(Action i_onSuccess, Action i_onFail)
         {
+            AccessToken.CurrentAccessToken = null;
             if (i_onSuccess != null) i_onSuccess();
         }
 
