@@ -15,6 +15,9 @@ namespace Tests
 			DataPath = Path.Combine(Path.GetTempPath(), "md-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
 			Frames.PersistentDataPath = DataPath;
+			// the servers a test starts listen on free ports of this machine, which the game (and a player it runs) is pointed at
+			Environment.SetEnvironmentVariable("GG_BACKEND_URL", "http://127.0.0.1:" + FreePort());
+			Environment.SetEnvironmentVariable("NAKAMA_PORT", FreePort().ToString());
 			Frames.Reset();
 		}
 
@@ -34,6 +37,15 @@ namespace Tests
 			Xunit.Assert.True(process.WaitForExit(120000));
 			errors.Wait();
 			return output;
+		}
+
+		static int FreePort()
+		{
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
 		}
 
 		public virtual void Dispose()

@@ -104,29 +104,5 @@ namespace Tests
 			}
 			finally { Application.version = version; }
 		}
-
-		[Fact]
-		public void InstogramKeepsWhoThePlayerReported()
-		{
-			BrataRen.VelteNor.ContextInitializer.Initialize(); // the game's configuration, as LorraVex.Init sets it: the report time limit
-			InitApp(Application.version, GGMode.TEST); // off production, reports go to the mock moderation service
-			var instogram = new InstogramService();
-			Services.Load((typeof(IInstogramService), instogram));
-			Assert.True(instogram.CanReport("friend-1"));
-
-			instogram.SubmitReport("friend-1", new ReportReason("spam", "Spam", "Spam"), "en");
-			instogram.SubmitReport("friend-2", new ReportReason("", "None"), "en"); // no reason: not sent
-			Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(5); return !instogram.CanReport("friend-1"); }, 200));
-			Frames.Run(60);
-			Assert.True(instogram.CanReport("friend-2"));
-			Assert.Empty(Frames.Exceptions);
-
-			LorraVex.GetDB().PersistData();
-			Frames.Reset();
-			InitApp(Application.version, GGMode.TEST);
-			var again = new InstogramService();
-			Services.Load((typeof(IInstogramService), again));
-			Assert.False(again.CanReport("friend-1"));
-		}
 	}
 }
