@@ -10,7 +10,7 @@ namespace Player
 {
 	/// <summary>
 	/// The host's part, as the Unity player does it: the first scene's objects, the frame loop, and the device's input.
-	/// Typed lines: a ConsoleCommands method and its arguments (help lists them), tap &lt;object&gt;, screen, frames &lt;n&gt;, quit.
+	/// Typed lines: a ConsoleCommands method and its arguments (help lists them), tap &lt;object&gt;, drag &lt;object&gt; &lt;target&gt;, screen, frames &lt;n&gt;, quit.
 	/// </summary>
 	public class Host
 	{
@@ -105,8 +105,10 @@ namespace Player
 					return Screen();
 				case "tap":
 					return Tap(string.Join(" ", words.Skip(1)));
+				case "drag":
+					return Drag(words.Skip(1).ToArray());
 				case "help":
-					return "host: tap <object>, screen, frames <n>, quit\ncommands:\n" + string.Join("\n", Commands()
+					return "host: tap <object>, drag <object> <target object or Cell_x_y>, screen, frames <n>, quit\ncommands:\n" + string.Join("\n", Commands()
 						.Select(m => "  " + m.Name + " " + string.Join(" ", m.GetParameters().Select(p => "<" + p.Name + ">"))).Distinct());
 				default:
 					return Command(words[0], words.Skip(1).ToArray());
@@ -136,17 +138,38 @@ namespace Player
 			}
 		}
 
+		static GameObject Find(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+			.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+
+		static Vector3 ScreenPoint(GameObject target) => Camera.main is Camera camera ? camera.WorldToScreenPoint(target.transform.position) : Input.mousePosition;
+
 		/// <summary>The tap a finger makes on an object: the screen is pressed and released there, and NGUI's camera sends it OnClick.</summary>
 		static string Tap(string name)
 		{
-			GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-				.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+			GameObject target = Find(name);
 			if (target == null) return "no active object named " + name;
-			Camera camera = Camera.main;
-			Frames.Tap(camera != null ? camera.WorldToScreenPoint(target.transform.position) : Input.mousePosition);
+			Frames.Tap(ScreenPoint(target));
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			Frames.Run(2);
 			return "tapped " + name;
+		}
+
+		/// <summary>A finger's drag: pressed on the object, moved to the target (an object, a cell's being Cell_x_y) over ten frames, let go there.
+		/// Names may hold spaces ("Flower_1 [3]"): the words are split where both sides name an active object.</summary>
+		static string Drag(string[] words)
+		{
+			for (int k = 1; k < words.Length; k++)
+			{
+				GameObject from = Find(string.Join(" ", words.Take(k))), to = Find(string.Join(" ", words.Skip(k)));
+				if (from == null || to == null) continue;
+				Vector3 start = ScreenPoint(from), end = ScreenPoint(to);
+				Frames.Press(start);
+				for (int i = 1; i <= 10; i++) Frames.Move(Vector3.Lerp(start, end, i / 10f));
+				Frames.Release(end);
+				Frames.Run(14);
+				return "dragged " + from.name + " to " + to.name;
+			}
+			return "drag <object> <target>: no two active objects named so";
 		}
 
 		/// <summary>The active objects, indented under their parents, with their labels' text.</summary>

@@ -6,9 +6,11 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The board's jobs in Level_1 (Flower_1 in cells [0,0], [1,0] and [3,0], a gold chest in [4,4]), done as a finger does them.</summary>
+	/// <summary>The board's jobs in Level_1 (Flower_1 in cells [0,0], [1,0] and [3,0], a gold chest in [4,4]) and the camp, done as a finger does them.</summary>
 	public class GameplayTests : EngineTest
 	{
+		readonly Player.Host host = new Player.Host();
+
 		[Fact]
 		public void ThreeTouchingFlowersMergeIntoTheNextOfTheirChain()
 		{
@@ -65,14 +67,33 @@ namespace Tests
 			Assert.Empty(Frames.Exceptions);
 		}
 
+		[Fact]
+		public void ATapOnADragonOffTheGridSelectsIt()
+		{
+			using var servers = Servers.BackendServers.Start();
+			host.Start();
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			host.Execute("tap CampButton");
+			host.Execute("tap PlayButton");
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the camp did not load");
+			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
+			Frames.Run(100);
+			DrawnObject dragon = Objects("Dragon_Crimson_1").Single();
+			Assert.NotEqual(dragon, CellOf(dragon)?.Occupant); // it stands on no cell
+
+			Assert.Equal("tapped " + dragon.Root.name, host.Execute("tap " + dragon.Root.name));
+
+			Assert.True(dragon.Selected);
+			Assert.Empty(Frames.Exceptions);
+		}
+
 		static Board Board => Singleton<Board>.Instance;
 		static Cell CellOf(DrawnObject o) => Board.GetCell(o.X, o.Y);
 		static List<DrawnObject> Objects(string prefab) => DrawnObject.GetAllDrawnObjects().Where(o => o.Definition.PrefabName == prefab).ToList();
 		static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
-		static void EnterLevel1()
+		void EnterLevel1()
 		{
-			var host = new Player.Host();
 			host.Start();
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
 			host.Execute("tap Level_1");
@@ -81,13 +102,10 @@ namespace Tests
 			Frames.Run(30);
 		}
 
-		/// <summary>The finger presses on the object, moves to the cell over ten frames, lets go there; then the object settles.</summary>
-		static void Drag(DrawnObject o, Cell to)
+		/// <summary>The player's drag line (the finger presses on the object, moves to the cell, lets go there); then the object settles.</summary>
+		void Drag(DrawnObject o, Cell to)
 		{
-			Vector3 from = Screen(o.Root.transform.position), target = Screen(new Vector3(to.X, to.Y, 0f));
-			Frames.Press(from);
-			for (int i = 1; i <= 10; i++) Frames.Move(Vector3.Lerp(from, target, i / 10f));
-			Frames.Release(target);
+			Assert.Equal("dragged " + o.Root.name + " to " + to.name, host.Execute("drag " + o.Root.name + " " + to.name));
 			Frames.Run(90);
 		}
 	}
