@@ -100,6 +100,8 @@ namespace Tests
 			Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
 			Frames.Run(30);
+			host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed
+			Frames.Run(30);
 		}
 
 		/// <summary>The player's drag line (the finger presses on the object, moves to the cell, lets go there); then the object settles.</summary>
