@@ -138,15 +138,21 @@ namespace Player
 			}
 		}
 
-		static GameObject Find(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-			.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+		static GameObject Find(string name) => Active(name).FirstOrDefault();
+
+		static IEnumerable<GameObject> Active(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+			.Where(go => go.name == name && go.activeInHierarchy);
 
 		static Vector3 ScreenPoint(GameObject target) => Camera.main is Camera camera ? camera.WorldToScreenPoint(target.transform.position) : Input.mousePosition;
 
-		/// <summary>The tap a finger makes on an object: the screen is pressed and released there, and NGUI's camera sends it OnClick.</summary>
+		/// <summary>The tap a finger makes on an object: the screen is pressed and released there, and NGUI's camera sends it OnClick.
+		/// "&lt;object&gt; &lt;n&gt;" taps the n-th active object of that name, as screen lists several alike (a list's items).</summary>
 		static string Tap(string name)
 		{
 			GameObject target = Find(name);
+			int space = name.LastIndexOf(' '), n;
+			if (target == null && space > 0 && int.TryParse(name.Substring(space + 1), out n) && n > 0)
+				target = Active(name = name.Substring(0, space)).Skip(n - 1).FirstOrDefault();
 			if (target == null) return "no active object named " + name;
 			Frames.Tap(ScreenPoint(target));
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.SQLite;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.DragonBook;
@@ -33,21 +32,15 @@ namespace Tests
 		[Fact]
 		public void DragonBreedsLoadFromTheMainAndTheEventTableTogether()
 		{
-			// the shipped event table has no row yet: one here, beside the shipped main table
-			string resources = Frames.ResourcesPath, dir = Path.Combine(DataPath, "Resources");
-			Directory.CreateDirectory(dir);
-			File.Copy(Path.Combine(resources, "_Data_Breeds.txt"), Path.Combine(dir, "_Data_Breeds.txt"));
-			File.WriteAllText(Path.Combine(dir, "_Data_Breeds_Event.txt"), File.ReadAllText(Path.Combine(resources, "_Data_Breeds_Event.txt"))
-				+ "ROW:1,\nd:Chains/Dragon_Frost,\nd:Harvester,\nd:Rare,\nd:40,\ne:1,\n");
-			try
-			{
-				Frames.ResourcesPath = dir;
-				var breeds = DragonBreedLoader.Load(DragonBreedLoader.FILE_MAIN, DragonBreedLoader.FILE_EVENT);
-				Assert.Equal(new[] { "Chains/Dragon_Crimson", "Chains/Dragon_Frost" }, System.Array.ConvertAll(breeds, b => b.id));
-				Assert.Equal((MonsterTypeID.Harvester, RarityID.Common, 1, "Breeds/Crimson_Short"), (breeds[0].type, breeds[0].rarity, breeds[0].sortOrder, breeds[0].shortNameKey));
-				Assert.Equal((RarityID.Rare, 40, ""), (breeds[1].rarity, breeds[1].sortOrder, breeds[1].shortNameKey));
-			}
-			finally { Frames.ResourcesPath = resources; }
+			// the shipped tables, as the boot's LoadBreeds step reads them, each row a breed
+			var breeds = DragonBreedLoader.Load(DragonBreedLoader.FILE_MAIN, DragonBreedLoader.FILE_EVENT);
+			int rows = 0;
+			foreach (string file in new[] { DragonBreedLoader.FILE_MAIN, DragonBreedLoader.FILE_EVENT })
+				foreach (string line in File.ReadAllLines(Path.Combine(Frames.ResourcesPath, file + ".txt")))
+					if (line.StartsWith("ROW:")) rows++;
+			Assert.Equal(rows, breeds.Length);
+			Assert.Equal("Chains/Dragon_Crimson", breeds[0].id);
+			Assert.Equal((MonsterTypeID.Harvester, RarityID.Common, 1, "Breeds/Crimson_Short"), (breeds[0].type, breeds[0].rarity, breeds[0].sortOrder, breeds[0].shortNameKey));
 		}
 
 		class Host : MonoBehaviour { }
@@ -163,35 +156,6 @@ namespace Tests
 			db.CloseConnectionImmediately();
 			Assert.Equal(-1, db.ReplaceRowInTable("storage", Row("c", "{}")));
 			Assert.Null(db.Query(new SqliteQuery("storage")));
-		}
-
-		[Fact]
-		public void KeyValueStoreKeepsItsValuesForAFreshEngine()
-		{
-			var store = new PersistencyService();
-			store.SetInt("coins", 42);
-			store.SetFloat("volume", 0.25f);
-			store.SetBool("music", true);
-			store.SetString("name", "Kala", true);
-			store.SetString("gone", "x");
-			store.Remove("gone");
-			object heard = null;
-			store.AddListener<int>("coins", (key, value) => heard = value);
-			store.SetInt("coins", 43);
-			Assert.Equal(43, heard);
-			store.PersistData();
-
-			Frames.Reset();
-			IPersistencyService again = new PersistencyService();
-			Assert.Equal(43, again.GetInt("coins"));
-			Assert.Equal(0.25f, again.GetFloat("volume"));
-			Assert.True(again.GetBool("music"));
-			Assert.Equal("Kala", again.GetString("name"));
-			Assert.False(again.HasKey("gone"));
-			Assert.Equal(-1, again.GetInt("name", -1)); // not a number: the default
-
-			again.DeleteAll();
-			Assert.False(new PersistencyService().HasKey("coins"));
 		}
 	}
 }

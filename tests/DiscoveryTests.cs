@@ -52,8 +52,7 @@ namespace Tests
 				Assert.Contains("Chain: \"Flowers\"", popup);
 				ScrollItem_ItemDiscovered item = Object.FindObjectsOfType<ScrollItem_ItemDiscovered>().Single(s => s.m_labelLevel.text == "Level 2");
 				Assert.Equal("You discovered it!", item.m_questionMarks.text);
-				Frames.Tap(Camera.main.WorldToScreenPoint(item.transform.position));
-				item.SendMessage("OnClick");
+				Assert.Equal("tapped NGUI_ItemDiscovered_Scroll_Item(Clone)", host.Execute("tap NGUI_ItemDiscovered_Scroll_Item(Clone) 2")); // the chain's second
 				Frames.Run(30);
 				Assert.Equal(DiscoveryItemStateID.Discovered, daisy.m_discoveryState);
 				Assert.Contains("Name: \"Daisy\"", host.Execute("screen"));

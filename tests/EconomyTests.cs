@@ -77,20 +77,11 @@ namespace Tests
 			Services.LoadCore();
 			var offers = new CRMOfferManagementService();
 			Services.Load((typeof(ITimerService), new TimerService()), (typeof(ICRMServiceForOffer), new WellezoCRMServiceForOffer()), (typeof(ICRMOfferManagementService), offers));
-			// the shipped gem catalog is empty: a pack from a catalog row
-			string resources = Frames.ResourcesPath, dir = System.IO.Path.Combine(DataPath, "Resources");
-			System.IO.Directory.CreateDirectory(dir);
-			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Gems.txt"), "Num Columns: 22\nSave ID,\nAppleID,\nGooglePlayID,\nUnity ID,\n"
-				+ "Analytics Name,\nType,\nAmount,\nCost,\nCurrency Pack?,\nIcon Prefab,\nKey - Sizzle,\nLimite to One?,\nParticle on Buy,\nSubscription Days,\nTag,\n"
-				+ "Value Sticker Multiple,\nBundle Item 1,\nBundle Item 1 Count,\nBundle Item 2,\nBundle Item 2 Count,\nBundle Item 3,\nBundle Item 3 Count,\n"
-				+ "ROW:1,\nd:gems_test,\nd:ios.gems_test,\nd:android.gems_test,\nd:gems_test,\nd:Test Gems,\ne:1,\nd:120,\nd:1.99,\nd:TRUE,\ne:13,\n");
-			PremiumCurrencyPackDefinition pack;
-			try { Frames.ResourcesPath = dir; pack = new PremiumCurrencyPackDefinition(new ExcelTextDatabase("Gems").Rows[0]); }
-			finally { Frames.ResourcesPath = resources; }
-			Assert.Equal(120, pack.NumberOfGems);
 			try
 			{
-				Billing.Initialize();
+				Billing.Initialize(); // the shipped gem catalog's packs
+				PremiumCurrencyPackDefinition pack = PremiumCurrencyPackDefinition.DefinitionMap["gems_1"];
+				Assert.Equal(100, pack.NumberOfGems);
 				Wallet(CurrencyID.Premium, 10, 100);
 				int purchases = InnerMetrics.NumPurchasesMade;
 

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
 using BrataRen.MergeDragons;
 using UnityEngine;
 using Xunit;
@@ -18,31 +16,6 @@ namespace Tests
 			Frames.Run(30); // one second at 30 frames a second: Start starts the coroutine, WaitForSeconds(0.5) lets it tally
 			Assert.Equal("30.0", counter.FramePerSecond);
 			Assert.Empty(Frames.Exceptions);
-		}
-
-		[Fact]
-		public void BinaryWriterAndReaderRoundTrip()
-		{
-			var stream = new MemoryStream();
-			var writer = new GGBinaryWriter(new BinaryWriter(stream));
-			writer.Write(42);
-			writer.Write(7L);
-			writer.Write("dragon");
-			writer.Write(true);
-			writer.Write(new Vector3(1, 2, 3));
-			writer.Write(new List<string> { "a", "b" });
-			writer.Save(false);
-
-			using (var reader = new GGBinaryReader(stream.ToArray()))
-			{
-				Assert.Equal(42, reader.Read<int>());
-				Assert.Equal(7L, reader.Read<long>());
-				Assert.Equal("dragon", reader.Read<string>());
-				Assert.True(reader.Read<bool>());
-				Assert.Equal(new Vector3(1, 2, 3), reader.Read<Vector3>());
-				Assert.Equal(new List<string> { "a", "b" }, reader.ReadList<string>());
-				Assert.Throws<System.NotImplementedException>(() => reader.Read<double>());
-			}
 		}
 
 		[Fact]

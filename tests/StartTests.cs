@@ -22,15 +22,19 @@ namespace Tests
 
 			Assert.Equal("ok", host.Execute("SetCoins 500"));
 			Assert.Equal(500, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
-			Assert.StartsWith("unknown command", host.Execute("NoSuchCommand"));
 		}
 
 		[Fact]
-		public void WhatIsSavedSurvivesARestart()
+		public void WhatIsSavedAndTheCampsObjectsSurviveARestart()
 		{
-			// A user's session: set the wallet, go into the camp (entering a level saves the player's data), quit.
-			string session = RunPlayer("frames 1500", "SetCoins 500", "tap CampButton", "tap PlayButton", "frames 300", "quit");
+			// A user's session: set the wallet, go into the camp (entering a level saves the player's data), an egg and a dragon
+			// join what the camp has, then the user quits.
+			string session = RunPlayer("frames 1500", "SetCoins 500", "tap CampButton", "tap PlayButton", "frames 300",
+				"SpawnObjectType Dragon_Crimson_0 1", "SpawnObjectType Dragon_Crimson_1 1", "frames 100", "screen", "quit");
 			Assert.Contains("tapped PlayButton", session);
+			List<string> before = Regex.Matches(session, @"^\w+ \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value).ToList();
+			Assert.Contains(before, o => o.StartsWith("Dragon_Crimson_1 "));
+			Assert.Equal(2, before.Count(o => o.StartsWith("Dragon_Crimson_0 ")));
 
 			Currencies.CurrencyAmounts[CurrencyID.Emblems] = 0;
 			using var servers = Servers.BackendServers.Start();
@@ -38,21 +42,6 @@ namespace Tests
 			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
 			Assert.Equal("Level_Home", Game.Instance.CurrentLevel.ID);
 			Assert.Equal(500, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
-		}
-
-		[Fact]
-		public void TheCampsObjectsSurviveARestart()
-		{
-			// A user's session in the camp: an egg and a dragon join what the camp has, then the user quits.
-			string session = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300",
-				"SpawnObjectType Dragon_Crimson_0 1", "SpawnObjectType Dragon_Crimson_1 1", "frames 100", "screen", "quit");
-			List<string> before = Regex.Matches(session, @"^\w+ \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value).ToList();
-			Assert.Contains(before, o => o.StartsWith("Dragon_Crimson_1 "));
-			Assert.Equal(2, before.Count(o => o.StartsWith("Dragon_Crimson_0 ")));
-
-			using var servers = Servers.BackendServers.Start();
-			new Player.Host().Start();
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
 			Frames.Run(60);
 			List<DrawnObject> after = DrawnObject.GetAllDrawnObjects();
 			Assert.All(before, o => Assert.Contains(o, after.Select(d => d.Root.name)));

@@ -7,16 +7,23 @@ namespace Tests
 {
 	public class UiTests : EngineTest
 	{
-		// the scene's UI root with its modal panel, the popup manager, the audio manager as the boot loads it
-		static void UiScene()
+		Servers.BackendServers m_servers;
+		Player.Host m_host;
+
+		public override void Dispose()
 		{
-			Services.LoadCore();
-			var panels = new GameObject("UI Root").AddComponent<UIPanelManager>();
-			panels.ModalPanel = new GameObject("ModalPanel").AddComponent<UIPanel>();
-			panels.ModalPanel.transform.parent = panels.transform;
-			new GameObject("PopupManager").AddComponent<PopupManager>();
-			Object.Instantiate(Resources.Load<GameObject>("AudioManager"));
-			PopupManager.SceneExitCleanup();
+			m_servers?.Dispose();
+			base.Dispose();
+		}
+
+		// the world map as the start reaches it: its scene's UI root holds the modal panel and the popup manager
+		void UiScene()
+		{
+			m_servers = Servers.BackendServers.Start();
+			m_host = new Player.Host();
+			m_host.Start();
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			Frames.Run(30);
 		}
 
 		static Component_NGUI_ModalDialog1ButtonPlain Shown()
@@ -26,11 +33,10 @@ namespace Tests
 			return dialog;
 		}
 
-		// a tap on a button: NGUI sends it OnClick
-		static void Tap(Component dialog, string button)
+		// a finger's tap on the shown dialog's button, as the player's tap line makes it
+		void Tap(string button)
 		{
-			foreach (UIButton b in dialog.GetComponentsInChildren<UIButton>())
-				if (b.name == button) b.SendMessage("OnClick");
+			Assert.Equal("tapped " + button, m_host.Execute("tap " + button));
 		}
 
 		[Fact]
@@ -45,7 +51,7 @@ namespace Tests
 			GameObject backdrop = GameObject.Find("ScreenBackdrop(Clone)");
 			Assert.True(backdrop.activeInHierarchy);
 
-			Tap(dialog, "Button");
+			Tap("Button");
 			Assert.Equal(1, confirmed);
 			Assert.True(Frames.RunUntil(() => dialog == null, 60)); // it hides, then is gone
 			Assert.Equal(1, closed);
@@ -72,9 +78,9 @@ namespace Tests
 
 			PopupManager.Show(ModalGeneric1ButtonDefinition.Presets.Simple1Button("Urgent", "3"), PopupAdditionMode.STACK);
 			Assert.True(Frames.RunUntil(() => Dialog("Urgent") != null && Dialog("First") == null, 60));
-			Tap(Dialog("Urgent"), "CloseBox");
+			Tap("CloseBox");
 			Assert.True(Frames.RunUntil(() => Dialog("Urgent") == null && Dialog("First") != null, 60)); // the one it covered comes back
-			Tap(Dialog("First"), "Button");
+			Tap("Button");
 			Assert.True(Frames.RunUntil(() => Dialog("First") == null && Dialog("Queued") != null, 60));
 			Assert.Empty(Frames.Exceptions);
 		}
