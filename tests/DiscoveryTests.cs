@@ -29,7 +29,7 @@ namespace Tests
 
 				// Three Flower_1 touch: the finger drags the one in [3,0] to [2,0].
 				Board board = Singleton<Board>.Instance;
-				DrawnObject flower = DrawnObject.GetAllDrawnObjects().Single(o => o.Definition.PrefabName == "Flower_1" && board.GetCell(o.X, o.Y).XIndex == 3);
+				DrawnObject flower = DrawnObject.GetAllDrawnObjects().Single(o => o.Definition.PrefabName == "Flower_1" && board.GetCell(o.X, o.Y).XIndex == 3 && board.GetCell(o.X, o.Y).YIndex == 0);
 				Cell to = board.GetCell(2, 0, false, false);
 				Vector3 from = Camera.main.WorldToScreenPoint(flower.Root.transform.position), target = Camera.main.WorldToScreenPoint(new Vector3(to.X, to.Y, 0f));
 				Frames.Press(from);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The board's jobs in Level_1 (Flower_1 in cells [0,0], [1,0] and [3,0], a gold chest in [4,4]), done as a finger does them.</summary>
+	/// <summary>The board's jobs in Level_1 (Flower_1 in cells [0,0], [1,0] and [3,0], five more two rows up, a gold chest in [4,4]), done as a finger does them.</summary>
 	public class GameplayTests : EngineTest
 	{
 		[Fact]
@@ -16,9 +16,9 @@ namespace Tests
 			EnterLevel1();
 			Cell between = Board.GetCell(2, 0, false, false);
 
-			Drag(Objects("Flower_1").Single(f => CellOf(f).XIndex == 3), between);
+			Drag(Objects("Flower_1").Single(f => CellOf(f).XIndex == 3 && CellOf(f).YIndex == 0), between);
 
-			Assert.Empty(Objects("Flower_1"));
+			Assert.DoesNotContain(Objects("Flower_1"), f => CellOf(f).YIndex == 0);
 			Assert.Single(Objects("Flower_2"), f => CellOf(f) == between);
 			Assert.Empty(Frames.Exceptions);
 		}
@@ -28,7 +28,7 @@ namespace Tests
 		{
 			using var servers = Servers.BackendServers.Start();
 			EnterLevel1();
-			DrawnObject flower = Objects("Flower_1").Single(f => CellOf(f).XIndex == 3);
+			DrawnObject flower = Objects("Flower_1").Single(f => CellOf(f).XIndex == 3 && CellOf(f).YIndex == 0);
 			Cell free = Board.GetCell(3, 3, false, false);
 
 			Drag(flower, free);
@@ -36,7 +36,7 @@ namespace Tests
 			Assert.Equal(flower, free.Occupant);
 			Assert.Equal(free, CellOf(flower));
 			Assert.Null(Board.GetCell(3, 0, false, false).Occupant);
-			Assert.Equal(3, Objects("Flower_1").Count);
+			Assert.Equal(8, Objects("Flower_1").Count);
 		}
 
 		[Fact]

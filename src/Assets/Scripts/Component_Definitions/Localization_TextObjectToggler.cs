@@ -47,7 +47,7 @@ public class Localization_TextObjectToggler : MonoBehaviour
         SetText_ByLocKey(locKey, string.Empty, string.Empty, string.Empty);
     }
 
-    // The key's translation between prefix and suffix, with parameter in place of its {0}.
+    // The key's translation between prefix and suffix, with parameter in place of its {#} (a level's chain number, as LevelData substitutes it).
     public void SetText_ByLocKey(string locKey, string prefix, string suffix, string parameter)
     {
         m_locKey = locKey;
@@ -68,7 +68,7 @@ public class Localization_TextObjectToggler : MonoBehaviour
         m_language = LocalizationManager.CurrentLanguage;
         string text = LocalizationManager.GetTermTranslation(m_locKey);
         if (m_parameter != string.Empty)
-            text = text.Replace("{0}", m_parameter);
+            text = text.Replace("{#}", m_parameter);
         Show(m_prefix + text + m_suffix);
     }
 

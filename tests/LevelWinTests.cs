@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Level_1 played to a win: its goals (three Flower_2, a Flower_3) reached by merging what its map holds, then the code's end of a level.</summary>
+	public class LevelWinTests : EngineTest
+	{
+		[Fact]
+		public void Level1WonByMergingGivesItsStarsAndUnlocksTheNextLevelKeptAcrossARestart()
+		{
+			using (Servers.BackendServers.Start())
+			{
+				var host = new Player.Host();
+				host.Start();
+				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+				Assert.Equal("no active object named Level_Grasslands_3", host.Execute("tap Level_Grasslands_3")); // locked until Level_1 is won
+				host.Execute("tap Level_1");
+				Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
+				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+				Frames.Run(30);
+
+				Drag(At(3, 0), Board.GetCell(2, 0, false, false)); // three Flower_1: a Flower_2 in [2,0]
+				Frames.Run(60);
+				host.Execute("tap Goal2");
+				string progress = host.Execute("screen");
+				Assert.Contains("Count: \"1 / 3 \"", progress); // the goal's progress popup
+				Assert.Contains("Title: \"Quest 2\"", progress); // its info panel
+				Assert.Contains("Text: \"Grow 3 Daisies\"", progress);
+				host.Execute("tap Goal2");
+
+				Drag(At(2, 3), Board.GetCell(2, 2, false, false)); // five Flower_1: two Flower_2
+				// The three Flower_2 brought together beside the one in [2,2]: the Flower_3 the first goal asks, and the level's win.
+				DrawnObject daisy = At(2, 2);
+				foreach (DrawnObject other in Objects("Flower_2").Where(f => f != daisy && !Touching(f, daisy)).ToList())
+					Drag(other, FreeBeside(daisy));
+				Assert.Single(Objects("Flower_3"));
+				Assert.Equal(LevelStateID.Complete, Game.Instance.CurrentLevel.State);
+				Frames.Run(600);
+				Assert.Contains("Star2Full", host.Execute("screen"));
+				for (int i = 0; i < 20 && SceneManager.GetActiveScene().name != "Scene_WorldMap"; i++)
+				{
+					host.Execute("tap Win"); // a tap anywhere ends the tally
+					Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 60);
+				}
+				Frames.Run(300);
+				string map = host.Execute("screen");
+				Assert.Contains("StarCount\n        Label: \"2\"", map);
+				Assert.Contains("Level_Grasslands_3\n        Name: \"Grasslands 3\"", map);
+				Assert.Empty(Frames.Exceptions);
+				host.Execute("quit");
+			}
+
+			string restart = RunPlayer("frames 1500", "screen", "quit");
+			Assert.Contains("StarCount\n        Label: \"2\"", restart);
+			Assert.Contains("Name: \"Grasslands 3\"", restart);
+		}
+
+		static Board Board => Singleton<Board>.Instance;
+		static DrawnObject At(int x, int y) => Board.GetCell(x, y, false, false).Occupant;
+		static Cell CellOf(DrawnObject o) => Board.GetCell(o.X, o.Y);
+		static List<DrawnObject> Objects(string prefab) => DrawnObject.GetAllDrawnObjects().Where(o => o.Definition.PrefabName == prefab).ToList();
+		static bool Touching(DrawnObject a, DrawnObject b) => Mathf.Abs(CellOf(a).XIndex - CellOf(b).XIndex) + Mathf.Abs(CellOf(a).YIndex - CellOf(b).YIndex) == 1;
+		static Cell FreeBeside(DrawnObject o) => new[] { (-1, 0), (1, 0), (0, 1), (0, -1) }
+			.Select(d => Board.GetCell(CellOf(o).XIndex + d.Item1, CellOf(o).YIndex + d.Item2, false, false)).First(c => c != null && c.Occupant == null);
+
+		/// <summary>The finger presses on the object, moves to the cell over ten frames, lets go there; then the object settles.</summary>
+		static void Drag(DrawnObject o, Cell to)
+		{
+			Vector3 from = Camera.main.WorldToScreenPoint(o.Root.transform.position), target = Camera.main.WorldToScreenPoint(new Vector3(to.X, to.Y, 0f));
+			Frames.Press(from);
+			for (int i = 1; i <= 10; i++) Frames.Move(Vector3.Lerp(from, target, i / 10f));
+			Frames.Release(target);
+			Frames.Run(90);
+		}
+	}
+}
