@@ -31,7 +31,7 @@ namespace Tests
 			using var servers = Servers.BackendServers.Start();
 			EnterLevel1();
 			DrawnObject flower = Objects("Flower_1").Single(f => CellOf(f).XIndex == 3 && CellOf(f).YIndex == 0);
-			Cell free = Board.GetCell(3, 3, false, false);
+			Cell free = Board.GetCell(1, 4, false, false);
 
 			Drag(flower, free);
 
