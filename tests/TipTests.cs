@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The tome tips: the tip window of the world map and of a level, as the player reaches them.</summary>
+	/// <summary>The tome tips (the tip window of the world map and of a level) and the cinematic a tip plays, as the player reaches them.</summary>
 	public class TipTests : EngineTest
 	{
 		static Player.Host Boot()
@@ -42,6 +42,36 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Level1OpensWithItsCinematicAndItsTipShowsAfterIt()
+		{
+			TomeTip.TipsShownBefore.Clear();
+			using var servers = Servers.BackendServers.Start();
+			Player.Host host = Boot();
+			host.Execute("tap Level_1");
+			host.Execute("tap PlayButton");
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+			GGCinematicController cinematic = InLevel_UIEventHandler.Instance.GGCinematicController;
+			Frames.Run(5);
+
+			// the camera flies to the row's screen position between black bars, the HUD away
+			Assert.True(cinematic.IsInCinematic());
+			string screen = host.Execute("screen");
+			Assert.Contains("TopBlackBar", screen);
+			Assert.DoesNotContain("TomeTipWindow", screen);
+			Assert.False(InLevel_UIEventHandler.Instance.gameObject.activeInHierarchy);
+			Frames.Run(40);
+			Assert.Equal(new Vector3(2f, 2f, -10f), Camera.main.transform.position);
+
+			// it ends after its duration: the HUD is back, with the tip that was waiting for it
+			Assert.True(Frames.RunUntil(() => !cinematic.IsInCinematic(), 100));
+			Frames.Run(2);
+			screen = host.Execute("screen");
+			Assert.DoesNotContain("TopBlackBar", screen);
+			Assert.Contains("Header: \"Welcome to the Meadow!\"", screen);
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
 		public void Level1ShowsItsStartTipOnEnteringOnlyUntilItIsRead()
 		{
 			TomeTip.TipsShownBefore.Clear(); // tips outlive an engine in this process: none read yet, as in a new program
@@ -51,8 +81,7 @@ namespace Tests
 				host.Execute("tap Level_1");
 				host.Execute("tap PlayButton");
 				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
-				Frames.Run(30);
-				Assert.Contains("Header: \"Welcome to the Meadow!\"", host.Execute("screen"));
+				Assert.True(Frames.RunUntil(() => host.Execute("screen").Contains("Header: \"Welcome to the Meadow!\""), 150), "no start tip");
 
 				host.Execute("tap TomeTipWindow");
 				Frames.Run(30);
