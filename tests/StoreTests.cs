@@ -49,6 +49,34 @@ namespace Tests
 			Assert.Empty(Frames.Exceptions);
 		}
 
+		[Fact]
+		public void TheBuildTabSellsAHomeForCoinsAndRefusesWithTooFew()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(1);
+			host.Execute("SetCoins 60");
+			host.Execute("tap ShopButton");
+			Assert.Equal("tapped BuildTab", host.Execute("tap BuildTab"));
+			Frames.Run(30);
+			Assert.Matches("NGUI_BuildMenu_Scroll_Item\\(Clone\\)[\\s\\S]*Name: \"Dragon Home\"\\s+Unlocked\\s+Cost: \"50\"", Player.Host.Screen());
+			int homes = Homes();
+
+			host.Execute("tap NGUI_BuildMenu_Scroll_Item(Clone)");
+			Frames.Run(60);
+			Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
+			Assert.Equal(homes + 1, Homes());
+
+			// 10 coins: the item is off and a tap buys nothing
+			Assert.False(Component_NGUI_BuildMenu.NGUI_MenuItems[0].m_button.isEnabled);
+			host.Execute("tap NGUI_BuildMenu_Scroll_Item(Clone)");
+			Frames.Run(30);
+			Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
+			Assert.Equal(homes + 1, Homes());
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		static int Homes() => DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == "Home_1" && Singleton<Board>.Instance.GetCell(o.X, o.Y)?.Occupant == o);
+
 		/// <summary>Boots and goes into the camp that many times (back to the world map between).</summary>
 		static Player.Host EnterCamp(int visits)
 		{

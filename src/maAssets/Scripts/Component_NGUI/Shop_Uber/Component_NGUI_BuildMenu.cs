@@ -9,6 +9,8 @@ public static class Component_NGUI_BuildMenu
 {
     public static List<BuildMenu_ItemDefinition> MenuItemDefinitions = new List<BuildMenu_ItemDefinition>();
 
+    public static List<Component_NGUI_BuildMenu_Scroll_Item> NGUI_MenuItems = new List<Component_NGUI_BuildMenu_Scroll_Item>();
+
     public static int BuildShopCount = 0;
     public static int BuildShopUnlockCount = 0;
 
@@ -22,12 +24,29 @@ public static class Component_NGUI_BuildMenu
     {
         BuildShopCount = 0;
         BuildShopUnlockCount = 0;
+        NGUI_MenuItems.Clear();
     }
 
     public static void BuildMenuButtonPressed()
     {
         RefreshBuildCountButtonAndPips();
-        InLevel_UIEventHandler.Instance.BuildMenu_Grid.enabled = true;
+        foreach (Component_NGUI_BuildMenu_Scroll_Item item in NGUI_MenuItems)
+        {
+            if (item != null)
+            {
+                Object.Destroy(item.gameObject);
+            }
+        }
+        NGUI_MenuItems.Clear();
+        UIGrid grid = InLevel_UIEventHandler.Instance.BuildMenu_Grid;
+        foreach (BuildMenu_ItemDefinition def in GetItemsForArea())
+        {
+            GameObject itemObj = NGUITools.AddChild(grid.gameObject, PrefabDB.GetPrefab(PrefabDB.kPrefabName_NGUI_BuildMenu_Scroll_Item));
+            Component_NGUI_BuildMenu_Scroll_Item item = itemObj.GetComponent<Component_NGUI_BuildMenu_Scroll_Item>();
+            item.SetInfo(def);
+            NGUI_MenuItems.Add(item);
+        }
+        grid.enabled = true;
         InLevel_UIEventHandler.Instance.BuildMenu_Container.GetComponent<Component_NGUI_UITransition>().Show();
     }
 
@@ -38,6 +57,15 @@ public static class Component_NGUI_BuildMenu
         {
             container.GetComponent<Component_NGUI_UITransition>().Hide();
         }
+    }
+
+    public static void RefreshCurrentlyShowingMenuItems()
+    {
+        foreach (Component_NGUI_BuildMenu_Scroll_Item item in NGUI_MenuItems)
+        {
+            item.UpdateInfo();
+        }
+        RefreshBuildCountButtonAndPips();
     }
 
     // Counts the area's build items the player can build now and those waiting to be unlocked.
