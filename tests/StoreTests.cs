@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -72,6 +73,36 @@ namespace Tests
 			Frames.Run(30);
 			Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
 			Assert.Equal(homes + 1, Homes());
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void AGemPackIsRefusedUnpaidAndAPaidOneIsGrantedOnlyOnAVerifiedReceipt()
+		{
+			var requests = new StringWriter();
+			using var servers = Servers.BackendServers.Start(TextWriter.Synchronized(requests));
+			var host = EnterCamp(1);
+			int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+			host.Execute("tap ShopButton");
+			host.Execute("tap GemsTab");
+			Frames.Run(30);
+			Assert.Contains("Cost: \"$0.99\"", Player.Host.Screen());
+
+			// the store takes no payment: refused, no receipt to verify
+			host.Execute("tap BuyButton");
+			Frames.Run(30);
+			Assert.Contains("Header: \"Purchase Failed\"", Player.Host.Screen());
+			Assert.DoesNotContain("POST /android", requests.ToString());
+			host.Execute("tap Button");
+			Frames.Run(30);
+
+			// this test's own call: the store answers paid; the receipt server refuses the receipt, so nothing is granted
+			UnityEngine.Purchasing.Store.PayNextPurchase();
+			host.Execute("tap BuyButton");
+			Assert.True(Frames.RunUntil(() => { Thread.Sleep(5); return Player.Host.Screen().Contains("Purchase Failed"); }, 600), "no answer to the paid purchase");
+			Assert.Contains("GG POST /android", requests.ToString());
+			Assert.Contains("INVALID_RECEIPT", requests.ToString());
+			Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
 			Assert.Empty(Frames.Exceptions);
 		}
 

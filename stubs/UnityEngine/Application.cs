@@ -18,6 +18,7 @@ namespace UnityEngine
 		public static bool isPlaying => true;
 		public static string version { get; set; } = "1.0.0";
 		public static string productName { get; set; } = "Game";
+		public static string identifier { get; set; } = "com.game.standin";
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		/// <summary>Host-settable; the network is this machine.</summary>
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;

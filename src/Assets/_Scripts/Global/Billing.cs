@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using BrataRen.Framework.CoroutineController;
+using BrataRen.Framework.Core.App;
+using BrataRen.Framework.Services.Verification;
 using BrataRen.MergeDragons;
 using BrataRen.MergeDragons.UI;
 using UnityEngine;
@@ -7,8 +10,8 @@ using UnityEngine.Purchasing;
 
 /// <summary>
 /// The game's purchases over Unity IAP: the products of the catalog, buying one, restoring.
-/// No store is reachable here: a purchase is answered unpaid (it fails) and a restore finds nothing.
-/// Only the store's own paid answer, ProcessPurchase (a test's call), completes a purchase.
+/// The store stand-in answers a purchase unpaid (it fails) unless a test's own call has it answer paid; a restore finds nothing.
+/// A paid purchase is only granted once the receipt server verifies its receipt (ProcessPurchase).
 /// </summary>
 public class Billing
 {
@@ -71,23 +74,41 @@ public class Billing
         m_pendingProduct = FindProduct(def.UnityID);
         Debug.Log("Billing: purchase started for " + def.UnityID);
 
-        // The store answers: no payment was made.
-        OnPurchaseFailed(m_pendingProduct, "PaymentDeclined");
+        // The store answers: paid, with a receipt, or declined.
+        Product paid = Store.Purchase(m_pendingProduct);
+        if (paid != null)
+            ProcessPurchase(paid);
+        else
+            OnPurchaseFailed(m_pendingProduct, "PaymentDeclined");
     }
 
-    // The store's answer for a paid purchase: give what the pack holds and tell the caller.
+    // The store's answer for a paid purchase: the receipt server verifies its receipt; only then is what the pack holds given.
     public void ProcessPurchase(Product product)
     {
-        string caller = m_pendingCaller;
-        m_pendingProduct = null;
-        m_pendingCaller = null;
-
-        PremiumCurrencyPackDefinition def = PremiumCurrencyPackDefinition.DefinitionMap.ContainsKey(product.definition.id) ? PremiumCurrencyPackDefinition.DefinitionMap[product.definition.id] : null;
-        if (def != null)
+        IVerifier verifier = VerifierFactory.create(GGApp.PlatformStr, new CoroutineContollerImpl());
+        IReceipt receipt = verifier.createReceiptFromDictionary(new Dictionary<string, string>
         {
-            Award(def, product);
-        }
-        Answer(caller, k_codeSuccess);
+            { "appId", GGApp.AppID }, { "bundleId", Application.identifier }, { "appVersion", Application.version },
+            { "userId", LorraVex.GetUserService().GetUserID() }, { "productId", product.definition.storeSpecificId }, { "receipt", product.receipt }
+        });
+        verifier.Verify(receipt, (verified, error) =>
+        {
+            if (!verified)
+            {
+                OnPurchaseFailed(product, "receipt not verified: " + (error != null ? error.message : "no answer"));
+                return;
+            }
+
+            string caller = m_pendingCaller;
+            m_pendingProduct = null;
+            m_pendingCaller = null;
+            PremiumCurrencyPackDefinition def = PremiumCurrencyPackDefinition.DefinitionMap.ContainsKey(product.definition.id) ? PremiumCurrencyPackDefinition.DefinitionMap[product.definition.id] : null;
+            if (def != null)
+            {
+                Award(def, product);
+            }
+            Answer(caller, k_codeSuccess);
+        });
     }
 
     private static void Award(PremiumCurrencyPackDefinition def, Product product)
