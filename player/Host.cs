@@ -10,7 +10,8 @@ namespace Player
 {
 	/// <summary>
 	/// The host's part, as the Unity player does it: the first scene's objects, the frame loop, and the device's input.
-	/// Typed lines: a ConsoleCommands method and its arguments (help lists them), tap &lt;object&gt;, drag &lt;object&gt; &lt;target&gt;, screen, frames &lt;n&gt;, quit.
+	/// Typed lines: a ConsoleCommands method and its arguments (help lists them), tap &lt;object&gt;, drag &lt;object&gt; &lt;target&gt;,
+	/// type &lt;input&gt; &lt;text&gt;, screen, frames &lt;n&gt;, quit.
 	/// </summary>
 	public class Host
 	{
@@ -107,8 +108,10 @@ namespace Player
 					return Tap(string.Join(" ", words.Skip(1)));
 				case "drag":
 					return Drag(words.Skip(1).ToArray());
+				case "type":
+					return Type(words.Length > 1 ? words[1] : "", string.Join(" ", words.Skip(2)));
 				case "help":
-					return "host: tap <object>, drag <object> <target object or Cell_x_y>, screen, frames <n>, quit\ncommands:\n" + string.Join("\n", Commands()
+					return "host: tap <object>, drag <object> <target object or Cell_x_y>, type <input object> <text>, screen, frames <n>, quit\ncommands:\n" + string.Join("\n", Commands()
 						.Select(m => "  " + m.Name + " " + string.Join(" ", m.GetParameters().Select(p => "<" + p.Name + ">"))).Distinct());
 				default:
 					return Command(words[0], words.Skip(1).ToArray());
@@ -152,6 +155,16 @@ namespace Player
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			Frames.Run(2);
 			return "tapped " + name;
+		}
+
+		/// <summary>What the device's keyboard types into a text field: the named object's UIInput takes the text as its value.</summary>
+		static string Type(string name, string text)
+		{
+			UIInput input = Find(name)?.GetComponent<UIInput>();
+			if (input == null) return "no active text field named " + name;
+			input.value = text;
+			Frames.Run(2);
+			return "typed into " + name;
 		}
 
 		/// <summary>A finger's drag: pressed on the object, moved to the target (an object, a cell's being Cell_x_y) over ten frames, let go there.

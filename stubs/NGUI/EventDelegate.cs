@@ -8,9 +8,23 @@ public class EventDelegate
 {
     public delegate void Callback();
 
+    // A parameter's value: set by code, or read from a member of an object as a prefab binds it ({ "obj": …, "field": "value" })
     public class Parameter
     {
-        public object value { get; set; }
+        public Object obj;
+        public string field;
+        object m_value;
+
+        public object value
+        {
+            get
+            {
+                if (obj == null || field == null) return m_value;
+                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                return obj.GetType().GetField(field, flags)?.GetValue(obj) ?? obj.GetType().GetProperty(field, flags)?.GetValue(obj);
+            }
+            set { m_value = value; }
+        }
     }
 
     const BindingFlags k_Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;

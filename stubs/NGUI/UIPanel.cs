@@ -1,4 +1,5 @@
 // Stand-in for NGUI's panels, scroll views and the other plain NGUI components (UIPanel, UIScrollView, UIDragScrollView, UICenterOnChild, UIInput, UIAnchor, UIAtlas, UIRoot, UICamera, UIButtonScale): state is kept; nothing is drawn or scrolled.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPanel : UIRect
@@ -35,15 +36,24 @@ public class UIInput : MonoBehaviour
 
     public UILabel label;
     public int characterLimit;
+    // Called when the value changes, with current set to this input.
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    public static UIInput current;
 
     public string value
     {
         get { return m_value; }
         set
         {
+            string old = m_value;
             m_value = value ?? "";
             if (characterLimit > 0 && m_value.Length > characterLimit) m_value = m_value.Substring(0, characterLimit);
             UpdateLabel();
+            if (m_value == old) return;
+            UIInput previous = current;
+            current = this;
+            EventDelegate.Execute(onChange);
+            current = previous;
         }
     }
 
