@@ -19,9 +19,9 @@ public class EventDelegate
         {
             get
             {
-                if (obj == null || field == null) return m_value;
+                if (obj == null || this.field == null) return m_value;
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-                return obj.GetType().GetField(field, flags)?.GetValue(obj) ?? obj.GetType().GetProperty(field, flags)?.GetValue(obj);
+                return obj.GetType().GetField(this.field, flags)?.GetValue(obj) ?? obj.GetType().GetProperty(this.field, flags)?.GetValue(obj);
             }
             set { m_value = value; }
         }
