@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -48,6 +49,64 @@ namespace Tests
 			Assert.Equal(1, ShopSaveManager.SmartTimedShopEntries[0].m_timesPurchased);
 			Assert.Empty(Frames.Exceptions);
 		}
+
+		[Fact]
+		public void TheBuildTabSellsAHomeForCoinsAndRefusesWithTooFew()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(1);
+			host.Execute("SetCoins 60");
+			host.Execute("tap ShopButton");
+			Assert.Equal("tapped BuildTab", host.Execute("tap BuildTab"));
+			Frames.Run(30);
+			Assert.Matches("NGUI_BuildMenu_Scroll_Item\\(Clone\\)[\\s\\S]*Name: \"Dragon Home\"\\s+Unlocked\\s+Cost: \"50\"", Player.Host.Screen());
+			int homes = Homes();
+
+			host.Execute("tap NGUI_BuildMenu_Scroll_Item(Clone)");
+			Frames.Run(60);
+			Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
+			Assert.Equal(homes + 1, Homes());
+
+			// 10 coins: the item is off and a tap buys nothing
+			Assert.False(Component_NGUI_BuildMenu.NGUI_MenuItems[0].m_button.isEnabled);
+			host.Execute("tap NGUI_BuildMenu_Scroll_Item(Clone)");
+			Frames.Run(30);
+			Assert.Equal(10, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
+			Assert.Equal(homes + 1, Homes());
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void AGemPackIsRefusedUnpaidAndAPaidOneIsGrantedOnlyOnAVerifiedReceipt()
+		{
+			var requests = new StringWriter();
+			using var servers = Servers.BackendServers.Start(TextWriter.Synchronized(requests));
+			var host = EnterCamp(1);
+			int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+			host.Execute("tap ShopButton");
+			host.Execute("tap GemsTab");
+			Frames.Run(30);
+			Assert.Contains("Cost: \"$0.99\"", Player.Host.Screen());
+
+			// the store takes no payment: refused, no receipt to verify
+			host.Execute("tap BuyButton");
+			Frames.Run(30);
+			Assert.Contains("Header: \"Purchase Failed\"", Player.Host.Screen());
+			Assert.DoesNotContain("POST /android", requests.ToString());
+			host.Execute("tap Button");
+			Frames.Run(30);
+
+			// this test's own call: the store answers paid; the receipt server refuses the receipt, so nothing is granted
+			UnityEngine.Purchasing.Store.PayNextPurchase();
+			host.Execute("tap BuyButton");
+			Assert.True(Frames.RunUntil(() => { Thread.Sleep(5); return Player.Host.Screen().Contains("Purchase Failed"); }, 600), "no answer to the paid purchase");
+			Assert.Contains("GG POST /android", requests.ToString());
+			Assert.Contains("INVALID_RECEIPT", requests.ToString());
+			Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		static int Homes() => DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == "Home_1" && Singleton<Board>.Instance.GetCell(o.X, o.Y)?.Occupant == o);
 
 		/// <summary>Boots and goes into the camp that many times (back to the world map between).</summary>
 		static Player.Host EnterCamp(int visits)
