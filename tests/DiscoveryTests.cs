@@ -23,9 +23,9 @@ namespace Tests
 				host.Execute("tap Level_1");
 				host.Execute("tap PlayButton");
 				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
-				Frames.Run(100);
-				host.Execute("tap TomeTipWindow"); // the level's start tip (once only, after its cinematic), read and closed
 				Frames.Run(30);
+				host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed; its cinematic plays
+				Frames.Run(100);
 				daisy = MatchObjectDefinition.Definitions["Flower_2"];
 				Assert.Equal(DiscoveryItemStateID.Undiscovered, daisy.m_discoveryState);
 

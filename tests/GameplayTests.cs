@@ -99,9 +99,9 @@ namespace Tests
 			host.Execute("tap Level_1");
 			Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
-			Frames.Run(100);
-			host.Execute("tap TomeTipWindow"); // the level's start tip (once only, after its cinematic), read and closed
 			Frames.Run(30);
+			host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed; its cinematic plays
+			Frames.Run(100);
 		}
 
 		/// <summary>The player's drag line (the finger presses on the object, moves to the cell, lets go there); then the object settles.</summary>

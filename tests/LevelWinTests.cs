@@ -22,8 +22,8 @@ namespace Tests
 				Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
 				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
 				Frames.Run(30);
-				host.Execute("tap TomeTipWindow"); // the level's start tip, read and closed
-				Frames.Run(30);
+				host.Execute("tap TomeTipWindow"); // the level's start tip, read and closed; its cinematic plays
+				Frames.Run(100);
 
 				Drag(host, At(3, 0), Board.GetCell(2, 0, false, false)); // three Flower_1: a Flower_2 in [2,0]
 				Frames.Run(60);

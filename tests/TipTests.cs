@@ -42,7 +42,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Level1OpensWithItsCinematicAndItsTipShowsAfterIt()
+		public void ClosingLevel1sStartTipPlaysItsCinematic()
 		{
 			TomeTip.TipsShownBefore.Clear();
 			using var servers = Servers.BackendServers.Start();
@@ -50,24 +50,24 @@ namespace Tests
 			host.Execute("tap Level_1");
 			host.Execute("tap PlayButton");
 			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+			Frames.Run(30);
 			GGCinematicController cinematic = InLevel_UIEventHandler.Instance.GGCinematicController;
-			Frames.Run(5);
+			Assert.False(cinematic.IsInCinematic());
 
-			// the camera flies to the row's screen position between black bars, the HUD away
+			// the tip's cinematic comes after it: the camera flies to the row's screen position between black bars, the HUD away
+			host.Execute("tap TomeTipWindow");
 			Assert.True(cinematic.IsInCinematic());
 			string screen = host.Execute("screen");
 			Assert.Contains("TopBlackBar", screen);
-			Assert.DoesNotContain("TomeTipWindow", screen);
 			Assert.False(InLevel_UIEventHandler.Instance.gameObject.activeInHierarchy);
 			Frames.Run(40);
 			Assert.Equal(new Vector3(2f, 2f, -10f), Camera.main.transform.position);
 
-			// it ends after its duration: the HUD is back, with the tip that was waiting for it
+			// it ends after its duration: the HUD is back
 			Assert.True(Frames.RunUntil(() => !cinematic.IsInCinematic(), 100));
 			Frames.Run(2);
-			screen = host.Execute("screen");
-			Assert.DoesNotContain("TopBlackBar", screen);
-			Assert.Contains("Header: \"Welcome to the Meadow!\"", screen);
+			Assert.DoesNotContain("TopBlackBar", host.Execute("screen"));
+			Assert.True(InLevel_UIEventHandler.Instance.gameObject.activeInHierarchy);
 			Assert.Empty(Frames.Exceptions);
 		}
 
@@ -81,7 +81,8 @@ namespace Tests
 				host.Execute("tap Level_1");
 				host.Execute("tap PlayButton");
 				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
-				Assert.True(Frames.RunUntil(() => host.Execute("screen").Contains("Header: \"Welcome to the Meadow!\""), 150), "no start tip");
+				Frames.Run(30);
+				Assert.Contains("Header: \"Welcome to the Meadow!\"", host.Execute("screen"));
 
 				host.Execute("tap TomeTipWindow");
 				Frames.Run(30);

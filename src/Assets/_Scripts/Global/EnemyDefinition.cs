@@ -1,5 +1,5 @@
 /// <summary>
-/// The enemies (Zomblins) of the game, read from the enemy data table; each names its object definition.
+/// The enemies (Zomblins) of the game, read from the enemy data table; each names its object definition and gives it its hit points.
 /// </summary>
 public static class EnemyDefinition
 {
@@ -14,6 +14,10 @@ public static class EnemyDefinition
             if (prefabName != string.Empty && !MatchObjectDefinition.Definitions.ContainsKey(prefabName))
             {
                 GuiManager.ErrorMessage("Enemy data names a prefab that is not an object definition: " + prefabName);
+            }
+            else if (prefabName != string.Empty)
+            {
+                MatchObjectDefinition.Definitions[prefabName].StartingHP = row["Starting HP"].Float();
             }
         }
     }

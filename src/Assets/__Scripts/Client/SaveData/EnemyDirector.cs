@@ -2,37 +2,48 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Lets zomblins onto a level that has an enemy scenario: one now and then from the lairs (spawn nexuses), and in
-// onslaughts, waves that come quickly one after another.
+// onslaughts, waves that come quickly one after another. The level's scenario says which zomblin, how often and how many.
 public class EnemyDirector : Singleton<EnemyDirector> {
-    private const string k_defaultEnemyPrefab = "Zomblin_1_Root";
     private const float k_rapidSpawnSeconds = 2f;
-    private const int k_baseOnslaughtSize = 3;
+
+    private EnemyScenarioDefinition m_scenario;
 
     private EnemyDirectorSpawnStateID m_spawnState;
     private OnslaughtStateID m_onslaughtState;
-    private float m_normalSpawnIntervalSeconds = 90f;
-    private int m_numToSpawnThisInterval = 1;
+    private float m_normalSpawnIntervalSeconds;
+    private int m_numToSpawnThisInterval;
     private int m_totalSpawned_Normal;
     private int m_numSpawned_thisOnslaught;
     private int m_numSpawnedThisInterval;
     private int m_onslaughtWave;
     private int m_numToSpawnThisOnslaught;
-    private SaveData_RangeF m_onslaughtTimeRange = new SaveData_RangeF { m_min = 600f, m_max = 900f };
+    private SaveData_RangeF m_onslaughtTimeRange;
     private Timer m_spawnTimer;
     private Timer m_onslaughtTimer;
     private Timer m_onslaughtRapidSpawnTimer;
     private int m_initialSpawnPointItemLevelTotal;
 
     private void Awake() {
-        m_spawnTimer = new Timer(m_normalSpawnIntervalSeconds);
-        m_onslaughtTimer = new Timer(Random.Range(m_onslaughtTimeRange.m_min, m_onslaughtTimeRange.m_max));
         m_onslaughtRapidSpawnTimer = new Timer(k_rapidSpawnSeconds);
+        TakeScenario();
+    }
+
+    // The first time the current level's scenario is seen, its timings and counts become the director's.
+    private bool TakeScenario() {
+        if (m_scenario == null && Game.Instance != null && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.Data.HasEnemyScenario) {
+            m_scenario = Game.Instance.CurrentLevel.Data.EnemyScenario;
+            m_normalSpawnIntervalSeconds = m_scenario.SpawnIntervalSeconds;
+            m_numToSpawnThisInterval = m_scenario.SpawnCount;
+            m_onslaughtTimeRange = new SaveData_RangeF { m_min = m_scenario.OnslaughtSeconds.Min, m_max = m_scenario.OnslaughtSeconds.Max };
+            m_spawnTimer = new Timer(m_normalSpawnIntervalSeconds);
+            m_onslaughtTimer = new Timer(Random.Range(m_onslaughtTimeRange.m_min, m_onslaughtTimeRange.m_max));
+        }
+        return m_scenario != null;
     }
 
     private bool Running {
         get {
-            return Game.Instance != null && Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.Data.HasEnemyScenario &&
-                   !DEBUG.EnemiesOff && !Game.IsSimulationPaused();
+            return TakeScenario() && !DEBUG.EnemiesOff && !Game.IsSimulationPaused();
         }
     }
 
@@ -81,6 +92,8 @@ public class EnemyDirector : Singleton<EnemyDirector> {
 
     // A zomblin comes whether or not a lair is waiting: at a lair if there is one, else at the board's edge.
     public void ForceAnEnemy() {
+        if (!TakeScenario())
+            return;
         List<EnemySpawnNexus> nexuses = Nexuses(false);
         if (nexuses.Count > 0) {
             EnemySpawnNexus nexus = nexuses[Random.Range(0, nexuses.Count)];
@@ -90,13 +103,15 @@ public class EnemyDirector : Singleton<EnemyDirector> {
         List<Cell> edge = Singleton<Board>.Instance.OutterRingCells;
         if (edge == null || edge.Count == 0)
             return;
-        DrawnObject.CreateAtPointAndSwoopToFreeCell(k_defaultEnemyPrefab, edge[Random.Range(0, edge.Count)].Center);
+        DrawnObject.CreateAtPointAndSwoopToFreeCell(m_scenario.EnemyPrefab, edge[Random.Range(0, edge.Count)].Center);
     }
 
     public void ForceNextOnslaught() {
+        if (!TakeScenario())
+            return;
+        m_numToSpawnThisOnslaught = m_scenario.OnslaughtSize + m_onslaughtWave;
         m_onslaughtWave++;
         m_numSpawned_thisOnslaught = 0;
-        m_numToSpawnThisOnslaught = k_baseOnslaughtSize + m_onslaughtWave;
         m_onslaughtRapidSpawnTimer.Reset();
         m_onslaughtTimer = new Timer(Random.Range(m_onslaughtTimeRange.m_min, m_onslaughtTimeRange.m_max));
     }
@@ -121,6 +136,7 @@ public class EnemyDirector : Singleton<EnemyDirector> {
     }
 
     public void InitFromSaveData(SaveData_EnemyDirector data) {
+        TakeScenario();
         m_spawnState = data.m_spawnState;
         m_onslaughtState = data.m_onslaughtState;
         m_normalSpawnIntervalSeconds = data.m_normalSpawnIntervalSeconds;
