@@ -107,8 +107,10 @@ namespace Player
 					return Tap(string.Join(" ", words.Skip(1)));
 				case "drag":
 					return Drag(words.Skip(1).ToArray());
+				case "type":
+					return Type(words.Skip(1).ToArray());
 				case "help":
-					return "host: tap <object>, drag <object> <target object or Cell_x_y>, screen, frames <n>, quit\ncommands:\n" + string.Join("\n", Commands()
+					return "host: tap <object>, drag <object> <target object or Cell_x_y>, type <input object> <text>, screen, frames <n>, quit\ncommands:\n" + string.Join("\n", Commands()
 						.Select(m => "  " + m.Name + " " + string.Join(" ", m.GetParameters().Select(p => "<" + p.Name + ">"))).Distinct());
 				default:
 					return Command(words[0], words.Skip(1).ToArray());
@@ -142,6 +144,15 @@ namespace Player
 			.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
 
 		static Vector3 ScreenPoint(GameObject target) => Camera.main is Camera camera ? camera.WorldToScreenPoint(target.transform.position) : Input.mousePosition;
+
+		/// <summary>What the device's keyboard types into an input field (the named object's UIInput).</summary>
+		static string Type(string[] words)
+		{
+			UIInput input = words.Length == 0 ? null : Find(words[0])?.GetComponent<UIInput>();
+			if (input == null) return "no active input named " + (words.Length == 0 ? "" : words[0]);
+			input.value = string.Join(" ", words.Skip(1));
+			return "typed into " + words[0];
+		}
 
 		/// <summary>The tap a finger makes on an object: the screen is pressed and released there, and NGUI's camera sends it OnClick.</summary>
 		static string Tap(string name)

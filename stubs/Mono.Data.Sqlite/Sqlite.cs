@@ -13,7 +13,8 @@ namespace Mono.Data.Sqlite
         // Mono's "URI=file:<path>" becomes Microsoft's "Data Source=<path>".
         public SqliteConnection(string connectionString)
         {
-            m_conn = new Ms.SqliteConnection(connectionString.Replace("URI=file:", "Data Source="));
+            // unpooled: a closed connection lets its file go (the game deletes the database file and opens a new one)
+            m_conn = new Ms.SqliteConnection(connectionString.Replace("URI=file:", "Data Source=") + ";Pooling=False");
         }
 
         public static string SQLiteVersion

@@ -16,7 +16,7 @@ namespace Servers
 	{
 		sealed class Account
 		{
-			public string Id, Username, DeviceId, DisplayName, AvatarUrl;
+			public string Id, Username, DeviceId, DisplayName, AvatarUrl, FacebookId;
 			public JsonObject Metadata = new JsonObject();
 			public string Created = Now();
 			public List<string> GiftRecipients = new List<string>();
@@ -51,6 +51,10 @@ namespace Servers
 				{
 					case "GET /v2/account":
 						return Ok(new { user = User(me), wallet = "{}", devices = me.DeviceId == null ? new object[0] : new object[] { new { id = me.DeviceId } } });
+					case "POST /v2/account/link/facebook":
+						// the Facebook stand-in's access token is its user's id
+						me.FacebookId = r.Body?["token"]?.GetValue<string>();
+						return Ok(new { });
 					case "GET /v2/user":
 						string[] ids = r.Query.GetValues("ids") ?? new string[0];
 						return Ok(new { users = ids.Where(m_accounts.ContainsKey).Select(id => User(m_accounts[id])).ToArray() });
@@ -167,7 +171,7 @@ namespace Servers
 
 		static object User(Account a) => new
 		{
-			id = a.Id, username = a.Username, display_name = a.DisplayName, avatar_url = a.AvatarUrl, metadata = a.Metadata.ToJsonString(),
+			id = a.Id, username = a.Username, display_name = a.DisplayName, avatar_url = a.AvatarUrl, facebook_id = a.FacebookId, metadata = a.Metadata.ToJsonString(),
 			create_time = a.Created, update_time = a.Created
 		};
 

@@ -181,6 +181,7 @@ public class Modal_CloudSaveSettings : MonoBehaviour, BrataRen.MergeDragons.Comp
         _facebook.Login(
             () =>
             {
+                WorldMap_UIEventHandler.Instance.SendMessage("OnFacebookLogin");
             },
             (bool obj) =>
             {
@@ -203,7 +204,7 @@ public class Modal_CloudSaveSettings : MonoBehaviour, BrataRen.MergeDragons.Comp
     {
         this.Hide();
         var _facebook = LorraVex.GetFacebookAdapter();
-        _facebook.Logout(null, null);
+        _facebook.Logout(() => WorldMap_UIEventHandler.Instance.SendMessage("OnFacebookLogout"), null);
         Singleton<AudioManager>.Instance.Play(Singleton<AudioManager>.Instance.SFX_OptionToggleOff, 1f);
     }
 
