@@ -23,15 +23,15 @@ namespace Tests
 				host.Execute("tap Level_1");
 				host.Execute("tap PlayButton");
 				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
-				Frames.Run(30);
-				host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed
+				Frames.Run(100);
+				host.Execute("tap TomeTipWindow"); // the level's start tip (once only, after its cinematic), read and closed
 				Frames.Run(30);
 				daisy = MatchObjectDefinition.Definitions["Flower_2"];
 				Assert.Equal(DiscoveryItemStateID.Undiscovered, daisy.m_discoveryState);
 
 				// Three Flower_1 touch: the finger drags the one in [3,0] to [2,0].
 				Board board = Singleton<Board>.Instance;
-				DrawnObject flower = DrawnObject.GetAllDrawnObjects().Single(o => o.Definition.PrefabName == "Flower_1" && board.GetCell(o.X, o.Y).XIndex == 3);
+				DrawnObject flower = DrawnObject.GetAllDrawnObjects().Single(o => o.Definition.PrefabName == "Flower_1" && board.GetCell(o.X, o.Y).XIndex == 3 && board.GetCell(o.X, o.Y).YIndex == 0);
 				Cell to = board.GetCell(2, 0, false, false);
 				Vector3 from = Camera.main.WorldToScreenPoint(flower.Root.transform.position), target = Camera.main.WorldToScreenPoint(new Vector3(to.X, to.Y, 0f));
 				Frames.Press(from);
@@ -52,8 +52,7 @@ namespace Tests
 				Assert.Contains("Chain: \"Flowers\"", popup);
 				ScrollItem_ItemDiscovered item = Object.FindObjectsOfType<ScrollItem_ItemDiscovered>().Single(s => s.m_labelLevel.text == "Level 2");
 				Assert.Equal("You discovered it!", item.m_questionMarks.text);
-				Frames.Tap(Camera.main.WorldToScreenPoint(item.transform.position));
-				item.SendMessage("OnClick");
+				Assert.Equal("tapped NGUI_ItemDiscovered_Scroll_Item(Clone)", host.Execute("tap NGUI_ItemDiscovered_Scroll_Item(Clone) 2")); // the chain's second
 				Frames.Run(30);
 				Assert.Equal(DiscoveryItemStateID.Discovered, daisy.m_discoveryState);
 				Assert.Contains("Name: \"Daisy\"", host.Execute("screen"));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Core.App.VersionTracker;
-using BrataRen.Framework.Services.Instogram;
 using BrataRen.Framework.ServiceUtils;
 using BrataRen.MergeDragons;
 using UnityEngine;
