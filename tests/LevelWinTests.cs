@@ -21,8 +21,8 @@ namespace Tests
 				host.Execute("tap Level_1");
 				Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
 				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
-				Frames.Run(30);
-				host.Execute("tap TomeTipWindow"); // the level's start tip, read and closed
+				Frames.Run(100);
+				host.Execute("tap TomeTipWindow"); // the level's start tip (once only, after its cinematic), read and closed
 				Frames.Run(30);
 
 				Drag(host, At(3, 0), Board.GetCell(2, 0, false, false)); // three Flower_1: a Flower_2 in [2,0]
@@ -37,7 +37,10 @@ namespace Tests
 				Drag(host, At(2, 3), Board.GetCell(2, 2, false, false)); // five Flower_1: two Flower_2
 				// The three Flower_2 brought together, one beside another: the Flower_3 the first goal asks, and the level's win.
 				for (int i = 0; i < 3 && Objects("Flower_3").Count == 0; i++)
-					Drag(host, Objects("Flower_2").Last(), FreeBeside(Objects("Flower_2").First()));
+				{
+					DrawnObject daisy = Objects("Flower_2").First();
+					Drag(host, Objects("Flower_2").Skip(1).OrderBy(f => Touching(f, daisy)).First(), FreeBeside(daisy));
+				}
 				Assert.Single(Objects("Flower_3"));
 				Assert.Equal(LevelStateID.Complete, Game.Instance.CurrentLevel.State);
 				Frames.Run(600);
@@ -64,6 +67,7 @@ namespace Tests
 		static DrawnObject At(int x, int y) => Board.GetCell(x, y, false, false).Occupant;
 		static Cell CellOf(DrawnObject o) => Board.GetCell(o.X, o.Y);
 		static List<DrawnObject> Objects(string prefab) => DrawnObject.GetAllDrawnObjects().Where(o => o.Definition.PrefabName == prefab).ToList();
+		static bool Touching(DrawnObject a, DrawnObject b) => Mathf.Abs(CellOf(a).XIndex - CellOf(b).XIndex) + Mathf.Abs(CellOf(a).YIndex - CellOf(b).YIndex) == 1;
 		static Cell FreeBeside(DrawnObject o) => new[] { (-1, 0), (1, 0), (0, 1), (0, -1) }
 			.Select(d => Board.GetCell(CellOf(o).XIndex + d.Item1, CellOf(o).YIndex + d.Item2, false, false)).First(c => c != null && c.Occupant == null);
 
