@@ -3,8 +3,13 @@ using System.Linq;
 using UnityEngine;
 
 // A dragon: a DrawnObject with a name, a home camp, work capacity that it spends and regains by sleeping in a home.
-public class Monster : DrawnObject
+// On its own it flies to what can be harvested and harvests it (each harvest drops the thing's harvest loot and spends
+// one work capacity); once it has none left it is tired and flies to the nearest home with room, where it sleeps.
+public class Monster : Being
 {
+    private const float k_harvestSeconds = 1.5f;
+    private const float k_reach = 0.1f;
+
     public static int s_baseNumConcurrentHarvesters = 3;
     public static bool Cheat_AllAutonomyOn;
 
@@ -22,6 +27,8 @@ public class Monster : DrawnObject
 
     private int m_workCapacityLeft;
     private bool m_active = true;
+    private DrawnObject m_harvestTarget;
+    private float m_harvestSeconds;
 
     public static IEnumerable<Monster> Monsters { get { return s_monsters; } }
     public static int NumMonsters { get { return s_monsters.Count; } }
@@ -56,8 +63,85 @@ public class Monster : DrawnObject
     {
         bool isNew = !m_initialized && !LoadedFromSave;
         base.MainInitialization();
+        if (isNew && !IsIcon)
+            RefreshWorkCapacity();
         if (isNew && Game.Instance.CurrentLevel != null)
             InitLevelIDs();
+    }
+
+    // A dragon on the board never stops updating: it works, tires and seeks its home on its own.
+    protected override void Sleep()
+    {
+        if (IsIcon)
+            base.Sleep();
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        Level level = Game.Instance != null ? Game.Instance.CurrentLevel : null;
+        if (level == null || level.State != LevelStateID.Playing || Game.IsSimulationPaused() || IsIcon || Dead)
+            return;
+        if (!m_active || HomeCurrentlyInside != null || MatchState != MatchStateID.Idle || InputManager.DraggedObject == this)
+            return;
+        if (m_workCapacityLeft > 0)
+            Update_Harvesting();
+        else
+            Update_Tired();
+    }
+
+    private void Update_Harvesting()
+    {
+        if (m_harvestTarget == null || !m_harvestTarget.Verify() || m_harvestTarget.Dead || m_harvestTarget.State != MatchStateID.Idle)
+        {
+            m_harvestTarget = FindHarvestTarget();
+            m_harvestSeconds = 0f;
+            return;
+        }
+        if (!FlyTo(m_harvestTarget.Position2D))
+            return;
+        m_harvestSeconds += Time.deltaTime;
+        if (m_harvestSeconds < k_harvestSeconds)
+            return;
+        m_harvestSeconds = 0f;
+        if (Singleton<Board>.Instance.BoardTooFullForBeingToHarvest)
+        {
+            m_harvestTarget = null;
+            return;
+        }
+        m_harvestTarget.Definition.HarvestLoot.TryDropWithinRadius(m_harvestTarget, 1, true);
+        m_workCapacityLeft--;
+        if (m_workCapacityLeft <= 0)
+            m_harvestTarget = null;
+    }
+
+    // The nearest harvestable no other dragon is on, while fewer than the most dragons that may harvest at once are at it.
+    private DrawnObject FindHarvestTarget()
+    {
+        if (Singleton<Board>.Instance.BoardTooFullForBeingToHarvest || s_monsters.Count(m => m.m_harvestTarget != null) >= s_baseNumConcurrentHarvesters)
+            return null;
+        return Harvestables
+            .Where(h => h != null && h.Verify() && !h.Dead && h.State == MatchStateID.Idle && !s_monsters.Any(m => m.m_harvestTarget == h))
+            .OrderBy(h => (h.Position2D - Position2D).sqrMagnitude)
+            .FirstOrDefault();
+    }
+
+    private void Update_Tired()
+    {
+        List<Component_MonsterHome> homes = Component_MonsterHome.GetAllMonsterHomes();
+        Component_MonsterHome home = homes == null ? null : homes.Where(h => h.HasSleepSpace && !h.m_drawnObject.IsIcon)
+            .OrderBy(h => (h.m_drawnObject.Position2D - Position2D).sqrMagnitude).FirstOrDefault();
+        if (home != null && FlyTo(home.m_drawnObject.Position2D))
+            home.EnterHome(this, HomeEnterReasonID.Sleep, false);
+    }
+
+    // True once there; else the dragon swoops off towards it.
+    private bool FlyTo(Vector2 target)
+    {
+        if ((target - Position2D).magnitude <= k_reach)
+            return true;
+        SwoopOffGridTo(target.x, target.y);
+        return false;
     }
 
     public void InitLevelIDs()
@@ -80,6 +164,7 @@ public class Monster : DrawnObject
     public void SetActiveState(bool active)
     {
         m_active = active;
+        m_harvestTarget = null;
         if (!active)
             VacateMetaCell();
         Root.SetActive(active);
