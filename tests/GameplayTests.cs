@@ -77,7 +77,7 @@ namespace Tests
 			host.Execute("tap PlayButton");
 			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the camp did not load");
 			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
-			Frames.Run(100);
+			Assert.True(Frames.RunUntil(() => Objects("Dragon_Crimson_1").Any(d => d.State == MatchStateID.Idle), 100)); // landed, before it flies off to work
 			DrawnObject dragon = Objects("Dragon_Crimson_1").Single();
 			Assert.NotEqual(dragon, CellOf(dragon)?.Occupant); // it stands on no cell
 
