@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -39,10 +40,10 @@ namespace Tests
 			Currencies.CurrencyAmounts[CurrencyID.Emblems] = 0;
 			using var servers = Servers.BackendServers.Start();
 			new Player.Host().Start(); // a new engine on the same persistentDataPath
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
+			Frames.Run(60);
 			Assert.Equal("Level_Home", Game.Instance.CurrentLevel.ID);
 			Assert.Equal(500, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
-			Frames.Run(60);
 			List<DrawnObject> after = DrawnObject.GetAllDrawnObjects();
 			Assert.All(before, o => Assert.Contains(o, after.Select(d => d.Root.name)));
 			Assert.Single(after, d => d.Definition.PrefabName == "Kala_Ship"); // the daily quest's ship sails in on the second visit
