@@ -65,5 +65,74 @@ namespace Tests
 				try { Directory.Delete(secondDevice, true); } catch (IOException) { }
 			}
 		}
+	
+		// the operator's codes and gifts: the sample file the README shows
+		static string SampleConfig()
+		{
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "stubs", "Servers", "gamesparks.sample.json"))) dir = Path.GetDirectoryName(dir);
+			return Path.Combine(dir, "stubs", "Servers", "gamesparks.sample.json");
+		}
+
+		static string Redeem(Player.Host host, string code)
+		{
+			WorldMap_UIEventHandler.Instance.ShowCRMCodeRedeemPopup(); // the settings screen's redeem button
+			Frames.Run(30);
+			Assert.Equal("typed into CodeInput", host.Execute("type CodeInput " + code));
+			Assert.Equal("tapped OKButton", host.Execute("tap OKButton"));
+			UILabel status = WorldMap_UIEventHandler.Instance.CRMCodeRedeemPopup.StatusLabel;
+			Assert.True(Frames.RunUntil(() => status.gameObject.activeSelf, 300));
+			Assert.Equal("tapped CloseButton", host.Execute("tap CloseButton"));
+			Frames.Run(30);
+			return status.text;
+		}
+
+		[Fact]
+		public void ACodeFromTheCodesFileGrantsItsRewardOnceAndAnUnknownCodeIsRefused()
+		{
+			Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", SampleConfig());
+			try
+			{
+				using var servers = Servers.BackendServers.Start();
+				var host = new Player.Host();
+				host.Start();
+				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap && GameSparks.Core.GS.Authenticated, 3000));
+				Frames.Run(60);
+				int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+
+				Assert.Equal("Success!", Redeem(host, "GEMS0050"));
+				Assert.Equal(gems + 50, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+				Assert.Equal("Purchase Failed", Redeem(host, "GEMS0050"));
+				Assert.Equal("Purchase Failed", Redeem(host, "NOSUCH99"));
+				Assert.Equal(gems + 50, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+				Assert.Empty(Frames.Exceptions);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", null);
+			}
+		}
+	
+		[Fact]
+		public void TheCrmsGiftIsCollectedOnEnteringTheCampAndOnlyOnce()
+		{
+			Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", SampleConfig());
+			try
+			{
+				using var servers = Servers.BackendServers.Start();
+				string first = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "quit");
+				Match collected = Regex.Match(first, @"""redeemed_gift_id"":""welcome-gems"",""amount"":""10"".*?""gem_amount"":""(\d+)""");
+				Assert.True(collected.Success, "the gift was not collected");
+
+				new Player.Host().Start(); // back into the camp: the gift is not given again
+				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000));
+				Frames.Run(300);
+				Assert.Equal(int.Parse(collected.Groups[1].Value), Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", null);
+			}
+		}
 	}
 }
