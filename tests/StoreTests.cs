@@ -77,6 +77,37 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AChestLockedByStarsShowsLockedAndUnlocksOnceTheyAreEarned()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(1);
+			host.Execute("SetPremium 30");
+			host.Execute("tap ShopButton");
+			Assert.Equal("tapped ChestTab", host.Execute("tap ChestTab"));
+			Frames.Run(30);
+			Assert.Matches("Name: \"Gold Chest\"[^\\n]*\\n[^\\n]*\\n[^\\n]*\\n\\s+Locked\\s+StarCount: \"0/3\"", Player.Host.Screen());
+			host.Execute("tap NGUI_ShopMenu_Scroll_Item(Clone)"); // locked: nothing
+			Assert.False(ShopSaveManager.DidPlayerActivateUnlock("shop_chest_gold"));
+
+			host.Execute("SetStars 3");
+			host.Execute("tap EggTab");
+			host.Execute("tap ChestTab");
+			Frames.Run(30);
+			Assert.Contains("StarCount: \"3/3\"", Player.Host.Screen());
+			host.Execute("tap NGUI_ShopMenu_Scroll_Item(Clone)"); // tap to unlock
+			Frames.Run(30);
+			Assert.True(ShopSaveManager.DidPlayerActivateUnlock("shop_chest_gold"));
+			Assert.Matches("Name: \"Gold Chest\"[^\\n]*\\n[^\\n]*\\n[^\\n]*\\n\\s+Unlocked\\s+Cost: \"10\"", Player.Host.Screen());
+
+			host.Execute("tap NGUI_ShopMenu_Scroll_Item(Clone)");
+			Assert.Equal("tapped ConfirmButton", host.Execute("tap ConfirmButton"));
+			Frames.Run(60);
+			Assert.Equal(20, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			Assert.Empty(Frames.Exceptions);
+			LevelDataManager.TotalLevelStarsEarned = 0;
+		}
+
+		[Fact]
 		public void AGemPackIsRefusedUnpaidAndAPaidOneIsGrantedOnlyOnAVerifiedReceipt()
 		{
 			var requests = new StringWriter();
