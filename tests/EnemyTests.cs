@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -13,10 +14,10 @@ namespace Tests
 			using var servers = Servers.BackendServers.Start();
 			var host = new Player.Host();
 			host.Start();
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
 			host.Execute("tap Level_1");
 			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
 			Frames.Run(30);
 			host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed; its cinematic plays
 			Frames.Run(100);

@@ -49,7 +49,7 @@ namespace Tests
 			Player.Host host = Boot();
 			host.Execute("tap Level_1");
 			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
 			Frames.Run(30);
 			GGCinematicController cinematic = InLevel_UIEventHandler.Instance.GGCinematicController;
 			Assert.False(cinematic.IsInCinematic());
@@ -80,7 +80,7 @@ namespace Tests
 				Player.Host host = Boot();
 				host.Execute("tap Level_1");
 				host.Execute("tap PlayButton");
-				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
 				Frames.Run(30);
 				Assert.Contains("Header: \"Welcome to the Meadow!\"", host.Execute("screen"));
 
