@@ -137,6 +137,28 @@ namespace Tests
 			Assert.Empty(Frames.Exceptions);
 		}
 
+		[Fact]
+		public void TheDailyPassIsOfferedAndRefusedUnpaid()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(1);
+			int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+			host.Execute("tap ShopButton");
+			host.Execute("tap GemsTab");
+			Frames.Run(30);
+			Assert.Equal("tapped BuyButton", host.Execute("tap BuyButton 2")); // the second pack: 20 gems a day, $4.99
+			Frames.Run(30);
+			Assert.Contains("Body: \"Get 20 Dragon Gems every day for 30 days!\"", Player.Host.Screen());
+
+			host.Execute("tap OkayButton");
+			Frames.Run(30);
+			Assert.Contains("Header: \"Purchase Failed\"", Player.Host.Screen());
+			Assert.DoesNotContain("DailyPassConfirm", Player.Host.Screen());
+			Assert.Null(DailyPass.Instance);
+			Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			Assert.Empty(Frames.Exceptions);
+		}
+
 		static int Homes() => DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == "Home_1" && Singleton<Board>.Instance.GetCell(o.X, o.Y)?.Occupant == o);
 
 		/// <summary>Boots and goes into the camp that many times (back to the world map between).</summary>

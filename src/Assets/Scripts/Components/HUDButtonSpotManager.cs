@@ -47,6 +47,9 @@ public class HUDButtonSpotManager : Singleton<HUDButtonSpotManager>
         if (discovery != null)
             return discovery.WantsToShow();
 
+        if (button.GetComponent<Component_NGUI_DailyPassHudButton>() != null)
+            return DailyPass.Instance != null;
+
         return button.activeSelf;
     }
 }

@@ -127,6 +127,10 @@ public class Billing
             }
             LorraVex.GetCRMOfferService().SetPendingPurchaseOffer(null);
         }
+        else if (def.IsSubscription)
+        {
+            DailyPass.NewDailyPassPurchased(def);
+        }
         else
         {
             if (def.NumberOfGems > 0)
