@@ -9,15 +9,46 @@ namespace Tests
 	public class DragonTests : EngineTest
 	{
 		[Fact]
-		public void WithDragonPowerTheCampLoadsAndShowsTheDragonBookButton()
+		public void WithDragonPowerTheCampLoadsAndItsDragonBookListsTheDragonsOwned()
 		{
 			using var servers = Servers.BackendServers.Start();
 			var host = Boot();
 			Assert.Equal("ok", host.Execute("SetDragonPower 10"));
 			EnterCamp(host);
-
 			Assert.Equal(LevelStateID.Playing, Game.Instance.CurrentLevel.State);
-			Assert.True(InLevel_UIEventHandler.Instance.Obj_DragonBookButton.activeSelf);
+			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
+			Frames.Run(30);
+
+			Assert.Equal("tapped DragonBookButton", host.Execute("tap DragonBookButton"));
+			Frames.Run(30);
+			string screen = Player.Host.Screen();
+			Assert.Contains("DragonPower: \"Total Dragon Power: 11\"", screen); // the 10 set, and the baby dragon's 1
+			Assert.Contains("Breed: \"Crimson\"", screen);
+			Assert.Contains("Name: \"Crimson Dragon Egg\"", screen); // the camp's egg
+			Assert.Contains("Name: \"Tap to set name\"", screen); // the dragon, not named yet
+			Assert.Equal(2, screen.Split("DragonBookItem(Clone)").Length - 1);
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void ADragonRenamedInTheBookKeepsItsNameAfterARestartAndAnEmptyNameNamesNobody()
+		{
+			string session = RunPlayer("frames 1500", "SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300",
+				"SpawnObjectType Dragon_Crimson_2 2", "frames 30", "tap DragonBookButton", "frames 30",
+				"tap RenameButton", "type NameInput Pip", "tap OkayButton", "frames 30",
+				"tap RenameButton 2", "type NameInput", "tap OkayButton", "frames 30", "screen", "quit");
+			Assert.Contains("Name: \"\"Pip\"\"", session); // the game puts a name in quotes
+
+			using var servers = Servers.BackendServers.Start();
+			var host = new Player.Host();
+			host.Start(); // back into the camp, with dragon power enough for the book
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel && Game.InAHomeArea, 3000), "the second start did not go back into the camp");
+			Frames.Run(30);
+			Assert.Equal(new[] { "", "\"Pip\"" }, Monster.Monsters.Select(m => m.FirstName).OrderBy(n => n).ToArray());
+			host.Execute("tap DragonBookButton");
+			Frames.Run(30);
+			Assert.Contains("Name: \"\"Pip\"\"", Player.Host.Screen());
+			Assert.Contains("Name: \"Tap to set name\"", Player.Host.Screen());
 			Assert.Empty(Frames.Exceptions);
 		}
 
