@@ -134,5 +134,22 @@ namespace Tests
 				Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", null);
 			}
 		}
+	
+		[Fact]
+		public void WhenTheDatabaseCannotOpenTheGameBootsAndKeepsItsBinarySaves()
+		{
+			Directory.CreateDirectory(Path.Combine(DataPath, "md_db.db")); // a database file that can't be opened (nor is a file)
+			using var servers = Servers.BackendServers.Start();
+			string first = RunPlayer("frames 1500", "SetCoins 555", "tap CampButton", "tap PlayButton", "frames 300", "quit");
+			Assert.Contains("new_save_system_enabled = False", first);
+			Assert.Contains("tapped PlayButton", first);
+			Assert.True(File.Exists(Path.Combine(DataPath, "Saves", "_playerData.txt")));
+
+			Currencies.CurrencyAmounts[CurrencyID.Emblems] = 0;
+			new Player.Host().Start();
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the second start did not go back into the camp");
+			Assert.Equal(555, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
+			Assert.False(BrataRen.MergeDragons.GGSyncManager.IsEnabled);
+		}
 	}
 }

@@ -919,7 +919,7 @@ namespace BrataRen.MergeDragons
         public static SaveData_Cloud LoadCloudData()
         {
             var syncManager = GGSyncManager.Instance;
-            if (!syncManager.GameStateHasData(CLOUD_STATE))
+            if (GGSyncManager.IsEnabled && !syncManager.GameStateHasData(CLOUD_STATE))
             {
                 // If the data is not already in memory load it manually
                 var mig = (GGSyncManagerSQLite)syncManager;
