@@ -36,6 +36,9 @@ namespace Servers
 		/// <summary>The player reports the moderation route has received.</summary>
 		public IReadOnlyList<JsonObject> Reports => m_gg.Reports;
 
+		/// <summary>The data policy record the GDPR route holds for a player (terms, consent, e-mail), or null.</summary>
+		public JsonNode DataPolicy(string userId) => m_gg.Held(userId);
+
 		BackendServers(TextWriter log) { m_log = log; }
 
 		/// <summary>Starts both servers; log, if given, gets one line per request.</summary>

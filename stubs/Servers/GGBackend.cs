@@ -1,6 +1,7 @@
 // Stand-in for the GG backend hosts the game names (*.example, through GGEnvironment.ResolveUrl) and the Wellezo EOS backend:
 // an empty server that runs no A/B test, no live event and no offer and verifies no receipt. It keeps the player reports it is
-// sent; a player's moderation state (warned, banned) is what the bans file that GG_BANS_FILE names holds for that player.
+// sent and each player's data policy record (terms, consent, e-mail); a player's moderation state (warned, banned) is what
+// the bans file that GG_BANS_FILE names holds for that player.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +16,8 @@ namespace Servers
 		// the player reports received, and the incidents each player was told of
 		internal readonly List<JsonObject> Reports = new List<JsonObject>();
 		readonly HashSet<string> m_informed = new HashSet<string>();
+		// the data policy record of each player, by user id
+		readonly Dictionary<string, JsonObject> m_policies = new Dictionary<string, JsonObject>();
 
 		public (int, string) Answer(Request r)
 		{
@@ -29,19 +32,24 @@ namespace Servers
 				case "POST /notify-status":
 					return Ok(new { status = "ok", testKey = Field(r, "testKey"), testInstanceStatus = Field(r, "testInstanceStatus") });
 
-				// data policy (gdpr.studio-services): acknowledged; the player's data is what the request carries
+				// data policy (gdpr.studio-services): each player's record (who, terms accepted, consent, e-mail) is kept; show and the
+				// user data answer what is held, delete removes it
 				case "POST /tos/accept":
+					Policy(r, "termsOfService", "ACCEPT");
+					return Ok(new { responseTimestamp = now });
 				case "POST /consent/accept":
 				case "POST /consent/deny":
-				case "POST /personal-data/delete":
+					Policy(r, "consent", r.Path == "/consent/accept" ? "ACCEPT" : "DENY")["locale"] = Field(r, "locale");
 					return Ok(new { responseTimestamp = now });
 				case "POST /personal-data/show":
 				case "POST /personal-data/verify-email":
+					Policy(r, "email", Field(r, "email"));
+					return Ok(new { responseTimestamp = now, userdata = Held(r) });
 				case "POST /user/data":
-					JsonObject userdata = r.Body.AsObject();
-					userdata.Remove("header");
-					userdata.Remove("requestTimestamp");
-					return Ok(new { responseTimestamp = now, userdata });
+					return Ok(new { responseTimestamp = now, userdata = Held(r) });
+				case "POST /personal-data/delete":
+					lock (m_policies) m_policies.Remove(Field(r, "userId") ?? "");
+					return Ok(new { responseTimestamp = now });
 
 				// player reports (reports-api): kept; the state held against a player comes from the bans file
 				case "POST /user/get-state":
@@ -101,6 +109,26 @@ namespace Servers
 		}
 
 		static string Field(Request r, string name) => r.Body?[name]?.GetValue<string>();
+
+		// the player's data policy record, made on the first request, with who sent it and the value given
+		JsonObject Policy(Request r, string key, string value)
+		{
+			lock (m_policies)
+			{
+				string user = Field(r, "userId") ?? "";
+				if (!m_policies.TryGetValue(user, out JsonObject held)) m_policies[user] = held = new JsonObject();
+				foreach (string field in new[] { "appId", "appVersion", "platform", "sdkVersion", "userId", "language" }) held[field] = Field(r, field);
+				held[key] = value;
+				return held;
+			}
+		}
+
+		JsonNode Held(Request r) => Held(Field(r, "userId"));
+
+		internal JsonNode Held(string userId)
+		{
+			lock (m_policies) return m_policies.TryGetValue(userId ?? "", out JsonObject held) ? held.DeepClone() : null;
+		}
 
 		// what an operator set against a player: GG_BANS_FILE holds {"<userId>": {"state", "reasonId", "expireTimestamp", "incidentTag"}}
 		static JsonNode Ban(string userId)
