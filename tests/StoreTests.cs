@@ -105,6 +105,13 @@ namespace Tests
 			Assert.Equal(20, Currencies.GetCurrencyAmount(CurrencyID.Premium));
 			Assert.Empty(Frames.Exceptions);
 			LevelDataManager.TotalLevelStarsEarned = 0;
+
+			// the unlock is kept with the player's data across a quit and a restart
+			host.Execute("quit");
+			Frames.Reset();
+			ShopSaveManager.PlayerActivatedUnlocks = new System.Collections.Generic.List<string>();
+			new Player.Host().Start();
+			Assert.True(Frames.RunUntil(() => ShopSaveManager.DidPlayerActivateUnlock("shop_chest_gold"), 3000), "the unlock was not kept");
 		}
 
 		[Fact]

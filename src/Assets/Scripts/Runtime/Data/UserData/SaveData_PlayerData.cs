@@ -4,7 +4,7 @@ using BrataRen.MergeDragons;
 // player-wide data: currencies, event data, daily quest, challenge level time boost, the level the game was left in and the most recent home
 public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 {
-	public const int Format = 3;
+	public const int Format = 4;
 
 	static readonly CurrencyID[] s_currencies = { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy, CurrencyID.Life };
 	static readonly SyncData_Player.Keys[] s_amountKeys = { SyncData_Player.Keys.Emblems, SyncData_Player.Keys.Stone, SyncData_Player.Keys.Premium, SyncData_Player.Keys.Energy, SyncData_Player.Keys.Life };
@@ -19,6 +19,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 	public string m_savedInLevelID = string.Empty;	// the level the game was saved in, when it was saved inside one (not on the way out)
 	public string m_mostRecentHomeID = string.Empty;
 	public ulong m_nextEnergyTimestamp;	// the next energy appointment; 0: none saved
+	public SaveData_Shop m_shopData;	// the shops' unlocks, purchases and the timed shop's offer
 
 	public static SaveData_PlayerData GetSaveDataObject()
 	{
@@ -30,6 +31,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		}
 		if (Currencies.s_nextEnergyTime != null)
 			data.m_nextEnergyTimestamp = Currencies.s_nextEnergyTime;
+		data.m_shopData = ShopSaveManager.GetSaveDataObject();
 		GGCurrencyManager.OnSave(data);
 		GGEventManager.OnSave(data);
 		GGChallengeLevelController.OnSave(data);
@@ -60,6 +62,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			Game.Instance.GamePreviouslyExitedOnLevelID = m_savedInLevelID ?? string.Empty;
 			Game.Instance.m_mostRecentHomeID = m_mostRecentHomeID ?? string.Empty;
 		}
+		if (m_shopData != null)
+			ShopSaveManager.InitFromSaveData(m_shopData);
 		GGCurrencyManager.OnLoad(this);
 		GGEventManager.OnLoad(this);
 		GGChallengeLevelController.OnLoad(this);
@@ -84,6 +88,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		save.SetValue((int)SyncData_Player.Keys.SavedInLevelId, m_savedInLevelID);
 		save.SetValue((int)SyncData_Player.Keys.MostRecentHomeId, m_mostRecentHomeID);
 		save.SetValue((int)SyncData_Player.Keys.SaveDataNextEnergyTimestamp, m_nextEnergyTimestamp.ToString());
+		if (m_shopData != null)
+			save.SetValue((int)SyncData_Player.Keys.ShopSaveData, m_shopData.Export());
 		return save;
 	}
 
@@ -99,6 +105,13 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		m_savedInLevelID = syncData.GetBool((int)SyncData_Player.Keys.WasSavedInLevel) ? syncData.GetString((int)SyncData_Player.Keys.SavedInLevelId) : string.Empty;
 		m_mostRecentHomeID = syncData.GetString((int)SyncData_Player.Keys.MostRecentHomeId) ?? string.Empty;
 		m_nextEnergyTimestamp = syncData.GetULong((int)SyncData_Player.Keys.SaveDataNextEnergyTimestamp);
+		GGSyncObject shopSync;
+		m_shopData = null;
+		if (syncData.TryGetSyncObject((int)SyncData_Player.Keys.ShopSaveData, out shopSync))
+		{
+			m_shopData = new SaveData_Shop();
+			m_shopData.Import(shopSync);
+		}
 		eventsData = new List<SaveData_Event>();
 		foreach (GGSyncObject eventSync in GGSyncUtils.TryDeserializeSyncObjectList<GGSyncObject>(syncData, (int)SyncData_Player.Keys.EventsData))
 		{
@@ -141,6 +154,9 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		w.Write(m_savedInLevelID ?? string.Empty);
 		w.Write(m_mostRecentHomeID ?? string.Empty);
 		w.Write(m_nextEnergyTimestamp);
+		w.Write(m_shopData != null);
+		if (m_shopData != null)
+			m_shopData.Write(w);
 	}
 
 	public void Read(GGBinaryReader r)
@@ -169,6 +185,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		}
 		if (formatRead >= 3)
 			m_nextEnergyTimestamp = r.Read<ulong>();
+		if (formatRead >= 4 && r.Read<bool>())
+			m_shopData = new SaveData_Shop(r);
 	}
 
 	#endregion
