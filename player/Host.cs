@@ -10,7 +10,7 @@ namespace Player
 {
 	/// <summary>
 	/// The host's part, as the Unity player does it: the first scene's objects, the frame loop, and the device's input.
-	/// Typed lines: a ConsoleCommands method and its arguments (help lists them), tap &lt;object&gt;, drag &lt;object&gt; &lt;target&gt;, screen, frames &lt;n&gt;, quit.
+	/// Typed lines: a ConsoleCommands method and its arguments (help lists them), tap &lt;object&gt;, drag &lt;object&gt; &lt;target&gt;, pause, resume, screen, frames &lt;n&gt;, quit.
 	/// </summary>
 	public class Host
 	{
@@ -99,8 +99,15 @@ namespace Player
 					Quit = true;
 					return "bye";
 				case "frames":
-					Frames.Run(words.Length > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1);
+					int frames = 1;
+					if (words.Length > 1 && !int.TryParse(words[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out frames)) return "failed: not a number: " + words[1];
+					Frames.Run(frames);
 					return "";
+				case "pause":
+				case "resume":
+					Frames.Pause(words[0] == "pause");
+					Frames.Run(1);
+					return words[0] == "pause" ? "paused" : "resumed";
 				case "screen":
 					return Screen();
 				case "tap":
@@ -108,7 +115,7 @@ namespace Player
 				case "drag":
 					return Drag(words.Skip(1).ToArray());
 				case "help":
-					return "host: tap <object>, drag <object> <target object or Cell_x_y>, screen, frames <n>, quit\ncommands:\n" + string.Join("\n", Commands()
+					return "host: tap <object>, drag <object> <target object or Cell_x_y>, pause, resume, screen, frames <n>, quit\ncommands:\n" + string.Join("\n", Commands()
 						.Select(m => "  " + m.Name + " " + string.Join(" ", m.GetParameters().Select(p => "<" + p.Name + ">"))).Distinct());
 				default:
 					return Command(words[0], words.Skip(1).ToArray());
@@ -124,10 +131,10 @@ namespace Player
 			if (method == null) return "unknown command: " + name + " (help lists them)";
 			ParameterInfo[] parameters = method.GetParameters();
 			var values = new object[args.Length];
-			for (int i = 0; i < args.Length; i++)
-				values[i] = Convert.ChangeType(args[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
 			try
 			{
+				for (int i = 0; i < args.Length; i++)
+					values[i] = Convert.ChangeType(args[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
 				object result = method.Invoke(null, values);
 				return result == null ? "ok" : result.ToString();
 			}
@@ -135,6 +142,10 @@ namespace Player
 			{
 				Debug.LogException(e.InnerException);
 				return "failed: " + e.InnerException.Message;
+			}
+			catch (Exception e) when (e is FormatException || e is OverflowException || e is InvalidCastException)
+			{
+				return "failed: " + e.Message;
 			}
 		}
 
@@ -149,7 +160,7 @@ namespace Player
 			GameObject target = Find(name);
 			if (target == null) return "no active object named " + name;
 			Frames.Tap(ScreenPoint(target));
-			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			Frames.Run(2);
 			return "tapped " + name;
 		}

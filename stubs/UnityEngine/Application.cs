@@ -16,7 +16,8 @@ namespace UnityEngine
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static string version { get; set; } = "1.0.0";
+		/// <summary>The app's version: env UNITY_APP_VERSION, else 1.0.0 (the host or a test may set it).</summary>
+		public static string version { get; set; } = Environment.GetEnvironmentVariable("UNITY_APP_VERSION") is string v && v != "" ? v : "1.0.0";
 		public static string productName { get; set; } = "Game";
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		/// <summary>Host-settable; the network is this machine.</summary>

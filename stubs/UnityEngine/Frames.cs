@@ -14,6 +14,7 @@
 // Settings (what code sets wins, else the environment variable, else the default):
 //   Frames.PersistentDataPath = Application.persistentDataPath: env UNITY_PERSISTENT_DATA_PATH, default ~/.unity-player/persistent
 //   Frames.ResourcesPath, the folder Resources.Load reads: env UNITY_RESOURCES_PATH, default "Resources" beside the running assembly
+//   Application.version: env UNITY_APP_VERSION, default 1.0.0
 using System;
 using System.Collections;
 using System.Collections.Generic;

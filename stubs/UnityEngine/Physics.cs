@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: colliders and 2D physics. No physics runs: colliders keep their values; a 2D ray or point
-// query finds the enabled Collider2D on active objects whose bounds (a BoxCollider2D's size, scaled with its object) hold the point.
+// query finds the enabled Collider2D on active objects whose bounds (a BoxCollider2D's size, scaled with its object) hold the point;
+// objects on the UI layer (NGUI's, icons included) are left to NGUI's camera.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -36,7 +37,7 @@ namespace UnityEngine
 	{
 		/// <summary>The colliders holding the point, the one nearest the camera (smallest z) first.</summary>
 		static IEnumerable<Collider2D> At(Vector2 point) => Frames.s_objects.ToArray()
-			.Where(go => !go.m_destroyed && !go.m_asset && go.activeInHierarchy)
+			.Where(go => !go.m_destroyed && !go.m_asset && go.activeInHierarchy && go.layer != 5)
 			.SelectMany(go => go.GetComponents<Collider2D>())
 			.Where(c => c.enabled && c.bounds.min.x <= point.x && point.x <= c.bounds.max.x && c.bounds.min.y <= point.y && point.y <= c.bounds.max.y)
 			.OrderBy(c => c.transform.position.z);
