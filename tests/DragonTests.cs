@@ -1,24 +1,118 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
 {
-	/// <summary>The camp's dragons, as a player meets them: the Dragon Book button that dragon power brings.</summary>
+	/// <summary>The camp's dragons, as a player meets them: they harvest, tire and sleep in the camp's home; the Dragon Book button that dragon power brings.</summary>
 	public class DragonTests : EngineTest
 	{
 		[Fact]
-		public void WithDragonPowerTheCampLoadsAndShowsTheDragonBookButton()
+		public void WithDragonPowerTheCampLoadsAndItsDragonBookListsTheDragonsOwned()
 		{
 			using var servers = Servers.BackendServers.Start();
 			var host = Boot();
 			Assert.Equal("ok", host.Execute("SetDragonPower 10"));
 			EnterCamp(host);
-
 			Assert.Equal(LevelStateID.Playing, Game.Instance.CurrentLevel.State);
-			Assert.True(InLevel_UIEventHandler.Instance.Obj_DragonBookButton.activeSelf);
+			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
+			Frames.Run(30);
+
+			Assert.Equal("tapped DragonBookButton", host.Execute("tap DragonBookButton"));
+			Frames.Run(30);
+			string screen = Player.Host.Screen();
+			Assert.Contains("DragonPower: \"Total Dragon Power: 11\"", screen); // the 10 set, and the baby dragon's 1
+			Assert.Contains("Breed: \"Crimson\"", screen);
+			Assert.Contains("Name: \"Crimson Dragon Egg\"", screen); // the camp's egg
+			Assert.Contains("Name: \"Tap to set name\"", screen); // the dragon, not named yet
+			Assert.Equal(2, screen.Split("DragonBookItem(Clone)").Length - 1);
 			Assert.Empty(Frames.Exceptions);
 		}
+
+		[Fact]
+		public void ADragonRenamedInTheBookKeepsItsNameAfterARestartAndAnEmptyNameNamesNobody()
+		{
+			string session = RunPlayer("frames 1500", "SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300",
+				"SpawnObjectType Dragon_Crimson_2 2", "frames 30", "tap DragonBookButton", "frames 30",
+				"tap RenameButton", "type NameInput Pip", "tap OkayButton", "frames 30",
+				"tap RenameButton 2", "type NameInput", "tap OkayButton", "frames 30", "screen", "quit");
+			Assert.Contains("Name: \"\"Pip\"\"", session); // the game puts a name in quotes
+
+			using var servers = Servers.BackendServers.Start();
+			var host = new Player.Host();
+			host.Start(); // back into the camp, with dragon power enough for the book
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel && Game.InAHomeArea, 3000), "the second start did not go back into the camp");
+			Frames.Run(30);
+			Assert.Equal(new[] { "", "\"Pip\"" }, Monster.Monsters.Select(m => m.FirstName).OrderBy(n => n).ToArray());
+			host.Execute("tap DragonBookButton");
+			Frames.Run(30);
+			Assert.Contains("Name: \"\"Pip\"\"", Player.Host.Screen());
+			Assert.Contains("Name: \"Tap to set name\"", Player.Host.Screen());
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void DragonsHarvestUntilTiredThenSleepInTheHomeUnderItsSleepMeter()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			EnterCamp(host);
+			int coins = Count("Coin_1");
+
+			SpawnDragonsAndLetThemTire(host);
+
+			Assert.Equal(coins + 2 * 3, Count("Coin_1")); // each harvest of a flower drops a coin; a baby dragon has 3 work in it
+			Component_MonsterHome home = Component_MonsterHome.GetAllMonsterHomes().Single();
+			Assert.Equal(2, home.Sleepers.Count);
+			Assert.Contains("NGUI_InWorld_ProgressMeter_Sleep(Clone)", Player.Host.Screen());
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void SleepersWakeForGemsNotForTooFewNorForAVideoNoAdAnswers()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			EnterCamp(host);
+			SpawnDragonsAndLetThemTire(host);
+			Component_MonsterHome home = Component_MonsterHome.GetAllMonsterHomes().Single();
+
+			Assert.Equal("tapped WatchVideoButton", host.Execute("tap WatchVideoButton"));
+			Assert.Equal("tapped WatchButton", host.Execute("tap WatchButton"));
+			Frames.Run(60);
+			Assert.Equal(2, home.Sleepers.Count);
+
+			host.Execute("SetPremium 3");
+			host.Execute("tap SpeedUpButton");
+			Assert.Contains("Cost: \"7\"", Player.Host.Screen());
+			host.Execute("tap ConfirmButton");
+			Assert.Contains("Header: \"Not Enough Gems\"", Player.Host.Screen());
+			host.Execute("tap CloseBox");
+			Frames.Run(30);
+			Assert.Equal(2, home.Sleepers.Count);
+			Assert.Equal(3, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+
+			host.Execute("SetPremium 20");
+			host.Execute("tap SpeedUpButton");
+			host.Execute("tap ConfirmButton");
+			Frames.Run(60);
+			Assert.Empty(home.Sleepers);
+			Assert.Equal(2, Monster.ActiveMonsters.Count);
+			Assert.Equal(13, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			Assert.DoesNotContain("NGUI_InWorld_ProgressMeter_Sleep", Player.Host.Screen());
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		/// <summary>Two baby dragons join the camp and work until both are asleep in its home.</summary>
+		static void SpawnDragonsAndLetThemTire(Player.Host host)
+		{
+			Assert.Equal("ok", host.Execute("SpawnObjectType Dragon_Crimson_1 2"));
+			Assert.True(Frames.RunUntil(() => Monster.Monsters.Count() == 2 && Monster.Monsters.All(m => m.HomeCurrentlyInside != null), 3000), "the dragons did not go to sleep");
+			Frames.Run(30);
+		}
+
+		static int Count(string prefab) => DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == prefab);
 
 		static Player.Host Boot()
 		{
