@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using BrataRen.Framework.Services.DataPolicy;
 using BrataRen.MergeDragons;
@@ -6,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The data policy gate (GDPRClientService and its canvas) with the servers' stand-in.</summary>
+	/// <summary>The data policy gate (GDPRClientService and its canvas) and the push contact, with the servers' stand-in.</summary>
 	public class PrivacyTests : EngineTest
 	{
 		[Fact]
@@ -30,6 +31,26 @@ namespace Tests
 			finally
 			{
 				CultureInfo.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void WithThePushSettingTheDevicesContactReachesTheMessagingServer()
+		{
+			using var servers = Servers.BackendServers.Start();
+			Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", "granted");
+			try
+			{
+				new Player.Host().Start();
+				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000));
+				string zid = null;
+				LorraVex.GetZIDService().GetZID(z => zid = z, () => { });
+				Assert.True(Frames.RunUntil(() => zid != null && servers.PushContact(zid) != null, 600));
+				Assert.Equal(LorraVex.GetPushNotification().GetToken(), servers.PushContact(zid)["token"].GetValue<string>());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", null);
 			}
 		}
 	}

@@ -39,6 +39,9 @@ namespace Servers
 		/// <summary>The data policy record the GDPR route holds for a player (terms, consent, e-mail), or null.</summary>
 		public JsonNode DataPolicy(string userId) => m_gg.Held(userId);
 
+		/// <summary>The push contact the messaging route keeps for a player (by its id, the ZID), or null.</summary>
+		public JsonNode PushContact(string zid) { lock (m_gg.m_contacts) return m_gg.m_contacts.TryGetValue(zid, out JsonObject c) ? c.DeepClone() : null; }
+
 		BackendServers(TextWriter log) { m_log = log; }
 
 		/// <summary>Starts both servers; log, if given, gets one line per request.</summary>

@@ -18,6 +18,8 @@ namespace Servers
 		readonly HashSet<string> m_informed = new HashSet<string>();
 		// the data policy record of each player, by user id
 		readonly Dictionary<string, JsonObject> m_policies = new Dictionary<string, JsonObject>();
+		// the push contact of each player, by id
+		internal readonly Dictionary<string, JsonObject> m_contacts = new Dictionary<string, JsonObject>();
 
 		public (int, string) Answer(Request r)
 		{
@@ -86,9 +88,11 @@ namespace Servers
 			{
 				return (200, "0");
 			}
-			// messaging: the push contact is saved
-			if (r.Method == "PUT" && r.Path.StartsWith("/messaging/v1/app/"))
+			// messaging: the push contact (device, locale, token) is kept per player (the id in the path)
+			Match contact = Regex.Match(r.Path, "^/messaging/v1/app/[^/]+/channel/pn/id/([^/]+)$");
+			if (r.Method == "PUT" && contact.Success && r.Body is JsonObject body)
 			{
+				lock (m_contacts) m_contacts[contact.Groups[1].Value] = body;
 				return Ok(new { status = "ok" });
 			}
 			// Wellezo EOS: no experiment has a live platform (no event, no offer)

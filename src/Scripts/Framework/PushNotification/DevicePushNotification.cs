@@ -1,10 +1,14 @@
-// Stands in for the device's push notification provider: this device gives no permission and no token.
+// Stands in for the device's push notification provider: the device grants permission only when the setting PUSH_NOTIFICATIONS
+// is "granted"; it then gives a token of its own, made once per install and kept in PlayerPrefs.
+using System;
 using UnityEngine;
 
 namespace BrataRen.Framework.PushNotification
 {
     public class DevicePushNotification : IPushNotification
     {
+        private const string TOKEN_KEY = "wellezo_device_token";
+
         public void Awake()
         {
         }
@@ -19,22 +23,29 @@ namespace BrataRen.Framework.PushNotification
 
         public bool HasPermission()
         {
-            return false;
+            return Environment.GetEnvironmentVariable("PUSH_NOTIFICATIONS") == "granted";
         }
 
         public bool IsAvailable()
         {
-            return false;
+            return HasPermission();
         }
 
         public void Register()
         {
-            Debug.Log("[PushNotification] Permission asked; this device grants none.");
+            Debug.Log(HasPermission() ? "[PushNotification] Permission asked; the device grants it, token " + GetToken()
+                                      : "[PushNotification] Permission asked; this device grants none.");
         }
 
         public string GetToken()
         {
-            return null;
+            if (!HasPermission()) return null;
+            if (!PlayerPrefs.HasKey(TOKEN_KEY))
+            {
+                PlayerPrefs.SetString(TOKEN_KEY, Guid.NewGuid().ToString("N"));
+                PlayerPrefs.Save();
+            }
+            return PlayerPrefs.GetString(TOKEN_KEY);
         }
     }
 }
