@@ -1,10 +1,13 @@
-// Stand-in for the GG backend hosts the game names (*.example, through GGEnvironment.ResolveUrl) and the Wellezo EOS backend:
-// an empty server that runs no A/B test, no live event and no offer and verifies no receipt. It keeps the player reports it is
+// Stand-in for the GG backend hosts the game names (*.example, through GGEnvironment.ResolveUrl) and the Wellezo EOS backend.
+// The A/B tests and the EOS experiments (live events, offers) are what the file GG_LIVE_CONFIG names holds (sample:
+// stubs/Servers/live.sample.json); each player's variant is chosen once and kept; without the file no test, event or offer
+// runs. It verifies no receipt. It keeps the player reports it is
 // sent and each player's data policy record (terms, consent, e-mail); a player's moderation state (warned, banned) is what
 // the bans file that GG_BANS_FILE names holds for that player.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using static Servers.BackendServers;
@@ -20,18 +23,35 @@ namespace Servers
 		readonly Dictionary<string, JsonObject> m_policies = new Dictionary<string, JsonObject>();
 		// the push contact of each player, by id
 		internal readonly Dictionary<string, JsonObject> m_contacts = new Dictionary<string, JsonObject>();
+		// the variant each player was given, by "<player>/<test or experiment>", and the status each player notified per test
+		readonly Dictionary<string, JsonNode> m_variants = new Dictionary<string, JsonNode>();
+		readonly Dictionary<string, string> m_testStatus = new Dictionary<string, string>();
 
 		public (int, string) Answer(Request r)
 		{
 			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			switch (r.Method + " " + r.Path)
 			{
-				// A/B tests (abtest.studio-services): no test runs, so none is assigned and any test asked about is over
+				// A/B tests (abtest.studio-services): the first published test of the file assigns the player a variant, kept; a test's
+				// status is the file's (a test no longer there is over); the status a player notifies is kept
 				case "POST /register":
-					return Ok(new { status = "ok", testData = (object)null });
+					JsonNode test = Live("abTests")?.AsArray().FirstOrDefault(t => t?["status"]?.GetValue<string>() == "PUBLISHED");
+					if (test == null) return Ok(new { status = "ok", testData = (object)null });
+					string testKey = test["testKey"]?.GetValue<string>();
+					JsonNode variant = Variant(Field(r, "userId"), testKey, test["variants"]);
+					string instance;
+					lock (m_testStatus) m_testStatus.TryGetValue(Field(r, "userId") + "/" + testKey, out instance);
+					return Ok(new
+					{
+						status = "ok",
+						testData = new { testKey, testSlug = test["testSlug"]?.GetValue<string>(), variantKey = variant?["variantKey"]?.GetValue<string>(),
+							variantData = variant?["variantData"], testInstanceStatus = instance }
+					});
 				case "POST /get-test-status":
-					return Ok(new { testStatus = "ABORTED" });
+					JsonNode asked = Live("abTests")?.AsArray().FirstOrDefault(t => t?["testKey"]?.GetValue<string>() == Field(r, "testKey"));
+					return Ok(new { testStatus = asked?["status"]?.GetValue<string>() ?? "ABORTED" });
 				case "POST /notify-status":
+					lock (m_testStatus) m_testStatus[Field(r, "userId") + "/" + Field(r, "testKey")] = Field(r, "testInstanceStatus");
 					return Ok(new { status = "ok", testKey = Field(r, "testKey"), testInstanceStatus = Field(r, "testInstanceStatus") });
 
 				// data policy (gdpr.studio-services): each player's record (who, terms accepted, consent, e-mail) is kept; show and the
@@ -95,17 +115,27 @@ namespace Servers
 				lock (m_contacts) m_contacts[contact.Groups[1].Value] = body;
 				return Ok(new { status = "ok" });
 			}
-			// Wellezo EOS: no experiment has a live platform (no event, no offer)
+			// Wellezo EOS: an experiment of the file gives the player one of its variants (kept) and that variant's data as text;
+			// any other experiment has no live platform
 			if (r.Method == "POST" && Regex.IsMatch(r.Path, "^/eos/v[^/]+/apps/[^/]+/assignments$"))
 			{
 				var data = new JsonArray();
 				foreach (JsonNode assignment in r.Body?["assignments"]?.AsArray() ?? new JsonArray())
 				{
-					data.Add(new JsonObject
-					{
-						["experiment"] = assignment?["experiment"]?.DeepClone(),
-						["error"] = new JsonObject { ["code"] = "PLATFORM_NOT_FOUND", ["message"] = "no platform is live for this experiment" }
-					});
+					string experiment = assignment?["experiment"]?.GetValue<string>();
+					JsonNode variant = Variant(Field(r, "zid"), experiment, Live("experiments")?[experiment ?? ""]?["variants"]);
+					JsonNode value = variant?["data"];
+					data.Add(variant == null
+						? new JsonObject
+						{
+							["experiment"] = experiment,
+							["error"] = new JsonObject { ["code"] = "PLATFORM_NOT_FOUND", ["message"] = "no platform is live for this experiment" }
+						}
+						: new JsonObject
+						{
+							["experiment"] = experiment, ["variant"] = variant["variant"]?.DeepClone(),
+							["variables"] = new JsonObject { ["data"] = value is JsonValue ? value.DeepClone() : value?.ToJsonString() }
+						});
 				}
 				return Ok(new { data });
 			}
@@ -132,6 +162,29 @@ namespace Servers
 		internal JsonNode Held(string userId)
 		{
 			lock (m_policies) return m_policies.TryGetValue(userId ?? "", out JsonObject held) ? held.DeepClone() : null;
+		}
+
+		// the section of the file GG_LIVE_CONFIG names: {"abTests": [{"testKey", "testSlug", "status", "variants": [{"variantKey",
+		// "variantData"}]}], "experiments": {"<experiment>": {"variants": [{"variant", "data"}]}}}
+		static JsonNode Live(string section)
+		{
+			string file = Setting("GG_LIVE_CONFIG", null);
+			return file == null || !File.Exists(file) ? null : JsonNode.Parse(File.ReadAllText(file))?[section];
+		}
+
+		// the variant the player was given for a test or experiment; a new player gets the next in turn
+		JsonNode Variant(string player, string key, JsonNode variants)
+		{
+			if (!(variants is JsonArray list) || list.Count == 0) return null;
+			lock (m_variants)
+			{
+				string id = player + "/" + key;
+				if (!m_variants.TryGetValue(id, out JsonNode chosen) || !list.Any(v => JsonNode.DeepEquals(v, chosen)))
+				{
+					m_variants[id] = chosen = list[m_variants.Keys.Count(k => k.EndsWith("/" + key)) % list.Count];
+				}
+				return chosen;
+			}
 		}
 
 		// what an operator set against a player: GG_BANS_FILE holds {"<userId>": {"state", "reasonId", "expireTimestamp", "incidentTag"}}
