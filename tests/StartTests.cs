@@ -33,7 +33,8 @@ namespace Tests
 			string session = RunPlayer("frames 1500", "SetCoins 500", "tap CampButton", "tap PlayButton", "frames 300",
 				"SpawnObjectType Dragon_Crimson_0 1", "SpawnObjectType Dragon_Crimson_1 1", "frames 100", "screen", "quit");
 			Assert.Contains("tapped PlayButton", session);
-			List<string> before = Regex.Matches(session, @"^\w+ \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value).ToList();
+			List<string> before = Regex.Matches(session, @"^\w+ \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value)
+				.Where(o => !o.StartsWith("Fog_Gold ") && !o.StartsWith("FloatingTextPro_Fog_Goal ")).ToList(); // the fog is laid anew at each load
 			Assert.Contains(before, o => o.StartsWith("Dragon_Crimson_1 "));
 			Assert.Equal(2, before.Count(o => o.StartsWith("Dragon_Crimson_0 ")));
 

@@ -166,6 +166,30 @@ namespace Tests
 			Assert.Empty(Frames.Exceptions);
 		}
 
+		[Fact]
+		public void ThePremiumLandIsOfferedOnItsFogAndRefusedUnpaid()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(1);
+			host.Execute("tap FloatingTextPro_Fog_Goal(Clone)"); // the golden fog's goal: too little dragon power
+			Frames.Run(10);
+			Assert.Contains("Description: \"Grow your dragon power to claim the golden land.\"", Player.Host.Screen());
+			Assert.False(InLevel_UIEventHandler.Instance.FogGoals_PremiumLand_InfoPanel.GetComponent<Component_NGUI_PremiumLand>().PurchaseButton.isEnabled);
+			host.Execute("tap HideButton");
+
+			host.Execute("SetDragonPower 10");
+			host.Execute("tap FloatingTextPro_Fog_Goal(Clone)");
+			Frames.Run(10);
+			Assert.Contains("Description: \"Claim the golden land now!\"", Player.Host.Screen());
+			Assert.Equal("tapped PurchaseButton", host.Execute("tap PurchaseButton"));
+			Frames.Run(30);
+			Assert.Contains("Header: \"Purchase Failed\"", Player.Host.Screen());
+			Assert.False(ShopSaveManager.DidPurchasePremiumLand);
+			Assert.Equal(2, DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == "Fog_Gold")); // still fogged
+			Assert.Empty(Frames.Exceptions);
+			host.Execute("SetDragonPower 0");
+		}
+
 		static int Homes() => DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == "Home_1" && Singleton<Board>.Instance.GetCell(o.X, o.Y)?.Occupant == o);
 
 		/// <summary>Boots and goes into the camp that many times (back to the world map between).</summary>

@@ -107,12 +107,19 @@ public class Component_FogArea : MonoBehaviour
     public void Tapped()
     {
         if (m_fogGoal != null && InLevel_UIEventHandler.Exists)
-            InLevel_UIEventHandler.Instance.TryShowFogGoalInfoPanel(this);
+        {
+            if (m_fogGoal.GoalType == GameActionTypeID.PremiumLand)
+                InLevel_UIEventHandler.Instance.TryShowPremiumLandFogGoalInfoPanel(m_fogGoal.Complete, PremiumCurrencyPackDefinition.GetPremiumLandDefinition().UnityID);
+            else
+                InLevel_UIEventHandler.Instance.TryShowFogGoalInfoPanel(this);
+        }
     }
 
+    // A premium land's goal only opens its purchase: the purchase lifts its fog.
     public void GoalComplete()
     {
-        Unfog();
+        if (!IsAnyPremiumType())
+            Unfog();
     }
 
     public void DEBUG_UnfogInstantly()

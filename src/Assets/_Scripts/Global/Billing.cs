@@ -144,6 +144,8 @@ public class Billing
         }
 
         ShopSaveManager.DidPurchasePremiumLand |= def.IsPremiumLand;
+        if (def.IsPremiumLand && InLevel_UIEventHandler.Exists)
+            InLevel_UIEventHandler.Instance.CompletePremiumLandPurchase();
         ShopSaveManager.DidPurchasePremiumLand2 |= def.IsPremiumLand2;
         ShopSaveManager.DidPurchasePremiumLand3 |= def.IsPremiumLand3;
         ShopSaveManager.DidPurchaseStarterPack |= def.IsStarterPack;
