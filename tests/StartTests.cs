@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -48,6 +50,29 @@ namespace Tests
 			Assert.All(before, o => Assert.Contains(o, after.Select(d => d.Root.name)));
 			Assert.Single(after, d => d.Definition.PrefabName == "Kala_Ship"); // the daily quest's ship sails in on the second visit
 			Assert.Empty(Frames.Exceptions);
+		}
+
+		// the asset map and the core asset bundles, with the servers serving a newer map from their sample folder
+		[Fact]
+		public void TheBootLoadsTheTablesThroughTheCoreBundlesAndUsesANewerMapFromTheServersThenItsCachedCopy()
+		{
+			using var servers = Servers.BackendServers.Start();
+			string dir = AppContext.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(dir, "stubs", "Servers", "assetbundles.sample"))) dir = Path.GetDirectoryName(dir);
+			Environment.SetEnvironmentVariable("ASSET_BUNDLES_DIR", Path.Combine(dir, "stubs", "Servers", "assetbundles.sample"));
+			try
+			{
+				string first = RunPlayer("frames 600", "quit");
+				Assert.Contains("asset_map_version = R_2", first);
+				Assert.Contains("Loaded asset bundle: game_data_bundle", first);
+				Assert.Contains("AssetBundle=i2_shared_bundle downloaded 1 bytes from url=http://", first);
+				Assert.DoesNotContain("not found in asset map", first);
+				Assert.Contains("asset_map_version = C_2", RunPlayer("frames 600", "quit"));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("ASSET_BUNDLES_DIR", null);
+			}
 		}
 	}
 }

@@ -91,6 +91,9 @@ namespace Servers
 
 		internal static (int, string) Ok(object answer) => (200, ToJson(answer));
 
+		/// <summary>An answer that is this prefix and a file's path sends that file's bytes.</summary>
+		internal const string FilePrefix = "\0file:";
+
 		static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 		void Listen(string name, Func<Request, (int, string)> answer, params string[] urls)
@@ -145,9 +148,10 @@ namespace Servers
 			m_log?.WriteLine(name + " " + http.HttpMethod + " " + http.Url.PathAndQuery + (text.Length > 0 ? " " + Cut(text) : "") + " -> " + status + " " + Cut(body));
 			try
 			{
-				byte[] bytes = Encoding.UTF8.GetBytes(body);
+				bool file = body.StartsWith(FilePrefix);
+				byte[] bytes = file ? File.ReadAllBytes(body.Substring(FilePrefix.Length)) : Encoding.UTF8.GetBytes(body);
 				context.Response.StatusCode = status;
-				context.Response.ContentType = "application/json";
+				context.Response.ContentType = file ? "application/octet-stream" : "application/json";
 				context.Response.ContentLength64 = bytes.Length;
 				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				context.Response.Close();

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using static Servers.BackendServers;
@@ -83,10 +84,16 @@ namespace Servers
 					return Ok(new { status = "ok", responseTimestamp = now / 1000 });
 			}
 
-			// asset bundles: no remote asset map beyond the game's own (version 0)
+			// asset bundles: what the folder ASSET_BUNDLES_DIR holds per platform (<platform>/assetmap_<suffix>.json, its bundles in
+			// <platform>/<version>/<bundle>); the version is that map's, or 0 without the folder, so the game keeps its own map
 			if (r.Method == "GET" && Regex.IsMatch(r.Path, "^/[^/]+/version$"))
 			{
-				return (200, "0");
+				string map = AssetFile(r.Path.Substring(0, r.Path.Length - "/version".Length), "assetmap_*.json");
+				return (200, map == null ? "0" : JsonNode.Parse(File.ReadAllText(map))?["version"]?.ToString() ?? "0");
+			}
+			if (r.Method == "GET" && AssetFile(Path.GetDirectoryName(r.Path), Path.GetFileName(r.Path)) is string file)
+			{
+				return (200, FilePrefix + file);
 			}
 			// messaging: the push contact (device, locale, token) is kept per player (the id in the path)
 			Match contact = Regex.Match(r.Path, "^/messaging/v1/app/[^/]+/channel/pn/id/([^/]+)$");
@@ -113,6 +120,17 @@ namespace Servers
 		}
 
 		static string Field(Request r, string name) => r.Body?[name]?.GetValue<string>();
+
+		// the file of the asset bundle folder that matches the pattern in the folder at path, if any
+		static string AssetFile(string path, string pattern)
+		{
+			string root = Setting("ASSET_BUNDLES_DIR", null);
+			if (root == null || path == null || pattern.Length == 0) return null;
+			root = Path.GetFullPath(root);
+			string folder = Path.GetFullPath(Path.Combine(root, path.Trim('/', '\\')));
+			if (!folder.StartsWith(root) || !Directory.Exists(folder)) return null;
+			return Directory.GetFiles(folder, pattern).OrderBy(f => f).FirstOrDefault();
+		}
 
 		// the player's data policy record, made on the first request, with who sent it and the value given
 		JsonObject Policy(Request r, string key, string value)

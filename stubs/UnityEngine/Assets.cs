@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine: the assets (text, art, sound, bundles). Art and sound have no content: they are blank placeholders.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -45,10 +48,25 @@ namespace UnityEngine
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture, rect = rect };
 	}
 
-	/// <summary>Bundles are not downloaded here: a bundle's assets are placeholders like missing art.</summary>
+	/// <summary>A bundle file is a zip archive whose entries are its assets, each under its name with its extension; they load as
+	/// text assets. UnityWebRequestAssetBundle reads it, from a server or from a file on this device.</summary>
 	public class AssetBundle : Object
 	{
-		public T LoadAsset<T>(string name) where T : Object => Resources.Load(name, typeof(T)) as T;
+		readonly Dictionary<string, string> m_texts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+		internal static AssetBundle Read(string name, byte[] data)
+		{
+			var bundle = new AssetBundle { name = name };
+			using var zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read);
+			foreach (ZipArchiveEntry entry in zip.Entries)
+			{
+				using var reader = new StreamReader(entry.Open());
+				bundle.m_texts[Path.ChangeExtension(entry.FullName, null)] = reader.ReadToEnd();
+			}
+			return bundle;
+		}
+
+		public T LoadAsset<T>(string name) where T : Object => m_texts.TryGetValue(name, out string text) ? new TextAsset(text) { name = name } as T : null;
 		public void Unload(bool unloadAllLoadedObjects) { }
 		public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
 	}

@@ -18,8 +18,12 @@ namespace UnityEngine.Networking
 
 	public class DownloadHandlerAssetBundle : DownloadHandler
 	{
-		/// <summary>Bundles are not read here: no bundle.</summary>
-		public static AssetBundle GetContent(UnityWebRequest www) => null;
+		/// <summary>The bundle the request fetched (named as the last part of its address), or null when it holds none.</summary>
+		public static AssetBundle GetContent(UnityWebRequest www)
+		{
+			try { return www.error == null ? AssetBundle.Read(System.IO.Path.GetFileName(www.url), www.downloadHandler.m_data) : null; }
+			catch (System.IO.InvalidDataException) { return null; }
+		}
 	}
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -60,6 +64,15 @@ namespace UnityEngine.Networking
 		{
 			try
 			{
+				if (!url.StartsWith("http://") && !url.StartsWith("https://"))
+				{
+					// a file on this device (a path, or a file:// address)
+					byte[] file = System.IO.File.ReadAllBytes(url.StartsWith("file://") ? new Uri(url).LocalPath : url);
+					if (downloadHandler != null) downloadHandler.m_data = file;
+					responseCode = 200;
+					m_op.m_done = true;
+					return;
+				}
 				using var request = new HttpRequestMessage(new HttpMethod(method), url);
 				using var cts = timeout > 0 ? new System.Threading.CancellationTokenSource(timeout * 1000) : new System.Threading.CancellationTokenSource();
 				using HttpResponseMessage response = await s_client.SendAsync(request, cts.Token);
