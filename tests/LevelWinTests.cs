@@ -63,6 +63,31 @@ namespace Tests
 			Assert.Contains("Name: \"Grasslands 3\"", restart);
 		}
 
+		[Fact]
+		public void TheDiscoveryButtonIsBackWhenARestartGoesIntoTheLevel()
+		{
+			// A Flower_2 made (a new discovery, not yet looked at), then the program quits in the level.
+			Assert.Contains("DiscoveryButton", RunPlayer("frames 1500", "tap Level_1", "tap PlayButton", "frames 100", "tap TomeTipWindow", "frames 30",
+				"drag Cell_3_0 Cell_2_0", "frames 120", "screen", "quit"));
+			string restart = RunPlayer("frames 1500", "screen", "quit");
+			Assert.Contains("Headline\n        Label: \"Meadow\"", restart);
+			Assert.Contains("DiscoveryButton", restart);
+		}
+
+		[Fact]
+		public void TheCampsHeadlineIsItsName()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = new Player.Host();
+			host.Start();
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			host.Execute("tap CampButton");
+			host.Execute("tap PlayButton");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the camp did not load");
+			Frames.Run(60);
+			Assert.Contains("Headline\n        Label: \"Your Camp\"", host.Execute("screen")); // a new player has no camp name of their own
+		}
+
 		static Board Board => Singleton<Board>.Instance;
 		static DrawnObject At(int x, int y) => Board.GetCell(x, y, false, false).Occupant;
 		static Cell CellOf(DrawnObject o) => Board.GetCell(o.X, o.Y);

@@ -165,17 +165,24 @@ namespace Servers
 			return account;
 		}
 
-		static object User(Account a) => new
+		static JsonObject User(Account a) => Unset(new JsonObject
 		{
-			id = a.Id, username = a.Username, display_name = a.DisplayName, avatar_url = a.AvatarUrl, metadata = a.Metadata.ToJsonString(),
-			create_time = a.Created, update_time = a.Created
-		};
+			["id"] = a.Id, ["username"] = a.Username, ["display_name"] = a.DisplayName, ["avatar_url"] = a.AvatarUrl, ["metadata"] = a.Metadata.ToJsonString(),
+			["create_time"] = a.Created, ["update_time"] = a.Created
+		});
 
 		// a user as the game's RPCs answer it, its metadata an object
-		static JsonObject RpcUser(Account a) => new JsonObject
+		static JsonObject RpcUser(Account a) => Unset(new JsonObject
 		{
 			["id"] = a.Id, ["display_name"] = a.DisplayName, ["avatar_url"] = a.AvatarUrl, ["metadata"] = a.Metadata.DeepClone()
-		};
+		});
+
+		// as the server answers: a field not set (a new player's display name) is left out, not sent as null
+		static JsonObject Unset(JsonObject o)
+		{
+			foreach (string key in o.Where(p => p.Value == null).Select(p => p.Key).ToList()) o.Remove(key);
+			return o;
+		}
 
 		object Gifts(Account me) => new { recipients = me.GiftRecipients.ToArray(), reset_timestamp = me.GiftReset };
 

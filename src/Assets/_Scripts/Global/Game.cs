@@ -1586,8 +1586,8 @@ public class Game : MonoBehaviour
         {
             GoalManager.HomeLoaded_RefreshHaveObjectGoals();
             Track.LevelLoadSuccessful(this.m_nextLevelID);
-            InLevel_UIEventHandler.Instance.CurrentLevelReady();
             this.CurrentLevel.LoadComplete_StartPlaying();
+            InLevel_UIEventHandler.Instance.CurrentLevelReady();
             GoalManager.EnableGoalProgression();
             if ((this.CurrentLevel.Data.IsAHomeArea == true))
             {
