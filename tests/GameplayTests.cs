@@ -72,10 +72,10 @@ namespace Tests
 		{
 			using var servers = Servers.BackendServers.Start();
 			host.Start();
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
 			host.Execute("tap CampButton");
 			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000), "the camp did not load");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the camp did not load");
 			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
 			Assert.True(Frames.RunUntil(() => Objects("Dragon_Crimson_1").Any(d => d.State == MatchStateID.Idle), 100)); // landed, before it flies off to work
 			DrawnObject dragon = Objects("Dragon_Crimson_1").Single();
