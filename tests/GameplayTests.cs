@@ -79,7 +79,7 @@ namespace Tests
 			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
 			Assert.True(Frames.RunUntil(() => Objects("Dragon_Crimson_1").Any(d => d.State == MatchStateID.Idle), 100)); // landed, before it flies off to work
 			DrawnObject dragon = Objects("Dragon_Crimson_1").Single();
-			Assert.NotEqual(dragon, CellOf(dragon)?.Occupant); // it stands on no cell
+			Assert.NotSame(dragon, CellOf(dragon)?.Occupant); // it stands on no cell
 
 			Assert.Equal("tapped " + dragon.Root.name, host.Execute("tap " + dragon.Root.name));
 
