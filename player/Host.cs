@@ -136,11 +136,18 @@ namespace Player
 			}
 		}
 
-		/// <summary>The tap a finger makes on an object: the screen is pressed and released there, and NGUI's camera sends it OnClick.</summary>
+		/// <summary>The tap a finger makes on an object (by name, or a button by the text on it): the screen is pressed and released there, and NGUI's camera sends it OnClick.</summary>
 		static string Tap(string name)
 		{
 			GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
 				.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+			if (target == null)
+			{
+				// Else the finger taps a text the screen shows: the button under that label.
+				Transform shown = UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.text == name && l.gameObject.activeInHierarchy).Select(l => l.transform).FirstOrDefault();
+				while (shown != null && shown.GetComponent<UIButton>() == null) shown = shown.parent;
+				target = shown?.gameObject;
+			}
 			if (target == null) return "no active object named " + name;
 			Camera camera = Camera.main;
 			Frames.Tap(camera != null ? camera.WorldToScreenPoint(target.transform.position) : Input.mousePosition);

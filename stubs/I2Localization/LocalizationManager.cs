@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization's LocalizationManager: terms are looked up in the table Resources/I2Languages (tab-separated: a "Term" column, then one column per language headed "Name (code)"); the current language can be set; a term without a translation answers itself.
+// Stand-in for I2 Localization's LocalizationManager: terms are looked up in the table Resources/I2Languages (tab-separated: a "Term" column, then one column per language headed "Name (code)"); the current language can be set (every enabled Localize then takes it); a term missing in the current language gives the first language's text, a term missing in both answers itself.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -37,13 +37,19 @@ namespace I2.Loc
         public static string CurrentLanguage
         {
             get { Load(); return s_names[s_current]; }
-            set { Load(); int i = s_names.IndexOf(value); if (i >= 0) s_current = i; }
+            set { Load(); int i = s_names.IndexOf(value); if (i >= 0) s_current = i; LocalizeAll(); }
         }
 
         public static string CurrentLanguageCode
         {
             get { Load(); return s_codes[s_current]; }
-            set { Load(); int i = s_codes.FindIndex(c => string.Equals(c, value, StringComparison.OrdinalIgnoreCase)); if (i >= 0) s_current = i; }
+            set { Load(); int i = s_codes.FindIndex(c => string.Equals(c, value, StringComparison.OrdinalIgnoreCase)); if (i >= 0) s_current = i; LocalizeAll(); }
+        }
+
+        // A new language: every enabled Localize sets its label again.
+        public static void LocalizeAll()
+        {
+            foreach (Localize localize in UnityEngine.Object.FindObjectsOfType<Localize>()) localize.OnLocalize();
         }
 
         // Only the right-to-left scripts; none ships in the table.
@@ -56,8 +62,12 @@ namespace I2.Loc
         {
             Load();
             int lang = overrideLanguage == null ? s_current : Math.Max(0, s_names.IndexOf(overrideLanguage));
-            if (Term != null && s_terms.TryGetValue(Term, out string[] cells) && lang + 1 < cells.Length && cells[lang + 1].Length > 0)
-                return cells[lang + 1].Replace("\\n", "\n");
+            if (Term != null && s_terms.TryGetValue(Term, out string[] cells))
+            {
+                // a language without this translation falls back to the first language's
+                if (lang + 1 >= cells.Length || cells[lang + 1].Length == 0) lang = 0;
+                if (cells.Length > 1 && cells[lang + 1].Length > 0) return cells[lang + 1].Replace("\\n", "\n");
+            }
             return Term;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UniRate (the rate-this-app prompt): it never prompts; the answers sent to it are kept.
+// Stand-in for UniRate (the rate-this-app prompt): no store here; a prompt goes to the game's own dialog (OnPromptedForRating) when it set one; the answers sent to it are kept in PlayerPrefs.
 using UnityEngine;
 
 public class UniRate : MonoBehaviour
@@ -28,13 +28,20 @@ public class UniRate : MonoBehaviour
     public event OnUniRateFaildDelegate OnUniRateFaild;
 
     public bool RatingDelegateSet { get { return OnPromptedForRating != null; } }
-    public bool ratedThisVersion { get; set; }
-    public bool declinedAnyVersion { get; set; }
-    public bool waitingByRemindLater { get; set; }
+    public bool ratedThisVersion { get { return Kept("UniRate.rated"); } set { Keep("UniRate.rated", value); } }
+    public bool declinedAnyVersion { get { return Kept("UniRate.declined"); } set { Keep("UniRate.declined", value); } }
+    public bool waitingByRemindLater { get { return Kept("UniRate.remind"); } set { Keep("UniRate.remind", value); } }
+
+    static bool Kept(string key) { return PlayerPrefs.GetInt(key, 0) == 1; }
+    static void Keep(string key, bool value) { PlayerPrefs.SetInt(key, value ? 1 : 0); PlayerPrefs.Save(); }
 
     public bool ShouldPromptForRating() { return false; }
 
-    public void PromptIfNetworkAvailable() { Debug.Log("[UniRate] no store here: no rating prompt"); }
+    public void PromptIfNetworkAvailable()
+    {
+        if (OnPromptedForRating != null) OnPromptedForRating();
+        else Debug.Log("[UniRate] no store here: no rating prompt");
+    }
 
     public void OpenRatePage() { Debug.Log("[UniRate] no store here: the rate page is not opened"); }
 

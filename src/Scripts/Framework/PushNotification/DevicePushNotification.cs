@@ -1,4 +1,5 @@
-// Stands in for the device's push notification provider: this device gives no permission and no token.
+// Stands in for the device's push notification provider: asked, the device grants the permission (kept as the device keeps it,
+// in PlayerPrefs); it gives no token.
 using UnityEngine;
 
 namespace BrataRen.Framework.PushNotification
@@ -19,7 +20,7 @@ namespace BrataRen.Framework.PushNotification
 
         public bool HasPermission()
         {
-            return false;
+            return PlayerPrefs.GetInt("DevicePushNotification.permission", 0) == 1;
         }
 
         public bool IsAvailable()
@@ -29,7 +30,9 @@ namespace BrataRen.Framework.PushNotification
 
         public void Register()
         {
-            Debug.Log("[PushNotification] Permission asked; this device grants none.");
+            Debug.Log("[PushNotification] Permission asked; the device grants it.");
+            PlayerPrefs.SetInt("DevicePushNotification.permission", 1);
+            PlayerPrefs.Save();
         }
 
         public string GetToken()

@@ -1,0 +1,151 @@
+using I2.Loc;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The world map's HUD as a finger uses it: rate, rewarded video, star count, the gem menu, settings and language.</summary>
+	public class WorldMapTests : EngineTest
+	{
+		/// <summary>A new engine on this test's persistentDataPath, booted to the world map.</summary>
+		static Player.Host Boot()
+		{
+			var host = new Player.Host();
+			host.Start();
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			Frames.Run(30);
+			return host;
+		}
+
+		[Fact]
+		public void RateAsksLaterThenTheHudButtonRatesWithNoStore()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			Assert.Equal("ok", host.Execute("ShowRatingDialog"));
+			Assert.Contains("Header: \"Enjoying Merge Dragons?\"", host.Execute("screen"));
+			Assert.Equal("tapped RemindMeButton", host.Execute("tap RemindMeButton"));
+			host.Execute("quit");
+
+			host = Boot(); // the answer is kept: the HUD offers the rate button
+			Assert.Equal("tapped RateButton", host.Execute("tap RateButton"));
+			Assert.Equal("tapped YesButton", host.Execute("tap YesButton"));
+			Frames.Run(30);
+			Assert.True(UniRate.Instance.ratedThisVersion);
+			Assert.Contains("Header: \"Thank You!\"", host.Execute("screen"));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void StarCountShowsTheStarsEarned()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			Assert.Equal("tapped StarCount", host.Execute("tap StarCount"));
+			Frames.Run(10);
+			Assert.Contains("Body: \"[63020B]You have earned 0 of ", host.Execute("screen"));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void RewardedVideoIsOfferedUnderFullChalicesAndNoVideoIsReady()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			host.Execute("SetEnergy 5");
+			host.Execute("tap CampButton");
+			host.Execute("tap PlayButton");
+			Frames.Run(300);
+			host.Execute("tap ExitToWorldButton");
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap && WorldMap_UIEventHandler.Exists, 1500));
+			Frames.Run(30);
+
+			Assert.Equal("tapped RewardedVideoButton", host.Execute("tap RewardedVideoButton"));
+			Frames.Run(10);
+			Assert.Contains("ModalEarnChaliceWithVideo(Clone)", host.Execute("screen"));
+			Assert.Equal("tapped WatchButton", host.Execute("tap WatchButton"));
+			Frames.Run(30);
+			Assert.Equal(5, Currencies.GetCurrencyAmount(CurrencyID.Energy)); // no video watched, no chalice earned
+			Assert.Equal(0, Game.Instance.player.rvChaliceWatchCount);
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void NotEnoughGemsForChalicesLeadsToTheGemMenu()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			host.Execute("SetEnergy 0");
+			host.Execute("SetPremium 0");
+			host.Execute("tap Level_1");
+			Frames.Run(30);
+			host.Execute("tap PlayButton");
+			Frames.Run(10);
+			Assert.Contains("Header: \"Not Enough Chalices\"", host.Execute("screen"));
+			host.Execute("tap ConfirmButton");
+			Frames.Run(10);
+			Assert.Equal("tapped Get Gems", host.Execute("tap Get Gems"));
+			Frames.Run(30);
+			Assert.True(WorldMap_UIEventHandler.Instance.PremiumMenu_Menu.activeSelf);
+			Assert.Contains("NGUI_PremiumMenu_Scroll_Item(Clone)", host.Execute("screen"));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void SettingsSwitchesAreKeptAfterARestart()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			Assert.Equal("tapped SettingsButton", host.Execute("tap SettingsButton"));
+			Frames.Run(10);
+			host.Execute("tap Sound");
+			host.Execute("tap Music");
+			host.Execute("tap Notifications");
+			host.Execute("tap DoneButton");
+			Frames.Run(60);
+			host.Execute("quit");
+
+			host = Boot();
+			Assert.False(Singleton<AudioManager>.Instance.IsSoundOn);
+			Assert.False(Singleton<MusicManager>.Instance.IsMusicOn);
+			host.Execute("tap SettingsButton");
+			Frames.Run(10);
+			string screen = host.Execute("screen");
+			Assert.Matches("Sound\n +Label: \"Sound\"\n +Off\n +Music\n +Label: \"Music\"\n +Off\n +Notifications\n +Label: \"Notifications\"\n +On\n", screen);
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void ChoosingGermanChangesTheTextsAndIsKept()
+		{
+			try
+			{
+				using var servers = Servers.BackendServers.Start();
+				var host = Boot();
+				host.Execute("tap SettingsButton");
+				Frames.Run(10);
+				host.Execute("tap LanguageButton");
+				Frames.Run(10);
+				Assert.Equal("tapped Deutsch", host.Execute("tap Deutsch"));
+				host.Execute("tap SaveButton");
+				Frames.Run(60);
+				Assert.Contains("Header: \"Einstellungen\"", host.Execute("screen")); // the settings screen comes back in German
+				host.Execute("quit");
+
+				LocalizationManager.CurrentLanguageCode = "en";
+				host = Boot();
+				host.Execute("tap SettingsButton");
+				Frames.Run(10);
+				string screen = host.Execute("screen");
+				Assert.Contains("Label: \"Sprache\"", screen);
+				Assert.Contains("Language: \"Deutsch\"", screen);
+				Assert.Empty(Frames.Exceptions);
+			}
+			finally
+			{
+				LocalizationManager.CurrentLanguageCode = "en";
+			}
+		}
+	}
+}
