@@ -85,7 +85,8 @@ namespace Tests
 			Assert.Contains("Header: \"Not Enough Chalices\"", host.Execute("screen"));
 			host.Execute("tap ConfirmButton");
 			Frames.Run(10);
-			Assert.Equal("tapped Get Gems", host.Execute("tap Get Gems"));
+			Assert.Contains("Label: \"Get Gems\"", host.Execute("screen"));
+			host.Execute("tap Button"); // the dialog's button
 			Frames.Run(30);
 			Assert.True(WorldMap_UIEventHandler.Instance.PremiumMenu_Menu.activeSelf);
 			Assert.Contains("NGUI_PremiumMenu_Scroll_Item(Clone)", host.Execute("screen"));
@@ -127,7 +128,8 @@ namespace Tests
 				Frames.Run(10);
 				host.Execute("tap LanguageButton");
 				Frames.Run(10);
-				Assert.Equal("tapped Deutsch", host.Execute("tap Deutsch"));
+				Assert.Contains("Label: \"Deutsch\"", host.Execute("screen"));
+				Assert.Equal("tapped LanguageSelectorItem(Clone)", host.Execute("tap LanguageSelectorItem(Clone) 2")); // Deutsch
 				host.Execute("tap SaveButton");
 				Frames.Run(60);
 				Assert.Contains("Header: \"Einstellungen\"", host.Execute("screen")); // the settings screen comes back in German
