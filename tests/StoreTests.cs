@@ -105,6 +105,13 @@ namespace Tests
 			Assert.Equal(20, Currencies.GetCurrencyAmount(CurrencyID.Premium));
 			Assert.Empty(Frames.Exceptions);
 			LevelDataManager.TotalLevelStarsEarned = 0;
+
+			// the unlock is kept with the player's data across a quit and a restart
+			host.Execute("quit");
+			Frames.Reset();
+			ShopSaveManager.PlayerActivatedUnlocks = new System.Collections.Generic.List<string>();
+			new Player.Host().Start();
+			Assert.True(Frames.RunUntil(() => ShopSaveManager.DidPlayerActivateUnlock("shop_chest_gold"), 3000), "the unlock was not kept");
 		}
 
 		[Fact]
@@ -133,6 +140,28 @@ namespace Tests
 			Assert.True(Frames.RunUntil(() => { Thread.Sleep(5); return Player.Host.Screen().Contains("Purchase Failed"); }, 600), "no answer to the paid purchase");
 			Assert.Contains("GG POST /android", requests.ToString());
 			Assert.Contains("INVALID_RECEIPT", requests.ToString());
+			Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void TheDailyPassIsOfferedAndRefusedUnpaid()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(1);
+			int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+			host.Execute("tap ShopButton");
+			host.Execute("tap GemsTab");
+			Frames.Run(30);
+			Assert.Equal("tapped BuyButton", host.Execute("tap BuyButton 2")); // the second pack: 20 gems a day, $4.99
+			Frames.Run(30);
+			Assert.Contains("Body: \"Get 20 Dragon Gems every day for 30 days!\"", Player.Host.Screen());
+
+			host.Execute("tap OkayButton");
+			Frames.Run(30);
+			Assert.Contains("Header: \"Purchase Failed\"", Player.Host.Screen());
+			Assert.DoesNotContain("DailyPassConfirm", Player.Host.Screen());
+			Assert.Null(DailyPass.Instance);
 			Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
 			Assert.Empty(Frames.Exceptions);
 		}
