@@ -96,25 +96,33 @@ namespace Tests
 		[Fact]
 		public void SettingsSwitchesAreKeptAfterARestart()
 		{
-			using var servers = Servers.BackendServers.Start();
-			var host = Boot();
-			Assert.Equal("tapped SettingsButton", host.Execute("tap SettingsButton"));
-			Frames.Run(10);
-			host.Execute("tap Sound");
-			host.Execute("tap Music");
-			host.Execute("tap Notifications");
-			host.Execute("tap DoneButton");
-			Frames.Run(60);
-			host.Execute("quit");
+			System.Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", "granted"); // the device grants notifications
+			try
+			{
+				using var servers = Servers.BackendServers.Start();
+				var host = Boot();
+				Assert.Equal("tapped SettingsButton", host.Execute("tap SettingsButton"));
+				Frames.Run(10);
+				host.Execute("tap Sound");
+				host.Execute("tap Music");
+				host.Execute("tap Notifications");
+				host.Execute("tap DoneButton");
+				Frames.Run(60);
+				host.Execute("quit");
 
-			host = Boot();
-			Assert.False(Singleton<AudioManager>.Instance.IsSoundOn);
-			Assert.False(Singleton<MusicManager>.Instance.IsMusicOn);
-			host.Execute("tap SettingsButton");
-			Frames.Run(10);
-			string screen = host.Execute("screen");
-			Assert.Matches("Sound\n +Label: \"Sound\"\n +Off\n +Music\n +Label: \"Music\"\n +Off\n +Notifications\n +Label: \"Notifications\"\n +On\n", screen);
-			Assert.Empty(Frames.Exceptions);
+				host = Boot();
+				Assert.False(Singleton<AudioManager>.Instance.IsSoundOn);
+				Assert.False(Singleton<MusicManager>.Instance.IsMusicOn);
+				host.Execute("tap SettingsButton");
+				Frames.Run(10);
+				string screen = host.Execute("screen");
+				Assert.Matches("Sound\n +Label: \"Sound\"\n +Off\n +Music\n +Label: \"Music\"\n +Off\n +Notifications\n +Label: \"Notifications\"\n +On\n", screen);
+				Assert.Empty(Frames.Exceptions);
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", null);
+			}
 		}
 
 		[Fact]

@@ -1,11 +1,14 @@
-// Stands in for the device's push notification provider: asked, the device grants the permission (kept as the device keeps it,
-// in PlayerPrefs); it gives no token.
+// Stands in for the device's push notification provider: the device grants permission only when the setting PUSH_NOTIFICATIONS
+// is "granted"; it then gives a token of its own, made once per install and kept in PlayerPrefs.
+using System;
 using UnityEngine;
 
 namespace BrataRen.Framework.PushNotification
 {
     public class DevicePushNotification : IPushNotification
     {
+        private const string TOKEN_KEY = "wellezo_device_token";
+
         public void Awake()
         {
         }
@@ -20,24 +23,29 @@ namespace BrataRen.Framework.PushNotification
 
         public bool HasPermission()
         {
-            return PlayerPrefs.GetInt("DevicePushNotification.permission", 0) == 1;
+            return Environment.GetEnvironmentVariable("PUSH_NOTIFICATIONS") == "granted";
         }
 
         public bool IsAvailable()
         {
-            return false;
+            return HasPermission();
         }
 
         public void Register()
         {
-            Debug.Log("[PushNotification] Permission asked; the device grants it.");
-            PlayerPrefs.SetInt("DevicePushNotification.permission", 1);
-            PlayerPrefs.Save();
+            Debug.Log(HasPermission() ? "[PushNotification] Permission asked; the device grants it, token " + GetToken()
+                                      : "[PushNotification] Permission asked; this device grants none.");
         }
 
         public string GetToken()
         {
-            return null;
+            if (!HasPermission()) return null;
+            if (!PlayerPrefs.HasKey(TOKEN_KEY))
+            {
+                PlayerPrefs.SetString(TOKEN_KEY, Guid.NewGuid().ToString("N"));
+                PlayerPrefs.Save();
+            }
+            return PlayerPrefs.GetString(TOKEN_KEY);
         }
     }
 }
