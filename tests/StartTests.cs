@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -33,7 +35,8 @@ namespace Tests
 			string session = RunPlayer("frames 1500", "SetCoins 500", "tap CampButton", "tap PlayButton", "frames 300",
 				"SpawnObjectType Dragon_Crimson_0 1", "SpawnObjectType Dragon_Crimson_1 1", "frames 100", "screen", "quit");
 			Assert.Contains("tapped PlayButton", session);
-			List<string> before = Regex.Matches(session, @"^\w+ \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value).ToList();
+			List<string> before = Regex.Matches(session, @"^\w+ \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value)
+				.Where(o => !o.StartsWith("Fog_Gold ") && !o.StartsWith("FloatingTextPro_Fog_Goal ")).ToList(); // the fog is laid anew at each load
 			Assert.Contains(before, o => o.StartsWith("Dragon_Crimson_1 "));
 			Assert.Equal(2, before.Count(o => o.StartsWith("Dragon_Crimson_0 ")));
 
@@ -48,6 +51,29 @@ namespace Tests
 			Assert.All(before, o => Assert.Contains(o, after.Select(d => d.Root.name)));
 			Assert.Single(after, d => d.Definition.PrefabName == "Kala_Ship"); // the daily quest's ship sails in on the second visit
 			Assert.Empty(Frames.Exceptions);
+		}
+
+		// the asset map and the core asset bundles, with the servers serving a newer map from their sample folder
+		[Fact]
+		public void TheBootLoadsTheTablesThroughTheCoreBundlesAndUsesANewerMapFromTheServersThenItsCachedCopy()
+		{
+			using var servers = Servers.BackendServers.Start();
+			string dir = AppContext.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(dir, "stubs", "Servers", "assetbundles.sample"))) dir = Path.GetDirectoryName(dir);
+			Environment.SetEnvironmentVariable("ASSET_BUNDLES_DIR", Path.Combine(dir, "stubs", "Servers", "assetbundles.sample"));
+			try
+			{
+				string first = RunPlayer("frames 600", "quit");
+				Assert.Contains("asset_map_version = R_2", first);
+				Assert.Contains("Loaded asset bundle: game_data_bundle", first);
+				Assert.Contains("AssetBundle=i2_shared_bundle downloaded 1 bytes from url=http://", first);
+				Assert.DoesNotContain("not found in asset map", first);
+				Assert.Contains("asset_map_version = C_2", RunPlayer("frames 600", "quit"));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("ASSET_BUNDLES_DIR", null);
+			}
 		}
 	}
 }
