@@ -157,5 +157,27 @@ namespace Tests
 				LocalizationManager.CurrentLanguageCode = "en";
 			}
 		}
+
+		[Fact]
+		public void PauseSchedulesTheNotificationsOnlyWithTheSwitchOnAndResumeCancelsThem()
+		{
+			System.Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", "granted"); // the device grants notifications
+			try
+			{
+				string session = RunPlayer("frames 1500", "pause", "resume",
+					"tap SettingsButton", "frames 10", "tap Notifications", "tap DoneButton", "frames 30", "pause", "resume", "quit");
+				int first = session.IndexOf("paused"), switchedOn = session.IndexOf("tapped Notifications");
+				Assert.True(first > 0 && switchedOn > first);
+				Assert.DoesNotContain("[Notifications] #", session.Substring(0, switchedOn)); // off by default: nothing scheduled
+				string second = session.Substring(switchedOn);
+				Assert.Contains("[Notifications] #1001 in 23:59:59", second);
+				Assert.Contains("MergeDragons! - Your dragons miss you!", second);
+				Assert.True(second.IndexOf("[Notifications] cancel all") > second.IndexOf("[Notifications] #1002"));
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", null);
+			}
+		}
 	}
 }
