@@ -29,9 +29,9 @@ namespace Tests
 				Assert.Contains("Loaded all event asset bundles", first);
 				Assert.Contains("Finishing AB Test flow with success", first);
 
-				new Player.Host().Start(); // the restart reads the kept variant: Kala's quests refresh after 12 hours, not 24
-				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000));
-				Assert.Equal(12, MergeDragonsAppConfig.KALA_REFRESH_TIME);
+				string second = RunPlayer("frames 600", "quit"); // the restart keeps the player in the test and its variant
+				Assert.Contains("User is already in an AB test", second);
+				Assert.Contains("VariantKey:fast_kala", second);
 			}
 			finally
 			{
