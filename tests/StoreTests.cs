@@ -77,6 +77,37 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AChestLockedByStarsShowsLockedAndUnlocksOnceTheyAreEarned()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(1);
+			host.Execute("SetPremium 30");
+			host.Execute("tap ShopButton");
+			Assert.Equal("tapped ChestTab", host.Execute("tap ChestTab"));
+			Frames.Run(30);
+			Assert.Matches("Name: \"Gold Chest\"[^\\n]*\\n[^\\n]*\\n[^\\n]*\\n\\s+Locked\\s+StarCount: \"0/3\"", Player.Host.Screen());
+			host.Execute("tap NGUI_ShopMenu_Scroll_Item(Clone)"); // locked: nothing
+			Assert.False(ShopSaveManager.DidPlayerActivateUnlock("shop_chest_gold"));
+
+			host.Execute("SetStars 3");
+			host.Execute("tap EggTab");
+			host.Execute("tap ChestTab");
+			Frames.Run(30);
+			Assert.Contains("StarCount: \"3/3\"", Player.Host.Screen());
+			host.Execute("tap NGUI_ShopMenu_Scroll_Item(Clone)"); // tap to unlock
+			Frames.Run(30);
+			Assert.True(ShopSaveManager.DidPlayerActivateUnlock("shop_chest_gold"));
+			Assert.Matches("Name: \"Gold Chest\"[^\\n]*\\n[^\\n]*\\n[^\\n]*\\n\\s+Unlocked\\s+Cost: \"10\"", Player.Host.Screen());
+
+			host.Execute("tap NGUI_ShopMenu_Scroll_Item(Clone)");
+			Assert.Equal("tapped ConfirmButton", host.Execute("tap ConfirmButton"));
+			Frames.Run(60);
+			Assert.Equal(20, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			Assert.Empty(Frames.Exceptions);
+			LevelDataManager.TotalLevelStarsEarned = 0;
+		}
+
+		[Fact]
 		public void AGemPackIsRefusedUnpaidAndAPaidOneIsGrantedOnlyOnAVerifiedReceipt()
 		{
 			var requests = new StringWriter();
@@ -102,6 +133,28 @@ namespace Tests
 			Assert.True(Frames.RunUntil(() => { Thread.Sleep(5); return Player.Host.Screen().Contains("Purchase Failed"); }, 600), "no answer to the paid purchase");
 			Assert.Contains("GG POST /android", requests.ToString());
 			Assert.Contains("INVALID_RECEIPT", requests.ToString());
+			Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void TheDailyPassIsOfferedAndRefusedUnpaid()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = EnterCamp(1);
+			int gems = Currencies.GetCurrencyAmount(CurrencyID.Premium);
+			host.Execute("tap ShopButton");
+			host.Execute("tap GemsTab");
+			Frames.Run(30);
+			Assert.Equal("tapped BuyButton", host.Execute("tap BuyButton 2")); // the second pack: 20 gems a day, $4.99
+			Frames.Run(30);
+			Assert.Contains("Body: \"Get 20 Dragon Gems every day for 30 days!\"", Player.Host.Screen());
+
+			host.Execute("tap OkayButton");
+			Frames.Run(30);
+			Assert.Contains("Header: \"Purchase Failed\"", Player.Host.Screen());
+			Assert.DoesNotContain("DailyPassConfirm", Player.Host.Screen());
+			Assert.Null(DailyPass.Instance);
 			Assert.Equal(gems, Currencies.GetCurrencyAmount(CurrencyID.Premium));
 			Assert.Empty(Frames.Exceptions);
 		}
