@@ -1,66 +1,46 @@
 using System.Linq;
-using BrataRen.MergeDragons;
-using UnityEngine;
-using UnityEngine.SceneManagement;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
 {
-	/// <summary>Kala's daily quest, the daily chest, the egg bank and the victory chests, played through the host's lines.</summary>
+	/// <summary>Kala's daily quest, the daily chest, the egg bank and the victory chests, played in the player program.</summary>
 	public class DailyRewardTests : EngineTest
 	{
-		Player.Host StartInCamp(Servers.BackendServers servers)
-		{
-			var host = new Player.Host();
-			host.Start();
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the start did not go into the camp");
-			Frames.Run(100);
-			return host;
-		}
+		static string[] Objects(string output, string prefab) =>
+			Regex.Matches(output, "^" + prefab + @" \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value).Distinct().ToArray();
+
+		static string Screen(string output, int n) => output.Split("\nGame\n")[n];
 
 		[Fact]
 		public void KalasQuestIsOpenedFromTheShipFulfilledAndRewarded()
 		{
-			RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "quit"); // the ship comes on the second visit
-			using var servers = Servers.BackendServers.Start();
-			var host = StartInCamp(servers);
-			DailyQuestManager quests = Game.Instance.DailyQuestManager;
-			string ship = quests.GetShip().Root.name;
+			RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "quit"); // Kala's ship comes on the second visit
+			string ship = Objects(RunPlayer("frames 1500", "screen", "quit"), "Kala_Ship").Single();
 
-			Assert.Equal("ok", host.Execute("SpawnFromList Flower_2 1"));
-			Frames.Run(60);
-			Assert.Equal("tapped " + ship, host.Execute("tap " + ship));
-			Frames.Run(30);
-			Assert.Contains("Progress: \"0/3\"", host.Execute("screen"));
-			host.Execute("tap GiveNowButton"); // one Daisy is too few: the quest takes it and waits for more
-			Frames.Run(90);
-			Assert.Equal(1, quests.GetCollectedItemCount());
-			Assert.False(quests.ShouldShowCompleteQuestButton());
+			string session = RunPlayer("frames 1500", "SpawnFromList Flower_2 1", "frames 60", "tap " + ship, "frames 30", "tap GiveNowButton", "frames 90",
+				"tap " + ship, "frames 30", "screen", "SpawnFromList Flower_2 2", "frames 60", "tap " + ship, "frames 30", "tap GiveNowButton", "frames 90",
+				"tap " + ship, "frames 30", "screen", "tap CollectRewardButton", "frames 90", "screen", "quit");
+			Assert.Contains("Progress: \"1/3\"", Screen(session, 1)); // one Daisy is too few: Kala takes it and waits for the rest
+			Assert.DoesNotContain("CollectRewardButton", Screen(session, 1));
+			Assert.Contains("Progress: \"Complete!\"", Screen(session, 2));
+			Assert.Contains("tapped CollectRewardButton", session);
+			string rucksack = Objects(Screen(session, 3), "QuestGiver_Rucksack").Single();
 
-			host.Execute("SpawnFromList Flower_2 2");
-			Frames.Run(60);
-			host.Execute("tap " + ship);
-			Frames.Run(30);
-			host.Execute("tap GiveNowButton");
-			Frames.Run(90);
-			host.Execute("tap " + ship);
-			Frames.Run(30);
-			Assert.Contains("Progress: \"Complete!\"", host.Execute("screen"));
-			Assert.Equal("tapped CollectRewardButton", host.Execute("tap CollectRewardButton"));
-			Frames.Run(90);
-			DrawnObject rucksack = DrawnObject.GetAllDrawnObjects().Single(d => d.Definition.PrefabName == "QuestGiver_Rucksack");
-			int coins = DrawnObject.GetAllDrawnObjects().Count(d => d.Definition.PrefabName == "Coin_1");
-			Assert.Equal(1, quests.GetNumOfHelp());
-			host.Execute("quit");
+			string after = RunPlayer("frames 1500", "screen", "tap " + rucksack, "frames 120", "screen", "quit"); // the reward is kept in the camp
+			Assert.Equal(Objects(Screen(after, 1), "Coin_1").Length + 2, Objects(Screen(after, 2), "Coin_1").Length);
+		}
 
-			Frames.Reset();
-			host = StartInCamp(servers); // the reward and the count of quests done are kept
-			Assert.Equal(1, Game.Instance.DailyQuestManager.GetNumOfHelp());
-			rucksack = DrawnObject.GetAllDrawnObjects().Single(d => d.Definition.PrefabName == "QuestGiver_Rucksack");
-			Assert.Equal("tapped " + rucksack.Root.name, host.Execute("tap " + rucksack.Root.name));
-			Frames.Run(120);
-			Assert.Equal(coins + 2, DrawnObject.GetAllDrawnObjects().Count(d => d.Definition.PrefabName == "Coin_1"));
-			Assert.Empty(Frames.Exceptions);
+		[Fact]
+		public void ThePlinthGivesOneChestADayKeptAcrossARestart()
+		{
+			string first = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "tap DailyChest_Plinth [1]", "frames 90",
+				"tap DailyChest_Plinth [1]", "frames 90", "screen", "quit");
+			Assert.Equal(2, Objects(first, "Chest_Gold_1").Length); // the camp's own and the day's one
+
+			string next = RunPlayer("frames 1500", "tap DailyChest_Plinth [1]", "frames 90", "screen", "SpawnNextDailyChest", "tap DailyChest_Plinth [1]", "frames 90", "screen", "quit");
+			Assert.Equal(2, Objects(Screen(next, 1), "Chest_Gold_1").Length); // the day's chest was taken before the restart
+			Assert.Equal(3, Objects(Screen(next, 2), "Chest_Gold_1").Length);
 		}
 	}
 }

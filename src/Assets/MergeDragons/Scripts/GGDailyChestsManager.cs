@@ -2,12 +2,26 @@ namespace BrataRen.MergeDragons
 {
     /// <summary>
     /// The daily chest plinth: one chest a day, each day's chest taken in turn from the daily chest table.
+    /// Its state is the player's: SyncData_Player's TimeOfLastDailyChest and TotalDailyChestsReceived.
     /// </summary>
     public static class GGDailyChestsManager
     {
         private const int k_secondsBetweenChests = 24 * 60 * 60;
-        private const string k_lastClaimKey = "daily_chest_last_claim";
-        private const string k_totalReceivedKey = "daily_chests_received";
+
+        private static ulong s_timeOfLastDailyChest;
+        private static int s_totalDailyChestsReceived;
+
+        public static void OnLoad(SaveData_PlayerData data)
+        {
+            s_timeOfLastDailyChest = data.m_timeOfLastDailyChest;
+            s_totalDailyChestsReceived = data.m_totalDailyChestsReceived;
+        }
+
+        public static void OnSave(SaveData_PlayerData data)
+        {
+            data.m_timeOfLastDailyChest = s_timeOfLastDailyChest;
+            data.m_totalDailyChestsReceived = s_totalDailyChestsReceived;
+        }
 
         // The chest's prefab when one is waiting (and it is now claimed); null when the day's chest was already taken.
         public static string TryClaimChest()
@@ -17,24 +31,22 @@ namespace BrataRen.MergeDragons
                 return null;
             }
 
-            int lastClaim = LorraVex.GetDB().GetInt(k_lastClaimKey, 0);
-            int now = TimeUtils.GetEpochTimestamp();
-            if (lastClaim > 0 && now - lastClaim < k_secondsBetweenChests)
+            ulong now = (ulong)TimeUtils.GetEpochTimestamp();
+            if (s_timeOfLastDailyChest > 0 && now - s_timeOfLastDailyChest < k_secondsBetweenChests)
             {
                 return null;
             }
 
-            int received = LorraVex.GetDB().GetInt(k_totalReceivedKey, 0);
-            string chestId = DailyChestDefinition.GetChestDefinitionAfterDays(received).ChestId;
-            LorraVex.GetDB().SetInt(k_totalReceivedKey, received + 1);
-            LorraVex.GetDB().SetInt(k_lastClaimKey, now);
+            string chestId = DailyChestDefinition.GetChestDefinitionAfterDays(s_totalDailyChestsReceived).ChestId;
+            s_totalDailyChestsReceived++;
+            s_timeOfLastDailyChest = now;
             return chestId;
         }
 
         // Cheat: the next chest is waiting now.
         public static void FastForwardToNextChest()
         {
-            LorraVex.GetDB().SetInt(k_lastClaimKey, 0);
+            s_timeOfLastDailyChest = 0;
         }
     }
 }

@@ -853,7 +853,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
             if (m_guid > s_highestGuidFound)
             {
                 s_highestGuidFound = m_guid;
-                if (s_highestGuidFound > s_guidCounter)
+                if (s_highestGuidFound >= s_guidCounter)
                 {
                     s_guidCounter = s_highestGuidFound + 1;
                 }

@@ -4,7 +4,7 @@ using BrataRen.MergeDragons;
 // player-wide data: currencies, event data, daily quest, challenge level time boost, the level the game was left in and the most recent home
 public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 {
-	public const int Format = 3;
+	public const int Format = 4;
 
 	static readonly CurrencyID[] s_currencies = { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy, CurrencyID.Life };
 	static readonly SyncData_Player.Keys[] s_amountKeys = { SyncData_Player.Keys.Emblems, SyncData_Player.Keys.Stone, SyncData_Player.Keys.Premium, SyncData_Player.Keys.Energy, SyncData_Player.Keys.Life };
@@ -19,6 +19,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 	public string m_savedInLevelID = string.Empty;	// the level the game was saved in, when it was saved inside one (not on the way out)
 	public string m_mostRecentHomeID = string.Empty;
 	public ulong m_nextEnergyTimestamp;	// the next energy appointment; 0: none saved
+	public ulong m_timeOfLastDailyChest;	// epoch seconds of the daily chest last taken; 0: none
+	public int m_totalDailyChestsReceived;
 
 	public static SaveData_PlayerData GetSaveDataObject()
 	{
@@ -33,6 +35,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		GGCurrencyManager.OnSave(data);
 		GGEventManager.OnSave(data);
 		GGChallengeLevelController.OnSave(data);
+		GGDailyChestsManager.OnSave(data);
 		if (Game.Instance != null && Game.Instance.DailyQuestManager != null)
 			data.m_dailyQuestData = Game.Instance.DailyQuestManager.GetSaveDataObject();
 		if (Game.Instance != null)
@@ -63,6 +66,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		GGCurrencyManager.OnLoad(this);
 		GGEventManager.OnLoad(this);
 		GGChallengeLevelController.OnLoad(this);
+		GGDailyChestsManager.OnLoad(this);
 	}
 
 	#region ISyncObject
@@ -84,6 +88,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		save.SetValue((int)SyncData_Player.Keys.SavedInLevelId, m_savedInLevelID);
 		save.SetValue((int)SyncData_Player.Keys.MostRecentHomeId, m_mostRecentHomeID);
 		save.SetValue((int)SyncData_Player.Keys.SaveDataNextEnergyTimestamp, m_nextEnergyTimestamp.ToString());
+		save.SetValue((int)SyncData_Player.Keys.TimeOfLastDailyChest, m_timeOfLastDailyChest.ToString());
+		save.SetValue((int)SyncData_Player.Keys.TotalDailyChestsReceived, m_totalDailyChestsReceived);
 		return save;
 	}
 
@@ -99,6 +105,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		m_savedInLevelID = syncData.GetBool((int)SyncData_Player.Keys.WasSavedInLevel) ? syncData.GetString((int)SyncData_Player.Keys.SavedInLevelId) : string.Empty;
 		m_mostRecentHomeID = syncData.GetString((int)SyncData_Player.Keys.MostRecentHomeId) ?? string.Empty;
 		m_nextEnergyTimestamp = syncData.GetULong((int)SyncData_Player.Keys.SaveDataNextEnergyTimestamp);
+		m_timeOfLastDailyChest = syncData.GetULong((int)SyncData_Player.Keys.TimeOfLastDailyChest);
+		m_totalDailyChestsReceived = syncData.GetInt((int)SyncData_Player.Keys.TotalDailyChestsReceived);
 		eventsData = new List<SaveData_Event>();
 		foreach (GGSyncObject eventSync in GGSyncUtils.TryDeserializeSyncObjectList<GGSyncObject>(syncData, (int)SyncData_Player.Keys.EventsData))
 		{
@@ -141,6 +149,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		w.Write(m_savedInLevelID ?? string.Empty);
 		w.Write(m_mostRecentHomeID ?? string.Empty);
 		w.Write(m_nextEnergyTimestamp);
+		w.Write(m_timeOfLastDailyChest);
+		w.Write(m_totalDailyChestsReceived);
 	}
 
 	public void Read(GGBinaryReader r)
@@ -169,6 +179,11 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		}
 		if (formatRead >= 3)
 			m_nextEnergyTimestamp = r.Read<ulong>();
+		if (formatRead >= 4)
+		{
+			m_timeOfLastDailyChest = r.Read<ulong>();
+			m_totalDailyChestsReceived = r.Read<int>();
+		}
 	}
 
 	#endregion
