@@ -34,11 +34,11 @@ namespace Tests
 		[Fact]
 		public void ThePlinthGivesOneChestADayKeptAcrossARestart()
 		{
-			string first = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "tap DailyChest_Plinth [1]", "frames 90",
-				"tap DailyChest_Plinth [1]", "frames 90", "screen", "quit");
+			string plinth = Objects(RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit"), "DailyChest_Plinth").Single();
+			string first = RunPlayer("frames 1500", "tap " + plinth, "frames 90", "tap " + plinth, "frames 90", "screen", "quit");
 			Assert.Equal(2, Objects(first, "Chest_Gold_1").Length); // the camp's own and the day's one
 
-			string next = RunPlayer("frames 1500", "tap DailyChest_Plinth [1]", "frames 90", "screen", "SpawnNextDailyChest", "tap DailyChest_Plinth [1]", "frames 90", "screen", "quit");
+			string next = RunPlayer("frames 1500", "tap " + plinth, "frames 90", "screen", "SpawnNextDailyChest", "tap " + plinth, "frames 90", "screen", "quit");
 			Assert.Equal(2, Objects(Screen(next, 1), "Chest_Gold_1").Length); // the day's chest was taken before the restart
 			Assert.Equal(3, Objects(Screen(next, 2), "Chest_Gold_1").Length);
 		}
