@@ -16,11 +16,6 @@ namespace Tests
 			host.Start();
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
 
-			// the shop tip, once read, is not shown again when the clock runs low
-			host.Execute("ShowTutorial Tip_Challenge_Levels_Shop");
-			Frames.Run(10);
-			host.Execute("tap TomeTipWindow");
-			Frames.Run(30);
 
 			Assert.Equal("tapped Level_Grasslands_4", host.Execute("tap Level_Grasslands_4"));
 			Frames.Run(5);
@@ -41,6 +36,20 @@ namespace Tests
 			Assert.Contains("CountdownText: \"3!\"", host.Execute("screen"));
 			Frames.Run(400);
 			Assert.InRange(GGChallengeLevelController.Instance.TimeLeftInSeconds, 5f, 15f);
+
+			// with 30% of the time left the clock stops for the shop tip, which leads into the shop; closing the shop restarts it
+			Assert.True(Frames.RunUntil(() => GGChallengeLevelController.Instance.ShopTutorialState == GGChallengeLevelController.TutorialState.ShowingGameTip, 300), "the shop tip did not come");
+			Frames.Run(10);
+			Assert.Contains("Header: \"Running Out of Time?\"", host.Execute("screen"));
+			host.Execute("tap TomeTipWindow");
+			Frames.Run(30);
+			Assert.Equal("tapped ShopTutorialButton", host.Execute("tap ShopTutorialButton"));
+			Frames.Run(30);
+			float left = GGChallengeLevelController.Instance.TimeLeftInSeconds;
+			Assert.Contains("TimerLabel: \"Paused\"", host.Execute("screen"));
+			Assert.Equal("tapped CloseShopButton", host.Execute("tap CloseShopButton"));
+			Frames.Run(30);
+			Assert.True(GGChallengeLevelController.Instance.TimeLeftInSeconds < left, "the clock did not run again after the shop closed");
 
 			Assert.True(Frames.RunUntil(() => GGChallengeLevelController.Instance.TimeLeftInSeconds <= 0f, 600), "the clock did not run out");
 			Frames.Run(5);

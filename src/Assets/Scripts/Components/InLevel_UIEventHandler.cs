@@ -1396,6 +1396,7 @@ public class InLevel_UIEventHandler : Singleton<InLevel_UIEventHandler>
       if (MergeDragonsAppConfig.CHALLENGE_LEVELS_ENABLED && Singleton<GGChallengeLevelController>.Instance.ShopTutorialState == GGChallengeLevelController.TutorialState.ShowShopButton)
       {
          Component_NGUI_ShopMenu.ClearGrid();
+         Singleton<GGChallengeLevelController>.Instance.ShopTutorialState = GGChallengeLevelController.TutorialState.ShopIsOpen;
       }
       if (!UberShop.gameObject.activeSelf)
       {
