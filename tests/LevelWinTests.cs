@@ -75,7 +75,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheCampsHeadlineIsItsName()
+		public void TheCampShowsItsNameAndListsItsQuests()
 		{
 			using var servers = Servers.BackendServers.Start();
 			var host = new Player.Host();
@@ -86,6 +86,12 @@ namespace Tests
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the camp did not load");
 			Frames.Run(60);
 			Assert.Contains("Headline\n        Label: \"Your Camp\"", host.Execute("screen")); // a new player has no camp name of their own
+			host.Execute("tap Goal2");
+			string quest = host.Execute("screen");
+			Assert.Contains("Title: \"Action Quest 1\"", quest); // the camp's goal chains, their first quests on its first visit
+			Assert.Contains("Text: \"Merge Sprouts 3 times\"", quest);
+			Assert.Contains("Name: \"Fallen Star \"", quest); // its reward
+			Assert.Empty(Frames.Exceptions);
 		}
 
 		static Board Board => Singleton<Board>.Instance;

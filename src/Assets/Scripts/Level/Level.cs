@@ -111,7 +111,7 @@ public class Level
 
         InitWithSaveFileData();
 
-        if ( SaveData_Level.CurrentLoadedData == null && Data.IsEventLevel )
+        if ( SaveData_Level.CurrentLoadedData == null && ( Data.IsEventLevel || Data.IsAHomeArea ) )
         {
             Data.TryUpdateActiveGoalSetIfChainsExist();
         }
