@@ -179,5 +179,41 @@ namespace Tests
 				System.Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", null);
 			}
 		}
+
+		[Fact]
+		public void TowersStandTillLevel1IsWonThenTheCampTowerFallsToThreeTaps()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			Assert.Contains("ZomblinTowers\n      CampTower\n      RewardsTower\n      StarTower\n      KalaTower1", host.Execute("screen"));
+			Assert.Equal("tapped CampTower", host.Execute("tap CampTower"));
+			Assert.Equal(0, Object.FindObjectOfType<Component_ZomblinTower>().tapCount); // not active before its level is won
+
+			host.Execute("tap Level_1");
+			host.Execute("tap PlayButton");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000));
+			Frames.Run(300);
+			host.Execute("Win");
+			Frames.Run(600);
+			for (int i = 0; i < 20 && SceneManager.GetActiveScene().name != "Scene_WorldMap"; i++)
+			{
+				host.Execute("tap Win");
+				Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 60);
+			}
+			Frames.Run(300);
+			Assert.Contains("ZomblinTowerArrow(Clone)", host.Execute("screen"));
+			Assert.False(WorldMapManager.Instance.isWorldMapV2CampUnlocked);
+			for (int i = 0; i < 3; i++) { host.Execute("tap CampTower"); Frames.Run(30); }
+			Frames.Run(400);
+			string map = host.Execute("screen");
+			Assert.DoesNotContain("CampTower", map);
+			Assert.Contains("Title: \"Camp Unlocked!\"", map);
+			Assert.True(WorldMapManager.Instance.isWorldMapV2CampUnlocked);
+			Assert.Empty(Frames.Exceptions);
+			host.Execute("quit");
+
+			host = Boot(); // the won level's tower stays down
+			Assert.Contains("ZomblinTowers\n      RewardsTower", host.Execute("screen"));
+		}
 	}
 }

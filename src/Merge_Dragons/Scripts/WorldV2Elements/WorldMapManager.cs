@@ -266,6 +266,8 @@ public class WorldMapManager : Singleton<WorldMapManager>
 
 	void Start()
 	{
+		InitZomblinTowers();
+
 		// show or hide ezra's marker pawn
 		markerPawn.SetActive(Singleton<WorldMap_UIEventHandler>.Instance.EzrasLevel.m_regularLevelData.EverCompleted);
 		Singleton<WorldMap_UIEventHandler>.Instance.EzrasLevelArrow.SetActive(!Singleton<WorldMap_UIEventHandler>.Instance.EzrasLevel.m_regularLevelData.EverCompleted);
