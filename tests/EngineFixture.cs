@@ -33,10 +33,12 @@ namespace Tests
 			foreach (string line in lines) process.StandardInput.WriteLine(line);
 			process.StandardInput.Close();
 			var errors = process.StandardError.ReadToEndAsync();
-			string output = process.StandardOutput.ReadToEnd();
-			Xunit.Assert.True(process.WaitForExit(120000));
+			var output = process.StandardOutput.ReadToEndAsync();
+			bool quit = process.WaitForExit(120000);
+			if (!quit) process.Kill(true); // a player that hangs fails its test, not the whole run
+			Xunit.Assert.True(quit, "the player did not quit");
 			errors.Wait();
-			return output;
+			return output.Result;
 		}
 
 		static int FreePort()
@@ -51,6 +53,7 @@ namespace Tests
 		public virtual void Dispose()
 		{
 			Frames.Reset();
+			System.Threading.SynchronizationContext.SetSynchronizationContext(null); // the engine's context goes with it: nothing the next test starts is posted to a loop no one runs
 			try { Directory.Delete(DataPath, true); } catch (IOException) { }
 		}
 	}

@@ -77,8 +77,10 @@ namespace Tests
 			host.Execute("tap PlayButton");
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the camp did not load");
 			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
-			Assert.True(Frames.RunUntil(() => Objects("Dragon_Crimson_1").Any(d => d.State == MatchStateID.Idle), 100)); // landed, before it flies off to work
-			DrawnObject dragon = Objects("Dragon_Crimson_1").Single();
+			DrawnObject dragon = null;
+			// landed (or resting at its work) where the finger meets it first, not under the camp's home or another dragon
+			Assert.True(Frames.RunUntil(() => (dragon = Objects("Dragon_Crimson_1").SingleOrDefault()) != null && dragon.State == MatchStateID.Idle
+				&& Globals.GetObjectUnderScreenPoint((int)Screen(dragon.Root.transform.position).x, (int)Screen(dragon.Root.transform.position).y) == dragon, 900));
 			Assert.NotSame(dragon, CellOf(dragon)?.Occupant); // it stands on no cell
 
 			Assert.Equal("tapped " + dragon.Root.name, host.Execute("tap " + dragon.Root.name));

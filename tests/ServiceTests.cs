@@ -23,15 +23,17 @@ namespace Tests
 		{
 			var store = Services.LoadCore();
 			TimerService timers = StartTimers();
+			DateTime started = DateTime.UtcNow;
 			timers.AddTimer(new TimerData("egg", DateTime.UtcNow, 3), true);
 			timers.AddTimer(new TimerData("idle", DateTime.UtcNow, 60));
 			Assert.False(timers.AddListener("none", (id, d, r, s) => { }));
 
 			var heard = new List<(double remaining, EnumTimerStatus status)>();
 			Assert.True(timers.AddListener("egg", (id, duration, remaining, status) => heard.Add((remaining, status))));
+			double late = (DateTime.UtcNow - started).TotalSeconds; // the listener counts from the clock's time, which a busy machine took
 			Frames.Run(45); // 1.5 s
 			Assert.Equal(EnumTimerStatus.STARTED, heard[^1].status);
-			Assert.InRange(heard[^1].remaining, 1.5, 2.5);
+			Assert.InRange(heard[^1].remaining, 1.5 - late, 2.5);
 			Assert.True(Frames.RunUntil(() => heard[^1].status == EnumTimerStatus.EXPIRED, 150));
 			Assert.Equal(0, heard[^1].remaining);
 			Assert.False(timers.HasListener("egg"));

@@ -184,6 +184,8 @@ namespace UnityEngine
 		internal static void Activate(Component c)
 		{
 			if (!(c is MonoBehaviour mb) || mb.m_destroyed) return;
+			// scripts run on the engine's main thread from their Awake on (a scene built before the first frame too): their awaits resume in the frame loop
+			if (System.Threading.SynchronizationContext.Current != Sync) System.Threading.SynchronizationContext.SetSynchronizationContext(Sync);
 			if (!mb.m_awoken) { mb.m_awoken = true; Call(mb, "Awake"); }
 			if (mb.m_enabled && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) Call(mb, "OnEnable");
 		}
