@@ -42,5 +42,15 @@ namespace Tests
 			Assert.Equal(2, Objects(Screen(next, 1), "Chest_Gold_1").Length); // the day's chest was taken before the restart
 			Assert.Equal(3, Objects(Screen(next, 2), "Chest_Gold_1").Length);
 		}
+
+		[Fact]
+		public void AJeweledEggIsTappedIntoTheEggBankKeptAcrossARestart()
+		{
+			string egg = Objects(RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "SpawnFromList JeweledEggNormal 1", "frames 60", "screen", "quit"), "JeweledEggNormal").Single();
+			Assert.Contains("Status: \"1/6\"", RunPlayer("frames 1500", "tap " + egg, "frames 90", "screen", "quit"));
+			string after = RunPlayer("frames 1500", "screen", "quit");
+			Assert.Contains("Status: \"1/6\"", after);
+			Assert.Empty(Objects(after, "JeweledEggNormal"));
+		}
 	}
 }
