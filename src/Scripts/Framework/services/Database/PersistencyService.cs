@@ -149,7 +149,10 @@ namespace BrataRen.Framework.Services.Database {
 			try {
 				lock (_lock) {
 					Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-					File.WriteAllText(FilePath, JsonConvert.SerializeObject(_values));
+					// written aside, then put in place: a reader (the next run) never finds it half written by a late async write
+					string written = FilePath + "." + Guid.NewGuid().ToString("N");
+					File.WriteAllText(written, JsonConvert.SerializeObject(_values));
+					File.Move(written, FilePath, true);
 				}
 			}
 			catch (Exception e) {
