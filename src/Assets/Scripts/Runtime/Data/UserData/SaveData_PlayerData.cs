@@ -4,7 +4,7 @@ using BrataRen.MergeDragons;
 // player-wide data: currencies, event data, daily quest, challenge level time boost, the level the game was left in and the most recent home
 public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 {
-	public const int Format = 4;
+	public const int Format = 5;
 
 	static readonly CurrencyID[] s_currencies = { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy, CurrencyID.Life };
 	static readonly SyncData_Player.Keys[] s_amountKeys = { SyncData_Player.Keys.Emblems, SyncData_Player.Keys.Stone, SyncData_Player.Keys.Premium, SyncData_Player.Keys.Energy, SyncData_Player.Keys.Life };
@@ -20,6 +20,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 	public string m_mostRecentHomeID = string.Empty;
 	public ulong m_nextEnergyTimestamp;	// the next energy appointment; 0: none saved
 	public SaveData_Shop m_shopData;	// the shops' unlocks, purchases and the timed shop's offer
+	public ulong m_timeOfLastDailyChest;	// epoch seconds of the daily chest last taken; 0: none
+	public int m_totalDailyChestsReceived;
 
 	public static SaveData_PlayerData GetSaveDataObject()
 	{
@@ -35,6 +37,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		GGCurrencyManager.OnSave(data);
 		GGEventManager.OnSave(data);
 		GGChallengeLevelController.OnSave(data);
+		GGDailyChestsManager.OnSave(data);
 		if (Game.Instance != null && Game.Instance.DailyQuestManager != null)
 			data.m_dailyQuestData = Game.Instance.DailyQuestManager.GetSaveDataObject();
 		if (Game.Instance != null)
@@ -67,6 +70,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		GGCurrencyManager.OnLoad(this);
 		GGEventManager.OnLoad(this);
 		GGChallengeLevelController.OnLoad(this);
+		GGDailyChestsManager.OnLoad(this);
 	}
 
 	#region ISyncObject
@@ -90,6 +94,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		save.SetValue((int)SyncData_Player.Keys.SaveDataNextEnergyTimestamp, m_nextEnergyTimestamp.ToString());
 		if (m_shopData != null)
 			save.SetValue((int)SyncData_Player.Keys.ShopSaveData, m_shopData.Export());
+		save.SetValue((int)SyncData_Player.Keys.TimeOfLastDailyChest, m_timeOfLastDailyChest.ToString());
+		save.SetValue((int)SyncData_Player.Keys.TotalDailyChestsReceived, m_totalDailyChestsReceived);
 		return save;
 	}
 
@@ -112,6 +118,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			m_shopData = new SaveData_Shop();
 			m_shopData.Import(shopSync);
 		}
+		m_timeOfLastDailyChest = syncData.GetULong((int)SyncData_Player.Keys.TimeOfLastDailyChest);
+		m_totalDailyChestsReceived = syncData.GetInt((int)SyncData_Player.Keys.TotalDailyChestsReceived);
 		eventsData = new List<SaveData_Event>();
 		foreach (GGSyncObject eventSync in GGSyncUtils.TryDeserializeSyncObjectList<GGSyncObject>(syncData, (int)SyncData_Player.Keys.EventsData))
 		{
@@ -157,6 +165,8 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		w.Write(m_shopData != null);
 		if (m_shopData != null)
 			m_shopData.Write(w);
+		w.Write(m_timeOfLastDailyChest);
+		w.Write(m_totalDailyChestsReceived);
 	}
 
 	public void Read(GGBinaryReader r)
@@ -187,6 +197,11 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			m_nextEnergyTimestamp = r.Read<ulong>();
 		if (formatRead >= 4 && r.Read<bool>())
 			m_shopData = new SaveData_Shop(r);
+		if (formatRead >= 5)
+		{
+			m_timeOfLastDailyChest = r.Read<ulong>();
+			m_totalDailyChestsReceived = r.Read<int>();
+		}
 	}
 
 	#endregion
