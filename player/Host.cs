@@ -22,7 +22,7 @@ namespace Player
 		public void Start()
 		{
 			Frames.Reset();
-			Frames.SceneNames = new[] { FirstScene, SceneID.Scene_WorldMap.ToString(), SceneID.Scene_Level.ToString() };
+			Frames.SceneNames = new[] { FirstScene, SceneID.Scene_WorldMap.ToString(), SceneID.Scene_Level.ToString(), "Scene_Camp" };
 			UnityEngine.SceneManagement.SceneManager.SetFirstScene(FirstScene);
 			Frames.OnLoadScene = LoadSceneObjects;
 			CreateFirstScene();
@@ -168,7 +168,8 @@ namespace Player
 		{
 			UIInput input = Find(name)?.GetComponent<UIInput>();
 			if (input == null) return "no active text field named " + name;
-			input.value = text;
+			try { input.value = text; }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); } // as the engine logs what an input's handler throws
 			Frames.Run(2);
 			return "typed into " + name;
 		}

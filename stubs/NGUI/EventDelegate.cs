@@ -9,6 +9,7 @@ public class EventDelegate
     public delegate void Callback();
 
     // A parameter's value: set by code, or read from a member of an object as a prefab binds it ({ "obj": …, "field": "value" })
+    [System.Serializable]
     public class Parameter
     {
         public Object obj;

@@ -55,9 +55,14 @@ namespace Servers
 						isInformed = m_informed.Contains(Field(r, "userId") + "/" + incident)
 					});
 				case "POST /user/informed":
-					string state = Ban(Field(r, "userId"))?["state"]?.GetValue<string>() ?? "CLEAR";
+					JsonNode held = Ban(Field(r, "userId"));
+					string state = held?["state"]?.GetValue<string>() ?? "CLEAR";
 					lock (m_informed) m_informed.Add(Field(r, "userId") + "/" + Field(r, "incidentTag"));
-					return Ok(new { responseTimestamp = now, incidentTag = Field(r, "incidentTag"), previousState = state, newState = state });
+					return Ok(new
+					{
+						responseTimestamp = now, incidentTag = Field(r, "incidentTag"), previousState = state, newState = state,
+						expireTimestamp = held?["expireTimestamp"]?.GetValue<long>()
+					});
 				case "POST /user/report":
 					lock (Reports) Reports.Add(r.Body.AsObject());
 					return Ok(new { responseTimestamp = now, status = "ok" });
@@ -103,7 +108,7 @@ namespace Servers
 		static string Field(Request r, string name) => r.Body?[name]?.GetValue<string>();
 
 		// what an operator set against a player: GG_BANS_FILE holds {"<userId>": {"state", "reasonId", "expireTimestamp", "incidentTag"}}
-		static JsonNode Ban(string userId)
+		internal static JsonNode Ban(string userId)
 		{
 			string file = Setting("GG_BANS_FILE", null);
 			if (userId == null || file == null || !File.Exists(file)) return null;

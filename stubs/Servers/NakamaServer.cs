@@ -1,6 +1,7 @@
 // Stand-in for the Nakama server, its REST API as the NakamaClient package calls it for the game: device accounts with JWT
 // sessions, storage objects, friends (requests, accepting, blocking) and notifications (friend requests, gifts) kept in memory,
-// and the game's RPCs answered from what the players stored (profiles and tags, stats, gifts, a friend's camp).
+// and the game's RPCs answered from what the players stored (profiles and tags, stats, gifts, a friend's camp). A player that the
+// bans file (GG_BANS_FILE, as the moderation route reads it) holds banned is refused.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +48,7 @@ namespace Servers
 				if (r.Method == "POST" && r.Path == "/v2/account/authenticate/device") return Authenticate(r);
 				Account me = FromToken(r.Authorization);
 				if (me == null) return Error(401, 16, "Auth token invalid");
+				if (Banned(me)) return Error(403, 7, "User account banned.");
 				switch (r.Method + " " + r.Path)
 				{
 					case "GET /v2/account":
@@ -64,9 +66,9 @@ namespace Servers
 						return Ok(new { objects = (r.Body?["object_ids"]?.AsArray() ?? new JsonArray()).Select(id => Read(me, id)).Where(o => o != null).ToArray() });
 					case "GET /v2/friend":
 						return Ok(new { friends = m_edges.Where(e => e.Key.Item1 == me.Id && m_accounts.ContainsKey(e.Key.Item2))
-							.Select(e => new { user = User(m_accounts[e.Key.Item2]), state = e.Value, update_time = Now() }).ToArray() });
+							.Select(e => new { user = User(m_accounts[e.Key.Item2]), state = e.Value, update_time = Now() }).Take(Limit(r)).ToArray() });
 					case "GET /v2/notification":
-						return Ok(new { notifications = me.Notifications.ToArray(), cacheable_cursor = "" });
+						return Ok(new { notifications = me.Notifications.Take(Limit(r)).ToArray(), cacheable_cursor = "" });
 					case "DELETE /v2/notification":
 						string[] consumed = r.Query.GetValues("ids") ?? new string[0];
 						me.Notifications.RemoveAll(n => consumed.Contains(n["id"].GetValue<string>()));
@@ -94,6 +96,8 @@ namespace Servers
 			}
 		}
 
+		static int Limit(Request r) => int.TryParse(r.Query["limit"], out int limit) ? limit : 100;
+
 		// the accounts a friend call names by id or by username
 		IEnumerable<Account> Named(Request r)
 		{
@@ -118,6 +122,15 @@ namespace Servers
 			}
 		}
 
+		// a player the bans file holds banned (by the game's user id, which the player's is_child call told) can't sign in
+		static bool Banned(Account a)
+		{
+			JsonNode ban = GGBackend.Ban(a.Metadata["servogram_id"]?.GetValue<string>());
+			string state = ban?["state"]?.GetValue<string>();
+			long? expires = ban?["expireTimestamp"]?.GetValue<long>();
+			return (state == "BANNED" && (expires == null || expires > DateTimeOffset.UtcNow.ToUnixTimeSeconds())) || state == "BANNED_PERMANENTLY";
+		}
+
 		static void Notify(Account to, Account from, int code, string subject, JsonObject content)
 		{
 			to.Notifications.Add(new JsonObject
@@ -136,6 +149,7 @@ namespace Servers
 			string deviceId = r.Body?["id"]?.GetValue<string>();
 			if (string.IsNullOrEmpty(deviceId)) return Error(400, 3, "Device ID is required.");
 			Account account = m_accounts.Values.FirstOrDefault(a => a.DeviceId == deviceId);
+			if (account != null && Banned(account)) return Error(403, 7, "User account banned.");
 			bool created = account == null;
 			if (created)
 			{
@@ -171,7 +185,7 @@ namespace Servers
 
 		static object User(Account a) => new
 		{
-			id = a.Id, username = a.Username, display_name = a.DisplayName, avatar_url = a.AvatarUrl, facebook_id = a.FacebookId, metadata = a.Metadata.ToJsonString(),
+			id = a.Id, username = a.Username, display_name = a.DisplayName ?? "", avatar_url = a.AvatarUrl ?? "", facebook_id = a.FacebookId, metadata = a.Metadata.ToJsonString(),
 			create_time = a.Created, update_time = a.Created
 		};
 

@@ -74,6 +74,7 @@ namespace BrataRen.MergeDragons
         static void InitGGAppCallback(string i_eventType, Dictionary<string, object> i_payload)
         {
             nakamaSession = new GGNakamaSessionApi(server);
+            nakamaSession.Authenticated += OnNakamaAuthenticate;
 
             Dictionary<Type, IService> services = new Dictionary<Type, IService>
             {

@@ -357,6 +357,7 @@ public class Game : MonoBehaviour
     {
         IGameBackendService gameBackendService = LorraVex.GetGameBackendService();
         CommonGBSModule commonGbsModule = gameBackendService.GetModule<CommonGBSModule>();
+        commonGbsModule.GetApplicationSettings(GGApp.AppID, onUpdateRemoteApplicationSettingsSuccess, error => TryUpdateRemoteApplicationSettings());
     }
 
     private static void onUpdateRemoteApplicationSettingsSuccess(RemoteAppSettings settings)

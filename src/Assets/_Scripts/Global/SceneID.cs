@@ -5,4 +5,5 @@ public enum SceneID
     SCENE_SWITCH,
     Scene_WorldMap,
     Scene_Level,
+    Scene_Camp,
 }

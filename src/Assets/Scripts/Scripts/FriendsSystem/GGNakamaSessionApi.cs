@@ -27,6 +27,9 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 		public ISession session { get; private set; }
 		public IApiAccount account { get; private set; }
 
+		// Raised when the player signs in to the server (once a session, not on each check)
+		public event Action<GGNakamaSessionApi> Authenticated;
+
 		public bool isAuthenticated
 		{
 			get { return session != null && !session.IsExpired && account != null; }
@@ -59,7 +62,9 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 					PlayerPrefs.Save();
 				}
 
+				bool signingIn = account == null;
 				await FetchAccount();
+				if (signingIn) Authenticated?.Invoke(this);
 				return true;
 			}
 			catch (Exception e)
