@@ -60,7 +60,7 @@ namespace Tests
 			Assert.Contains("NotFound: \"No camp has that tag.\"", search);
 			Assert.Contains("Added: \"Request sent\"", search);
 
-			string accept = Session(DataPath, "tap FriendHubButton", "tap InboxTabButton", "tap AcceptButton", "tap FriendsTabButton", "tap GiftButton", "screen");
+			string accept = Session(DataPath, "tap FriendHubButton", "tap InboxTabButton", "tap AcceptFriendButton", "tap FriendsTabButton", "tap GiftButton", "screen");
 			Assert.Contains("Name: \"Beta\"", accept);
 			Assert.Contains("Sent: \"Sent!\"", accept);
 
@@ -78,7 +78,7 @@ namespace Tests
 			string tagA = NewPlayer(DataPath);
 			NewPlayer(m_pathB, "type TagInput " + tagA, "tap SearchButton", "tap AddButton");
 			// a friend is reported from the friend list (the player's own profile, Kala's camp, then the friend)
-			Session(DataPath, "tap FriendHubButton", "tap InboxTabButton", "tap AcceptButton", "tap FriendsTabButton", "tap ReportButton 3",
+			Session(DataPath, "tap FriendHubButton", "tap InboxTabButton", "tap AcceptFriendButton", "tap FriendsTabButton", "tap ReportButton 3",
 				"tap ReportUserButton", "type DetailInput rude messages", "tap SendReportButton");
 			var report = Assert.Single(servers.Reports);
 			Assert.Equal("rude messages", report["reportingReason"].GetValue<string>());
