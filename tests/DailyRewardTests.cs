@@ -1,0 +1,56 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Kala's daily quest, the daily chest, the egg bank and the victory chests, played in the player program.</summary>
+	public class DailyRewardTests : EngineTest
+	{
+		static string[] Objects(string output, string prefab) =>
+			Regex.Matches(output, "^" + prefab + @" \[\d+\]$", RegexOptions.Multiline).Select(m => m.Value).Distinct().ToArray();
+
+		static string Screen(string output, int n) => output.Split("\nGame\n")[n];
+
+		[Fact]
+		public void KalasQuestIsOpenedFromTheShipFulfilledAndRewarded()
+		{
+			RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "quit"); // Kala's ship comes on the second visit
+			string ship = Objects(RunPlayer("frames 1500", "screen", "quit"), "Kala_Ship").Single();
+
+			string session = RunPlayer("frames 1500", "SpawnFromList Flower_2 1", "frames 60", "tap " + ship, "frames 30", "tap GiveNowButton", "frames 90",
+				"tap " + ship, "frames 30", "screen", "SpawnFromList Flower_2 2", "frames 60", "tap " + ship, "frames 30", "tap GiveNowButton", "frames 90",
+				"tap " + ship, "frames 30", "screen", "tap CollectRewardButton", "frames 90", "screen", "quit");
+			Assert.Contains("Progress: \"1/3\"", Screen(session, 1)); // one Daisy is too few: Kala takes it and waits for the rest
+			Assert.DoesNotContain("CollectRewardButton", Screen(session, 1));
+			Assert.Contains("Progress: \"Complete!\"", Screen(session, 2));
+			Assert.Contains("tapped CollectRewardButton", session);
+			string rucksack = Objects(Screen(session, 3), "QuestGiver_Rucksack").Single();
+
+			string after = RunPlayer("frames 1500", "screen", "tap " + rucksack, "frames 120", "screen", "quit"); // the reward is kept in the camp
+			Assert.Equal(Objects(Screen(after, 1), "Coin_1").Length + 2, Objects(Screen(after, 2), "Coin_1").Length);
+		}
+
+		[Fact]
+		public void ThePlinthGivesOneChestADayKeptAcrossARestart()
+		{
+			string plinth = Objects(RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit"), "DailyChest_Plinth").Single();
+			string first = RunPlayer("frames 1500", "tap " + plinth, "frames 90", "tap " + plinth, "frames 90", "screen", "quit");
+			Assert.Equal(2, Objects(first, "Chest_Gold_1").Length); // the camp's own and the day's one
+
+			string next = RunPlayer("frames 1500", "tap " + plinth, "frames 90", "screen", "SpawnNextDailyChest", "tap " + plinth, "frames 90", "screen", "quit");
+			Assert.Equal(2, Objects(Screen(next, 1), "Chest_Gold_1").Length); // the day's chest was taken before the restart
+			Assert.Equal(3, Objects(Screen(next, 2), "Chest_Gold_1").Length);
+		}
+
+		[Fact]
+		public void AJeweledEggIsTappedIntoTheEggBankKeptAcrossARestart()
+		{
+			string egg = Objects(RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "SpawnFromList JeweledEggNormal 1", "frames 60", "screen", "quit"), "JeweledEggNormal").Single();
+			Assert.Contains("Status: \"1/6\"", RunPlayer("frames 1500", "tap " + egg, "frames 90", "screen", "quit"));
+			string after = RunPlayer("frames 1500", "screen", "quit");
+			Assert.Contains("Status: \"1/6\"", after);
+			Assert.Empty(Objects(after, "JeweledEggNormal"));
+		}
+	}
+}
