@@ -13,7 +13,8 @@ namespace Tests
 		readonly string m_pathB = Path.Combine(Path.GetTempPath(), "md-tests-" + Guid.NewGuid().ToString("N"));
 
 		/// <summary>A session of the player program on a data folder, started in the camp with the dragon power the friend hub
-		/// asks for; the lines are typed a moment apart, as a user does, so that the servers' answers arrive in between.</summary>
+		/// asks for. The lines are typed as a user does, looking at the screen: "?text" waits until the screen shows the text
+		/// (the servers answer in real time meanwhile). Answers all that the program printed.</summary>
 		string Session(string dataPath, params string[] lines)
 		{
 			var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
@@ -22,29 +23,47 @@ namespace Tests
 			};
 			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataPath;
 			using var process = Process.Start(start);
-			var output = process.StandardOutput.ReadToEndAsync();
+			var output = new System.Text.StringBuilder();
+			process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+			process.BeginOutputReadLine();
 			var errors = process.StandardError.ReadToEndAsync();
 			bool inCamp = File.Exists(Path.Combine(dataPath, "PlayerPrefs.json"));
-			foreach (string line in inCamp ? new[] { "SetDragonPower 10", "frames 1500" } : new[] { "SetDragonPower 10", "frames 1500", "tap CampButton", "tap PlayButton" })
-				process.StandardInput.WriteLine(line);
-			Thread.Sleep(3000);
-			foreach (string line in lines)
+			string[] boot = inCamp ? new[] { "SetDragonPower 10", "frames 1500" } : new[] { "SetDragonPower 10", "frames 1500", "tap CampButton", "tap PlayButton" };
+			foreach (string line in (string[])[.. boot, "?FriendHubButton", .. lines])
 			{
-				process.StandardInput.WriteLine(line);
-				Thread.Sleep(line.StartsWith("tap") || line.StartsWith("type") ? 1500 : 200);
+				if (!line.StartsWith("?"))
+				{
+					process.StandardInput.WriteLine(line);
+					Thread.Sleep(300);
+					continue;
+				}
+				int from;
+				lock (output) from = output.Length;
+				for (int i = 0; i < 40 && !Shown(output, from, line.Substring(1)); i++)
+				{
+					process.StandardInput.WriteLine("screen");
+					Thread.Sleep(500);
+				}
+				Assert.True(Shown(output, from, line.Substring(1)), "the screen never showed " + line.Substring(1));
 			}
 			process.StandardInput.WriteLine("quit");
 			Assert.True(process.WaitForExit(60000));
 			errors.Wait();
-			return output.Result;
+			return output.ToString();
+		}
+
+		static bool Shown(System.Text.StringBuilder output, int from, string text)
+		{
+			lock (output) return output.ToString(from, output.Length - from).Contains(text);
 		}
 
 		/// <summary>A first start: the camp's profile is named in the friend hub; answers the player's tag.</summary>
 		string NewPlayer(string dataPath, params string[] more)
 		{
 			Directory.CreateDirectory(dataPath);
-			string[] lines = { "tap FriendHubButton", "type CampNameInput " + (dataPath == DataPath ? "Alpha" : "Beta"), "tap SaveButton", "tap Button",
-				"tap FriendHubButton", "tap FindFriendsTabButton", "screen" };
+			string name = dataPath == DataPath ? "Alpha" : "Beta";
+			string[] lines = { "tap FriendHubButton", "?CampNameInput", "type CampNameInput " + name, "tap SaveButton", "?Your camp is now called " + name,
+				"tap Button", "tap FriendHubButton", "?FindFriendsTabButton", "tap FindFriendsTabButton", "?MyTag: " };
 			string session = Session(dataPath, [.. lines, .. more]);
 			return Regex.Match(session, "MyTag: \"(\\w+)\"").Groups[1].Value;
 		}
@@ -55,18 +74,14 @@ namespace Tests
 			using var servers = Servers.BackendServers.Start();
 			string tagA = NewPlayer(DataPath);
 			Assert.Matches("^[0-9A-F]{8}$", tagA);
-			string search = Session(m_pathB, "tap FriendHubButton", "type CampNameInput Beta", "tap SaveButton", "tap Button", "tap FriendHubButton",
-				"tap FindFriendsTabButton", "type TagInput NOSUCHTAG", "tap SearchButton", "screen", "type TagInput " + tagA, "tap SearchButton", "tap AddButton", "screen");
-			Assert.Contains("NotFound: \"No camp has that tag.\"", search);
-			Assert.Contains("Added: \"Request sent\"", search);
+			NewPlayer(m_pathB, "type TagInput NOSUCHTAG", "tap SearchButton", "?NotFound: \"No camp has that tag.\"",
+				"type TagInput " + tagA, "tap SearchButton", "?Name: \"Alpha\"", "tap AddButton", "?Added: \"Request sent\"");
 
-			string accept = Session(DataPath, "tap FriendHubButton", "tap InboxTabButton", "tap AcceptFriendButton", "tap FriendsTabButton", "tap GiftButton", "screen");
-			Assert.Contains("Name: \"Beta\"", accept);
-			Assert.Contains("Sent: \"Sent!\"", accept);
+			Session(DataPath, "tap FriendHubButton", "?InboxTabButton", "tap InboxTabButton", "?AcceptFriendButton", "tap AcceptFriendButton",
+				"tap FriendsTabButton", "?Name: \"Beta\"", "tap GiftButton", "?Sent: \"Sent!\"");
 
-			string collect = Session(m_pathB, "tap FriendHubButton", "screen", "tap InboxTabButton", "tap CollectButton", "frames 100", "screen");
-			Assert.Contains("Name: \"Alpha\"", collect);
-			Assert.Contains("Loot_Orb_1_Root", collect); // the friend's gift drops into the camp
+			// the friend's gift drops into the camp
+			Session(m_pathB, "tap FriendHubButton", "?Name: \"Alpha\"", "tap InboxTabButton", "?CollectButton", "tap CollectButton", "?Loot_Orb_1_Root");
 		}
 
 		[Fact]
@@ -76,16 +91,17 @@ namespace Tests
 			Environment.SetEnvironmentVariable("GG_BANS_FILE", bans);
 			using var servers = Servers.BackendServers.Start();
 			string tagA = NewPlayer(DataPath);
-			NewPlayer(m_pathB, "type TagInput " + tagA, "tap SearchButton", "tap AddButton");
+			NewPlayer(m_pathB, "type TagInput " + tagA, "tap SearchButton", "?Name: \"Alpha\"", "tap AddButton", "?Request sent");
 			// a friend is reported from the friend list (the player's own profile, Kala's camp, then the friend)
-			Session(DataPath, "tap FriendHubButton", "tap InboxTabButton", "tap AcceptFriendButton", "tap FriendsTabButton", "tap ReportButton 3",
-				"tap ReportUserButton", "type DetailInput rude messages", "tap SendReportButton");
+			Session(DataPath, "tap FriendHubButton", "?InboxTabButton", "tap InboxTabButton", "?AcceptFriendButton", "tap AcceptFriendButton",
+				"tap FriendsTabButton", "?Name: \"Beta\"", "tap ReportButton 3", "?ReportUserButton", "tap ReportUserButton", "?Harassment",
+				"type DetailInput rude messages", "tap SendReportButton", "?Modal_ReportOkay");
 			var report = Assert.Single(servers.Reports);
 			Assert.Equal("rude messages", report["reportingReason"].GetValue<string>());
 
 			// the operator bans the reported player for harassment; on its next start the player is told why
 			File.WriteAllText(bans, "{ \"" + report["reportedUserId"].GetValue<string>() + "\": { \"state\": \"BANNED\", \"reasonId\": \"Dialogs/Report_Option5\", \"incidentTag\": \"incident-1\" } }");
-			Assert.Contains("Reason: \"Harassment\"", Session(m_pathB, "screen"));
+			Session(m_pathB, "?Reason: \"Harassment\"");
 		}
 
 		public override void Dispose()
