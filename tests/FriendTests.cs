@@ -1,0 +1,114 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Two players (two data folders) and the friends server: friendship, gifts, reports and bans, through the player's lines.</summary>
+	public class FriendTests : EngineTest
+	{
+		readonly string m_pathB = Path.Combine(Path.GetTempPath(), "md-tests-" + Guid.NewGuid().ToString("N"));
+
+		/// <summary>A session of the player program on a data folder, started in the camp with the dragon power the friend hub
+		/// asks for. The lines are typed as a user does, looking at the screen: "?text" waits until the screen shows the text
+		/// (the servers answer in real time meanwhile). Answers all that the program printed.</summary>
+		string Session(string dataPath, params string[] lines)
+		{
+			var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+			};
+			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataPath;
+			using var process = Process.Start(start);
+			var output = new System.Text.StringBuilder();
+			process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+			process.BeginOutputReadLine();
+			var errors = process.StandardError.ReadToEndAsync();
+			bool inCamp = File.Exists(Path.Combine(dataPath, "PlayerPrefs.json"));
+			string[] boot = inCamp ? new[] { "SetDragonPower 10", "frames 1500" } : new[] { "SetDragonPower 10", "frames 1500", "tap CampButton", "tap PlayButton" };
+			foreach (string line in (string[])[.. boot, "?FriendHubButton", .. lines])
+			{
+				if (!line.StartsWith("?"))
+				{
+					process.StandardInput.WriteLine(line);
+					Thread.Sleep(300);
+					continue;
+				}
+				int from;
+				lock (output) from = output.Length;
+				for (int i = 0; i < 40 && !Shown(output, from, line.Substring(1)); i++)
+				{
+					process.StandardInput.WriteLine("screen");
+					Thread.Sleep(500);
+				}
+				Assert.True(Shown(output, from, line.Substring(1)), "the screen never showed " + line.Substring(1));
+			}
+			process.StandardInput.WriteLine("quit");
+			Assert.True(process.WaitForExit(60000));
+			errors.Wait();
+			return output.ToString();
+		}
+
+		static bool Shown(System.Text.StringBuilder output, int from, string text)
+		{
+			lock (output) return output.ToString(from, output.Length - from).Contains(text);
+		}
+
+		/// <summary>A first start: the camp's profile is named in the friend hub; answers the player's tag.</summary>
+		string NewPlayer(string dataPath, params string[] more)
+		{
+			Directory.CreateDirectory(dataPath);
+			string name = dataPath == DataPath ? "Alpha" : "Beta";
+			string[] lines = { "tap FriendHubButton", "?CampNameInput", "type CampNameInput " + name, "tap SaveButton", "?Your camp is now called " + name,
+				"tap Button", "tap FriendHubButton", "?FindFriendsTabButton", "tap FindFriendsTabButton", "?MyTag: " };
+			string session = Session(dataPath, [.. lines, .. more]);
+			return Regex.Match(session, "MyTag: \"(\\w+)\"").Groups[1].Value;
+		}
+
+		[Fact]
+		public void FriendsFindEachOtherByTagAndSendGifts()
+		{
+			using var servers = Servers.BackendServers.Start();
+			string tagA = NewPlayer(DataPath);
+			Assert.Matches("^[0-9A-F]{8}$", tagA);
+			NewPlayer(m_pathB, "type TagInput NOSUCHTAG", "tap SearchButton", "?NotFound: \"No camp has that tag.\"",
+				"type TagInput " + tagA, "tap SearchButton", "?Name: \"Alpha\"", "tap AddButton", "?Added: \"Request sent\"");
+
+			Session(DataPath, "tap FriendHubButton", "?InboxTabButton", "tap InboxTabButton", "?AcceptFriendButton", "tap AcceptFriendButton",
+				"tap FriendsTabButton", "?Name: \"Beta\"", "tap GiftButton", "?Sent: \"Sent!\"");
+
+			// the friend's gift drops into the camp
+			Session(m_pathB, "tap FriendHubButton", "?Name: \"Alpha\"", "tap InboxTabButton", "?CollectButton", "tap CollectButton", "?Loot_Orb_1_Root");
+		}
+
+		[Fact]
+		public void AReportReachesTheServerAndABanIsShownOnTheNextStart()
+		{
+			string bans = Path.Combine(DataPath, "bans.json");
+			Environment.SetEnvironmentVariable("GG_BANS_FILE", bans);
+			using var servers = Servers.BackendServers.Start();
+			string tagA = NewPlayer(DataPath);
+			NewPlayer(m_pathB, "type TagInput " + tagA, "tap SearchButton", "?Name: \"Alpha\"", "tap AddButton", "?Request sent");
+			// a friend is reported from the friend list (the player's own profile, Kala's camp, then the friend)
+			Session(DataPath, "tap FriendHubButton", "?InboxTabButton", "tap InboxTabButton", "?AcceptFriendButton", "tap AcceptFriendButton",
+				"tap FriendsTabButton", "?Name: \"Beta\"", "tap ReportButton 3", "?ReportUserButton", "tap ReportUserButton", "?Harassment",
+				"type DetailInput rude messages", "tap SendReportButton", "?Modal_ReportOkay");
+			var report = Assert.Single(servers.Reports);
+			Assert.Equal("rude messages", report["reportingReason"].GetValue<string>());
+
+			// the operator bans the reported player for harassment; on its next start the player is told why
+			File.WriteAllText(bans, "{ \"" + report["reportedUserId"].GetValue<string>() + "\": { \"state\": \"BANNED\", \"reasonId\": \"Dialogs/Report_Option5\", \"incidentTag\": \"incident-1\" } }");
+			Session(m_pathB, "?Reason: \"Harassment\"");
+		}
+
+		public override void Dispose()
+		{
+			Environment.SetEnvironmentVariable("GG_BANS_FILE", null);
+			base.Dispose();
+			try { Directory.Delete(m_pathB, true); } catch (IOException) { }
+		}
+	}
+}
