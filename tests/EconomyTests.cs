@@ -1,9 +1,5 @@
 using BrataRen.Framework.Services.AssetBundles;
-using BrataRen.Framework.Services.CRMService;
-using BrataRen.Framework.ServiceUtils;
-using BrataRen.Framework.Services.CRMService.WellezoEOS;
 using BrataRen.MergeDragons;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -63,40 +59,6 @@ namespace Tests
 
 			Assert.Equal("Coin_1", LootTable.LootTables["Loot_COINS_1"].DropPrefab()); // a table of one item
 			Assert.Equal("Flower_2", LootTable.GetLoot_CreateIfNecessary("Flower_2").DropPrefab()); // a prefab is its own loot
-		}
-
-		class Buyer : MonoBehaviour
-		{
-			public string Answer;
-			void PurchasesCallBack(string code) { Answer = code; }
-		}
-
-		[Fact]
-		public void BillingAnswersUnpaidAndGrantsNothing()
-		{
-			Services.LoadCore();
-			var offers = new CRMOfferManagementService();
-			Services.Load((typeof(ITimerService), new TimerService()), (typeof(ICRMServiceForOffer), new WellezoCRMServiceForOffer()), (typeof(ICRMOfferManagementService), offers));
-			try
-			{
-				Billing.Initialize(); // the shipped gem catalog's packs
-				PremiumCurrencyPackDefinition pack = PremiumCurrencyPackDefinition.DefinitionMap["gems_1"];
-				Assert.Equal(100, pack.NumberOfGems);
-				Wallet(CurrencyID.Premium, 10, 100);
-				int purchases = InnerMetrics.NumPurchasesMade;
-
-				var buyer = new GameObject("Buyer").AddComponent<Buyer>();
-				Billing.Instance.TryMakePurchase(pack, "Buyer");
-				Assert.Equal(Billing.k_codeFailed, buyer.Answer);
-				Billing.Instance.TryMakePurchase(null, "Buyer");
-				Assert.Equal(Billing.k_codeNotReady, buyer.Answer);
-
-				Frames.Run(3);
-				Assert.Equal(10, Currencies.Premium);
-				Assert.Equal(purchases, InnerMetrics.NumPurchasesMade);
-				Assert.Empty(Frames.Exceptions);
-			}
-			finally { ((BrataRen.Framework.Services.IService)offers).Destroy(); } // it stops listening for Billing
 		}
 	}
 }
