@@ -36,9 +36,8 @@ public class UIInput : MonoBehaviour
 
     public UILabel label;
     public int characterLimit;
-    // Called when the value changes, with current set to this input.
+    // Called when the value changes.
     public List<EventDelegate> onChange = new List<EventDelegate>();
-    public static UIInput current;
 
     public string value
     {
@@ -49,11 +48,7 @@ public class UIInput : MonoBehaviour
             m_value = value ?? "";
             if (characterLimit > 0 && m_value.Length > characterLimit) m_value = m_value.Substring(0, characterLimit);
             UpdateLabel();
-            if (m_value == old) return;
-            UIInput previous = current;
-            current = this;
-            EventDelegate.Execute(onChange);
-            current = previous;
+            if (m_value != old) EventDelegate.Execute(onChange);
         }
     }
 
