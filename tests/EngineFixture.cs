@@ -16,8 +16,9 @@ namespace Tests
 			Directory.CreateDirectory(DataPath);
 			Frames.PersistentDataPath = DataPath;
 			// the servers a test starts listen on free ports of this machine, which the game (and a player it runs) is pointed at
-			Environment.SetEnvironmentVariable("GG_BACKEND_URL", "http://127.0.0.1:" + FreePort());
-			Environment.SetEnvironmentVariable("NAKAMA_PORT", FreePort().ToString());
+			int[] ports = FreePorts(2);
+			Environment.SetEnvironmentVariable("GG_BACKEND_URL", "http://127.0.0.1:" + ports[0]);
+			Environment.SetEnvironmentVariable("NAKAMA_PORT", ports[1].ToString());
 			Frames.Reset();
 		}
 
@@ -41,13 +42,14 @@ namespace Tests
 			return output.Result;
 		}
 
-		static int FreePort()
+		// n different free ports: each held until all are picked, so the same port is not handed out twice
+		static int[] FreePorts(int n)
 		{
-			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
+			var listeners = new System.Net.Sockets.TcpListener[n];
+			for (int i = 0; i < n; i++) (listeners[i] = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0)).Start();
+			int[] ports = System.Array.ConvertAll(listeners, l => ((System.Net.IPEndPoint)l.LocalEndpoint).Port);
+			foreach (var listener in listeners) listener.Stop();
+			return ports;
 		}
 
 		public virtual void Dispose()
