@@ -75,6 +75,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DeadLandInTheCampIsHealedByAMergeOnItKeptAcrossARestart()
+		{
+			// The camp's map holds four dead cells (of 36): [2,1] empty, a Sprout standing dead on [2,0]. The camp's panel counts the living land.
+			string camp = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "tap ExitToWorldButton", "frames 300",
+				"tap CampButton", "screen", "tap PlayButton", "frames 300",
+				"drag Cell_4_1 Cell_2_1", "frames 120", "quit"); // a Sprout dropped on [2,1] merges with the one beside it and the dead one
+			Assert.Contains("ItemsCollected: \"30 / 36\"", camp);
+			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "quit");
+			Assert.Contains("ItemsCollected: \"32 / 36\"", restart); // both cells under the merge healed, and so saved
+		}
+
+		[Fact]
 		public void TheCampShowsItsNameAndListsItsQuests()
 		{
 			using var servers = Servers.BackendServers.Start();
