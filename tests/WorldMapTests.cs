@@ -1,3 +1,5 @@
+using System.Linq;
+using BrataRen.MergeDragons;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -189,9 +191,87 @@ namespace Tests
 			Assert.Equal("tapped CampTower", host.Execute("tap CampTower"));
 			Assert.Equal(0, Object.FindObjectOfType<Component_ZomblinTower>().tapCount); // not active before its level is won
 
-			host.Execute("tap Level_1");
+			WinLevel(host, "Level_1");
+			Assert.Contains("ZomblinTowerArrow(Clone)", host.Execute("screen"));
+			Assert.False(WorldMapManager.Instance.isWorldMapV2CampUnlocked);
+			for (int i = 0; i < 3; i++) { host.Execute("tap CampTower"); Frames.Run(30); }
+			Assert.True(Frames.RunUntil(() => WorldMap_UIEventHandler.Instance.victoryPopup.gameObject.activeSelf, 400));
+			string map = host.Execute("screen");
+			Assert.DoesNotContain("CampTower", map);
+			Assert.Contains("Title: \"Camp Unlocked!\"", map);
+			Assert.True(WorldMapManager.Instance.isWorldMapV2CampUnlocked);
+			Assert.True(Frames.RunUntil(() => !WorldMap_UIEventHandler.Instance.victoryPopup.gameObject.activeSelf, 150)); // its header's animation over, it closes
+			Assert.Empty(Frames.Exceptions);
+			host.Execute("quit");
+
+			host = Boot(); // the won level's tower stays down
+			Assert.Contains("ZomblinTowers\n      RewardsTower", host.Execute("screen"));
+		}
+
+		[Fact]
+		public void TheRewardsTowerFallsAfterGrasslands3AndItsChestGoesToTheHud()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			WinLevel(host, "Level_1");
+			WinLevel(host, "Level_Grasslands_3"); // its tip's cinematic shoots the pulse at the rewards tower
+			Assert.True(Object.FindObjectsOfType<Component_ZomblinTower>().Single(t => t.type == "levelrewards").isActive);
+			for (int i = 0; i < 3; i++) { host.Execute("tap RewardsTower"); Frames.Run(30); }
+			Frames.Run(150);
+			string map = host.Execute("screen");
+			Assert.DoesNotContain("RewardsTower", map);
+			Assert.Contains("      LevelLootChest\n      VictoryPopup\n        Title: \"Level Rewards Unlocked!\"", map);
+			Frames.Run(120);
+			host.Execute("tap VictoryPopup"); // its bullets shown, a tap closes it
+			Assert.DoesNotContain("VictoryPopup", host.Execute("screen"));
+			Assert.Contains("Treasure_Chest", GGSaveLoad.LoadBringHomeData().m_drawnObjectsData.Select(o => o.m_prefabName));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void TheStarTowerFallsAfterGrasslands8AndUnlocksTheLevelQuests()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			foreach (string level in new[] { "Level_1", "Level_Grasslands_3", "Level_Grasslands_8" }) WinLevel(host, level);
+			for (int i = 0; i < 3; i++) { host.Execute("tap StarTower"); Frames.Run(30); }
+			Frames.Run(150);
+			string map = host.Execute("screen");
+			Assert.DoesNotContain("StarTower", map);
+			Assert.Contains("Title: \"Level Quests Unlocked!\"", map);
+			Assert.True(WorldMapManager.Instance.AreAllTowersDestroyed("star"));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void TheThreeKalaTowersFallAfterTheOutskirtsAndKalasShipIsRescued()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			foreach (string level in new[] { "Level_1", "Level_Grasslands_3", "Level_Grasslands_8", "Level_Outskirts_1", "Level_Outskirts_2", "Level_Outskirts_3" })
+				WinLevel(host, level);
+			for (int k = 1; k <= 3; k++)
+				for (int i = 0; i < 3; i++) { host.Execute("tap KalaTower" + k); Frames.Run(30); }
+			Frames.Run(120);
+			string rescue = host.Execute("screen");
+			Assert.Contains("KalaRescueFX(Clone)", rescue);
+			Assert.DoesNotContain("KalasShip", rescue);
+			Frames.Run(150);
+			Assert.Contains("Title: \"Kala Rescued!\"", host.Execute("screen"));
+			Assert.True(WorldMapManager.IsKalaRescued());
+			Assert.Empty(Frames.Exceptions);
+			host.Execute("quit");
+
+			host = Boot(); // the towers stay down
+			Assert.DoesNotContain("KalaTower", host.Execute("screen"));
+		}
+
+		/// <summary>The level played from the map and won (the Win command), its tally tapped through, back on the map.</summary>
+		static void WinLevel(Player.Host host, string level)
+		{
+			Assert.Equal("tapped " + level, host.Execute("tap " + level));
 			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000));
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), level + " did not load");
 			Frames.Run(300);
 			host.Execute("Win");
 			Frames.Run(600);
@@ -201,19 +281,6 @@ namespace Tests
 				Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 60);
 			}
 			Frames.Run(300);
-			Assert.Contains("ZomblinTowerArrow(Clone)", host.Execute("screen"));
-			Assert.False(WorldMapManager.Instance.isWorldMapV2CampUnlocked);
-			for (int i = 0; i < 3; i++) { host.Execute("tap CampTower"); Frames.Run(30); }
-			Frames.Run(400);
-			string map = host.Execute("screen");
-			Assert.DoesNotContain("CampTower", map);
-			Assert.Contains("Title: \"Camp Unlocked!\"", map);
-			Assert.True(WorldMapManager.Instance.isWorldMapV2CampUnlocked);
-			Assert.Empty(Frames.Exceptions);
-			host.Execute("quit");
-
-			host = Boot(); // the won level's tower stays down
-			Assert.Contains("ZomblinTowers\n      RewardsTower", host.Execute("screen"));
 		}
 	}
 }

@@ -58,9 +58,18 @@ namespace UnityEngine
 		public SpriteMaskInteraction maskInteraction { get; set; }
 	}
 
+	/// <summary>Nothing is animated. Its clips' events, which the view gives as "trigger seconds method", are kept: the clip a
+	/// trigger starts calls the method on the object's scripts that many seconds later, as a clip's animation event does.</summary>
 	public class Animator : Behaviour
 	{
-		public void SetTrigger(string name) { }
+		public string[] clipEvents = new string[0];
+		public void SetTrigger(string name)
+		{
+			foreach (string[] e in System.Linq.Enumerable.Select(clipEvents, e => e.Split(' ')))
+				if (e[0] == name)
+					foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+						if (Frames.Method(mb.GetType(), e[2], 0) != null) mb.Invoke(e[2], float.Parse(e[1], System.Globalization.CultureInfo.InvariantCulture));
+		}
 		public void Update(float deltaTime) { }
 	}
 
