@@ -257,7 +257,7 @@ namespace Tests
 			Assert.Contains("KalaRescueFX(Clone)", rescue);
 			Assert.DoesNotContain("KalasShip", rescue);
 			Frames.Run(150);
-			Assert.Contains("Title: \"Kala Rescued!\"", host.Execute("screen"));
+			Assert.Contains("Title: \"Kala Rescued!\"\n        Bullets\n          Description: \"Kala brings daily quests to your camp.\"", host.Execute("screen"));
 			Assert.True(WorldMapManager.IsKalaRescued());
 			Assert.Empty(Frames.Exceptions);
 			host.Execute("quit");

@@ -59,12 +59,16 @@ namespace UnityEngine
 	}
 
 	/// <summary>Nothing is animated. Its clips' events, which the view gives as "trigger seconds method", are kept: the clip a
-	/// trigger starts calls the method on the object's scripts that many seconds later, as a clip's animation event does.</summary>
+	/// trigger starts calls the method on the object's scripts that many seconds later, as a clip's animation event does;
+	/// and the children its clips show ("trigger child"): the clip makes them active.</summary>
 	public class Animator : Behaviour
 	{
-		public string[] clipEvents = new string[0];
+		public string[] clipEvents = new string[0], clipShows = new string[0];
 		public void SetTrigger(string name)
 		{
+			foreach (string[] e in System.Linq.Enumerable.Select(clipShows, e => e.Split(' ')))
+				if (e[0] == name)
+					foreach (Transform t in GetComponentsInChildren<Transform>(true)) if (t.name == e[1]) t.gameObject.SetActive(true);
 			foreach (string[] e in System.Linq.Enumerable.Select(clipEvents, e => e.Split(' ')))
 				if (e[0] == name)
 					foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
