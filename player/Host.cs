@@ -168,9 +168,11 @@ namespace Player
 			if (target == null && space > 0 && int.TryParse(name.Substring(space + 1), out n) && n > 0)
 				target = Active(name = name.Substring(0, space)).Skip(n - 1).FirstOrDefault();
 			if (target == null) return "no active object named " + name;
+			UICamera.hoveredObject = target.layer == 5 ? target : null; // a finger on a button is over the UI: the board under it takes no tap
 			Frames.Tap(ScreenPoint(target));
 			target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			Frames.Run(2);
+			UICamera.hoveredObject = null;
 			return "tapped " + name;
 		}
 

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -32,6 +34,36 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AfterItsRewardKalasShipWaitsForTheNextQuestWhichComesPastTheRefreshTime()
+		{
+			// the operator's A/B test puts the player in a variant whose refresh time (kala_refresh_time) has passed at once
+			string config = Path.Combine(DataPath, "live.json");
+			File.WriteAllText(config, "{\"abTests\": [{\"testKey\": \"kala-refresh\", \"testSlug\": \"kala_refresh_test\", \"status\": \"PUBLISHED\", " +
+				"\"variants\": [{\"variantKey\": \"now_kala\", \"variantData\": {\"kala_refresh_time\": 0}}]}]}");
+			Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", config);
+			try
+			{
+				using var servers = Servers.BackendServers.Start();
+				RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "quit");
+				string ship = Objects(RunPlayer("frames 1500", "screen", "quit"), "Kala_Ship").Single();
+
+				string session = RunPlayer("frames 1500", "SpawnFromList Flower_2 3", "frames 60", "tap " + ship, "frames 30", "tap GiveNowButton", "frames 90",
+					"tap " + ship, "frames 30", "tap CollectRewardButton", "frames 90", "tap " + ship, "frames 30", "screen", "quit");
+				Assert.Contains("\"step\":\"collect\"", session);
+				Assert.Equal(2, Regex.Matches(session, "\"step\":\"click\"").Count); // no quest till the next: the ship takes no taps
+				Assert.DoesNotContain("Modal_DailyQuest.Show", PlayerErrors);
+
+				string next = RunPlayer("frames 1500", "tap " + ship, "frames 30", "screen", "quit");
+				Assert.Matches("Progress: \"0/[23]\"", next);
+				Assert.Contains("You have helped Kala 1 times", next);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", null);
+			}
+		}
+
+		[Fact]
 		public void ThePlinthGivesOneChestADayKeptAcrossARestart()
 		{
 			string plinth = Objects(RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit"), "DailyChest_Plinth").Single();
@@ -44,13 +76,24 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AJeweledEggIsTappedIntoTheEggBankKeptAcrossARestart()
+		public void AJeweledEggIsTappedIntoTheEggBankWhichOpensAndGivesItsEgg()
 		{
 			string egg = Objects(RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "SpawnFromList JeweledEggNormal 1", "frames 60", "screen", "quit"), "JeweledEggNormal").Single();
 			Assert.Contains("Status: \"1/6\"", RunPlayer("frames 1500", "tap " + egg, "frames 90", "screen", "quit"));
-			string after = RunPlayer("frames 1500", "screen", "quit");
-			Assert.Contains("Status: \"1/6\"", after);
-			Assert.Empty(Objects(after, "JeweledEggNormal"));
+
+			// the bank is kept; opened from the HUD, its egg is tapped open, then the bank is broken open for gems
+			string bank = RunPlayer("frames 1500", "screen", "tap EggBank", "frames 30", "tap OpenBankButton", "frames 30", "screen", "tap NGUI_EggBank_Egg(Clone) 1",
+				"frames 30", "tap OpenBankButton", "frames 30", "tap ConfirmButton", "frames 60", "screen", "quit");
+			Assert.Contains("Status: \"1/6\"", Screen(bank, 1));
+			Assert.Empty(Objects(Screen(bank, 1), "JeweledEggNormal"));
+			Assert.Contains("ICON: JeweledEggNormal", Screen(bank, 2)); // not yet opened: the bank can't be broken open
+			Assert.DoesNotContain("ModalDialogConfirmPurchase", Screen(bank, 2));
+			Assert.Contains("\"step\":\"get_eggs\"", bank);
+			Assert.DoesNotContain("Status: ", Screen(bank, 3));
+			string eggBank = Objects(Screen(bank, 3), "EggBank").Single();
+
+			string after = RunPlayer("frames 1500", "screen", "tap " + eggBank, "frames 90", "screen", "quit"); // kept across a restart; its egg drops
+			Assert.Equal(Objects(Screen(after, 1), "Dragon_Crimson_0").Length + 1, Objects(Screen(after, 2), "Dragon_Crimson_0").Length);
 		}
 	}
 }

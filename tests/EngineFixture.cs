@@ -22,6 +22,9 @@ namespace Tests
 			Frames.Reset();
 		}
 
+		/// <summary>What the last player run wrote to standard error (its errors, warnings and exceptions).</summary>
+		protected string PlayerErrors;
+
 		/// <summary>The player program, as a user starts it, on this test's persistentDataPath.</summary>
 		protected string RunPlayer(params string[] lines)
 		{
@@ -38,7 +41,7 @@ namespace Tests
 			bool quit = process.WaitForExit(120000);
 			if (!quit) process.Kill(true); // a player that hangs fails its test, not the whole run
 			Xunit.Assert.True(quit, "the player did not quit");
-			errors.Wait();
+			PlayerErrors = errors.Result;
 			return output.Result;
 		}
 

@@ -34,7 +34,7 @@ namespace BrataRen.MergeDragons.BrataRen.Game.EggBank
             return _eggContentCache[slot];
         }
 
-        private static string GetEggNameForSlot(EggContentSlot slot)
+        public static string GetEggNameForSlot(EggContentSlot slot)
         {
             GGEggBankEggContentData content = GGEggBankItemDropManager.GetEggContent(slot);
 
