@@ -23,7 +23,7 @@ namespace Tests
 			string session = RunPlayer("frames 1500", "SpawnFromList Flower_2 1", "frames 60", "tap " + ship, "frames 30", "tap GiveNowButton", "frames 90",
 				"tap " + ship, "frames 30", "screen", "SpawnFromList Flower_2 2", "frames 60", "tap " + ship, "frames 30", "tap GiveNowButton", "frames 90",
 				"tap " + ship, "frames 30", "screen", "tap CollectRewardButton", "frames 90", "screen", "quit");
-			Assert.Matches("Progress: \"1/[23]\"", Screen(session, 1)); // one Daisy is too few (Kala asks 2 or 3): Kala takes it and waits for the rest
+			Assert.Contains("Progress: \"1/3\"", Screen(session, 1)); // one Daisy is too few: Kala takes it and waits for the rest
 			Assert.DoesNotContain("CollectRewardButton", Screen(session, 1));
 			Assert.Contains("Progress: \"Complete!\"", Screen(session, 2));
 			Assert.Contains("tapped CollectRewardButton", session);

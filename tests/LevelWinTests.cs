@@ -77,13 +77,13 @@ namespace Tests
 		[Fact]
 		public void DeadLandInTheCampIsHealedByAMergeOnItKeptAcrossARestart()
 		{
-			// The camp's map holds four dead cells (of 36): [2,1] empty, a Sprout standing dead on [2,0]. The camp's panel counts the living land.
+			// The camp's map holds dead land, its column x=6 (a Sprout standing dead on [6,1] and on [6,3]). The camp's panel counts the living land.
 			string camp = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "tap ExitToWorldButton", "frames 300",
 				"tap CampButton", "screen", "tap PlayButton", "frames 300",
-				"drag Cell_4_1 Cell_2_1", "frames 120", "quit"); // a Sprout dropped on [2,1] merges with the one beside it and the dead one
-			Assert.Contains("ItemsCollected: \"30 / 36\"", camp);
+				"drag Cell_3_1 Cell_6_2", "frames 120", "quit"); // a Sprout dropped on [6,2] merges with the two dead ones beside it
+			Assert.Contains("ItemsCollected: \"34 / 42\"", camp);
 			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "quit");
-			Assert.Contains("ItemsCollected: \"32 / 36\"", restart); // both cells under the merge healed, and so saved
+			Assert.Contains("ItemsCollected: \"37 / 42\"", restart); // the three cells under the merge healed, and so saved
 		}
 
 		[Fact]
