@@ -199,6 +199,7 @@ namespace Tests
 			string map = host.Execute("screen");
 			Assert.DoesNotContain("CampTower", map);
 			Assert.Contains("Title: \"Camp Unlocked!\"", map);
+			Assert.Contains("Header: \"Tower Down!\"", map); // Peppe's word on the camp's first tower
 			Assert.True(WorldMapManager.Instance.isWorldMapV2CampUnlocked);
 			Assert.True(Frames.RunUntil(() => !WorldMap_UIEventHandler.Instance.victoryPopup.gameObject.activeSelf, 150)); // its header's animation over, it closes
 			Assert.Empty(Frames.Exceptions);
