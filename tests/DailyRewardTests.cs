@@ -52,5 +52,31 @@ namespace Tests
 			Assert.Contains("Status: \"1/6\"", after);
 			Assert.Empty(Objects(after, "JeweledEggNormal"));
 		}
+
+		// Grasslands_3 won by play: three Flower_1 trios merged into Daisies, the three Daisies brought together into its goal's Tulip
+		static readonly string[] s_winGrasslands3 = { "tap PlayButton", "frames 200", "drag Cell_3_4 Cell_2_4", "frames 90", "drag Cell_3_2 Cell_2_2", "frames 90",
+			"drag Cell_3_0 Cell_2_0", "frames 90", "drag Cell_2_4 Cell_2_3", "frames 90", "drag Cell_2_0 Cell_2_1", "frames 600", "tap Win", "frames 100" };
+
+		[Fact]
+		public void AWonLevelsVictoryChestWaitsInItsSlotAcrossARestartAndIsOpenedForItsLoot()
+		{
+			// Level_1 won (its play is LevelWinTests'), which opens Grasslands_3, the level whose win unlocks the take-home rewards
+			string won = RunPlayer(new[] { "frames 1500", "tap Level_1", "tap PlayButton", "frames 300", "Win", "frames 600", "tap Win", "frames 300", "tap Button", "frames 60" }
+				.Concat(s_winGrasslands3).Concat(new[] { "screen", "tap NGUI_BringHomeMenu_Scroll_Item(Clone) 1", "tap DoneButton", "frames 300", "quit" }).ToArray());
+			Assert.Matches("NGUI_BringHomeMenu_Scroll_Item\\(Clone\\)\\n(.*\\n){6}\\s+Name: \"(Big )?Bronze Victory Chest\"", won); // the take-home choice, the chest first
+			Assert.Contains("tapped DoneButton", won);
+
+			string room = RunPlayer(new[] { "frames 1500", "tap Level_Grasslands_3" }.Concat(s_winGrasslands3).Concat(new[] { "tap VictoryChestsButton", "frames 60", "screen",
+				"tap Slot1", "frames 60", "tap CollectButton", "frames 60", "tap DoneButton", "frames 300", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit" }).ToArray());
+			Assert.Matches("Slot1\\n\\s+State: \"Ready!\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 1)); // the chest kept in its slot, unlocked
+			Assert.Contains("Slot2\n          State: \"Empty slot\"", Screen(room, 1));
+			string orb = Objects(Screen(room, 2), "Loot_Orb_1_Root").Single(); // collected, it goes home with the level's rewards
+
+			string chest = Objects(RunPlayer("frames 1500", "tap " + orb, "frames 120", "screen", "quit"), "Chest_Victory_T1(_Big)?").Single();
+			string opened = RunPlayer("frames 1500", "screen", "tap " + chest, "frames 120", "screen", "quit");
+			Assert.Empty(Objects(Screen(opened, 2), "Chest_Victory_T1(_Big)?"));
+			string[] loot = Objects(Screen(opened, 2), "(Coin_1|Coin_2|Flower_1|Premium_1_Root)").Except(Objects(Screen(opened, 1), "(Coin_1|Coin_2|Flower_1|Premium_1_Root)")).ToArray();
+			Assert.NotEmpty(loot); // its loot table's drops
+		}
 	}
 }

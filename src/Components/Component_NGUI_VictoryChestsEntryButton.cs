@@ -1,8 +1,9 @@
 using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
+using BrataRen.MergeDragons.UI;
 using UnityEngine;
 
 /// <summary>
-/// The HUD button to the victory chest room; shown only while the feature is on.
+/// The HUD button to the victory chest room (a tap opens it); shown only while the feature is on.
 /// </summary>
 public class Component_NGUI_VictoryChestsEntryButton : MonoBehaviour
 {
@@ -23,5 +24,10 @@ public class Component_NGUI_VictoryChestsEntryButton : MonoBehaviour
     {
         if (s_instance != null)
             s_instance.gameObject.SetActive(show && VictoryChestManager.FeatureIsActive());
+    }
+
+    public void Event_Pressed()
+    {
+        PopupManager.Show("ModalDialog_VictoryChestRoom");
     }
 }

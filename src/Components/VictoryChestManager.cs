@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 
 namespace BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory
 {
     /// <summary>
-    /// The victory chest room: its slots (saved), one chest unlocking at a time, collecting, and the chest tier levels award.
+    /// The victory chest room: its slots, one chest unlocking at a time, collecting, and the chest tier levels award.
+    /// Its slots are the player's: kept in SaveData_PlayerData under SyncData_Player's VictoryChestsInventory.
     /// </summary>
     public static class VictoryChestManager
     {
         public const int chestCount = 3;
 
-        private const string k_saveKey = "victory_chests_inventory";
         // Stars from which levels award the next chest tier.
         private static readonly int[] k_tierStarThresholds = { 0, 100, 300 };
 
@@ -24,7 +23,7 @@ namespace BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory
             get
             {
                 if (s_chestsInventory == null)
-                    Load();
+                    OnLoad(null);
                 return s_chestsInventory;
             }
         }
@@ -67,6 +66,21 @@ namespace BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory
             return GGEventDefinition.FormatTimeSpanWithUnits(timeSpan);
         }
 
+        // A won chest goes into the first empty slot (and starts unlocking when no other chest does); false when every slot is taken.
+        public static bool AddChest(string chestPrefabName)
+        {
+            for (int i = 0; i < chestCount; i++)
+            {
+                if (chestsInventory[i].IsNotEmpty())
+                    continue;
+                chestsInventory[i] = new VictoryChestVO { m_chestPrefabName = chestPrefabName };
+                StartNextUnlock();
+                Save();
+                return true;
+            }
+            return false;
+        }
+
         // The player takes the chest of a slot; with emptySlot the slot is freed and the next chest starts unlocking.
         public static void CollectChest(int index, bool emptySlot)
         {
@@ -90,7 +104,8 @@ namespace BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory
             s_chestsInventory = new VictoryChestVO[chestCount];
             for (int i = 0; i < chestCount; i++)
                 s_chestsInventory[i] = new VictoryChestVO();
-            Save();
+            if (UpdatedChests != null)
+                UpdatedChests();
         }
 
         // Only one chest counts down at a time: when none does, the first waiting one starts.
@@ -112,29 +127,31 @@ namespace BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory
             }
         }
 
-        private static void Load()
+        public static void OnLoad(SaveData_PlayerData data)
         {
-            string json = LorraVex.GetDB().GetString(k_saveKey, string.Empty);
-            List<SaveData_VictoryChest> saved = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<List<SaveData_VictoryChest>>(json);
-
+            List<SaveData_VictoryChest> saved = data != null ? data.m_victoryChests : null;
             s_chestsInventory = new VictoryChestVO[chestCount];
             for (int i = 0; i < chestCount; i++)
                 s_chestsInventory[i] = (saved != null && i < saved.Count) ? saved[i].ToVictoryChestVO() : new VictoryChestVO();
         }
 
-        private static void Save()
+        public static void OnSave(SaveData_PlayerData data)
         {
-            List<SaveData_VictoryChest> saved = new List<SaveData_VictoryChest>();
-            foreach (VictoryChestVO chest in s_chestsInventory)
+            data.m_victoryChests = new List<SaveData_VictoryChest>();
+            foreach (VictoryChestVO chest in chestsInventory)
             {
-                saved.Add(new SaveData_VictoryChest
+                data.m_victoryChests.Add(new SaveData_VictoryChest
                 {
-                    m_chestPrefabName = chest.m_chestPrefabName,
+                    m_chestPrefabName = chest.m_chestPrefabName ?? string.Empty,
                     m_timeUnlockStarted = chest.m_hasStartedUnlocking ? chest.m_timeUnlockStarted.ToFileTimeUtc() : 0,
                     m_hasStartedUnlocking = chest.m_hasStartedUnlocking
                 });
             }
-            LorraVex.GetDB().SetString(k_saveKey, JsonConvert.SerializeObject(saved), true);
+        }
+
+        private static void Save()
+        {
+            GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
 
             if (UpdatedChests != null)
                 UpdatedChests();

@@ -276,6 +276,7 @@ public class Component_NGUI_BringHomeMenu : MonoBehaviour
 
 		Component_NGUI_BringHomeMenuItem item = go.GetComponent<Component_NGUI_BringHomeMenuItem>();
 		item.SetInfo( def, false, 1 );
+		item.m_isVictoryChest = true;
 		NGUI_MenuItems.Add(item);
 	}
 
@@ -323,6 +324,7 @@ public class Component_NGUI_BringHomeMenu : MonoBehaviour
 	public static SaveData_BringHome GetSaveDataObject()
 	{
 		var selectedItems = GetSelectedItems();
+		selectedItems.RemoveAll( item => item.m_isVictoryChest && VictoryChestManager.AddChest( item.m_drawnObjectDef.PrefabName ) ); // a chosen victory chest goes into the chest room while it has a free slot
 		if ( selectedItems == null || selectedItems.Count == 0 )
 			return null;
 		

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using BrataRen.MergeDragons;
+using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 
 // player-wide data: currencies, event data, daily quest, challenge level time boost, the level the game was left in and the most recent home
 public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 {
-	public const int Format = 5;
+	public const int Format = 6;
 
 	static readonly CurrencyID[] s_currencies = { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy, CurrencyID.Life };
 	static readonly SyncData_Player.Keys[] s_amountKeys = { SyncData_Player.Keys.Emblems, SyncData_Player.Keys.Stone, SyncData_Player.Keys.Premium, SyncData_Player.Keys.Energy, SyncData_Player.Keys.Life };
@@ -22,6 +23,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 	public SaveData_Shop m_shopData;	// the shops' unlocks, purchases and the timed shop's offer
 	public ulong m_timeOfLastDailyChest;	// epoch seconds of the daily chest last taken; 0: none
 	public int m_totalDailyChestsReceived;
+	public List<SaveData_VictoryChest> m_victoryChests = new List<SaveData_VictoryChest>();	// the victory chest room's slots
 
 	public static SaveData_PlayerData GetSaveDataObject()
 	{
@@ -38,6 +40,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		GGEventManager.OnSave(data);
 		GGChallengeLevelController.OnSave(data);
 		GGDailyChestsManager.OnSave(data);
+		VictoryChestManager.OnSave(data);
 		if (Game.Instance != null && Game.Instance.DailyQuestManager != null)
 			data.m_dailyQuestData = Game.Instance.DailyQuestManager.GetSaveDataObject();
 		if (Game.Instance != null)
@@ -71,6 +74,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		GGEventManager.OnLoad(this);
 		GGChallengeLevelController.OnLoad(this);
 		GGDailyChestsManager.OnLoad(this);
+		VictoryChestManager.OnLoad(this);
 	}
 
 	#region ISyncObject
@@ -96,6 +100,7 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			save.SetValue((int)SyncData_Player.Keys.ShopSaveData, m_shopData.Export());
 		save.SetValue((int)SyncData_Player.Keys.TimeOfLastDailyChest, m_timeOfLastDailyChest.ToString());
 		save.SetValue((int)SyncData_Player.Keys.TotalDailyChestsReceived, m_totalDailyChestsReceived);
+		save.SetValue((int)SyncData_Player.Keys.VictoryChestsInventory, GGSyncUtils.SerializeSyncObjectList(m_victoryChests));
 		return save;
 	}
 
@@ -120,6 +125,13 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		}
 		m_timeOfLastDailyChest = syncData.GetULong((int)SyncData_Player.Keys.TimeOfLastDailyChest);
 		m_totalDailyChestsReceived = syncData.GetInt((int)SyncData_Player.Keys.TotalDailyChestsReceived);
+		m_victoryChests = new List<SaveData_VictoryChest>();
+		foreach (GGSyncObject chestSync in GGSyncUtils.TryDeserializeSyncObjectList<GGSyncObject>(syncData, (int)SyncData_Player.Keys.VictoryChestsInventory))
+		{
+			var chest = new SaveData_VictoryChest();
+			chest.Import(chestSync);
+			m_victoryChests.Add(chest);
+		}
 		eventsData = new List<SaveData_Event>();
 		foreach (GGSyncObject eventSync in GGSyncUtils.TryDeserializeSyncObjectList<GGSyncObject>(syncData, (int)SyncData_Player.Keys.EventsData))
 		{
@@ -167,6 +179,9 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 			m_shopData.Write(w);
 		w.Write(m_timeOfLastDailyChest);
 		w.Write(m_totalDailyChestsReceived);
+		w.Write(m_victoryChests.Count);
+		foreach (SaveData_VictoryChest chest in m_victoryChests)
+			chest.Write(w);
 	}
 
 	public void Read(GGBinaryReader r)
@@ -201,6 +216,13 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 		{
 			m_timeOfLastDailyChest = r.Read<ulong>();
 			m_totalDailyChestsReceived = r.Read<int>();
+		}
+		if (formatRead >= 6)
+		{
+			int chestCount = r.Read<int>();
+			m_victoryChests = new List<SaveData_VictoryChest>(chestCount);
+			for (int i = 0; i < chestCount; ++i)
+				m_victoryChests.Add(new SaveData_VictoryChest(r));
 		}
 	}
 
