@@ -278,6 +278,7 @@ namespace Tests
 			for (int i = 0; i < 20 && SceneManager.GetActiveScene().name != "Scene_WorldMap"; i++)
 			{
 				host.Execute("tap Win");
+				host.Execute("tap DoneButton"); // from Grasslands_3's win on, the take-home menu's choice ends the level
 				Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 60);
 			}
 			Frames.Run(300);
