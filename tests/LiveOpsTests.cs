@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using BrataRen.MergeDragons;
 using UnityEngine;
 using Xunit;
@@ -17,13 +18,26 @@ namespace Tests
 			return Path.Combine(dir, "stubs", "Servers", "live.sample.json");
 		}
 
-		[Fact]
-		public void TheFilesEventStartsAtBootAndTheAssignedVariantIsKeptAcrossARestart()
+		// the run, with the servers answering from the sample file
+		static void WithTheSample(Action run)
 		{
 			Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", SampleConfig());
 			try
 			{
 				using var servers = Servers.BackendServers.Start();
+				run();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", null);
+			}
+		}
+
+		[Fact]
+		public void TheFilesEventStartsAtBootAndTheAssignedVariantIsKeptAcrossARestart()
+		{
+			WithTheSample(() =>
+			{
 				string first = RunPlayer("frames 1500", "quit");
 				Assert.Contains("event_fetch_status = Success", first);
 				Assert.Contains("Loaded all event asset bundles", first);
@@ -32,11 +46,42 @@ namespace Tests
 				string second = RunPlayer("frames 600", "quit"); // the restart keeps the player in the test and its variant
 				Assert.Contains("User is already in an AB test", second);
 				Assert.Contains("VariantKey:fast_kala", second);
-			}
-			finally
+			});
+		}
+
+		[Fact]
+		public void TheEventsHudButtonOpensItsEntryDialogInTheCampAndOnTheMap()
+		{
+			WithTheSample(() =>
 			{
-				Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", null);
-			}
+				string output = RunPlayer("frames 1500", "tap EventButton", // a new player (dragon power 0) has no event button
+					"SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300", "tap CloseBox", "frames 30", // the event's first promo, closed
+					"tap EventButton", "frames 30", "screen", "tap CloseBox", "frames 30",
+					"tap ExitToWorldButton", "frames 300", "tap EventButton", "frames 30", "screen", "quit");
+				Assert.Contains("no active object named EventButton", output);
+				Assert.Equal(2, Regex.Matches(output, "tapped EventButton").Count);
+				Assert.Equal(2, Regex.Matches(output, @"ModalDialog_LiveEvent\(Clone\)\s+Title: ""Dragon Fest""").Count);
+				Assert.Contains("Label: \"Play\"", output);
+			});
+		}
+
+		[Fact]
+		public void MergesInTheEventLevelEarnItsCurrencyWhoseTierRewardIsClaimedInTheCampAndKeptAcrossARestart()
+		{
+			WithTheSample(() =>
+			{
+				string play = RunPlayer("frames 1500", "SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300",
+					"tap EnterEventButton", "frames 300", // from the event's promo into its level
+					"drag Cell_3_4 Cell_2_4", "frames 60", "drag Cell_3_2 Cell_2_2", "frames 100", "screen", "tap Button", "frames 100", // 2 a match: tier 1 at 4
+					"drag Cell_3_0 Cell_2_0", "frames 100", "tap ExitButton", "frames 30", "tap CampButton", "frames 400",
+					"tap Loot_Orb_1_Root(Clone)", "frames 200", "quit");
+				Assert.Contains("You won 1 Coin! It waits for you in your camp.", play);
+				Assert.Contains("\"payload\":\"Coin_1\",\"step\":\"claimed\"", play);
+
+				string again = RunPlayer("frames 1500", "tap EventButton", "frames 30", "tap EnterEventButton", "frames 300", "screen", "quit");
+				Assert.Contains("Progress: \"2/6\"", again); // 6 earned: 2 of tier 2's 6
+				Assert.Equal(3, Regex.Matches(again, @"^Flower_2 \[", RegexOptions.Multiline).Count);
+			});
 		}
 
 		[Fact]
