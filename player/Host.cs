@@ -25,6 +25,7 @@ namespace Player
 			Frames.SceneNames = new[] { FirstScene, SceneID.Scene_WorldMap.ToString(), SceneID.Scene_Level.ToString(), "Scene_Camp" };
 			UnityEngine.SceneManagement.SceneManager.SetFirstScene(FirstScene);
 			Frames.OnLoadScene = LoadSceneObjects;
+			gmTerminator.gm.Activity = AndroidActivity.Receive;
 			CreateFirstScene();
 		}
 
@@ -174,10 +175,11 @@ namespace Player
 			return "tapped " + name;
 		}
 
-		/// <summary>What the device's keyboard types into a text field: the named object's UIInput takes the text as its value.</summary>
+		/// <summary>What the device's keyboard types into a text field: the named object's UIInput (or UI InputField) takes the text as its value.</summary>
 		static string Type(string name, string text)
 		{
 			UIInput input = Find(name)?.GetComponent<UIInput>();
+			if (Find(name)?.GetComponent<UnityEngine.UI.InputField>() is UnityEngine.UI.InputField field) { field.text = text; Frames.Run(2); return "typed into " + name; }
 			if (input == null) return "no active text field named " + name;
 			try { input.value = text; }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); } // as the engine logs what an input's handler throws

@@ -35,6 +35,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheSettingsPrivacyButtonReachesShowMyDataAndDeleteMyDataOnTheServer()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = new Player.Host();
+			host.Start();
+			Frames.Run(30);
+			host.Execute("tap AcceptButton");
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000));
+			string user = LorraVex.GetUserService().GetUserID();
+			host.Execute("tap SettingsButton");
+			host.Execute("tap PrivacyPolicyButton");
+			var dialogs = UnityEngine.Object.FindObjectOfType<GDPRDialogController>();
+			Assert.Equal(GDPRDialogController.DialogType.PrivacySettings, dialogs.CurrentDialogType);
+			host.Execute("tap ShowMyDataButton");
+			host.Execute("type EmailInput player@mail.test");
+			host.Execute("tap SubmitEmailButton");
+			Assert.True(Frames.RunUntil(() => GameObject.Find("ConfirmationDialog") != null, 300));
+			Assert.Equal("player@mail.test", servers.DataPolicy(user)["email"].GetValue<string>());
+			host.Execute("tap PrivacyPolicyButton");
+			host.Execute("tap DeleteMyDataButton");
+			host.Execute("tap DeleteYesButton");
+			Assert.Equal("tapped DeleteConfirmYesButton", host.Execute("tap DeleteConfirmYesButton"));
+			Assert.True(Frames.RunUntil(() => GameObject.Find("DeletedDataDialog") != null, 300));
+			Assert.Null(servers.DataPolicy(user));
+		}
+
+		[Fact]
 		public void WithThePushSettingTheDevicesContactReachesTheMessagingServer()
 		{
 			using var servers = Servers.BackendServers.Start();

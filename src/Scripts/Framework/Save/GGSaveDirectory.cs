@@ -29,7 +29,7 @@ namespace BrataRen.MergeDragons
 			}
 		}
 
-		// Deletes the save folder and goes back to the default one
+		// Deletes the save folder and goes back to the default one, empty (the local saves read and delete its files)
 		public static void Clear()
 		{
 			string path = Path.Combine(Application.persistentDataPath, current);
@@ -39,6 +39,7 @@ namespace BrataRen.MergeDragons
 			}
 			PlayerPrefs.DeleteKey(PREFS_KEY);
 			PlayerPrefs.Save();
+			Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, current));
 		}
 	}
 }

@@ -5,5 +5,6 @@ namespace BrataRen.Framework.Services.Analytics
     /// </summary>
     public interface IGDPRClientService
     {
+        bool ShowPrivacyPolicySettings();
     }
 }
