@@ -199,6 +199,7 @@ namespace Tests
 			string map = host.Execute("screen");
 			Assert.DoesNotContain("CampTower", map);
 			Assert.Contains("Title: \"Camp Unlocked!\"", map);
+			Assert.Contains("Header: \"Tower Down!\"", map); // Peppe's word on the camp's first tower
 			Assert.True(WorldMapManager.Instance.isWorldMapV2CampUnlocked);
 			Assert.True(Frames.RunUntil(() => !WorldMap_UIEventHandler.Instance.victoryPopup.gameObject.activeSelf, 150)); // its header's animation over, it closes
 			Assert.Empty(Frames.Exceptions);
@@ -278,6 +279,7 @@ namespace Tests
 			for (int i = 0; i < 20 && SceneManager.GetActiveScene().name != "Scene_WorldMap"; i++)
 			{
 				host.Execute("tap Win");
+				host.Execute("tap DoneButton"); // from Grasslands_3's win on, the take-home menu's choice ends the level
 				Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 60);
 			}
 			Frames.Run(300);
