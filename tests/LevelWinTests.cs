@@ -82,8 +82,9 @@ namespace Tests
 				"tap CampButton", "screen", "tap PlayButton", "frames 300",
 				"drag Cell_3_1 Cell_6_2", "frames 120", "quit"); // a Sprout dropped on [6,2] merges with the two dead ones beside it
 			Assert.Contains("ItemsCollected: \"34 / 42\"", camp);
-			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "quit");
+			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "tap Slot3", "frames 30", "screen", "quit");
 			Assert.Contains("ItemsCollected: \"37 / 42\"", restart); // the three cells under the merge healed, and so saved
+			Assert.Contains("Body: \"[63020B]You have healed [A804FF]37[-] squares", restart); // the panel's slot tapped tells the same
 		}
 
 		[Fact]
