@@ -55,13 +55,15 @@ namespace Tests
 			WithTheSample(() =>
 			{
 				string output = RunPlayer("frames 1500", "tap EventButton", // a new player (dragon power 0) has no event button
-					"SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300", "tap CloseBox", "frames 30", // the event's first promo, closed
-					"tap EventButton", "frames 30", "screen", "tap CloseBox", "frames 30",
+					"SetDragonPower 7", "tap CampButton", "tap PlayButton", "frames 300", "tap CloseBox", "frames 30", // the event's first promo, closed
+					"tap EventButton", "frames 30", "screen", "tap EnterEventButton", "frames 30", // the event asks 8: its button only closes
 					"tap ExitToWorldButton", "frames 300", "tap EventButton", "frames 30", "screen", "quit");
 				Assert.Contains("no active object named EventButton", output);
 				Assert.Equal(2, Regex.Matches(output, "tapped EventButton").Count);
 				Assert.Equal(2, Regex.Matches(output, @"ModalDialog_LiveEvent\(Clone\)\s+Title: ""Dragon Fest""").Count);
-				Assert.Contains("Label: \"Play\"", output);
+				Assert.Contains("Label: \"Reach 8 dragon power to play.\"", output);
+				Assert.Contains("EnterEventButton\n          Label: \"Okay\"", output);
+				Assert.DoesNotContain("level = DragonFest", output);
 			});
 		}
 
@@ -70,8 +72,8 @@ namespace Tests
 		{
 			WithTheSample(() =>
 			{
-				string play = RunPlayer("frames 1500", "SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300",
-					"tap EnterEventButton", "frames 300", // from the event's promo into its level
+				string play = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "SpawnObjectType Dragon_Crimson_2 3", "frames 100",
+					"tap EnterEventButton", "frames 300", // the camp's dragon power past 8, the event's promo shows: into its level
 					"drag Cell_3_4 Cell_2_4", "frames 60", "drag Cell_3_2 Cell_2_2", "frames 100", "screen", "tap Button", "frames 100", // 2 a match: tier 1 at 4
 					"drag Cell_3_0 Cell_2_0", "frames 100", "tap ExitButton", "frames 30", "tap CampButton", "frames 400",
 					"tap Loot_Orb_1_Root(Clone)", "frames 200", "quit");
