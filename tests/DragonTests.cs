@@ -27,6 +27,7 @@ namespace Tests
 			Assert.Contains("Name: \"Crimson Dragon Egg\"", screen); // the camp's egg
 			Assert.Contains("Name: \"Tap to set name\"", screen); // the dragon, not named yet
 			Assert.Equal(2, screen.Split("DragonBookItem(Clone)").Length - 1);
+			Assert.Matches(@"DragonBookTab\(Clone\)\s+Undiscovered\s+Event\s", screen); // the event's breed (_Data_Breeds_Event), none owned yet
 			Assert.Empty(Frames.Exceptions);
 		}
 
