@@ -171,7 +171,9 @@ namespace Player
 			if (target == null) return "no active object named " + name;
 			UICamera.hoveredObject = target.layer == 5 ? target : null; // a finger on a button is over the UI: the board under it takes no tap
 			Frames.Tap(ScreenPoint(target));
-			target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			var clickHandlers = target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>(); // a UI (uGUI) object: the event system clicks it, NGUI's camera does not
+			if (clickHandlers.Length > 0) foreach (var handler in clickHandlers) handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+			else target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			Frames.Run(2);
 			UICamera.hoveredObject = null;
 			return "tapped " + name;

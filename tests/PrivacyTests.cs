@@ -35,6 +35,43 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ConsentRefusedAtTheGateIsAcceptedLaterFromThePrivacySettingsAndKeptAcrossARestart()
+		{
+			using var servers = Servers.BackendServers.Start();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+			Environment.SetEnvironmentVariable("LANG", "en_GB.UTF-8"); // the restarted player's device is in the EEA too
+			try
+			{
+				var host = new Player.Host();
+				host.Start();
+				Frames.Run(30);
+				host.Execute("tap AcceptButton");
+				host.Execute("tap DenyButton");
+				string user = LorraVex.GetUserService().GetUserID();
+				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)?["consent"]?.GetValue<string>() == "DENY", 300));
+				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000));
+				host.Execute("tap SettingsButton");
+				host.Execute("tap PrivacyPolicyButton");
+				Assert.Equal("tapped ChangeConsentStatusButton", host.Execute("tap ChangeConsentStatusButton"));
+				host.Execute("tap ConsentSwitch");
+				host.Execute("tap OkButton");
+				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)["consent"].GetValue<string>() == "ACCEPT", 300));
+				host.Execute("quit");
+
+				string restart = RunPlayer("frames 600", "tap SettingsButton", "frames 30", "tap PrivacyPolicyButton", "tap ChangeConsentStatusButton", "screen", "quit");
+				Assert.Contains("(First Time = False, Showed Once = True)", restart); // no gate again
+				Assert.Matches(@"\n    ConsentSwitch\n      On\n", restart); // the switch shows the kept consent
+				Assert.Equal("ACCEPT", servers.DataPolicy(user)["consent"].GetValue<string>());
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				Environment.SetEnvironmentVariable("LANG", null);
+			}
+		}
+
+		[Fact]
 		public void TheSettingsPrivacyButtonReachesShowMyDataAndDeleteMyDataOnTheServer()
 		{
 			using var servers = Servers.BackendServers.Start();

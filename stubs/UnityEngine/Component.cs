@@ -43,12 +43,13 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			var list = new List<T>();
-			Collect(transform, includeInactive, list);
+			Collect(transform, includeInactive, list, true);
 			return list.ToArray();
 		}
-		static void Collect<T>(Transform t, bool includeInactive, List<T> list)
+		// the object it is called on is always searched; its children only when active, or with includeInactive
+		static void Collect<T>(Transform t, bool includeInactive, List<T> list, bool self = false)
 		{
-			if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+			if (!includeInactive && !self && !t.gameObject.activeInHierarchy) return;
 			foreach (Component c in t.gameObject.m_components) if (c is T x) list.Add(x);
 			foreach (Transform child in t.m_children.ToArray()) Collect(child, includeInactive, list);
 		}

@@ -16,13 +16,13 @@ namespace UnityEngine.UI
 	public class Graphic : EventSystems.UIBehaviour { }
 	public class MaskableGraphic : Graphic { }
 
-	public class Button : Selectable
+	public class Button : Selectable, EventSystems.IPointerClickHandler
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 		public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
-		// the host's tap sends OnClick: the event system's click on the button
-		void OnClick() { if (isActiveAndEnabled) m_OnClick.Invoke(); }
+		// the host's tap is the event system's click on the button
+		public void OnPointerClick(EventSystems.PointerEventData eventData) { if (isActiveAndEnabled) m_OnClick.Invoke(); }
 	}
 	public class Text : MaskableGraphic { [SerializeField] string m_Text = ""; public string text { get => m_Text; set => m_Text = value; } }
 	public class Image : MaskableGraphic { [SerializeField] Sprite m_Sprite; public Sprite sprite { get => m_Sprite; set => m_Sprite = value; } }
