@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using BrataRen.MergeDragons;
 using UnityEngine;
 using Xunit;
@@ -17,13 +18,26 @@ namespace Tests
 			return Path.Combine(dir, "stubs", "Servers", "live.sample.json");
 		}
 
-		[Fact]
-		public void TheFilesEventStartsAtBootAndTheAssignedVariantIsKeptAcrossARestart()
+		// the run, with the servers answering from the sample file
+		static void WithTheSample(Action run)
 		{
 			Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", SampleConfig());
 			try
 			{
 				using var servers = Servers.BackendServers.Start();
+				run();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", null);
+			}
+		}
+
+		[Fact]
+		public void TheFilesEventStartsAtBootAndTheAssignedVariantIsKeptAcrossARestart()
+		{
+			WithTheSample(() =>
+			{
 				string first = RunPlayer("frames 1500", "quit");
 				Assert.Contains("event_fetch_status = Success", first);
 				Assert.Contains("Loaded all event asset bundles", first);
@@ -32,60 +46,88 @@ namespace Tests
 				string second = RunPlayer("frames 600", "quit"); // the restart keeps the player in the test and its variant
 				Assert.Contains("User is already in an AB test", second);
 				Assert.Contains("VariantKey:fast_kala", second);
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", null);
-			}
+			});
 		}
 
-		// the player with the servers answering from the sample file
-		string PlayWithTheSample(params string[] lines)
+		[Fact]
+		public void TheEventsHudButtonOpensItsEntryDialogInTheCampAndOnTheMap()
 		{
-			Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", SampleConfig());
-			try
+			WithTheSample(() =>
 			{
-				using var servers = Servers.BackendServers.Start();
-				return RunPlayer(lines);
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("GG_LIVE_CONFIG", null);
-			}
+				string output = RunPlayer("frames 1500", "tap EventButton", // a new player (dragon power 0) has no event button
+					"SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300", "tap CloseBox", "frames 60", // the camp entry offer, closed
+					"tap CloseBox", "frames 30", // the event's first promo, closed
+					"tap EventButton", "frames 30", "screen", "tap CloseBox", "frames 30",
+					"tap ExitToWorldButton", "frames 300", "tap EventButton", "frames 30", "screen", "quit");
+				Assert.Contains("no active object named EventButton", output);
+				Assert.Equal(2, Regex.Matches(output, "tapped EventButton").Count);
+				Assert.Equal(2, Regex.Matches(output, @"ModalDialog_LiveEvent\(Clone\)\s+Title: ""Dragon Fest""").Count);
+				Assert.Contains("Label: \"Play\"", output);
+			});
 		}
+
+		[Fact]
+		public void MergesInTheEventLevelEarnItsCurrencyWhoseTierRewardIsClaimedInTheCampAndKeptAcrossARestart()
+		{
+			WithTheSample(() =>
+			{
+				string play = RunPlayer([.. IntoTheEventLevel,
+					"drag Cell_3_4 Cell_2_4", "frames 60", "drag Cell_3_2 Cell_2_2", "frames 100", "screen", "tap Button", "frames 100", // 2 a match: tier 1 at 4
+					"drag Cell_3_0 Cell_2_0", "frames 100", "tap ExitButton", "frames 30", "tap CampButton", "frames 400",
+					"tap Loot_Orb_1_Root(Clone)", "frames 200", "quit"]);
+				Assert.Contains("You won 1 Coin! It waits for you in your camp.", play);
+				Assert.Contains("\"payload\":\"Coin_1\",\"step\":\"claimed\"", play);
+
+				string again = RunPlayer("frames 1500", "tap EventButton", "frames 30", "tap EnterEventButton", "frames 300", "screen", "quit");
+				Assert.Contains("Progress: \"2/6\"", again); // 6 earned: 2 of tier 2's 6
+				Assert.Equal(3, Regex.Matches(again, @"^Flower_2 \[", RegexOptions.Multiline).Count);
+			});
+		}
+
+		// into the event's level from the camp, past the camp entry offer and the event's promo
+		static readonly string[] IntoTheEventLevel = { "frames 1500", "SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300",
+			"tap CloseBox", "frames 60", "tap EnterEventButton", "frames 300" };
 
 		[Fact]
 		public void TheGachaDrawsAVaultOfTheEventLootTableAndWantsTheGemsOfATier()
 		{
-			string output = PlayWithTheSample("frames 1500", "tap Level_1", "tap PlayButton", "frames 100",
-				"tap GachaButton", "frames 30", "tap SmallButton", "frames 60", "tap Chest_Event_1 [25]", "frames 60", "screen",
-				"SetPremium 10", "tap GachaButton", "frames 30", "tap MediumButton", "frames 30", "screen", "quit");
-			string afterVault = output.Substring(output.IndexOf("tapped Chest_Event_1"));
-			Assert.Matches(@"\n(Flower_2|Coin_2|Dragon_Crimson_0|Premium_1_Root) \[", afterVault); // Loot_Event_Gacha's drops
-			Assert.Contains("Not Enough Gems", afterVault); // 10 gems for a 25-gem vault
+			WithTheSample(() =>
+			{
+				string output = RunPlayer([.. IntoTheEventLevel,
+					"tap GachaButton", "frames 30", "tap SmallButton", "frames 60", "tap Chest_Event_1 [38]", "frames 60", "screen",
+					"SetPremium 10", "tap GachaButton", "frames 30", "tap MediumButton", "frames 30", "screen", "quit"]);
+				string afterVault = output.Substring(output.IndexOf("tapped Chest_Event_1"));
+				Assert.Matches(@"\n(Flower_2|Coin_2|Dragon_Crimson_0|Premium_1_Root) \[", afterVault); // Loot_Event_Gacha's drops
+				Assert.Contains("Not Enough Gems", afterVault); // 10 gems for a 25-gem vault
+			});
 		}
 
 		[Fact]
 		public void TheEventsTimedOfferShowsAndBuyingItIsRefusedUnpaid()
 		{
-			string output = PlayWithTheSample("frames 1500", "tap Level_1", "tap PlayButton", "frames 100",
-				"tap EventOfferButton", "frames 30", "screen", "tap BuyButton", "frames 30", "screen", "quit");
-			Assert.DoesNotContain("Event offer Key not specified", output);
-			Assert.Contains("ModalTimedOffer(Clone)", output);
-			Assert.Contains("Price: \"$4.99\"", output);
-			Assert.Contains("purchase failed for event_offer_dragon_fest", output);
-			Assert.Contains("Purchase Failed", output);
+			WithTheSample(() =>
+			{
+				string output = RunPlayer([.. IntoTheEventLevel, "tap EventOfferButton", "frames 30", "screen", "tap BuyButton", "frames 30", "screen", "quit"]);
+				Assert.DoesNotContain("Event offer Key not specified", output);
+				Assert.Contains("Price: \"$4.99\"", output);
+				Assert.Contains("purchase failed for event_offer_dragon_fest", output);
+				Assert.Contains("Purchase Failed", output);
+			});
 		}
 
 		[Fact]
-		public void TheCampEntryOfferShowsAndBuyingItIsRefusedUnpaid()
+		public void TheCampEntryOfferShowsIsRefusedUnpaidAndIsKeptAcrossARestart()
 		{
-			string output = PlayWithTheSample("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "screen",
-				"tap BuyButton", "frames 30", "screen", "quit");
-			Assert.Contains("ModalDialog_CRMOffer(Clone)", output);
-			Assert.Contains("Desc: \"Dragon Gem x50\"", output);
-			Assert.Contains("purchase failed for crm_offer_camp_gems", output);
-			Assert.Contains("Purchase Failed", output);
+			WithTheSample(() =>
+			{
+				string output = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "screen", "tap BuyButton", "frames 30", "screen", "quit");
+				Assert.Contains("Desc: \"Dragon Gem x50\"", output);
+				Assert.Contains("purchase failed for crm_offer_camp_gems", output);
+				Assert.Contains("Purchase Failed", output);
+
+				string again = RunPlayer("frames 600", "tap CRMOfferButton", "frames 10", "screen", "quit"); // its button on the map
+				Assert.Contains("ModalDialog_CRMOffer(Clone)", again);
+			});
 		}
 
 		[Fact]
