@@ -55,14 +55,16 @@ namespace Tests
 			WithTheSample(() =>
 			{
 				string output = RunPlayer("frames 1500", "tap EventButton", // a new player (dragon power 0) has no event button
-					"SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300", "tap CloseBox", "frames 60", // the camp entry offer, closed
+					"SetDragonPower 7", "tap CampButton", "tap PlayButton", "frames 300", "tap CloseBox", "frames 60", // the camp entry offer, closed
 					"tap CloseBox", "frames 30", // the event's first promo, closed
-					"tap EventButton", "frames 30", "screen", "tap CloseBox", "frames 30",
+					"tap EventButton", "frames 30", "screen", "tap EnterEventButton", "frames 30", // the event asks 8: its button only closes
 					"tap ExitToWorldButton", "frames 300", "tap EventButton", "frames 30", "screen", "quit");
 				Assert.Contains("no active object named EventButton", output);
 				Assert.Equal(2, Regex.Matches(output, "tapped EventButton").Count);
 				Assert.Equal(2, Regex.Matches(output, @"ModalDialog_LiveEvent\(Clone\)\s+Title: ""Dragon Fest""").Count);
-				Assert.Contains("Label: \"Play\"", output);
+				Assert.Contains("Label: \"Reach 8 dragon power to play.\"", output);
+				Assert.Contains("EnterEventButton\n          Label: \"Okay\"", output);
+				Assert.DoesNotContain("level = DragonFest", output);
 			});
 		}
 
@@ -84,9 +86,9 @@ namespace Tests
 			});
 		}
 
-		// into the event's level from the camp, past the camp entry offer and the event's promo
-		static readonly string[] IntoTheEventLevel = { "frames 1500", "SetDragonPower 10", "tap CampButton", "tap PlayButton", "frames 300",
-			"tap CloseBox", "frames 60", "tap EnterEventButton", "frames 300" };
+		// into the event's level from the camp, past the camp entry offer and through the event's promo
+		static readonly string[] IntoTheEventLevel = { "frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "tap CloseBox", "frames 30",
+			"SpawnObjectType Dragon_Crimson_2 3", "frames 100", "tap EnterEventButton", "frames 300" }; // the camp's dragon power past 8: the promo shows
 
 		[Fact]
 		public void TheGachaDrawsAVaultOfTheEventLootTableAndWantsTheGemsOfATier()
@@ -94,7 +96,7 @@ namespace Tests
 			WithTheSample(() =>
 			{
 				string output = RunPlayer([.. IntoTheEventLevel,
-					"tap GachaButton", "frames 30", "tap SmallButton", "frames 60", "tap Chest_Event_1 [38]", "frames 60", "screen",
+					"tap GachaButton", "frames 30", "tap SmallButton", "frames 60", "tap Chest_Event_1 [43]", "frames 60", "screen",
 					"SetPremium 10", "tap GachaButton", "frames 30", "tap MediumButton", "frames 30", "screen", "quit"]);
 				string afterVault = output.Substring(output.IndexOf("tapped Chest_Event_1"));
 				Assert.Matches(@"\n(Flower_2|Coin_2|Dragon_Crimson_0|Premium_1_Root) \[", afterVault); // Loot_Event_Gacha's drops
