@@ -89,8 +89,8 @@ namespace UnityEngine.Networking
 			m_op.m_done = true;
 		}
 
-		/// <summary>Another client's request in flight (the GameSparks stand-in's), awaited as these are.</summary>
-		internal static void Track(Task task) { lock (s_pending) s_pending.Add(task); }
+		/// <summary>Another client's request in flight (the GameSparks stand-in's, the game's HTTP adapter's), awaited as these are.</summary>
+		public static void Track(Task task) { lock (s_pending) s_pending.Add(task); }
 
 		/// <summary>Waits up to ms milliseconds for requests in flight, then forgets the finished ones.</summary>
 		internal static void AwaitPending(int ms)

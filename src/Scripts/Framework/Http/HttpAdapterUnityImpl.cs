@@ -37,6 +37,7 @@ namespace BrataRen.Framework.Http
 
         private IEnumerator waitForResponse(Task<Response> i_task, Action<string, HttpError, byte[], string, Dictionary<string, string>> i_callback)
         {
+            UnityEngine.Networking.UnityWebRequest.Track(i_task); // a request in flight, as the engine's own: frames do not outrun its answer
             while (!i_task.IsCompleted)
             {
                 yield return null;
