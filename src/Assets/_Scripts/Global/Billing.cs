@@ -127,6 +127,10 @@ public class Billing
             }
             LorraVex.GetCRMOfferService().SetPendingPurchaseOffer(null);
         }
+        else if (def.IsEventOffer)
+        {
+            GGTimedEventOfferManager.OnPurchaseEventOffer(GGEventManager.GetCurrentEvent());
+        }
         else if (def.IsSubscription)
         {
             DailyPass.NewDailyPassPurchased(def);
