@@ -274,6 +274,9 @@ namespace Tests
 			host.Execute("tap PlayButton");
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), level + " did not load");
 			Frames.Run(300);
+			host.Execute("tap Goal3");
+			Assert.Contains("Title: \"Quest 3\"", host.Execute("screen")); // each level's third goal slot opens its quest
+			host.Execute("tap Goal3");
 			host.Execute("Win");
 			Frames.Run(600);
 			for (int i = 0; i < 20 && SceneManager.GetActiveScene().name != "Scene_WorldMap"; i++)
