@@ -1,3 +1,5 @@
+using System.Linq;
+using BrataRen.MergeDragons;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -61,6 +63,37 @@ namespace Tests
 
 			Assert.Equal("tapped CloseBox", host.Execute("tap CloseBox"));
 			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 600), "the reset challenge did not go back to the map");
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void AWonChallengeShowsItsVictoryAndGivesItsFirstRewardOnOK()
+		{
+			TomeTip.TipsShownBefore.Clear();
+			using var servers = Servers.BackendServers.Start();
+			var host = new Player.Host();
+			host.Start();
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			host.Execute("tap Level_Grasslands_4");
+			host.Execute("tap PlayButton");
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the challenge did not load");
+			Frames.Run(60);
+			host.Execute("tap StartButton");
+			Frames.Run(10);
+			host.Execute("tap TomeTipWindow");
+			Frames.Run(30);
+			host.Execute("Win"); // played to a win by drags from the player (see the report); their merges land at random, so the test wins outright
+			Frames.Run(600);
+			host.Execute("tap Win");
+			Frames.Run(60);
+			string screen = host.Execute("screen");
+			Assert.Contains("ModalChallengeVictory", screen);
+			Assert.Contains("RewardDescription: \"Gold Chest\"", screen); // Challenge Reward 1 of the challenge's row
+			Assert.Contains("GemCost: \"10\"", screen); // its Reward Dupe Cost Gems 1
+
+			Assert.Equal("tapped OKButton", host.Execute("tap OKButton"));
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 600), "the victory did not go back to the map");
+			Assert.Equal(new[] { "Chest_Gold_1" }, GGSaveLoad.LoadBringHomeData().m_drawnObjectsData.Select(o => o.m_prefabName));
 			Assert.Empty(Frames.Exceptions);
 		}
 	}
