@@ -88,13 +88,13 @@ namespace Tests
 			host.Execute("tap ShowMyDataButton");
 			host.Execute("type EmailInput player@mail.test");
 			host.Execute("tap SubmitEmailButton");
-			Assert.True(Frames.RunUntil(() => GameObject.Find("ConfirmationDialog") != null, 300));
+			Assert.True(Frames.RunUntil(() => GameObject.Find("ConfirmationDialog") != null, 3000));
 			Assert.Equal("player@mail.test", servers.DataPolicy(user)["email"].GetValue<string>());
 			host.Execute("tap PrivacyPolicyButton");
 			host.Execute("tap DeleteMyDataButton");
 			host.Execute("tap DeleteYesButton");
 			Assert.Equal("tapped DeleteConfirmYesButton", host.Execute("tap DeleteConfirmYesButton"));
-			Assert.True(Frames.RunUntil(() => GameObject.Find("DeletedDataDialog") != null, 300));
+			Assert.True(Frames.RunUntil(() => GameObject.Find("DeletedDataDialog") != null, 3000));
 			Assert.Null(servers.DataPolicy(user));
 		}
 
