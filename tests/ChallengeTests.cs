@@ -14,9 +14,7 @@ namespace Tests
 		{
 			TomeTip.TipsShownBefore.Clear();
 			using var servers = Servers.BackendServers.Start();
-			var host = new Player.Host();
-			host.Start();
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			var host = Boot();
 
 
 			Assert.Equal("tapped Level_Grasslands_4", host.Execute("tap Level_Grasslands_4"));
@@ -71,12 +69,8 @@ namespace Tests
 		{
 			TomeTip.TipsShownBefore.Clear();
 			using var servers = Servers.BackendServers.Start();
-			var host = new Player.Host();
-			host.Start();
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
-			host.Execute("tap Level_Grasslands_4");
-			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the challenge did not load");
+			var host = Boot();
+			Enter(host, "Level_Grasslands_4");
 			Frames.Run(60);
 			host.Execute("tap StartButton");
 			Frames.Run(10);

@@ -115,14 +115,6 @@ namespace Tests
 
 		static int Count(string prefab) => DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == prefab);
 
-		static Player.Host Boot()
-		{
-			var host = new Player.Host();
-			host.Start();
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
-			return host;
-		}
-
 		static void EnterCamp(Player.Host host)
 		{
 			host.Execute("tap CampButton");

@@ -12,12 +12,8 @@ namespace Tests
 		public void AZomblinForcedOntoLevel1IsBeatenByALifeOrbsLife()
 		{
 			using var servers = Servers.BackendServers.Start();
-			var host = new Player.Host();
-			host.Start();
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
-			host.Execute("tap Level_1");
-			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+			var host = Boot();
+			Enter(host, "Level_1");
 			Frames.Run(30);
 			host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed; its cinematic plays
 			Frames.Run(100);

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Tests
 {
@@ -20,6 +21,23 @@ namespace Tests
 			Environment.SetEnvironmentVariable("GG_BACKEND_URL", "http://127.0.0.1:" + ports[0]);
 			Environment.SetEnvironmentVariable("NAKAMA_PORT", ports[1].ToString());
 			Frames.Reset();
+		}
+
+		/// <summary>A new engine on this test's persistentDataPath, booted by the player's host to the world map.</summary>
+		protected static Player.Host Boot()
+		{
+			var host = new Player.Host();
+			host.Start();
+			Xunit.Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			return host;
+		}
+
+		/// <summary>A map node tapped and its level played from its panel, as a player does.</summary>
+		protected static void Enter(Player.Host host, string node)
+		{
+			Xunit.Assert.Equal("tapped " + node, host.Execute("tap " + node));
+			Xunit.Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
+			Xunit.Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), node + " did not load");
 		}
 
 		/// <summary>What the last player run wrote to standard error (its errors, warnings and exceptions).</summary>

@@ -14,13 +14,9 @@ namespace Tests
 		{
 			using (Servers.BackendServers.Start())
 			{
-				var host = new Player.Host();
-				host.Start();
-				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+				var host = Boot();
 				Assert.Equal("no active object named Level_Grasslands_3", host.Execute("tap Level_Grasslands_3")); // locked until Level_1 is won
-				host.Execute("tap Level_1");
-				Assert.Equal("tapped PlayButton", host.Execute("tap PlayButton"));
-				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+				Enter(host, "Level_1");
 				Frames.Run(30);
 				host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed; its cinematic plays
 				Frames.Run(100);
@@ -91,12 +87,8 @@ namespace Tests
 		public void TheCampShowsItsNameAndListsItsQuests()
 		{
 			using var servers = Servers.BackendServers.Start();
-			var host = new Player.Host();
-			host.Start();
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
-			host.Execute("tap CampButton");
-			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "the camp did not load");
+			var host = Boot();
+			Enter(host, "CampButton");
 			Frames.Run(60);
 			Assert.Contains("Headline\n        Label: \"Your Camp\"", host.Execute("screen")); // a new player has no camp name of their own
 			host.Execute("tap Goal2");

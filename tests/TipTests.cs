@@ -7,14 +7,6 @@ namespace Tests
 	/// <summary>The tome tips (the tip window of the world map and of a level) and the cinematic a tip plays, as the player reaches them.</summary>
 	public class TipTests : EngineTest
 	{
-		static Player.Host Boot()
-		{
-			var host = new Player.Host();
-			host.Start();
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
-			return host;
-		}
-
 		[Fact]
 		public void ShowTutorialShowsEachPageOfTheTipAndAnUnknownIdShowsNothing()
 		{
@@ -47,9 +39,7 @@ namespace Tests
 			TomeTip.TipsShownBefore.Clear();
 			using var servers = Servers.BackendServers.Start();
 			Player.Host host = Boot();
-			host.Execute("tap Level_1");
-			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+			Enter(host, "Level_1");
 			Frames.Run(30);
 			GGCinematicController cinematic = InLevel_UIEventHandler.Instance.GGCinematicController;
 			Assert.False(cinematic.IsInCinematic());
@@ -78,9 +68,7 @@ namespace Tests
 			using (Servers.BackendServers.Start())
 			{
 				Player.Host host = Boot();
-				host.Execute("tap Level_1");
-				host.Execute("tap PlayButton");
-				Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), "Level_1 did not load");
+				Enter(host, "Level_1");
 				Frames.Run(30);
 				Assert.Contains("Header: \"Welcome to the Meadow!\"", host.Execute("screen"));
 

@@ -11,11 +11,9 @@ namespace Tests
 	public class WorldMapTests : EngineTest
 	{
 		/// <summary>A new engine on this test's persistentDataPath, booted to the world map.</summary>
-		static Player.Host Boot()
+		static new Player.Host Boot()
 		{
-			var host = new Player.Host();
-			host.Start();
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 3000), "the boot did not reach the world map");
+			var host = EngineTest.Boot();
 			Frames.Run(30);
 			return host;
 		}
@@ -270,9 +268,7 @@ namespace Tests
 		/// <summary>The level played from the map and won (the Win command), its tally tapped through, back on the map.</summary>
 		static void WinLevel(Player.Host host, string level)
 		{
-			Assert.Equal("tapped " + level, host.Execute("tap " + level));
-			host.Execute("tap PlayButton");
-			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_Level" && Game.GameState == GameStateID.InLevel, 3000), level + " did not load");
+			Enter(host, level);
 			Frames.Run(300);
 			host.Execute("tap Goal3");
 			Assert.Contains("Title: \"Quest 3\"", host.Execute("screen")); // each level's third goal slot opens its quest
