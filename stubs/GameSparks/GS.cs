@@ -120,8 +120,11 @@ namespace GameSparks.Core
                     onAnswer(answer);
                 }, null);
             });
-            UnityEngine.Networking.UnityWebRequest.Track(task);
+            Await(task, sync);
         }
+
+        // A request in flight holds each frame up to 20 ms until it is answered, as the engine's own requests do.
+        static void Await(Task task, System.Threading.SynchronizationContext sync) => sync.Post(_ => { if (!task.Wait(20)) Await(task, sync); }, null);
 
         static IDictionary<string, object> Error(string message)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityWebRequest, its download handlers and WWW. Real HTTP through System.Net.Http, run in the
+// Stand-in for the Unity engine: UnityWebRequest, its upload and download handlers and WWW. Real HTTP through System.Net.Http, run in the
 // background and observed through isDone (each frame waits up to 20 ms for requests in flight, so a local server answers within a frame or two).
 using System;
 using System.Collections.Generic;
@@ -15,6 +15,16 @@ namespace UnityEngine.Networking
 	}
 
 	public class DownloadHandlerBuffer : DownloadHandler { }
+
+	public class UploadHandler
+	{
+		internal byte[] m_data;
+	}
+
+	public class UploadHandlerRaw : UploadHandler
+	{
+		public UploadHandlerRaw(byte[] data) { m_data = data; }
+	}
 
 	public class DownloadHandlerAssetBundle : DownloadHandler
 	{
@@ -36,12 +46,15 @@ namespace UnityEngine.Networking
 		static readonly HttpClient s_client = new HttpClient();
 		static readonly List<Task> s_pending = new List<Task>();
 		UnityWebRequestAsyncOperation m_op;
+		readonly Dictionary<string, string> m_requestHeaders = new Dictionary<string, string>();
+		Dictionary<string, string> m_responseHeaders;
 
 		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 		public string url { get; set; }
 		public string method { get; set; }
 		public int timeout { get; set; }
 		public DownloadHandler downloadHandler { get; set; }
+		public UploadHandler uploadHandler { get; set; }
 		public bool isDone => m_op != null && m_op.isDone;
 		public string error { get; private set; }
 		public bool isNetworkError { get; private set; }
@@ -49,6 +62,9 @@ namespace UnityEngine.Networking
 		public long responseCode { get; private set; }
 		public ulong downloadedBytes => (ulong)(downloadHandler?.m_data?.Length ?? 0);
 		public float downloadProgress => isDone ? 1f : 0f;
+
+		public void SetRequestHeader(string name, string value) { m_requestHeaders[name] = value; }
+		public Dictionary<string, string> GetResponseHeaders() => m_responseHeaders;
 
 		public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
 
@@ -74,9 +90,19 @@ namespace UnityEngine.Networking
 					return;
 				}
 				using var request = new HttpRequestMessage(new HttpMethod(method), url);
+				if (uploadHandler != null) request.Content = new ByteArrayContent(uploadHandler.m_data ?? new byte[0]);
+				foreach (KeyValuePair<string, string> header in m_requestHeaders)
+				{
+					if (request.Headers.TryAddWithoutValidation(header.Key, header.Value) || request.Content == null) continue;
+					request.Content.Headers.Remove(header.Key);
+					request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+				}
 				using var cts = timeout > 0 ? new System.Threading.CancellationTokenSource(timeout * 1000) : new System.Threading.CancellationTokenSource();
 				using HttpResponseMessage response = await s_client.SendAsync(request, cts.Token);
 				responseCode = (long)response.StatusCode;
+				m_responseHeaders = new Dictionary<string, string>();
+				foreach (var header in response.Headers) m_responseHeaders[header.Key] = string.Join(",", header.Value);
+				foreach (var header in response.Content.Headers) m_responseHeaders[header.Key] = string.Join(",", header.Value);
 				byte[] data = await response.Content.ReadAsByteArrayAsync(cts.Token);
 				if (downloadHandler != null) downloadHandler.m_data = data;
 				if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
@@ -88,9 +114,6 @@ namespace UnityEngine.Networking
 			}
 			m_op.m_done = true;
 		}
-
-		/// <summary>Another client's request in flight (the GameSparks stand-in's, the game's HTTP adapter's), awaited as these are.</summary>
-		public static void Track(Task task) { lock (s_pending) s_pending.Add(task); }
 
 		/// <summary>Waits up to ms milliseconds for requests in flight, then forgets the finished ones.</summary>
 		internal static void AwaitPending(int ms)

@@ -3,125 +3,83 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Net.Http;
-using System.Threading.Tasks;
 using BrataRen.Framework.CoroutineController;
+using UnityEngine.Networking;
 
 namespace BrataRen.Framework.Http
 {
     /// <summary>
-    /// HTTP calls whose callback runs on the game's frame loop: the request runs in the background and a
-    /// coroutine of the coroutine controller hands its result over once it is done.
+    /// HTTP calls whose callback runs on the game's frame loop: a coroutine of the coroutine controller sends the
+    /// request as a UnityWebRequest, yields on it and hands its result over once it is done.
     /// Backend addresses go through GGEnvironment.ResolveUrl.
     /// </summary>
     public class HttpAdapterUnityImpl : IHttpAdapter
     {
         private readonly ICoroutineController coroutineController;
-        private readonly HttpClient client;
+        private readonly int timeoutSeconds;
 
         public HttpAdapterUnityImpl(ICoroutineController i_coroutineController, float i_timeoutSeconds)
         {
             coroutineController = i_coroutineController;
-            client = new HttpClient { Timeout = TimeSpan.FromSeconds(i_timeoutSeconds) };
+            timeoutSeconds = (int)Math.Ceiling(i_timeoutSeconds);
         }
 
         public void Post(string i_url, byte[] i_body, Action<string, HttpError, byte[], string, Dictionary<string, string>> i_callback, bool i_compressBody, Dictionary<string, string> i_headers)
         {
-            coroutineController.StartCoroutine(waitForResponse(send(HttpMethod.Post, i_url, i_body, i_compressBody, i_headers), i_callback));
+            coroutineController.StartCoroutine(send("POST", i_url, i_body, i_compressBody, i_headers, i_callback));
         }
 
         public void Put(string i_url, byte[] i_body, Action<string, HttpError, byte[], string, Dictionary<string, string>> i_callback, bool i_compressBody, Dictionary<string, string> i_headers)
         {
-            coroutineController.StartCoroutine(waitForResponse(send(HttpMethod.Put, i_url, i_body, i_compressBody, i_headers), i_callback));
+            coroutineController.StartCoroutine(send("PUT", i_url, i_body, i_compressBody, i_headers, i_callback));
         }
 
-        private IEnumerator waitForResponse(Task<Response> i_task, Action<string, HttpError, byte[], string, Dictionary<string, string>> i_callback)
+        private IEnumerator send(string i_method, string i_url, byte[] i_body, bool i_compressBody, Dictionary<string, string> i_headers, Action<string, HttpError, byte[], string, Dictionary<string, string>> i_callback)
         {
-            UnityEngine.Networking.UnityWebRequest.Track(i_task); // a request in flight, as the engine's own: frames do not outrun its answer
-            while (!i_task.IsCompleted)
+            byte[] body = i_body ?? new byte[0];
+            if (i_compressBody)
             {
-                yield return null;
-            }
-            Response response = i_task.Result;
-            i_callback?.Invoke(response.text, response.error, response.bytes, response.errorPayload, response.headers);
-        }
-
-        private async Task<Response> send(HttpMethod i_method, string i_url, byte[] i_body, bool i_compressBody, Dictionary<string, string> i_headers)
-        {
-            Response response = new Response();
-            try
-            {
-                HttpRequestMessage request = new HttpRequestMessage(i_method, GGEnvironment.ResolveUrl(i_url));
-                byte[] body = i_body ?? new byte[0];
-                if (i_compressBody)
+                MemoryStream compressed = new MemoryStream();
+                using (GZipStream gzip = new GZipStream(compressed, CompressionMode.Compress))
                 {
-                    MemoryStream compressed = new MemoryStream();
-                    using (GZipStream gzip = new GZipStream(compressed, CompressionMode.Compress))
-                    {
-                        gzip.Write(body, 0, body.Length);
-                    }
-                    body = compressed.ToArray();
+                    gzip.Write(body, 0, body.Length);
                 }
-                request.Content = new ByteArrayContent(body);
+                body = compressed.ToArray();
+            }
+
+            using (UnityWebRequest request = new UnityWebRequest(GGEnvironment.ResolveUrl(i_url), i_method))
+            {
+                request.uploadHandler = new UploadHandlerRaw(body);
+                request.downloadHandler = new DownloadHandlerBuffer();
+                request.timeout = timeoutSeconds;
                 if (i_compressBody)
                 {
-                    request.Content.Headers.ContentEncoding.Add("gzip");
+                    request.SetRequestHeader("Content-Encoding", "gzip");
                 }
                 if (i_headers != null)
                 {
                     foreach (KeyValuePair<string, string> header in i_headers)
                     {
-                        if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value))
-                        {
-                            request.Content.Headers.Remove(header.Key);
-                            request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                        }
+                        request.SetRequestHeader(header.Key, header.Value);
                     }
                 }
 
-                HttpResponseMessage httpResponse = await client.SendAsync(request);
-                response.bytes = await httpResponse.Content.ReadAsByteArrayAsync();
-                string text = System.Text.Encoding.UTF8.GetString(response.bytes);
-                response.headers = new Dictionary<string, string>();
-                foreach (KeyValuePair<string, IEnumerable<string>> header in httpResponse.Headers)
+                yield return request.SendWebRequest();
+
+                if (request.isNetworkError)
                 {
-                    response.headers[header.Key] = string.Join(",", header.Value);
+                    HttpError error = request.error == "Request timeout" ? HttpError.Timeout : HttpError.Client;
+                    i_callback?.Invoke(null, error, request.downloadHandler.data, request.error, request.GetResponseHeaders());
                 }
-                foreach (KeyValuePair<string, IEnumerable<string>> header in httpResponse.Content.Headers)
+                else if (request.isHttpError)
                 {
-                    response.headers[header.Key] = string.Join(",", header.Value);
-                }
-                if (httpResponse.IsSuccessStatusCode)
-                {
-                    response.text = text;
-                    response.error = HttpError.None;
+                    i_callback?.Invoke(null, HttpError.Client, request.downloadHandler.data, request.downloadHandler.text, request.GetResponseHeaders());
                 }
                 else
                 {
-                    response.error = HttpError.Client;
-                    response.errorPayload = text;
+                    i_callback?.Invoke(request.downloadHandler.text, HttpError.None, request.downloadHandler.data, null, request.GetResponseHeaders());
                 }
             }
-            catch (TaskCanceledException e)
-            {
-                response.error = HttpError.Timeout;
-                response.errorPayload = e.Message;
-            }
-            catch (Exception e)
-            {
-                response.error = HttpError.Client;
-                response.errorPayload = e.Message;
-            }
-            return response;
-        }
-
-        private class Response
-        {
-            public string text;
-            public HttpError error;
-            public byte[] bytes;
-            public string errorPayload;
-            public Dictionary<string, string> headers;
         }
     }
 }
