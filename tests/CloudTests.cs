@@ -60,7 +60,7 @@ namespace Tests
 			finally
 			{
 				Environment.SetEnvironmentVariable("FACEBOOK_USER", null);
-				Facebook.Unity.AccessToken.CurrentAccessToken = null;
+				Facebook.Unity.FB.LogOut();
 				Frames.Reset();
 				try { Directory.Delete(secondDevice, true); } catch (IOException) { }
 			}

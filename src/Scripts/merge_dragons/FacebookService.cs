@@ -1,5 +1,5 @@
-// Stands in for the Facebook sign-in service: a login signs in the Facebook user the setting FACEBOOK_USER names (the access
-// token is that user's id), else nobody and the login fails; no request is sent.
+// The Facebook sign-in service: a login goes through the Facebook SDK's login (FB) and succeeds when it answers with an
+// access token, else fails; no request is sent.
 using System;
 using Facebook.Unity;
 
@@ -40,19 +40,20 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
 
         public void Login(Action i_onSuccess, Action<bool> i_onFail)
         {
-            string user = Environment.GetEnvironmentVariable("FACEBOOK_USER");
-            if (string.IsNullOrEmpty(user))
+            FB.LogInWithReadPermissions(new[] { "public_profile" }, result =>
             {
-                if (i_onFail != null) i_onFail(false);
-                return;
-            }
-            AccessToken.CurrentAccessToken = new AccessToken(user, user);
-            if (i_onSuccess != null) i_onSuccess();
+                if (result.AccessToken == null)
+                {
+                    if (i_onFail != null) i_onFail(false);
+                    return;
+                }
+                if (i_onSuccess != null) i_onSuccess();
+            });
         }
 
         public void Logout(Action i_onSuccess, Action i_onFail)
         {
-            AccessToken.CurrentAccessToken = null;
+            FB.LogOut();
             if (i_onSuccess != null) i_onSuccess();
         }
 
