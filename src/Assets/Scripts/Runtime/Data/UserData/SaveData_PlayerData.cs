@@ -5,7 +5,7 @@ using BrataRen.MergeDragons.BrataRen.Game.RetentionChests.Victory;
 // player-wide data: currencies, event data, daily quest, challenge level time boost, the level the game was left in and the most recent home
 public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 {
-	public const int Format = 6;
+	public const int Format = 1;
 
 	static readonly CurrencyID[] s_currencies = { CurrencyID.Emblems, CurrencyID.Stone, CurrencyID.Premium, CurrencyID.Energy, CurrencyID.Life };
 	static readonly SyncData_Player.Keys[] s_amountKeys = { SyncData_Player.Keys.Emblems, SyncData_Player.Keys.Stone, SyncData_Player.Keys.Premium, SyncData_Player.Keys.Energy, SyncData_Player.Keys.Life };
@@ -202,23 +202,13 @@ public class SaveData_PlayerData : IBinarySerialization, ISyncObject
 				eventsData.Add(new SaveData_Event(r));
 			if (r.Read<bool>())
 				m_dailyQuestData = new SaveData_DailyQuest(r);
-		}
-		if (formatRead >= 2)
-		{
 			m_savedInLevelID = r.Read<string>();
 			m_mostRecentHomeID = r.Read<string>();
-		}
-		if (formatRead >= 3)
 			m_nextEnergyTimestamp = r.Read<ulong>();
-		if (formatRead >= 4 && r.Read<bool>())
-			m_shopData = new SaveData_Shop(r);
-		if (formatRead >= 5)
-		{
+			if (r.Read<bool>())
+				m_shopData = new SaveData_Shop(r);
 			m_timeOfLastDailyChest = r.Read<ulong>();
 			m_totalDailyChestsReceived = r.Read<int>();
-		}
-		if (formatRead >= 6)
-		{
 			int chestCount = r.Read<int>();
 			m_victoryChests = new List<SaveData_VictoryChest>(chestCount);
 			for (int i = 0; i < chestCount; ++i)
