@@ -20,6 +20,14 @@ namespace Tests
 				Frames.Run(30);
 				host.Execute("tap TomeTipWindow"); // the level's start tip (once only), read and closed; its cinematic plays
 				Frames.Run(100);
+				host.Execute("tap ToWinGoalStar"); // the to-win panel: what the level's win takes
+				Frames.Run(30);
+				string toWin = host.Execute("screen");
+				Assert.Contains("ICON: Flower_3", toWin); // its goal, one Flower_3
+				Assert.Contains("Count: \"1\"\n        Name: \"Tulip\"", toWin);
+				host.Execute("tap ToWinGoalStar"); // a second tap hides it
+				Frames.Run(30);
+				Assert.DoesNotContain("ToWinPanel", host.Execute("screen"));
 
 				Drag(host, At(3, 0), Board.GetCell(2, 0, false, false)); // three Flower_1: a Flower_2 in [2,0]
 				Frames.Run(60);
