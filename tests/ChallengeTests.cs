@@ -34,7 +34,11 @@ namespace Tests
 			host.Execute("tap TomeTipWindow");
 			Frames.Run(5);
 			Assert.Contains("CountdownText: \"3!\"", host.Execute("screen"));
-			Frames.Run(400);
+			Assert.True(Frames.RunUntil(() => Object.FindObjectOfType<Component_NGUI_ModalChallengeCountdown>()?.CountdownText.text == "Go!", 150), "the countdown did not reach its last number");
+			Frames.Run(15); // its hide
+			Assert.DoesNotContain("CountdownText", host.Execute("screen")); // the countdown ends at its last number, and the clock starts then
+			Assert.InRange(GGChallengeLevelController.Instance.TimeLeftInSeconds, 19.5f, 19.95f);
+			Frames.Run(300);
 			Assert.InRange(GGChallengeLevelController.Instance.TimeLeftInSeconds, 5f, 15f);
 
 			// with 30% of the time left the clock stops for the shop tip, which leads into the shop; closing the shop restarts it

@@ -46,6 +46,10 @@ public class Component_NGUI_UITransition : MonoBehaviour
     // fireHiddenEventToo: the dialog-closed sound is played as the UI goes away.
     public void HideWithParams(bool fireHiddenEventToo)
     {
+        if (!IsShowing && m_running != null)
+        {
+            return; // a hide already under way goes on
+        }
         IsShowing = false;
         if (!gameObject.activeInHierarchy)
         {
