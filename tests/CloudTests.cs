@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using BrataRen.Framework.Services.GameBackend.Authentication;
 using BrataRen.MergeDragons;
 using UnityEngine;
 using Xunit;
@@ -12,16 +11,25 @@ namespace Tests
 	public class CloudTests : EngineTest
 	{
 		[Fact]
-		public void AFirstStartSignsANewPlayerInAndARestartTheSamePlayer()
+		public void AFirstStartSignsANewPlayerInAndARestartIsStillSignedInAndGetsItsSegments()
 		{
-			using var servers = Servers.BackendServers.Start();
-			string first = RunPlayer("frames 1500", "quit");
-			Match signedIn = Regex.Match(first, @"Saving GameSparks Player ID to the local database\. Player ID is: (\w+)");
-			Assert.True(signedIn.Success, "the first start signed no new player in");
+			Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", SampleConfig());
+			try
+			{
+				using var servers = Servers.BackendServers.Start();
+				string first = RunPlayer("frames 1500", "quit");
+				Assert.Matches(@"Saving GameSparks Player ID to the local database\. Player ID is: \w+", first);
 
-			new Player.Host().Start();
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap && GameSparks.Core.GS.Authenticated, 3000));
-			Assert.Equal(signedIn.Groups[1].Value, LorraVex.GetGameBackendService().GetModule<AuthenticationGBSModule>().PlayerId);
+				// the device's session is kept: the boot's early request for the player's segments is answered
+				string restart = RunPlayer("frames 1500", "quit");
+				Assert.Contains("Already authenticated with GameSparks", restart);
+				Assert.Contains("Segments: all_players", restart);
+				Assert.DoesNotContain("NOTAUTHORIZED", restart);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", null);
+			}
 		}
 	
 		[Fact]

@@ -1,7 +1,8 @@
 // Stand-in for GameSparks.Core.GS (the GameSparks backend SDK): a client of the GameSparks server stand-in (stubs/Servers) at
 // GAMESPARKS_URL (default GG_BACKEND_URL + "/gamesparks", http://127.0.0.1:8780/gamesparks). The service becomes available
 // once that server answers the connection (GameSparksAvailable(true)), else GameSparksAvailable(false); requests are posted as
-// JSON and their answers handed to the frame loop. The device is the data folder: one DeviceId per persistentDataPath.
+// JSON and their answers handed to the frame loop. The device is the data folder: one DeviceId per persistentDataPath; its session
+// (the auth token the server answered) is kept in its PlayerPrefs, so a restart is signed in as before until the server forgets it.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -41,6 +42,7 @@ namespace GameSparks.Core
         static bool s_available, s_connecting;
         static string s_authToken;
         static Action<bool> s_onAvailable;
+        const string k_tokenKey = "gamesparks.authtoken";
 
         public static bool Available { get { return Session() && s_available; } }
         public static bool Authenticated { get { return Session() && s_authToken != null; } }
@@ -62,6 +64,7 @@ namespace GameSparks.Core
                 {
                     s_connecting = false;
                     s_available = !answer.ContainsKey("error");
+                    if (s_available && !answer.ContainsKey("authToken")) Remember(null); // the server does not know the kept session
                     s_onAvailable?.Invoke(s_available);
                 });
             }
@@ -73,9 +76,16 @@ namespace GameSparks.Core
             {
                 s_engine = UnityEngine.Frames.Sync;
                 s_available = s_connecting = false;
-                s_authToken = null;
+                s_authToken = UnityEngine.PlayerPrefs.HasKey(k_tokenKey) ? UnityEngine.PlayerPrefs.GetString(k_tokenKey) : null;
             }
             return true;
+        }
+
+        static void Remember(string authToken)
+        {
+            s_authToken = authToken;
+            if (authToken == null) UnityEngine.PlayerPrefs.DeleteKey(k_tokenKey);
+            else UnityEngine.PlayerPrefs.SetString(k_tokenKey, authToken);
         }
 
         internal static string Url
@@ -116,7 +126,7 @@ namespace GameSparks.Core
                 sync.Post(_ =>
                 {
                     if (engine != s_engine) return;
-                    if (answer.TryGetValue("authToken", out object t) && t is string authToken) s_authToken = authToken;
+                    if (answer.TryGetValue("authToken", out object t) && t is string authToken) Remember(authToken);
                     onAnswer(answer);
                 }, null);
             });

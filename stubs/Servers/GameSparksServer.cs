@@ -1,7 +1,8 @@
 // Stand-in for the GameSparks backend the game's adapters talk to (at GAMESPARKS_URL, POSTed JSON requests): device sign-in makes a
-// player per device and signs it back in; a Facebook sync links the player to that Facebook user (devices of one user are one
+// player per device and signs it back in, a session kept per device (its token signs the device's player in on the device's
+// next start, while the server runs); a Facebook sync links the player to that Facebook user (devices of one user are one
 // player); the log events of the game's adapters and CRM services are answered from what is stored per player (game data set whole
-// or in part, push registrations, stats, redeemed codes, collected gifts). Codes, gifts, user segments and application settings are
+// or in part, redeemed codes, collected gifts; push registrations and stats are acknowledged). Codes, gifts, user segments and application settings are
 // what an operator would configure: read from the JSON file GAMESPARKS_CONFIG names (sample: stubs/Servers/gamesparks.sample.json);
 // without it there are none. Players live in memory while the server runs.
 using System;
@@ -19,9 +20,7 @@ namespace Servers
 		sealed class Player
 		{
 			public string Id;
-			public string FacebookUser;
 			public readonly Dictionary<string, string> Data = new Dictionary<string, string>();
-			public readonly Dictionary<string, string> Stats = new Dictionary<string, string>();
 			public readonly HashSet<string> Codes = new HashSet<string>();
 			public readonly HashSet<string> Gifts = new HashSet<string>();
 		}
@@ -30,7 +29,8 @@ namespace Servers
 		readonly JsonObject m_config;
 		readonly Dictionary<string, Player> m_players = new Dictionary<string, Player>();
 		readonly Dictionary<string, Player> m_devices = new Dictionary<string, Player>();
-		readonly Dictionary<string, Player> m_tokens = new Dictionary<string, Player>();
+		// each session's device: its player is the device's, also after a Facebook sync moved the device to another player
+		readonly Dictionary<string, string> m_sessions = new Dictionary<string, string>();
 		readonly Dictionary<string, Player> m_servogramUsers = new Dictionary<string, Player>();
 		readonly Dictionary<string, Player> m_facebookUsers = new Dictionary<string, Player>();
 
@@ -47,21 +47,24 @@ namespace Servers
 				switch (type)
 				{
 					case ".ConnectRequest":
-						return Ok(new JsonObject { ["@class"] = ".ConnectResponse" });
+						// a device that comes back with a session the server keeps is still signed in
+						var connected = new JsonObject { ["@class"] = ".ConnectResponse" };
+						if (r.Authorization != null && m_sessions.ContainsKey(r.Authorization)) connected["authToken"] = r.Authorization;
+						return Ok(connected);
 					case ".DeviceAuthenticationRequest":
 						string deviceId = Attribute(r, "deviceId");
 						if (string.IsNullOrEmpty(deviceId)) return Error(".AuthenticationResponse", new { deviceId = "REQUIRED" });
 						bool newPlayer = !m_devices.TryGetValue(deviceId, out Player player);
 						if (newPlayer) m_devices[deviceId] = player = NewPlayer();
 						string token = Guid.NewGuid().ToString("N");
-						m_tokens[token] = player;
+						m_sessions[token] = deviceId;
 						return Ok(new JsonObject { ["@class"] = ".AuthenticationResponse", ["authToken"] = token, ["userId"] = player.Id, ["newPlayer"] = newPlayer });
 					case ".LogEventRequest":
-						if (r.Authorization == null || !m_tokens.TryGetValue(r.Authorization, out Player signedIn))
+						if (r.Authorization == null || !m_sessions.TryGetValue(r.Authorization, out string device))
 						{
 							return Error(".LogEventResponse", new { authentication = "NOTAUTHORIZED" });
 						}
-						return LogEvent(r, signedIn);
+						return LogEvent(r, m_devices[device]);
 				}
 				return Error(".ErrorResponse", new { @class = "UNKNOWN" });
 			}
@@ -119,7 +122,6 @@ namespace Servers
 					if (!m_facebookUsers.TryGetValue(facebookUser, out Player linked))
 					{
 						m_facebookUsers[facebookUser] = linked = player;
-						player.FacebookUser = facebookUser;
 					}
 					m_servogramUsers[Attribute(r, "servogramUserID")] = linked;
 					foreach (string device in m_devices.Where(d => d.Value == signedIn).Select(d => d.Key).ToList()) m_devices[device] = linked;
@@ -132,10 +134,8 @@ namespace Servers
 					}
 					return Result(data);
 				case "pushNotificationsRegisterClient":
-					player.Stats["pushID:" + Attribute(r, "clientPlatform")] = Attribute(r, "pushID");
 					return Result(new JsonObject { ["registrationId"] = player.Id + ":" + Attribute(r, "clientPlatform") });
 				case "updateGameStats":
-					player.Stats[Attribute(r, "stat")] = Attribute(r, "value");
 					return Result(new JsonObject());
 				case "crmGetUserSegments":
 					JsonObject segments = m_config["segments"]?.AsObject() ?? new JsonObject();
