@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.IO;
+using System.Text.RegularExpressions;
 using BrataRen.Framework.Services.DataPolicy;
 using BrataRen.MergeDragons;
 using UnityEngine;
@@ -72,9 +74,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheSettingsPrivacyButtonReachesShowMyDataAndDeleteMyDataOnTheServer()
+		public void TheSettingsPrivacyButtonReachesShowMyDataWithTheMailedCodeAndDeleteMyDataOnTheServer()
 		{
-			using var servers = Servers.BackendServers.Start();
+			var mail = new StringWriter();
+			TextWriter log = TextWriter.Synchronized(mail); // the servers' log, where the GDPR server writes the mails it sends
+			using var servers = Servers.BackendServers.Start(log);
 			var host = new Player.Host();
 			host.Start();
 			Frames.Run(30);
@@ -90,6 +94,21 @@ namespace Tests
 			host.Execute("tap SubmitEmailButton");
 			Assert.True(Frames.RunUntil(() => GameObject.Find("ConfirmationDialog") != null, 3000));
 			Assert.Equal("player@mail.test", servers.DataPolicy(user)["email"].GetValue<string>());
+			string LastCode() { lock (log) return Regex.Matches(mail.ToString(), @"GDPR mail to player@mail\.test: your verification code is (\d{6})")[^1].Groups[1].Value; }
+			string code = LastCode();
+			host.Execute("type CodeInput " + (code == "000000" ? "000001" : "000000"));
+			host.Execute("tap SubmitCodeButton");
+			Assert.True(Frames.RunUntil(() => GameObject.Find("ErrorDialog") != null, 3000), "a wrong code was not refused");
+			host.Execute("tap ErrorOkButton");
+			host.Execute("tap PrivacyPolicyButton");
+			host.Execute("tap ShowMyDataButton");
+			host.Execute("type EmailInput player@mail.test");
+			host.Execute("tap SubmitEmailButton");
+			Assert.True(Frames.RunUntil(() => GameObject.Find("ConfirmationDialog") != null, 3000));
+			host.Execute("type CodeInput " + LastCode());
+			host.Execute("tap SubmitCodeButton");
+			Assert.True(Frames.RunUntil(() => GameObject.Find("SuccessDialog") != null, 3000), "the mailed code was not accepted");
+			host.Execute("tap SuccessOkButton");
 			host.Execute("tap PrivacyPolicyButton");
 			host.Execute("tap DeleteMyDataButton");
 			host.Execute("tap DeleteYesButton");

@@ -42,7 +42,7 @@ namespace Servers
 		/// <summary>The push contact the messaging route keeps for a player (by its id, the ZID), or null.</summary>
 		public JsonNode PushContact(string zid) { lock (m_gg.m_contacts) return m_gg.m_contacts.TryGetValue(zid, out JsonObject c) ? c.DeepClone() : null; }
 
-		BackendServers(TextWriter log) { m_log = log; }
+		BackendServers(TextWriter log) { m_log = m_gg.Log = log; }
 
 		/// <summary>Starts both servers; log, if given, gets one line per request.</summary>
 		public static BackendServers Start(TextWriter log = null)

@@ -2,12 +2,14 @@
 // The A/B tests and the EOS experiments (live events, offers) are what the file GG_LIVE_CONFIG names holds (sample:
 // stubs/Servers/live.sample.json); each player's variant is chosen once and kept; without the file no test, event or offer
 // runs. It verifies no receipt. It keeps the player reports it is
-// sent and each player's data policy record (terms, consent, e-mail); a player's moderation state (warned, banned) is what
+// sent and each player's data policy record (terms, consent, e-mail; the code it mails to an e-mail, written to its log, verifies
+// it); a player's moderation state (warned, banned) is what
 // the bans file that GG_BANS_FILE names holds for that player.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using static Servers.BackendServers;
@@ -21,6 +23,9 @@ namespace Servers
 		readonly HashSet<string> m_informed = new HashSet<string>();
 		// the data policy record of each player, by user id
 		readonly Dictionary<string, JsonObject> m_policies = new Dictionary<string, JsonObject>();
+		// the verification code last mailed to each e-mail, and where the mails go (the servers' log)
+		readonly Dictionary<string, string> m_codes = new Dictionary<string, string>();
+		internal TextWriter Log;
 		// the push contact of each player, by id
 		internal readonly Dictionary<string, JsonObject> m_contacts = new Dictionary<string, JsonObject>();
 		// the variant each player was given, by "<player>/<test or experiment>", and the status each player notified per test
@@ -64,7 +69,18 @@ namespace Servers
 					Policy(r, "consent", r.Path == "/consent/accept" ? "ACCEPT" : "DENY")["locale"] = Field(r, "locale");
 					return Ok(new { responseTimestamp = now });
 				case "POST /personal-data/show":
+					string code = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
+					lock (m_codes) m_codes[Field(r, "email") ?? ""] = code;
+					Log?.WriteLine("GDPR mail to " + Field(r, "email") + ": your verification code is " + code);
+					Policy(r, "email", Field(r, "email"));
+					return Ok(new { responseTimestamp = now, userdata = Held(r) });
 				case "POST /personal-data/verify-email":
+					string mailed;
+					lock (m_codes) m_codes.TryGetValue(Field(r, "email") ?? "", out mailed);
+					if (mailed == null || mailed != Field(r, "emailVerificationCode"))
+					{
+						return (400, ToJson(new { errorCode = "INVALID_VERIFICATION_CODE", errorMessage = "the code is not the one sent to this e-mail" }));
+					}
 					Policy(r, "email", Field(r, "email"));
 					return Ok(new { responseTimestamp = now, userdata = Held(r) });
 				case "POST /user/data":
