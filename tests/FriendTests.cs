@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -104,8 +105,57 @@ namespace Tests
 			Session(m_pathB, "?Reason: \"Harassment\"");
 		}
 
+		[Fact]
+		public void AnInviteSentCountsOnceADayAndTheServerKeepsTheCount()
+		{
+			using var servers = Servers.BackendServers.Start();
+			Player.Host host = Boot();
+			host.Execute("SetDragonPower 10");
+			Enter(host, "CampButton");
+			Assert.True(Frames.RunUntil(() => GameObject.Find("FriendHubButton") != null, 600));
+			host.Execute("tap FriendHubButton");
+			Assert.True(Frames.RunUntil(() => GameObject.Find("CampNameInput") != null, 600));
+			host.Execute("type CampNameInput Alpha");
+			host.Execute("tap SaveButton");
+			Assert.True(Frames.RunUntil(() => host.Execute("tap Button") == "tapped Button", 600));
+			host.Execute("tap FriendHubButton");
+			var friends = BrataRen.MergeDragons.LorraVex.GetFriendService();
+			Assert.True(Frames.RunUntil(() => GameObject.Find("SendInviteButton") != null, 600));
+			host.Execute("tap SendInviteButton"); // shared; counted a moment later
+			Assert.True(Frames.RunUntil(() => friends.GetMyUserModel().InvitesSent == 1 && friends.IsSocialInviteInCooldown(), 600));
+			host.Execute("tap SendInviteButton"); // the same day: not counted
+			Frames.Run(300);
+			Assert.Equal(1, friends.GetMyUserModel().InvitesSent);
+			Assert.False(friends.CanClaimSocialDragon());
+			host.Execute("quit");
+
+			new Player.Host().Start(); // back in the camp: the count is the server's
+			friends = BrataRen.MergeDragons.LorraVex.GetFriendService();
+			Assert.True(Frames.RunUntil(() => friends.GetMyUserModel() != null, 3000));
+			Assert.Equal(1, friends.GetMyUserModel().InvitesSent);
+			Assert.True(friends.IsSocialInviteInCooldown());
+		}
+
+		[Fact]
+		public void AChildTheOperatorListsGetsChildModeOnTheNextStart()
+		{
+			string children = Path.Combine(DataPath, "children.json");
+			Environment.SetEnvironmentVariable("NAKAMA_CHILDREN_FILE", children);
+			using var servers = Servers.BackendServers.Start();
+			Player.Host host = Boot();
+			File.WriteAllText(children, "[\"" + BrataRen.MergeDragons.LorraVex.GetUserService().GetUserID() + "\"]");
+			host.Execute("quit");
+			new Player.Host().Start(); // its sign-in to Nakama asks whether the player is a child
+			Assert.True(Frames.RunUntil(() => PlayerPrefs.GetInt("child_mode_on", 0) == 1, 3000));
+			Frames.Quit();
+			string child = RunPlayer("SetDragonPower 10", "frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit");
+			Assert.Contains("Scene_Level", child);
+			Assert.DoesNotContain("FriendHubButton", child); // no friends for a child
+		}
+
 		public override void Dispose()
 		{
+			Environment.SetEnvironmentVariable("NAKAMA_CHILDREN_FILE", null);
 			Environment.SetEnvironmentVariable("GG_BANS_FILE", null);
 			base.Dispose();
 			try { Directory.Delete(m_pathB, true); } catch (IOException) { }

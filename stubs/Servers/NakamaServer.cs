@@ -1,9 +1,12 @@
 // Stand-in for the Nakama server, its REST API as the NakamaClient package calls it for the game: device accounts with JWT
 // sessions, storage objects, friends (requests, accepting, blocking) and notifications (friend requests, gifts) kept in memory,
-// and the game's RPCs answered from what the players stored (profiles and tags, stats, gifts, a friend's camp). A player that the
-// bans file (GG_BANS_FILE, as the moderation route reads it) holds banned is refused.
+// and the game's RPCs answered from what the players stored (profiles and tags, stats, gifts, invites sent and social rewards
+// claimed, a friend's camp, Facebook links, a second device joining an account); an RPC it doesn't know is refused. A player that
+// the bans file (GG_BANS_FILE, as the moderation route reads it) holds banned is refused; a player whose user id the file
+// NAKAMA_CHILDREN_FILE lists (["<user id>", …]) is a child.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -17,11 +20,16 @@ namespace Servers
 	{
 		sealed class Account
 		{
-			public string Id, Username, DeviceId, DisplayName, AvatarUrl, FacebookId;
+			public string Id, Username, DisplayName, AvatarUrl, FacebookId;
+			public List<string> Devices = new List<string>();
 			public JsonObject Metadata = new JsonObject();
 			public string Created = Now();
 			public List<string> GiftRecipients = new List<string>();
 			public long GiftReset;
+			// the invites that count towards the next social reward (their times, ms), when the next one counts, rewards claimed
+			public List<long> Invites = new List<long>();
+			public long InviteReset;
+			public int RewardsClaimed;
 			public readonly List<JsonObject> Notifications = new List<JsonObject>();
 		}
 
@@ -30,6 +38,10 @@ namespace Servers
 		// Nakama's notification codes the game reads: a friend request received, a friend request accepted; the game's gift
 		const int k_codeFriendRequest = -2, k_codeFriendAccepted = -3, k_codeGift = 10;
 		const long k_giftPeriodMs = 24 * 3600 * 1000L;
+		// the game's social dragon: an invite a day counts (GGSocialFriendsService), 4 of them earn it (GGNakamaFriendService's
+		// INVITE_LIMIT), 9 at most (Component_NGUI_SocialDragonProgress)
+		const long k_invitePeriodMs = 23 * 3600 * 1000L;
+		const int k_invitesPerReward = 4, k_rewardLimit = 9;
 
 		// Nakama's default session key: tokens stay valid across restarts of this server, their accounts come back from them
 		static readonly byte[] s_sessionKey = Encoding.UTF8.GetBytes("defaultencryptionkey");
@@ -52,7 +64,7 @@ namespace Servers
 				switch (r.Method + " " + r.Path)
 				{
 					case "GET /v2/account":
-						return Ok(new { user = User(me), wallet = "{}", devices = me.DeviceId == null ? new object[0] : new object[] { new { id = me.DeviceId } } });
+						return Ok(new { user = User(me), wallet = "{}", devices = me.Devices.Select(d => new { id = d }).ToArray() });
 					case "POST /v2/account/link/facebook":
 						// the Facebook stand-in's access token is its user's id
 						me.FacebookId = r.Body?["token"]?.GetValue<string>();
@@ -148,14 +160,14 @@ namespace Servers
 			}
 			string deviceId = r.Body?["id"]?.GetValue<string>();
 			if (string.IsNullOrEmpty(deviceId)) return Error(400, 3, "Device ID is required.");
-			Account account = m_accounts.Values.FirstOrDefault(a => a.DeviceId == deviceId);
+			Account account = m_accounts.Values.FirstOrDefault(a => a.Devices.Contains(deviceId));
 			if (account != null && Banned(account)) return Error(403, 7, "User account banned.");
 			bool created = account == null;
 			if (created)
 			{
 				if (r.Query["create"] == "false") return Error(404, 5, "User account not found.");
 				string id = Guid.NewGuid().ToString();
-				account = m_accounts[id] = new Account { Id = id, DeviceId = deviceId, Username = r.Query["username"] ?? id.Replace("-", "").Substring(0, 10) };
+				account = m_accounts[id] = new Account { Id = id, Devices = { deviceId }, Username = r.Query["username"] ?? id.Replace("-", "").Substring(0, 10) };
 			}
 			return Ok(new { created, token = Token(account, 2 * 3600), refresh_token = Token(account, 30 * 24 * 3600) });
 		}
@@ -242,15 +254,69 @@ namespace Servers
 					answer = new { status_code = 0, payload = new { tag = me.Metadata["tag"]?.GetValue<string>() } };
 					break;
 				case "is_child":
-					me.Metadata["servogram_id"] = input?["servogram_id"]?.GetValue<string>();
-					answer = new { status_code = -3 };     // not a child
+					string servogramId = input?["servogram_id"]?.GetValue<string>();
+					me.Metadata["servogram_id"] = servogramId;
+					string children = Setting("NAKAMA_CHILDREN_FILE", null);
+					bool child = children != null && File.Exists(children)
+						&& JsonNode.Parse(File.ReadAllText(children)) is JsonArray listed && listed.Any(c => c?.GetValue<string>() == servogramId);
+					answer = new { status_code = child ? 1 : -3 };     // -3: not a child
 					break;
 				case "update_user_stats":
 					foreach (var stat in input?.AsObject() ?? new JsonObject()) me.Metadata[stat.Key] = stat.Value?.DeepClone();
 					answer = new { status_code = 0, payload = new { } };
 					break;
 				case "get_metadata":
-					answer = new { status_code = 0, payload = new { gifts = Gifts(me), invite = new { rewards_claimed = 0, invites_sent = 0, reset_timestamp = 0 } } };
+					answer = new { status_code = 0, payload = new { gifts = Gifts(me), invite = new { rewards_claimed = me.RewardsClaimed, invites_sent = me.Invites.Count, reset_timestamp = me.InviteReset } } };
+					break;
+				case "send_social_network_invite":
+					// an invite counts once the last counted one's day is over; the answer's time is when the next one counts
+					long sentMs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+					bool counts = sentMs >= me.InviteReset;
+					if (counts)
+					{
+						me.Invites.Add(sentMs);
+						me.InviteReset = sentMs + k_invitePeriodMs;
+					}
+					answer = new { status_code = counts ? 0 : -1, payload = new { timestamp = me.InviteReset } };
+					break;
+				case "claim_social_reward":
+					bool granted = me.Invites.Count >= k_invitesPerReward && me.RewardsClaimed < k_rewardLimit;
+					if (granted)
+					{
+						me.Invites.Clear();
+						me.RewardsClaimed++;
+					}
+					answer = new { status_code = granted ? 0 : -1 };
+					break;
+				case "unlink_facebook":
+					me.FacebookId = null;
+					answer = new { status_code = 0 };
+					break;
+				case "hijack_facebook_link":
+					// the Facebook user is taken from whichever account holds it, so that the caller can link it
+					string facebookUser = input?["fb_token"]?.GetValue<string>();
+					if (string.IsNullOrEmpty(facebookUser))
+					{
+						answer = new { status_code = -1 };
+						break;
+					}
+					foreach (Account holder in m_accounts.Values.Where(a => a.FacebookId == facebookUser)) holder.FacebookId = null;
+					answer = new { status_code = 0 };
+					break;
+				case "set_as_secondary_device":
+					// the caller's devices join the account of the cloud save it takes (its tag, else its Facebook user's): they sign in
+					// to it from now on; with no such account, -4 (the caller links its Facebook user to its own account instead)
+					string tag = input?["tag"]?.GetValue<string>(), token = input?["token"]?.GetValue<string>();
+					Account primary = m_accounts.Values.FirstOrDefault(a => tag != null && a.Metadata["tag"]?.GetValue<string>() == tag)
+						?? m_accounts.Values.FirstOrDefault(a => token != null && a.FacebookId == token);
+					if (primary == null || primary == me) answer = new { status_code = -4 };
+					else if (token != null && primary.FacebookId != null && primary.FacebookId != token) answer = new { status_code = -1 };
+					else
+					{
+						primary.Devices.AddRange(me.Devices);
+						me.Devices.Clear();
+						answer = new { status_code = 0 };
+					}
 					break;
 				case "find_user_by_tag":
 					string wanted = input?["tag"]?.GetValue<string>();
@@ -288,8 +354,7 @@ namespace Servers
 					answer = camp.Count == 2 ? (object)new { status_code = 1, payload = camp } : new { status_code = -1 };
 					break;
 				default:
-					answer = new { status_code = 0, payload = new { } };
-					break;
+					return Error(404, 5, "RPC function not found");
 			}
 			return Ok(new { id, payload = ToJson(answer) });
 		}
