@@ -2,8 +2,8 @@
 // player per device and signs it back in, a session kept per device (its token signs the device's player in on the device's
 // next start, while the server runs); a Facebook sync links the player to that Facebook user (devices of one user are one
 // player); the log events of the game's adapters and CRM services are answered from what is stored per player (game data set whole
-// or in part, redeemed codes, collected gifts; push registrations and stats are acknowledged). Codes, gifts, user segments and application settings are
-// what an operator would configure: read from the JSON file GAMESPARKS_CONFIG names (sample: stubs/Servers/gamesparks.sample.json);
+// or in part, redeemed codes, collected gifts; push registrations and stats are acknowledged). Codes, gifts, user segments and
+// application settings are what an operator would configure: read from the JSON file GAMESPARKS_CONFIG names (sample: stubs/Servers/gamesparks.sample.json);
 // without it there are none. Players live in memory while the server runs.
 using System;
 using System.Collections.Generic;
