@@ -49,6 +49,7 @@ namespace Tests
 				Frames.Run(300);
 				string map = host.Execute("screen");
 				Assert.Contains("StarCount\n        Label: \"2\"", map);
+				Assert.Contains(Level1Stars, map); // its place on the map shows the two stars won of three
 				Assert.Contains("Level_Grasslands_3\n        Name: \"Grasslands 3\"", map);
 				Assert.Empty(Frames.Exceptions);
 				host.Execute("quit");
@@ -57,7 +58,11 @@ namespace Tests
 			string restart = RunPlayer("frames 1500", "screen", "quit");
 			Assert.Contains("StarCount\n        Label: \"2\"", restart);
 			Assert.Contains("Name: \"Grasslands 3\"", restart);
+			Assert.Contains(Level1Stars, restart);
 		}
+
+		const string Level1Stars = "Level_1\n        Name: \"Meadow\"\n        Stars\n          MapLevel_StarPair(Clone)\n            Star_Filled\n"
+			+ "          MapLevel_StarPair(Clone)\n            Star_Filled\n          MapLevel_StarPair(Clone)\n            Star_Unfilled\n";
 
 		[Fact]
 		public void TheDiscoveryButtonIsBackWhenARestartGoesIntoTheLevel()
