@@ -72,6 +72,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheLevelPanelOffersAVideoWithTooFewChalicesAndNoVideoIsReady()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			host.Execute("SetEnergy 0");
+			host.Execute("tap Level_1");
+			Frames.Run(30);
+			Assert.True(WorldMap_UIEventHandler.Instance.LevelInfoPanelScript.rewardedVideoButton.activeInHierarchy); // the panel's own button
+			Assert.Equal("tapped RewardedVideoButton", host.Execute("tap RewardedVideoButton"));
+			Frames.Run(10);
+			Assert.Contains("ModalEarnChaliceWithVideo(Clone)", host.Execute("screen"));
+			host.Execute("tap WatchButton");
+			Frames.Run(30);
+			Assert.Equal(0, Currencies.GetCurrencyAmount(CurrencyID.Energy)); // no video ready, no chalice
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
 		public void NotEnoughGemsForChalicesLeadsToTheGemMenu()
 		{
 			using var servers = Servers.BackendServers.Start();
