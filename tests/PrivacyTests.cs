@@ -27,6 +27,7 @@ namespace Tests
 				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)?["consent"]?.GetValue<string>() == "DENY", 300));
 				Assert.Equal("ACCEPT", servers.DataPolicy(user)["termsOfService"].GetValue<string>());
 				Assert.Equal(ConsentStatus.DENY, ((GDPRClientService)LorraVex.GetGDPRService()).GetConsentStatus());
+				Assert.DoesNotContain("GDPRCanvas", host.Execute("screen")); // the gate answered, its canvas is hidden
 			}
 			finally
 			{
