@@ -120,9 +120,10 @@ namespace Tests
 			try
 			{
 				using var servers = Servers.BackendServers.Start();
-				string first = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "quit");
+				string first = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit");
 				Match collected = Regex.Match(first, @"""redeemed_gift_id"":""welcome-gems"",""amount"":""10"".*?""gem_amount"":""(\d+)""");
 				Assert.True(collected.Success, "the gift was not collected");
+				Assert.Contains("Header: \"10 Gems!\"", first); // the gift's popup
 
 				new Player.Host().Start(); // back into the camp: the gift is not given again
 				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000));

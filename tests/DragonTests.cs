@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -66,7 +67,28 @@ namespace Tests
 			Assert.Equal(coins + 2 * 3, Count("Coin_1")); // each harvest of a flower drops a coin; a baby dragon has 3 work in it
 			Component_MonsterHome home = Component_MonsterHome.GetAllMonsterHomes().Single();
 			Assert.Equal(2, home.Sleepers.Count);
-			Assert.Contains("NGUI_InWorld_ProgressMeter_Sleep(Clone)", Player.Host.Screen());
+			string screen = Player.Host.Screen();
+			Assert.Contains("NGUI_InWorld_ProgressMeter_Sleep(Clone)", screen);
+			Assert.Contains("Header: \"All Asleep!\"", screen); // two asleep: the all-asleep tip
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void OnceALevelIsWonTheCampsInfoBarNamesTheSelectedDragonAndHome()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			Assert.Equal("ok", host.Execute("WinNextLevel")); // the info bar shows from the first win on
+			Assert.True(Frames.RunUntil(() => Game.GameState != GameStateID.WorldMap, 300), "the map did not reload");
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000), "the map did not reload");
+			EnterCamp(host);
+			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
+			Frames.Run(30);
+
+			host.Execute("tap " + Monster.Monsters.Single().Root.name);
+			Assert.Contains("ObjectInfoBar\n        Name: \"Baby Crimson Dragon\"", Player.Host.Screen());
+			host.Execute("tap " + Component_MonsterHome.GetAllMonsterHomes().Single().m_drawnObject.Root.name);
+			Assert.Contains("ObjectInfoBar\n        Name: \"Dragon Home\"", Player.Host.Screen());
 			Assert.Empty(Frames.Exceptions);
 		}
 
@@ -109,9 +131,11 @@ namespace Tests
 		static void SpawnDragonsAndLetThemTire(Player.Host host)
 		{
 			Assert.Equal("ok", host.Execute("SpawnObjectType Dragon_Crimson_1 2"));
-			Assert.True(Frames.RunUntil(() => Monster.Monsters.Count() == 2 && Monster.Monsters.All(m => m.HomeCurrentlyInside != null), 3000), "the dragons did not go to sleep");
+			Assert.True(Frames.RunUntil(() => Dragons().Count() == 2 && Dragons().All(m => m.HomeCurrentlyInside != null), 3000), "the dragons did not go to sleep");
 			Frames.Run(30);
 		}
+
+		static IEnumerable<Monster> Dragons() => Monster.Monsters.Where(m => !m.IsIcon); // not the tip's speaker
 
 		static int Count(string prefab) => DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == prefab);
 

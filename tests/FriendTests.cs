@@ -49,7 +49,7 @@ namespace Tests
 			process.StandardInput.WriteLine("quit");
 			Assert.True(process.WaitForExit(60000));
 			errors.Wait();
-			return output.ToString();
+			lock (output) return output.ToString(); // the output handler may still be appending its last lines
 		}
 
 		static bool Shown(System.Text.StringBuilder output, int from, string text)
@@ -72,7 +72,7 @@ namespace Tests
 		public void FriendsFindEachOtherByTagAndSendGifts()
 		{
 			using var servers = Servers.BackendServers.Start();
-			string tagA = NewPlayer(DataPath);
+			string tagA = NewPlayer(DataPath, "?Refresh: \"New suggestions in ");
 			Assert.Matches("^[0-9A-F]{8}$", tagA);
 			NewPlayer(m_pathB, "type TagInput NOSUCHTAG", "tap SearchButton", "?NotFound: \"No camp has that tag.\"",
 				"type TagInput " + tagA, "tap SearchButton", "?Name: \"Alpha\"", "tap AddButton", "?Added: \"Request sent\"");
