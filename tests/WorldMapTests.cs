@@ -106,11 +106,18 @@ namespace Tests
 				host.Execute("tap Sound");
 				host.Execute("tap Music");
 				host.Execute("tap Notifications");
+				Assert.Equal("tapped BatteryButton", host.Execute("tap BatteryButton")); // the battery screen: low power by default
+				Assert.Matches("Battery: \"\\|{12}\"\n +FPS: \"\\|{6}\"\n", host.Execute("screen"));
+				host.Execute("tap PerformanceToggle");
+				host.Execute("tap OkayButton");
+				Assert.Equal(60, Application.targetFrameRate);
 				host.Execute("tap DoneButton");
 				Frames.Run(60);
 				host.Execute("quit");
 
+				Modal_Battery.IsHighPerformance = false; // as a new process starts
 				host = Boot();
+				Assert.Equal(60, Application.targetFrameRate);
 				Assert.False(Singleton<AudioManager>.Instance.IsSoundOn);
 				Assert.False(Singleton<MusicManager>.Instance.IsMusicOn);
 				host.Execute("tap SettingsButton");
@@ -122,6 +129,32 @@ namespace Tests
 			finally
 			{
 				System.Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", null);
+			}
+		}
+
+		[Fact]
+		public void ChildModeIsTurnedOnWithTheCodeItsScreenShows()
+		{
+			try
+			{
+				using var servers = Servers.BackendServers.Start();
+				var host = Boot();
+				host.Execute("tap SettingsButton");
+				Frames.Run(10);
+				Assert.Equal("tapped NoPurchaseMode", host.Execute("tap NoPurchaseMode"));
+				Assert.Contains("CurrentSetting: \"Current setting: - Off -\"", host.Execute("screen"));
+				host.Execute("tap ToggleButton");
+				string code = System.Text.RegularExpressions.Regex.Match(host.Execute("screen"), "Code: \"((?:\\w+ ){3}\\w+)\"").Groups[1].Value;
+				host.Execute("type CodeInput " + string.Concat(code.Split(' ').Select(word => Enumerable.Range(0, 10).Single(d => ScriptLocalization.Get("Script/Number_" + d) == word))));
+				host.Execute("tap EnterCodeButton");
+				Frames.Run(10);
+				Assert.Contains("Header: \"No Purchase Mode On\"", host.Execute("screen"));
+				Assert.False(Game.CanMakePurchase());
+				Assert.Empty(Frames.Exceptions);
+			}
+			finally
+			{
+				Game.NoPurchaseModeOn = false;
 			}
 		}
 
