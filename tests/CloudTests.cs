@@ -67,7 +67,7 @@ namespace Tests
 		}
 	
 		// the operator's codes and gifts: the sample file the README shows
-		static string SampleConfig()
+		internal static string SampleConfig()
 		{
 			string dir = AppContext.BaseDirectory;
 			while (!File.Exists(Path.Combine(dir, "stubs", "Servers", "gamesparks.sample.json"))) dir = Path.GetDirectoryName(dir);

@@ -48,7 +48,7 @@ namespace Tests
 			}
 			process.StandardInput.WriteLine("quit");
 			Assert.True(process.WaitForExit(60000));
-			errors.Wait();
+			PlayerErrors = errors.Result;
 			return output.ToString();
 		}
 
@@ -71,6 +71,7 @@ namespace Tests
 		[Fact]
 		public void FriendsFindEachOtherByTagAndSendGifts()
 		{
+			Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", CloudTests.SampleConfig()); // its app settings upload camps to Nakama
 			using var servers = Servers.BackendServers.Start();
 			string tagA = NewPlayer(DataPath);
 			Assert.Matches("^[0-9A-F]{8}$", tagA);
@@ -82,6 +83,10 @@ namespace Tests
 
 			// the friend's gift drops into the camp
 			Session(m_pathB, "tap FriendHubButton", "?Name: \"Alpha\"", "tap InboxTabButton", "?CollectButton", "tap CollectButton", "?Loot_Orb_1_Root");
+
+			// a visit to the friend's camp loads the camp's map with its premium land additions
+			Session(m_pathB, "tap FriendHubButton", "?Name: \"Alpha\"", "tap VisitButton 2", "?HomeButton");
+			Assert.DoesNotContain("Could not find resource", PlayerErrors);
 		}
 
 		[Fact]
@@ -107,6 +112,7 @@ namespace Tests
 		public override void Dispose()
 		{
 			Environment.SetEnvironmentVariable("GG_BANS_FILE", null);
+			Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", null);
 			base.Dispose();
 			try { Directory.Delete(m_pathB, true); } catch (IOException) { }
 		}
