@@ -42,6 +42,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnObjectDroppedOnAnotherPushesItOutAndMergesStillForm()
+		{
+			using var servers = Servers.BackendServers.Start();
+			EnterLevel1();
+			DrawnObject flower = Objects("Flower_1").Single(f => CellOf(f).XIndex == 4 && CellOf(f).YIndex == 2), chest = Objects("Chest_Gold_1").Single();
+			Cell chestCell = CellOf(chest);
+
+			Drag(flower, chestCell);
+
+			Assert.Same(flower, chestCell.Occupant);
+			Assert.NotSame(chestCell, CellOf(chest)); // pushed out to a free cell
+			Assert.All(DrawnObject.GetAllDrawnObjects(), o => Assert.Same(o, CellOf(o).Occupant));
+			Drag(Objects("Flower_1").Single(f => CellOf(f).XIndex == 3 && CellOf(f).YIndex == 0), Board.GetCell(2, 0, false, false));
+			Assert.Single(Objects("Flower_2"));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
 		public void EachTapOnAChestDropsItsLootAndItGoesWithItsLastTap()
 		{
 			using var servers = Servers.BackendServers.Start();

@@ -81,12 +81,12 @@ public static class ObjectAnim
 		Tween.MoveTo(drawnObject.gameObject, k_pushed, true, 0.15f, from.x + away.x, from.y + away.y);
 	}
 
-	public static void StopPushed(DrawnObject drawnObject)
+	public static void StopPushed(DrawnObject drawnObject, bool atOnce = false)
 	{
 		Vector3 from;
 		if (drawnObject == null || !s_pushedFrom.TryGetValue(drawnObject, out from))
 			return;
 		s_pushedFrom.Remove(drawnObject);
-		Tween.MoveTo(drawnObject.gameObject, k_pushed, true, 0.15f, from.x, from.y);
+		Tween.MoveTo(drawnObject.gameObject, k_pushed, true, atOnce ? 0f : 0.15f, from.x, from.y);
 	}
 }

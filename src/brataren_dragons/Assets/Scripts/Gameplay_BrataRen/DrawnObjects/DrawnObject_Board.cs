@@ -447,6 +447,15 @@ public partial class DrawnObject
 			SetMatchState(MatchStateID.Idle);
 			return;
 		}
+		// Dropped on cells others hold: the occupants the drag listed are pushed out, or it goes back to its own cells.
+		if (m_metaCell != target && !target.CanBeOccupiedBy(this))
+		{
+			target.UnhighlightAnyRedCells();
+			if (m_pushList != null && m_pushList.Count > 0 && target.OccupantsCanBePushedOutAndOccupiedBy(this))
+				PushOutOccupants(target);
+			else if (m_metaCell != null)
+				target = m_targetMetaCell = m_metaCell;
+		}
 		if (m_metaCell != target && target.CanBeOccupiedBy(this))
 			OccupyMetaCell(target);
 		if (!SwoopTowards(new Vector2(target.X, target.Y)))
@@ -454,6 +463,21 @@ public partial class DrawnObject
 		bool userDirected = m_userDirectedOnGridSwoop;
 		m_userDirectedOnGridSwoop = false;
 		FinishSwoop(userDirected);
+	}
+
+	// The pushed objects leave the cells for the free cells nearest them, and this object takes the cells.
+	private void PushOutOccupants(MetaCell target)
+	{
+		List<DrawnObject> pushed = m_pushList;
+		m_pushList = null;
+		foreach (DrawnObject obj in pushed)
+		{
+			ObjectAnim.StopPushed(obj, true);
+			obj.VacateMetaCell();
+		}
+		OccupyMetaCell(target);
+		foreach (DrawnObject obj in pushed)
+			Globals.SwoopDropToFreeMetaCell(obj);
 	}
 
 	public void Update_SwoopToOffGridLocation()
