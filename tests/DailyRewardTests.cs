@@ -110,10 +110,12 @@ namespace Tests
 			Assert.Contains("tapped DoneButton", won);
 
 			string room = RunPlayer(new[] { "frames 1500", "tap Level_Grasslands_3" }.Concat(s_winGrasslands3).Concat(new[] { "tap VictoryChestsButton", "frames 60", "screen",
+				"tap Slot2", "frames 30", "screen", // the empty slot: nothing to do
 				"tap Slot1", "frames 60", "tap CollectButton", "frames 60", "tap DoneButton", "frames 300", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit" }).ToArray());
 			Assert.Matches("Slot1\\n\\s+State: \"Ready!\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 1)); // the chest kept in its slot, unlocked
 			Assert.Contains("Slot2\n          State: \"Empty slot\"", Screen(room, 1));
-			string orb = Objects(Screen(room, 2), "Loot_Orb_1_Root").Single(); // collected, it goes home with the level's rewards
+			Assert.Contains("ModalDialog_VictoryChestRoom(Clone)", Screen(room, 2)); // a tap on its empty slot leaves the room open
+			string orb = Objects(Screen(room, 3), "Loot_Orb_1_Root").Single(); // collected, it goes home with the level's rewards
 
 			string chest = Objects(RunPlayer("frames 1500", "tap " + orb, "frames 120", "screen", "quit"), "Chest_Victory_T1(_Big)?").Single();
 			string opened = RunPlayer("frames 1500", "screen", "tap " + chest, "frames 120", "screen", "quit");

@@ -8,7 +8,15 @@ public static class InputManager
 
     public static bool allowDrag = true;
     public static bool IsZoomDisabled;
-    public static GameObject NGUI_TouchedObject;
+    private static GameObject s_nguiTouchedObject;
+
+    // The UI widget the finger touches, whatever it does with the touch: NGUI's camera knows it from the frame the finger
+    // presses (before any script's Update), and it is kept until the finger lets go.
+    public static GameObject NGUI_TouchedObject
+    {
+        get { return Input.GetMouseButtonDown(0) ? UICamera.hoveredObject : s_nguiTouchedObject; }
+        private set { s_nguiTouchedObject = value; }
+    }
 
     // The object under the player's finger while it is being dragged.
     public static DrawnObject DraggedObject;
