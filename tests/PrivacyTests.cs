@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
-using BrataRen.Framework.Services.DataPolicy;
 using BrataRen.MergeDragons;
 using UnityEngine;
 using Xunit;
@@ -13,32 +12,7 @@ namespace Tests
 	public class PrivacyTests : EngineTest
 	{
 		[Fact]
-		public void AFirstStartInTheEEAShowsTheGateAndTheServerKeepsTheTermsAndTheRefusedConsent()
-		{
-			using var servers = Servers.BackendServers.Start();
-			CultureInfo culture = CultureInfo.CurrentCulture;
-			CultureInfo.CurrentCulture = new CultureInfo("en-GB");
-			try
-			{
-				var host = new Player.Host();
-				host.Start();
-				Frames.Run(30);
-				Assert.Equal("tapped AcceptButton", host.Execute("tap AcceptButton"));
-				Assert.Equal("tapped DenyButton", host.Execute("tap DenyButton"));
-				string user = LorraVex.GetUserService().GetUserID();
-				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)?["consent"]?.GetValue<string>() == "DENY", 300));
-				Assert.Equal("ACCEPT", servers.DataPolicy(user)["termsOfService"].GetValue<string>());
-				Assert.Equal(ConsentStatus.DENY, ((GDPRClientService)LorraVex.GetGDPRService()).GetConsentStatus());
-				Assert.DoesNotContain("GDPRCanvas", host.Execute("screen")); // the gate answered, its canvas is hidden
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
-		}
-
-		[Fact]
-		public void ConsentRefusedAtTheGateIsAcceptedLaterFromThePrivacySettingsAndKeptAcrossARestart()
+		public void AFirstStartInTheEEAAcceptsTheTermsAndTheConsentByDefaultAndShowsNoDialogAtTheNextStart()
 		{
 			using var servers = Servers.BackendServers.Start();
 			CultureInfo culture = CultureInfo.CurrentCulture;
@@ -46,26 +20,50 @@ namespace Tests
 			Environment.SetEnvironmentVariable("LANG", "en_GB.UTF-8"); // the restarted player's device is in the EEA too
 			try
 			{
-				var host = new Player.Host();
-				host.Start();
-				Frames.Run(30);
-				host.Execute("tap AcceptButton");
-				host.Execute("tap DenyButton");
+				var host = Boot(); // no gate waits for a tap: the dialogs' Awake accepts when the controller first shows them
 				string user = LorraVex.GetUserService().GetUserID();
-				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)?["consent"]?.GetValue<string>() == "DENY", 300));
-				Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000));
+				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)?["consent"]?.GetValue<string>() == "ACCEPT", 300));
+				Assert.Equal("ACCEPT", servers.DataPolicy(user)["termsOfService"].GetValue<string>());
+				Assert.DoesNotContain("Dialog", host.Execute("screen"));
+				host.Execute("quit");
+
+				string restart = RunPlayer("frames 600", "screen", "quit");
+				Assert.Contains("(First Time = False, Showed Once = True)", restart);
+				Assert.DoesNotContain("NoticeDialog", restart);
+				Assert.DoesNotContain("ConsentDialog", restart);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				Environment.SetEnvironmentVariable("LANG", null);
+			}
+		}
+
+		[Fact]
+		public void ConsentAcceptedAtTheGateIsRefusedLaterFromThePrivacySettingsAndKeptAcrossARestart()
+		{
+			using var servers = Servers.BackendServers.Start();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+			Environment.SetEnvironmentVariable("LANG", "en_GB.UTF-8"); // the restarted player's device is in the EEA too
+			try
+			{
+				var host = Boot();
+				string user = LorraVex.GetUserService().GetUserID();
+				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)?["consent"]?.GetValue<string>() == "ACCEPT", 300));
 				host.Execute("tap SettingsButton");
 				host.Execute("tap PrivacyPolicyButton");
 				Assert.Equal("tapped ChangeConsentStatusButton", host.Execute("tap ChangeConsentStatusButton"));
+				Assert.Matches(@"\n    ConsentSwitch\n      On\n", host.Execute("screen")); // the switch shows the gate's consent
 				host.Execute("tap ConsentSwitch");
 				host.Execute("tap OkButton");
-				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)["consent"].GetValue<string>() == "ACCEPT", 300));
+				Assert.True(Frames.RunUntil(() => servers.DataPolicy(user)["consent"].GetValue<string>() == "DENY", 300));
 				host.Execute("quit");
 
-				string restart = RunPlayer("frames 600", "tap SettingsButton", "frames 30", "tap PrivacyPolicyButton", "tap ChangeConsentStatusButton", "screen", "quit");
+				string restart = RunPlayer("frames 600", "quit");
 				Assert.Contains("(First Time = False, Showed Once = True)", restart); // no gate again
-				Assert.Matches(@"\n    ConsentSwitch\n      On\n", restart); // the switch shows the kept consent
-				Assert.Equal("ACCEPT", servers.DataPolicy(user)["consent"].GetValue<string>());
+				Assert.Contains("\"data_policy_consent_status\":\"2\"", File.ReadAllText(Path.Combine(DataPath, "persistency.json"))); // DENY kept
+				Assert.Equal("DENY", servers.DataPolicy(user)["consent"].GetValue<string>());
 			}
 			finally
 			{
@@ -80,11 +78,7 @@ namespace Tests
 			var mail = new StringWriter();
 			TextWriter log = TextWriter.Synchronized(mail); // the servers' log, where the GDPR server writes the mails it sends
 			using var servers = Servers.BackendServers.Start(log);
-			var host = new Player.Host();
-			host.Start();
-			Frames.Run(30);
-			host.Execute("tap AcceptButton");
-			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000));
+			var host = Boot();
 			string user = LorraVex.GetUserService().GetUserID();
 			host.Execute("tap SettingsButton");
 			host.Execute("tap PrivacyPolicyButton");
