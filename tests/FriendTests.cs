@@ -129,6 +129,7 @@ namespace Tests
 			Assert.True(Frames.RunUntil(() => GameObject.Find("SendInviteButton") != null, 600));
 			host.Execute("tap SendInviteButton"); // shared; counted a moment later
 			Assert.True(Frames.RunUntil(() => friends.GetMyUserModel().InvitesSent == 1 && friends.IsSocialInviteInCooldown(), 600));
+			Assert.True(Frames.RunUntil(() => host.Execute("screen").Contains("Progress: \"Come back in "), 120)); // the social dragon panel's cooldown
 			host.Execute("tap SendInviteButton"); // the same day: not counted
 			Frames.Run(300);
 			Assert.Equal(1, friends.GetMyUserModel().InvitesSent);
