@@ -69,6 +69,32 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheChallengesExitAsksFirstItsCancelStaysAndItsExitLeavesByTheLevelsExitMenu()
+		{
+			var host = Boot();
+			Enter(host, "Level_Grasslands_4");
+			Frames.Run(60);
+			Assert.Equal("tapped ExitButton", host.Execute("tap ExitButton"));
+			Frames.Run(10);
+			Assert.Contains("Header: \"Stuck?\"", host.Execute("screen"));
+			host.Execute("tap CancelButton");
+			Frames.Run(30);
+			Assert.DoesNotContain("ModalChallengeExit", host.Execute("screen"));
+			Assert.Equal("Scene_Level", SceneManager.GetActiveScene().name);
+
+			host.Execute("tap ExitButton");
+			Frames.Run(10);
+			host.Execute("tap ExitAnywayButton");
+			Frames.Run(30);
+			string screen = host.Execute("screen"); // the level's exit menu, with its texts
+			Assert.Contains("Body: \"Where do you want to go?\"", screen);
+			Assert.Contains("Label: \"Reset Level\"", screen);
+			Assert.Equal("tapped WorldButton", host.Execute("tap WorldButton"));
+			Assert.True(Frames.RunUntil(() => SceneManager.GetActiveScene().name == "Scene_WorldMap" && Game.GameState == GameStateID.WorldMap, 600), "the exit did not go to the map");
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
 		public void AWonChallengeShowsItsVictoryAndGivesItsFirstRewardOnOK()
 		{
 			TomeTip.TipsShownBefore.Clear();

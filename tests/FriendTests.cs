@@ -102,7 +102,7 @@ namespace Tests
 			// a friend is reported from the friend list (the player's own profile, Kala's camp, then the friend)
 			Session(DataPath, "tap FriendHubButton", "?InboxTabButton", "tap InboxTabButton", "?AcceptFriendButton", "tap AcceptFriendButton",
 				"tap FriendsTabButton", "?Name: \"Beta\"", "tap ReportButton 3", "?ReportUserButton", "tap ReportUserButton", "?Harassment",
-				"type DetailInput rude messages", "tap SendReportButton", "?Modal_ReportOkay");
+				"type DetailInput rude messages", "tap SendReportButton", "?Desc1: \"Your report has been sent.\"");
 			var report = Assert.Single(servers.Reports);
 			Assert.Equal("rude messages", report["reportingReason"].GetValue<string>());
 

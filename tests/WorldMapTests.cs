@@ -124,6 +124,9 @@ namespace Tests
 				host.Execute("tap Sound");
 				host.Execute("tap Music");
 				host.Execute("tap Notifications");
+				host.Execute("tap CampAutonomy");
+				host.Execute("tap PreferMerge5");
+				Assert.Matches("CampAutonomy\n +Label: \"Camp Autonomy\"\n +Off\n", host.Execute("screen"));
 				Assert.Equal("tapped BatteryButton", host.Execute("tap BatteryButton")); // the battery screen: low power by default
 				Assert.Matches("Battery: \"\\|{12}\"\n +FPS: \"\\|{6}\"\n", host.Execute("screen"));
 				host.Execute("tap PerformanceToggle");
@@ -142,11 +145,14 @@ namespace Tests
 				Frames.Run(10);
 				string screen = host.Execute("screen");
 				Assert.Matches("Sound\n +Label: \"Sound\"\n +Off\n +Music\n +Label: \"Music\"\n +Off\n +Notifications\n +Label: \"Notifications\"\n +On\n", screen);
+				Assert.Matches("CampAutonomy\n +Label: \"Camp Autonomy\"\n +Off\n(.*\n)+ +PreferMerge5\n +Label: \"Prefer Merge 5\"\n +On\n", screen);
 				Assert.Empty(Frames.Exceptions);
 			}
 			finally
 			{
 				System.Environment.SetEnvironmentVariable("PUSH_NOTIFICATIONS", null);
+				Game.CampAutonomyOn = true;
+				Game.PreferDragonMerge5 = false;
 			}
 		}
 
