@@ -109,16 +109,20 @@ namespace Tests
 			Assert.Matches("NGUI_BringHomeMenu_Scroll_Item\\(Clone\\)\\n(.*\\n){6}\\s+Name: \"(Big )?Bronze Victory Chest\"", won); // the take-home choice, the chest first
 			Assert.Contains("tapped DoneButton", won);
 
-			string room = RunPlayer(new[] { "frames 1500", "tap Level_Grasslands_3" }.Concat(s_winGrasslands3).Concat(new[] { "tap VictoryChestsButton", "frames 60", "screen",
+			string room = RunPlayer(new[] { "frames 1500", "tap Level_Grasslands_3" }.Concat(s_winGrasslands3).Concat(new[] { "tap NGUI_BringHomeMenu_Scroll_Item(Clone) 2", "tap VictoryChestsButton", "frames 60", "screen",
 				"tap Slot2", "frames 30", "screen", // the empty slot: nothing to do
 				"tap Slot1", "frames 60", "tap CollectButton", "frames 60", "tap DoneButton", "frames 300", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit" }).ToArray());
 			Assert.Matches("Slot1\\n\\s+State: \"Ready!\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 1)); // the chest kept in its slot, unlocked
 			Assert.Contains("Slot2\n          State: \"Empty slot\"", Screen(room, 1));
 			Assert.Contains("ModalDialog_VictoryChestRoom(Clone)", Screen(room, 2)); // a tap on its empty slot leaves the room open
-			string orb = Objects(Screen(room, 3), "Loot_Orb_1_Root").Single(); // collected, it goes home with the level's rewards
+			string orb = Objects(Screen(room, 3), "Loot_Orb_1_Root").Single(); // collected, it goes home with the level's rewards and the second choice
+			Assert.DoesNotContain("LootOrb", PlayerErrors); // more loot than two levels: its look cycles through the larger orbs' views
 
-			string chest = Objects(RunPlayer("frames 1500", "tap " + orb, "frames 120", "screen", "quit"), "Chest_Victory_T1(_Big)?").Single();
-			string opened = RunPlayer("frames 1500", "screen", "tap " + chest, "frames 120", "screen", "quit");
+			string home = RunPlayer("frames 1500", "SpawnInBubble Flower_2", "frames 300", "tap " + orb, "frames 120", "screen", "quit"); // a bubble with a Daisy inside
+			Assert.DoesNotContain("LootOrb", PlayerErrors);
+			string chest = Objects(home, "Chest_Victory_T1(_Big)?").Single(), bubble = Objects(home, "Loot_Orb_1_Root").Single();
+			string opened = RunPlayer("frames 1500", "screen", "tap " + chest, "frames 120", "tap " + bubble, "frames 120", "screen", "quit");
+			Assert.Single(Objects(Screen(opened, 2), "Flower_2").Except(Objects(Screen(opened, 1), "Flower_2")));
 			Assert.Empty(Objects(Screen(opened, 2), "Chest_Victory_T1(_Big)?"));
 			string[] loot = Objects(Screen(opened, 2), "(Coin_1|Coin_2|Flower_1|Premium_1_Root)").Except(Objects(Screen(opened, 1), "(Coin_1|Coin_2|Flower_1|Premium_1_Root)")).ToArray();
 			Assert.NotEmpty(loot); // its loot table's drops
