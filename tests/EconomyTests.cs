@@ -1,5 +1,6 @@
 using BrataRen.Framework.Services.AssetBundles;
 using BrataRen.MergeDragons;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -42,6 +43,45 @@ namespace Tests
 			Wallet(CurrencyID.Premium, 90, 100);
 			Assert.Equal(0, Currencies.Credit(CurrencyID.Premium, 50));
 			Assert.Equal((140, 140), (Currencies.Premium, Currencies.CurrencyCaps[CurrencyID.Premium]));
+		}
+
+		[Fact]
+		public void TheHudsBarsShowTheirAmountsAndTheChalicesRefillForGemsOnlyWithEnough()
+		{
+			var host = Boot();
+			Enter(host, "Level_1");
+			host.Execute("SetCoins 40");
+			host.Execute("SetStone 25");
+			host.Execute("tap Coins");
+			Frames.Run(30);
+			Assert.Matches("ModalCoins\\(Clone\\)\\n(.*\\n){3}\\s+Amount: \"40 / 500\"", host.Execute("screen"));
+			host.Execute("tap Stone");
+			Frames.Run(30);
+			Assert.Matches("ModalStone\\(Clone\\)\\n(.*\\n){3}\\s+Amount: \"25 / 200\"", host.Execute("screen"));
+
+			host.Execute("SetEnergy 5");
+			host.Execute("SetPremium 0");
+			host.Execute("tap Energy");
+			Frames.Run(30);
+			Assert.Matches("ModalEnergy\\(Clone\\)\\n(.*\\n){2}\\s+Count: \"5\"\\n\\s+Countdown: \"[12]m [0-9]+s\"", host.Execute("screen"));
+			host.Execute("tap RefillButton");
+			Frames.Run(30);
+			host.Execute("tap ConfirmButton");
+			Frames.Run(30);
+			Assert.Contains("Header: \"Not Enough Gems\"", host.Execute("screen"));
+			Assert.Equal(5, Currencies.Energy);
+
+			host.Execute("SetPremium 500");
+			host.Execute("tap Energy");
+			Frames.Run(30);
+			host.Execute("tap RefillButton");
+			Frames.Run(30);
+			int cost = Currencies.CostToRefillEnergy; // the chalices missing
+			host.Execute("tap ConfirmButton");
+			Frames.Run(30);
+			Assert.True(Currencies.IsFull(CurrencyID.Energy));
+			Assert.Equal(500 - cost, Currencies.Premium);
+			Assert.Empty(Frames.Exceptions);
 		}
 
 		[Fact]

@@ -59,6 +59,10 @@ namespace Tests
 				Assert.Contains("StarCount\n        Label: \"2\"", map);
 				Assert.Contains(Level1Stars, map); // its place on the map shows the two stars won of three
 				Assert.Contains("Level_Grasslands_3\n        Name: \"Grasslands 3\"", map);
+				Assert.Contains("LevelLootChest\n        Count: \"1\"", map); // the HUD's chest counts the level's Gold Chest, brought home
+				host.Execute("tap LevelLootChest 2"); // the HUD's (the first is the map's own)
+				Frames.Run(30);
+				Assert.Contains("ModalLevelLootInfo\n        Header: \"Level Loot\"\n        Count: \"1\"", host.Execute("screen"));
 				Assert.Empty(Frames.Exceptions);
 				host.Execute("quit");
 			}

@@ -270,7 +270,7 @@ namespace Tests
 			Frames.Run(150);
 			string map = host.Execute("screen");
 			Assert.DoesNotContain("RewardsTower", map);
-			Assert.Contains("      LevelLootChest\n      VictoryPopup\n        Title: \"Level Rewards Unlocked!\"", map);
+			Assert.Contains("      LevelLootChest\n        Count: \"2\"\n      VictoryPopup\n        Title: \"Level Rewards Unlocked!\"", map);
 			Frames.Run(120);
 			host.Execute("tap VictoryPopup"); // its bullets shown, a tap closes it
 			Assert.DoesNotContain("VictoryPopup", host.Execute("screen"));
