@@ -93,8 +93,19 @@ namespace Tests
 			// The camp's map holds dead land, its column x=6 (a Sprout standing dead on [6,1] and on [6,3]). The camp's panel counts the living land.
 			string camp = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "tap ExitToWorldButton", "frames 300",
 				"tap CampButton", "screen", "tap PlayButton", "frames 300",
-				"drag Cell_3_1 Cell_6_2", "frames 120", "quit"); // a Sprout dropped on [6,2] merges with the two dead ones beside it
+				"ToggleAlwaysProgressionDupe", "drag Cell_3_1 Cell_6_2", "frames 120", // a Sprout dropped on [6,2] merges with the two dead ones beside it
+				"SetPremium 0", "tap ProgressionDupe_Case_1x1(Clone)", "frames 30", "screen", "tap PurchaseButton", "frames 30", "screen", "tap CloseBox",
+				"SetPremium 20", "tap ProgressionDupe_Case_1x1(Clone)", "frames 30", "tap PurchaseButton", "frames 30",
+				"tap ProgressionDupe_Case_Purchased_1x1(Clone)", "frames 90", "screen", "quit");
 			Assert.Contains("ItemsCollected: \"34 / 42\"", camp);
+			// The Daisy made comes with a glass case holding another: its offer, refused for too few gems, then bought, and broken open.
+			Assert.Matches("Name: \"Daisy \\(Lv 2\\)\"\n        Description: \"Get another Daisy \\(Lv 2\\) for Dragon Gems!(.|\n)*Timer: \"59m 5.s\"(.|\n)*Cost: \"4\"", camp);
+			Assert.Contains("Header: \"Not Enough Gems\"", camp);
+			string broken = camp.Substring(camp.LastIndexOf("tapped ProgressionDupe_Case_Purchased_1x1(Clone)"));
+			Assert.Contains("Gems\n        Icon\n        Label: \"16\"", broken);
+			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(broken, "\nFlower_2 \\[").Count);
+			Assert.DoesNotContain("\nProgressionDupe_Case", broken);
+			Assert.DoesNotContain("Exception: System", PlayerErrors);
 			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "tap Slot3", "frames 30", "screen", "quit");
 			Assert.Contains("ItemsCollected: \"37 / 42\"", restart); // the three cells under the merge healed, and so saved
 			Assert.Contains("Body: \"[63020B]You have healed [A804FF]37[-] squares", restart); // the panel's slot tapped tells the same

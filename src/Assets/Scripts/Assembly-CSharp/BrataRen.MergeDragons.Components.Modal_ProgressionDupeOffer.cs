@@ -88,7 +88,7 @@ namespace BrataRen.MergeDragons.Components
                 ShopSaveManager.PurchasedProgressionDupe(timerId);
 
                 this.glassCase.Deselect();
-                DrawnObject newDraw = this.glassCase.DestroyAndReplaceWith(MatchObjectDefinition.Definitions[Singleton<GGProgressionDupeController>.Instance.GetPrefabForWidthAndHeight(matchObjectDefinition)]);
+                DrawnObject newDraw = this.glassCase.DestroyAndReplaceWith(MatchObjectDefinition.Definitions[Singleton<GGProgressionDupeController>.Instance.GetPrefabForWidthAndHeight(matchObjectDefinition, true)]);
                 newDraw.UpdateZ();
 
                 newDraw.CustomLootBundle.AddLoot(matchObjectDefinition.PrefabName);
