@@ -49,7 +49,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RewardedVideoIsOfferedUnderFullChalicesAndNoVideoIsReady()
+		public void RewardedVideoIsOfferedUnderFullChalicesAndNoVideoIsReadyAndOutOfChalicesTheCampIs()
 		{
 			using var servers = Servers.BackendServers.Start();
 			var host = Boot();
@@ -68,6 +68,12 @@ namespace Tests
 			Frames.Run(30);
 			Assert.Equal(5, Currencies.GetCurrencyAmount(CurrencyID.Energy)); // no video watched, no chalice earned
 			Assert.Equal(0, Game.Instance.player.rvChaliceWatchCount);
+
+			host.Execute("SetEnergy 0"); // no chalices and no refill: the camp is offered
+			host.Execute("tap Level_1");
+			host.Execute("tap PlayButton");
+			host.Execute("tap CloseBox");
+			Assert.Matches("(?s)Header: \"Out of Chalices\".*ICON: Tutorial_GoToCamp", host.Execute("screen")); // its icon, the row's view
 			Assert.Empty(Frames.Exceptions);
 		}
 
