@@ -198,6 +198,7 @@ public class Monster : Being
         m_currentLevelID = data.m_currentLevelID;
         m_workCapacityLeft = data.m_workCapacityLeft;
         FirstName = data.m_name;
+        SetMatchState(MatchStateID.Idle); // off the grid, it swoops nowhere: at rest, as the others are
     }
 
     // Homes loaded with the level take back the dragons that were sleeping or relaxing in them.

@@ -50,6 +50,7 @@ namespace Tests
 			List<DrawnObject> after = DrawnObject.GetAllDrawnObjects();
 			Assert.All(before, o => Assert.Contains(o, after.Select(d => d.Root.name)));
 			Assert.Single(after, d => d.Definition.PrefabName == "Kala_Ship"); // the daily quest's ship sails in on the second visit
+			Assert.True(Frames.RunUntil(() => Monster.Monsters.Any(m => m.HomeCurrentlyInside != null), 2400), "the dragon saved awake did not work and sleep");
 			Assert.Empty(Frames.Exceptions);
 		}
 
