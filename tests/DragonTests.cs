@@ -19,6 +19,9 @@ namespace Tests
 			Assert.Equal(LevelStateID.Playing, Game.Instance.CurrentLevel.State);
 			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
 			Frames.Run(30);
+			host.Execute("tap ExitToWorldButton"); // a second visit counts the dragon once
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap && WorldMap_UIEventHandler.Exists, 3000));
+			EnterCamp(host);
 
 			Assert.Equal("tapped DragonBookButton", host.Execute("tap DragonBookButton"));
 			Frames.Run(30);

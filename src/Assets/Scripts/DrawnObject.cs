@@ -555,6 +555,10 @@ public partial class DrawnObject : MonoBehaviour, System.IComparable
     }
     public static void SceneChangeCleanup()
     {
+        foreach ( List<DrawnObject> list in DrawnObject.DrawnObjectLists.Values ) // the dropped scene's objects give their tally back
+            foreach ( DrawnObject obj in list )
+                if ( obj.m_dragonPowerTalliedThisLoad && obj.ShouldCountDragonPower() )
+                    TotalDragonPower -= obj.Definition.DragonPower;
         DrawnObject.Harvestables.Clear();
         DrawnObject.OffGridObjects.Clear();
         DrawnObject.Buildables.Clear();
