@@ -116,6 +116,8 @@ namespace Tests
 		{
 			using var servers = Servers.BackendServers.Start();
 			Player.Host host = Boot();
+			Environment.SetEnvironmentVariable("FACEBOOK_USER", "alice"); // Facebook connected in the cloud settings, for the hub's Facebook invite
+			foreach (string tap in new[] { "CloudButton", "ConnectFacebookButton", "Button", "Button" }) { host.Execute("tap " + tap); Frames.Run(tap == "ConnectFacebookButton" ? 200 : 30); }
 			host.Execute("SetDragonPower 10");
 			Enter(host, "CampButton");
 			Assert.True(Frames.RunUntil(() => GameObject.Find("FriendHubButton") != null, 600));
@@ -134,6 +136,21 @@ namespace Tests
 			Frames.Run(300);
 			Assert.Equal(1, friends.GetMyUserModel().InvitesSent);
 			Assert.False(friends.CanClaimSocialDragon());
+			host.Execute("tap SocialDragon");
+			Frames.Run(10);
+			Assert.Contains("Header: \"Friendship Dragon\"", host.Execute("screen")); // the social dragon's reward and how to earn it
+			host.Execute("tap Button");
+			host.Execute("tap FacebookInfoButton");
+			Frames.Run(10);
+			Assert.Contains("Header: \"Facebook Friends\"", host.Execute("screen"));
+			host.Execute("tap Button");
+			var log = new System.Collections.Generic.List<string>();
+			Action<string, string> logged = (level, text) => log.Add(text);
+			UnityEngine.Debug.Logged += logged;
+			host.Execute("tap FacebookButton"); // the invite goes out through Facebook as alice's, and its analytics event follows
+			UnityEngine.Debug.Logged -= logged;
+			Assert.Contains(log, l => l.StartsWith("[Facebook] app request ") && l.Contains(" from alice "));
+			Assert.Contains(log, l => l.Contains("event friends_invite {\"type\":\"facebook\""));
 			host.Execute("quit");
 
 			new Player.Host().Start(); // back in the camp: the count is the server's
@@ -165,6 +182,8 @@ namespace Tests
 			Environment.SetEnvironmentVariable("NAKAMA_CHILDREN_FILE", null);
 			Environment.SetEnvironmentVariable("GG_BANS_FILE", null);
 			Environment.SetEnvironmentVariable("GAMESPARKS_CONFIG", null);
+			Environment.SetEnvironmentVariable("FACEBOOK_USER", null);
+			Facebook.Unity.FB.LogOut();
 			base.Dispose();
 			try { Directory.Delete(m_pathB, true); } catch (IOException) { }
 		}

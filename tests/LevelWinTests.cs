@@ -67,8 +67,9 @@ namespace Tests
 				host.Execute("quit");
 			}
 
-			string restart = RunPlayer("frames 1500", "screen", "quit");
+			string restart = RunPlayer("frames 1500", "screen", "tap CampButton", "tap PlayButton", "frames 300", "tap StarTally", "frames 30", "screen", "quit");
 			Assert.Contains("StarCount\n        Label: \"2\"", restart);
+			Assert.Contains("Body: \"[63020B]You have earned 2 of ", restart); // the camp's star tally tapped
 			Assert.Contains("Name: \"Grasslands 3\"", restart);
 			Assert.Contains(Level1Stars, restart);
 		}
@@ -93,11 +94,13 @@ namespace Tests
 			// The camp's map holds dead land, its column x=6 (a Sprout standing dead on [6,1] and on [6,3]). The camp's panel counts the living land.
 			string camp = RunPlayer("frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "tap ExitToWorldButton", "frames 300",
 				"tap CampButton", "screen", "tap PlayButton", "frames 300",
-				"drag Cell_3_1 Cell_6_2", "frames 120", "quit"); // a Sprout dropped on [6,2] merges with the two dead ones beside it
+				"drag Cell_3_1 Cell_6_2", "frames 120", "SpawnObjectType Dragon_Crimson_1 1", "frames 30", "quit"); // a Sprout dropped on [6,2] merges with the two dead ones beside it
 			Assert.Contains("ItemsCollected: \"34 / 42\"", camp);
-			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "tap Slot3", "frames 30", "screen", "quit");
+			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "tap Slot3", "frames 30", "screen",
+				"tap Egg2", "frames 30", "screen", "quit");
 			Assert.Contains("ItemsCollected: \"37 / 42\"", restart); // the three cells under the merge healed, and so saved
 			Assert.Contains("Body: \"[63020B]You have healed [A804FF]37[-] squares", restart); // the panel's slot tapped tells the same
+			Assert.Contains("Header: \"Baby Crimson Dragon\"", restart); // the camp's best dragon tapped
 		}
 
 		[Fact]

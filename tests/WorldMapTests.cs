@@ -281,6 +281,11 @@ namespace Tests
 			host.Execute("tap VictoryPopup"); // its bullets shown, a tap closes it
 			Assert.DoesNotContain("VictoryPopup", host.Execute("screen"));
 			Assert.Contains("Treasure_Chest", GGSaveLoad.LoadBringHomeData().m_drawnObjectsData.Select(o => o.m_prefabName));
+			host.Execute("tap Level_Grasslands_3"); // its panel now shows the level's reward eggs
+			Frames.Run(30);
+			Assert.Equal("tapped Egg2", host.Execute("tap Egg2"));
+			Frames.Run(10);
+			Assert.Contains("Header: \"Crimson Dragon Egg\"", host.Execute("screen"));
 			Assert.Empty(Frames.Exceptions);
 		}
 

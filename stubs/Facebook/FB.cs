@@ -1,6 +1,7 @@
-// Stand-in for Facebook.Unity.FB (the Facebook SDK's login): a login signs in the Facebook user the setting FACEBOOK_USER
-// names (the access token is that user's id) and answers with the token; without the setting nobody signs in and the answer
-// holds no token. No request is sent.
+// Stand-in for Facebook.Unity.FB (the Facebook SDK's login and app requests): a login signs in the Facebook user the setting
+// FACEBOOK_USER names (the access token is that user's id) and answers with the token; without the setting nobody signs in and
+// the answer holds no token. An app request is sent (logged) as the signed-in user's, to the recipients it is given, and
+// answered with its id and those recipients; with nobody signed in none is sent and the answer holds no request.
 using System;
 using System.Collections.Generic;
 
@@ -13,11 +14,23 @@ namespace Facebook.Unity
         AccessToken AccessToken { get; }
     }
 
+    public interface IAppRequestResult
+    {
+        string RequestID { get; }
+        IEnumerable<string> To { get; }
+    }
+
     public static class FB
     {
         class LoginResult : ILoginResult
         {
             public AccessToken AccessToken { get; set; }
+        }
+
+        class AppRequestResult : IAppRequestResult
+        {
+            public string RequestID { get; set; }
+            public IEnumerable<string> To { get; set; }
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
@@ -30,6 +43,20 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+        }
+
+        public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds,
+            int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
+        {
+            var result = new AppRequestResult();
+            if (AccessToken.CurrentAccessToken != null)
+            {
+                result.RequestID = Guid.NewGuid().ToString("N");
+                result.To = to;
+                UnityEngine.Debug.Log("[Facebook] app request " + result.RequestID + " from " + AccessToken.CurrentAccessToken.UserId
+                    + " to [" + (to == null ? "" : string.Join(", ", to)) + "]: " + message);
+            }
+            callback?.Invoke(result);
         }
     }
 }

@@ -1,6 +1,7 @@
 // The Facebook sign-in service: a login goes through the Facebook SDK's login (FB) and succeeds when it answers with an
-// access token, else fails; no request is sent.
+// access token, else fails; an app request goes through the SDK's app request, and one sent hands its recipients on.
 using System;
+using System.Linq;
 using Facebook.Unity;
 
 namespace BrataRen.Framework.Services.SocialNetwork.Facebook
@@ -59,6 +60,11 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
 
         public void SendAppRequest(string i_message, string[] i_to, object i_filters, string[] i_excludeIds, int? i_maxRecipients, Action<string[]> i_onSent, string i_title)
         {
+            FB.AppRequest(i_message, i_to, i_filters as System.Collections.Generic.IEnumerable<object>, i_excludeIds, i_maxRecipients, null, i_title, result =>
+            {
+                if (string.IsNullOrEmpty(result.RequestID)) return;
+                if (i_onSent != null) i_onSent(result.To == null ? null : result.To.ToArray());
+            });
         }
     }
 }
