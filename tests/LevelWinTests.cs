@@ -67,8 +67,9 @@ namespace Tests
 				host.Execute("quit");
 			}
 
-			string restart = RunPlayer("frames 1500", "screen", "quit");
+			string restart = RunPlayer("frames 1500", "screen", "tap CampButton", "tap PlayButton", "frames 300", "tap StarTally", "frames 30", "screen", "quit");
 			Assert.Contains("StarCount\n        Label: \"2\"", restart);
+			Assert.Contains("Body: \"[63020B]You have earned 2 of ", restart); // the camp's star tally tapped
 			Assert.Contains("Name: \"Grasslands 3\"", restart);
 			Assert.Contains(Level1Stars, restart);
 		}
@@ -96,7 +97,7 @@ namespace Tests
 				"ToggleAlwaysProgressionDupe", "drag Cell_3_1 Cell_6_2", "frames 120", // a Sprout dropped on [6,2] merges with the two dead ones beside it
 				"SetPremium 0", "tap ProgressionDupe_Case_1x1(Clone)", "frames 30", "screen", "tap PurchaseButton", "frames 30", "screen", "tap CloseBox",
 				"SetPremium 20", "tap ProgressionDupe_Case_1x1(Clone)", "frames 30", "tap PurchaseButton", "frames 30",
-				"tap ProgressionDupe_Case_Purchased_1x1(Clone)", "frames 90", "screen", "quit");
+				"tap ProgressionDupe_Case_Purchased_1x1(Clone)", "frames 90", "screen", "SpawnObjectType Dragon_Crimson_1 1", "frames 30", "quit");
 			Assert.Contains("ItemsCollected: \"34 / 42\"", camp);
 			// The Daisy made comes with a glass case holding another: its offer, refused for too few gems, then bought, and broken open.
 			Assert.Matches("Name: \"Daisy \\(Lv 2\\)\"\n        Description: \"Get another Daisy \\(Lv 2\\) for Dragon Gems!(.|\n)*Timer: \"59m 5.s\"(.|\n)*Cost: \"4\"", camp);
@@ -106,9 +107,11 @@ namespace Tests
 			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(broken, "\nFlower_2 \\[").Count);
 			Assert.DoesNotContain("\nProgressionDupe_Case", broken);
 			Assert.DoesNotContain("Exception: System", PlayerErrors);
-			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "tap Slot3", "frames 30", "screen", "quit");
+			string restart = RunPlayer("frames 1500", "tap ExitToWorldButton", "frames 300", "tap CampButton", "screen", "tap Slot3", "frames 30", "screen",
+				"tap Egg2", "frames 30", "screen", "quit");
 			Assert.Contains("ItemsCollected: \"37 / 42\"", restart); // the three cells under the merge healed, and so saved
 			Assert.Contains("Body: \"[63020B]You have healed [A804FF]37[-] squares", restart); // the panel's slot tapped tells the same
+			Assert.Contains("Header: \"Baby Crimson Dragon\"", restart); // the camp's best dragon tapped
 		}
 
 		[Fact]
