@@ -74,7 +74,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void OnceALevelIsWonTheCampsInfoBarNamesTheSelectedDragonAndHome()
+		public void OnceALevelIsWonTheCampsInfoBarNamesTheSelectedObjectAndItsButtonsSellOpenAndExplainIt()
 		{
 			using var servers = Servers.BackendServers.Start();
 			var host = Boot();
@@ -82,13 +82,45 @@ namespace Tests
 			Assert.True(Frames.RunUntil(() => Game.GameState != GameStateID.WorldMap, 300), "the map did not reload");
 			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.WorldMap, 3000), "the map did not reload");
 			EnterCamp(host);
+
+			int objects = DrawnObject.GetAllDrawnObjects().Count();
+			host.Execute("tap " + Named("Chest_Gold_1"));
+			host.Execute("tap Action"); // opens the chest as a tap does
+			Assert.True(DrawnObject.GetAllDrawnObjects().Count() > objects);
+			int flowers = Count("Flower_1");
+			host.Execute("tap " + Named("Flower_1"));
+			host.Execute("tap ChainInfo");
+			Frames.Run(30);
+			Assert.Contains("Chain: \"Flowers\"", Player.Host.Screen());
+			host.Execute("tap CloseBox");
+			Frames.Run(30);
+			Assert.Contains("Label: \"Sell\"", Player.Host.Screen());
+			host.Execute("tap Sell");
+			Frames.Run(30);
+			Assert.Equal((95 + 1, flowers - 1), (Currencies.GetCurrencyAmount(CurrencyID.Emblems), Count("Flower_1")));
+
 			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
 			Frames.Run(30);
-
 			host.Execute("tap " + Monster.Monsters.Single().Root.name);
 			Assert.Contains("ObjectInfoBar\n        Name: \"Baby Crimson Dragon\"", Player.Host.Screen());
+			host.Execute("tap DragonPower");
+			Assert.Contains("Header: \"Dragon Power: 1\"", Player.Host.Screen());
+			host.Execute("tap CloseBox");
+			Frames.Run(30);
+			host.Execute("tap ChainInfoDragons");
+			Frames.Run(30);
+			Assert.Contains("Chain: \"Crimson Dragons\"", Player.Host.Screen());
+			host.Execute("tap CloseBox");
+			Frames.Run(30);
 			host.Execute("tap " + Component_MonsterHome.GetAllMonsterHomes().Single().m_drawnObject.Root.name);
 			Assert.Contains("ObjectInfoBar\n        Name: \"Dragon Home\"", Player.Host.Screen());
+
+			host.Execute("tap ObjectInfoBarShowHide");
+			Frames.Run(30);
+			Assert.DoesNotContain("ObjectInfoBar\n", Player.Host.Screen());
+			host.Execute("tap ObjectInfoBarShowHide");
+			Frames.Run(30);
+			Assert.Contains("ObjectInfoBar\n", Player.Host.Screen());
 			Assert.Empty(Frames.Exceptions);
 		}
 
@@ -138,6 +170,8 @@ namespace Tests
 		static IEnumerable<Monster> Dragons() => Monster.Monsters.Where(m => !m.IsIcon); // not the tip's speaker
 
 		static int Count(string prefab) => DrawnObject.GetAllDrawnObjects().Count(o => o.Definition.PrefabName == prefab);
+
+		static string Named(string prefab) => DrawnObject.GetAllDrawnObjects().First(o => o.Definition.PrefabName == prefab).Root.name;
 
 		static void EnterCamp(Player.Host host)
 		{
