@@ -109,13 +109,23 @@ namespace Tests
 			Assert.Matches("NGUI_BringHomeMenu_Scroll_Item\\(Clone\\)\\n(.*\\n){6}\\s+Name: \"(Big )?Bronze Victory Chest\"", won); // the take-home choice, the chest first
 			Assert.Contains("tapped DoneButton", won);
 
-			string room = RunPlayer(new[] { "frames 1500", "tap Level_Grasslands_3" }.Concat(s_winGrasslands3).Concat(new[] { "tap NGUI_BringHomeMenu_Scroll_Item(Clone) 2", "tap VictoryChestsButton", "frames 60", "screen",
-				"tap Slot2", "frames 30", "screen", // the empty slot: nothing to do
-				"tap Slot1", "frames 60", "tap CollectButton", "frames 60", "tap DoneButton", "frames 300", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit" }).ToArray());
-			Assert.Matches("Slot1\\n\\s+State: \"Ready!\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 1)); // the chest kept in its slot, unlocked
-			Assert.Contains("Slot2\n          State: \"Empty slot\"", Screen(room, 1));
-			Assert.Contains("ModalDialog_VictoryChestRoom(Clone)", Screen(room, 2)); // a tap on its empty slot leaves the room open
-			string orb = Objects(Screen(room, 3), "Loot_Orb_1_Root").Single(); // collected, it goes home with the level's rewards and the second choice
+			// a second chest won meanwhile waits while the first counts down; either opens early for its row's gems
+			string room = RunPlayer(new[] { "frames 1500", "tap Level_Grasslands_3", "screen" }.Concat(s_winGrasslands3).Concat(new[] { "tap NGUI_BringHomeMenu_Scroll_Item(Clone) 1", "tap DoneButton", "frames 300",
+				"tap Level_Grasslands_3" }).Concat(s_winGrasslands3).Concat(new[] { "tap NGUI_BringHomeMenu_Scroll_Item(Clone) 2", "tap VictoryChestsButton", "frames 60", "screen",
+				"tap Slot3", "frames 30", "screen", // the empty slot: nothing to do
+				"tap Slot2", "frames 30", "screen", "SetPremium 5", "tap BuyButton", "frames 30", "screen", "tap CloseBox", "frames 30", "tap ClosePremiumMenuButton",
+				"SetPremium 100", "tap VictoryChestsButton", "frames 60", "tap Slot1", "frames 30", "tap BuyButton", "frames 60", "tap VictoryChestsButton", "frames 60", "screen",
+				"tap CloseBox", "tap DoneButton", "frames 300", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit" }).ToArray());
+			Assert.Contains("Description: \"Bronze Victory Chest\n3h 0m\"", Screen(room, 1)); // the level panel tells the chest's unlock time
+			Assert.Matches("Slot1\\n\\s+State: \"2h 59m\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 2)); // the chest kept in its slot, still counting down
+			Assert.Matches("Slot2\\n\\s+State: \"Locked\"", Screen(room, 2));
+			Assert.Contains("Slot3\n          State: \"Empty slot\"", Screen(room, 2));
+			Assert.Contains("ModalDialog_VictoryChestRoom(Clone)", Screen(room, 3)); // a tap on its empty slot leaves the room open
+			Assert.Matches("OtherUnlockInProgress: \"Another chest is unlocking.*\n(.*\n)*?\\s+Cost: \"20\"", Screen(room, 4));
+			Assert.Contains("Header: \"Not Enough Gems\"", Screen(room, 5));
+			Assert.Contains("Gems\n        Icon\n        Label: \"80\"", Screen(room, 6)); // the first chest bought open: the next one counts down
+			Assert.Matches("Slot1\\n\\s+State: \"Empty slot\"(.*\\n)*\\s+Slot2\\n\\s+State: \"(2h 59m|3h 0m)\"", Screen(room, 6));
+			string orb = Objects(Screen(room, 7), "Loot_Orb_1_Root").Single(); // collected, it goes home with the level's rewards and the second choice
 			Assert.DoesNotContain("LootOrb", PlayerErrors); // more loot than two levels: its look cycles through the larger orbs' views
 
 			string home = RunPlayer("frames 1500", "SpawnInBubble Flower_2", "frames 300", "tap " + orb, "frames 120", "screen", "quit"); // a bubble with a Daisy inside

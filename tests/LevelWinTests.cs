@@ -97,7 +97,7 @@ namespace Tests
 				"ToggleAlwaysProgressionDupe", "drag Cell_3_1 Cell_6_2", "frames 120", // a Sprout dropped on [6,2] merges with the two dead ones beside it
 				"SetPremium 0", "tap ProgressionDupe_Case_1x1(Clone)", "frames 30", "screen", "tap PurchaseButton", "frames 30", "screen", "tap CloseBox",
 				"SetPremium 20", "tap ProgressionDupe_Case_1x1(Clone)", "frames 30", "tap PurchaseButton", "frames 30",
-				"tap ProgressionDupe_Case_Purchased_1x1(Clone)", "frames 90", "screen", "SpawnObjectType Dragon_Crimson_1 1", "frames 30", "quit");
+				"tap ProgressionDupe_Case_Purchased_1x1(Clone)", "frames 90", "screen", "SpawnObjectType Dragon_Crimson_2 1", "frames 30", "quit");
 			Assert.Contains("ItemsCollected: \"34 / 42\"", camp);
 			// The Daisy made comes with a glass case holding another: its offer, refused for too few gems, then bought, and broken open.
 			Assert.Matches("Name: \"Daisy \\(Lv 2\\)\"\n        Description: \"Get another Daisy \\(Lv 2\\) for Dragon Gems!(.|\n)*Timer: \"59m 5.s\"(.|\n)*Cost: \"4\"", camp);
@@ -111,7 +111,8 @@ namespace Tests
 				"tap Egg2", "frames 30", "screen", "quit");
 			Assert.Contains("ItemsCollected: \"37 / 42\"", restart); // the three cells under the merge healed, and so saved
 			Assert.Contains("Body: \"[63020B]You have healed [A804FF]37[-] squares", restart); // the panel's slot tapped tells the same
-			Assert.Contains("Header: \"Baby Crimson Dragon\"", restart); // the camp's best dragon tapped
+			Assert.Contains("Rarity2: \"Uncommon\"", restart); // the camp's best dragon, its rarity in words
+			Assert.Contains("Header: \"Crimson Dragon\"", restart); // and tapped
 		}
 
 		[Fact]
