@@ -158,6 +158,12 @@ namespace Tests
 			Assert.True(Frames.RunUntil(() => friends.GetMyUserModel() != null, 3000));
 			Assert.Equal(1, friends.GetMyUserModel().InvitesSent);
 			Assert.True(friends.IsSocialInviteInCooldown());
+			Frames.Quit();
+
+			Environment.SetEnvironmentVariable("FACEBOOK_USER", null); // a restart: the device keeps alice signed in to Facebook
+			string restarted = RunPlayer("SetDragonPower 10", "frames 1500", "tap FriendHubButton", "frames 100", "tap FacebookButton", "frames 30", "quit");
+			Assert.Matches("\\[Facebook\\] app request \\w+ from alice ", restarted);
+			Assert.Contains("event friends_invite {\"type\":\"facebook\"", restarted);
 		}
 
 		[Fact]

@@ -1,9 +1,12 @@
-// Stand-in for Facebook.Unity.FB (the Facebook SDK's login and app requests): a login signs in the Facebook user the setting
-// FACEBOOK_USER names (the access token is that user's id) and answers with the token; without the setting nobody signs in and
-// the answer holds no token. An app request is sent (logged) as the signed-in user's, to the recipients it is given, and
-// answered with its id and those recipients; with nobody signed in none is sent and the answer holds no request.
+// Stand-in for Facebook.Unity.FB (the Facebook SDK's start, login and app requests): a login signs in the Facebook user the
+// setting FACEBOOK_USER names (the access token is that user's id) and answers with the token; without the setting nobody signs
+// in and the answer holds no token. As the SDK does on a device, it keeps the signed-in user's token in the data folder
+// (<persistentDataPath>/FacebookAccessToken), brings it back when the SDK starts (Init) and forgets it at LogOut.
+// An app request is sent (logged) as the signed-in user's, to the recipients it is given, and answered with its id and those
+// recipients; with nobody signed in none is sent and the answer holds no request.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Facebook.Unity
 {
@@ -33,16 +36,30 @@ namespace Facebook.Unity
             public IEnumerable<string> To { get; set; }
         }
 
+        static string TokenFile => Path.Combine(UnityEngine.Application.persistentDataPath, "FacebookAccessToken");
+
+        public static void Init()
+        {
+            string user = File.Exists(TokenFile) ? File.ReadAllText(TokenFile) : null;
+            AccessToken.CurrentAccessToken = string.IsNullOrEmpty(user) ? null : new AccessToken(user, user);
+        }
+
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             string user = Environment.GetEnvironmentVariable("FACEBOOK_USER");
             AccessToken.CurrentAccessToken = string.IsNullOrEmpty(user) ? null : new AccessToken(user, user);
+            if (AccessToken.CurrentAccessToken != null)
+            {
+                Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+                File.WriteAllText(TokenFile, user);
+            }
             callback?.Invoke(new LoginResult { AccessToken = AccessToken.CurrentAccessToken });
         }
 
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+            if (File.Exists(TokenFile)) File.Delete(TokenFile);
         }
 
         public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds,

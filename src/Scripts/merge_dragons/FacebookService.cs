@@ -1,5 +1,6 @@
-// The Facebook sign-in service: a login goes through the Facebook SDK's login (FB) and succeeds when it answers with an
-// access token, else fails; an app request goes through the SDK's app request, and one sent hands its recipients on.
+// The Facebook sign-in service: it starts the Facebook SDK (FB), which signs back in whoever was signed in on the device; a login
+// goes through the SDK's login and succeeds when it answers with an access token, else fails; an app request goes through the
+// SDK's app request, and one sent hands its recipients on.
 using System;
 using System.Linq;
 using Facebook.Unity;
@@ -14,6 +15,7 @@ namespace BrataRen.Framework.Services.SocialNetwork.Facebook
 
         public void Awake()
         {
+            FB.Init();
         }
 
         public void Start()
