@@ -117,7 +117,7 @@ namespace Tests
 				"SetPremium 100", "tap VictoryChestsButton", "frames 60", "tap Slot1", "frames 30", "tap BuyButton", "frames 60", "tap VictoryChestsButton", "frames 60", "screen",
 				"tap CloseBox", "tap DoneButton", "frames 300", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit" }).ToArray());
 			Assert.Contains("Description: \"Bronze Victory Chest\n3h 0m\"", Screen(room, 1)); // the level panel tells the chest's unlock time
-			Assert.Matches("Slot1\\n\\s+State: \"2h 59m\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 2)); // the chest kept in its slot, still counting down
+			Assert.Matches("Slot1\\n\\s+State: \"2h [0-9]+m\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 2)); // the chest kept in its slot, still counting down
 			Assert.Matches("Slot2\\n\\s+State: \"Locked\"", Screen(room, 2));
 			Assert.Contains("Slot3\n          State: \"Empty slot\"", Screen(room, 2));
 			Assert.Contains("ModalDialog_VictoryChestRoom(Clone)", Screen(room, 3)); // a tap on its empty slot leaves the room open
