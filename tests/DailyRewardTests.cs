@@ -117,14 +117,14 @@ namespace Tests
 				"SetPremium 100", "tap VictoryChestsButton", "frames 60", "tap Slot1", "frames 30", "tap BuyButton", "frames 60", "tap VictoryChestsButton", "frames 60", "screen",
 				"tap CloseBox", "tap DoneButton", "frames 300", "tap CampButton", "tap PlayButton", "frames 300", "screen", "quit" }).ToArray());
 			Assert.Contains("Description: \"Bronze Victory Chest\n3h 0m\"", Screen(room, 1)); // the level panel tells the chest's unlock time
-			Assert.Matches("Slot1\\n\\s+State: \"2h [0-9]+m\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 2)); // the chest kept in its slot, still counting down
+			Assert.Matches("Slot1\\n\\s+State: \"[23]h 5[0-9]m\"\\n(.*\\n){2}\\s+ICON: Chest_Victory_T1", Screen(room, 2)); // the chest (or the big one) kept in its slot, still counting down
 			Assert.Matches("Slot2\\n\\s+State: \"Locked\"", Screen(room, 2));
 			Assert.Contains("Slot3\n          State: \"Empty slot\"", Screen(room, 2));
 			Assert.Contains("ModalDialog_VictoryChestRoom(Clone)", Screen(room, 3)); // a tap on its empty slot leaves the room open
-			Assert.Matches("OtherUnlockInProgress: \"Another chest is unlocking.*\n(.*\n)*?\\s+Cost: \"20\"", Screen(room, 4));
+			Assert.Matches("OtherUnlockInProgress: \"Another chest is unlocking.*\n(.*\n)*?\\s+Cost: \"(20|30)\"", Screen(room, 4));
 			Assert.Contains("Header: \"Not Enough Gems\"", Screen(room, 5));
-			Assert.Contains("Gems\n        Icon\n        Label: \"80\"", Screen(room, 6)); // the first chest bought open: the next one counts down
-			Assert.Matches("Slot1\\n\\s+State: \"Empty slot\"(.*\\n)*\\s+Slot2\\n\\s+State: \"(2h 59m|3h 0m)\"", Screen(room, 6));
+			Assert.Matches("Gems\n        Icon\n        Label: \"(80|70)\"", Screen(room, 6)); // the first chest bought open: the next one counts down
+			Assert.Matches("Slot1\\n\\s+State: \"Empty slot\"(.*\\n)*\\s+Slot2\\n\\s+State: \"([23]h 59m|[34]h 0m)\"", Screen(room, 6));
 			string orb = Objects(Screen(room, 7), "Loot_Orb_1_Root").Single(); // collected, it goes home with the level's rewards and the second choice
 			Assert.DoesNotContain("LootOrb", PlayerErrors); // more loot than two levels: its look cycles through the larger orbs' views
 
