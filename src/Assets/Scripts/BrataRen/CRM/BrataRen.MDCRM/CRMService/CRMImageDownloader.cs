@@ -72,7 +72,7 @@ public partial class CRMImageDownloader
                 AddToCache(url, texture);
                 if (success != null)
                 {
-                    success(texture);
+                    success(textureCache[url]);
                 }
             };
             SceneAttachment.AttachCoroutine(DownloadImage(url, callback));
