@@ -114,7 +114,7 @@ public class GGSyncObject_TestBehaviour : MonoBehaviour
             //  re-encode json
             string result = Json.Serialize(data.root);
             Debug.Log(result);
-            string expected = "{\"array\":[1.44,2,3,\"hello\",15],\"obj\":{\"key1\":\"value1\",\"key2\":256},\"str\":\"The quick brown fox \\\"jumps\\\" over the lazy dog \",\"unicode\":\"\\ぁ Men\\ú sesi\\ón\",\"int\":65536,\"float\":3.1415926,\"b\":true,\"null\":null}";
+            string expected = "{\"array\":[1.44,2,3,\"hello\",15],\"obj\":{\"key1\":\"value1\",\"key2\":256},\"str\":\"The quick brown fox \\\"jumps\\\" over the lazy dog.\",\"unicode\":\"ぁ Menú sesión\",\"int\":65536,\"float\":3.1415926,\"b\":true,\"null\":null}";
             Debug.Log(expected);
             if (result == expected)
             {
