@@ -48,7 +48,9 @@ public class FloatingText : MonoBehaviour
 
     public static FloatingText FinishCreation(GameObject textObject, string text, TextTypeID textType, Vector3 position, float delay, float offsetX, float offsetY, float scale, bool playSound)
     {
-        FloatingText floating = textObject.GetComponent<FloatingText>() ?? textObject.AddComponent<FloatingText>();
+        FloatingText floating = textObject.GetComponent<FloatingText>();
+        if (floating == null)
+            floating = textObject.AddComponent<FloatingText>();
         floating.m_label = textObject.GetComponentInChildren<UILabel>();
         if (floating.m_label != null)
             floating.m_label.text = text;
