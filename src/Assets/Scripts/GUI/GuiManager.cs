@@ -183,7 +183,7 @@ public class GuiManager : Singleton<GuiManager>
 		pointIncrement *= sign;
 
 		currentNumCoins += pointIncrement;
-		numberLabel.text = string.Format("{0:n0}", currentNumCoins);
+		numberLabel.text = string.Format(CultureInfo.InvariantCulture, "{0:n0}", currentNumCoins);
 		return true;
 	}
 
