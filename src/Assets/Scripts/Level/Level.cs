@@ -1089,7 +1089,7 @@ public class Level
 
     private void ClearValidDecayedObjects()
     {
-        m_decayedObjects.Clear();
+        m_decayedObjects?.Clear();
         m_decayedObjects = null;
     }
 
