@@ -61,6 +61,10 @@ public class GGEzraHud : MonoBehaviour
     void OnDisable()
     {
         HideGenericBubble();
+        goalBubble.gameObject.SetActive(false);
+        isAnimating = false;
+        faceSprite.spriteName = spriteNames[Expression.Normal];
+        eyelids.gameObject.SetActive(true);
     }
 
     public void OnTapGoalBubble()
