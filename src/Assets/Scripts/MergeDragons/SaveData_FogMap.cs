@@ -107,8 +107,9 @@ public class SaveData_FogMap : ISyncObject
     {
         w.Write(Format);
 
-        w.Write( m_fogGroupIDMap.Length );
-        w.Write( m_fogGroupIDMap[0].Length );
+        int mapWidth = (m_fogGroupIDMap != null) ? m_fogGroupIDMap.Length : 0;
+        w.Write( mapWidth );
+        w.Write( (mapWidth > 0 && m_fogGroupIDMap[0] != null) ? m_fogGroupIDMap[0].Length : 0 );
 
         List<string> fogIDs = GetStringListOfFogMapIDs();
         w.Write( fogIDs );
@@ -118,7 +119,7 @@ public class SaveData_FogMap : ISyncObject
     List<string> GetStringListOfFogMapIDs()
     {
         List<string> ls = new List<string>();
-        for ( int i=0; i<m_fogGroupIDMap.Length; i++)
+        for ( int i=0; m_fogGroupIDMap != null && i<m_fogGroupIDMap.Length; i++)
         {
             for (int j = 0; j < m_fogGroupIDMap[i].Length; j++)
             {
