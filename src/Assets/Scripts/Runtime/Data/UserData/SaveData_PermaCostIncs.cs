@@ -61,7 +61,8 @@ public class SaveData_PermaCostIncs : ISyncObject
 	{
 		w.Write( Format );
 
-		w.Write( PermaIncrements.Count );
+		w.Write( PermaIncrements != null ? PermaIncrements.Count : 0 );
+		if( PermaIncrements != null )
 		foreach( string key in PermaIncrements.Keys )
 		{
 			w.Write( key );
