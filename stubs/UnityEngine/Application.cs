@@ -15,6 +15,7 @@ namespace UnityEngine
 		public static string streamingAssetsPath => System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static bool isEditor => false;
+		public static bool isMobilePlatform => true;
 		public static bool isPlaying => true;
 		/// <summary>The app's version: env UNITY_APP_VERSION, else 1.0.0 (the host or a test may set it).</summary>
 		public static string version { get; set; } = Environment.GetEnvironmentVariable("UNITY_APP_VERSION") is string v && v != "" ? v : "1.0.0";

@@ -61,7 +61,7 @@ namespace BrataRen.Framework.Services.Jira.Example
 
             // Take screenshot
             Debug.Log("[JiraExample] Capturing screenshot...");
-            ScreenCapture.CaptureScreenshot("screenshot.png");
+            ScreenCapture.CaptureScreenshot(Application.isMobilePlatform ? "screenshot.png" : $"{GetPathToScreenshotFiles()}/screenshot.png");
 
             // Create new issue
             Debug.Log("[JiraExample] Creating issue...");
