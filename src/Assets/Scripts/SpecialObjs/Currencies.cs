@@ -173,6 +173,7 @@ public static class Currencies
         if (DEBUG.PrintSaveLoadMessages)
             Globals.LogUnityMessage("Setting New Game Data for: " + currencyType + " --> " + CurrencyNewGameAmounts[currencyType]);
 
+        CurrencyAmounts[currencyType] = 0;
         UpdateCurrencyAmount(currencyType, CurrencyNewGameAmounts[currencyType]);
     }
     #endregion
