@@ -38,7 +38,7 @@ public class AccelerometerParallaxLayer : MonoBehaviour {
 
     rawDeltaX = K_ACCELEROMETER_CLAMP.ClampF(rawDeltaX);
     rawDeltaY = K_ACCELEROMETER_CLAMP.ClampF(rawDeltaY);
-    m_accelerometerShift = new Vector2(rawDeltaX * m_acclerometerSensitivity, rawDeltaY * m_acclerometerSensitivity);
+    m_accelerometerShift = new Vector2(m_lockX ? 0f : rawDeltaX * m_acclerometerSensitivity, m_lockY ? 0f : rawDeltaY * m_acclerometerSensitivity);
 
     float resultX = m_startingLocalPosition.x + m_accelerometerShift.x;
     float resultY = m_startingLocalPosition.y + m_accelerometerShift.y;
