@@ -261,7 +261,7 @@ public class LootBundle {
       AddLoot(loot_prefab_name);
     }
 
-    InstanceLoot = data.m_instanceLoot;
+    AddLoot(data.m_instanceLoot);
   }
   
   private List<string> GetLootListPrefabNames() {
