@@ -390,8 +390,11 @@ public class Game : MonoBehaviour
             bool? serverAttributesEnabled = ParseConfigBool(settings, MDConsts.CRM_SERVER_ATTRIBUTES_ENABLED);
             MDConsts.crmUseServerAttributes = (serverAttributesEnabled != null && serverAttributesEnabled.GetValueOrDefault());
         }
-        LorraVex.GetDB().SetString("liveAppVersion", settings.CurrentVersion);
-        LorraVex.GetDB().SetBool(GGKeyValueStore.sDidShowOlderAppMessage, settings.ForceUpdate);
+        if (settings != null)
+        {
+            LorraVex.GetDB().SetString("liveAppVersion", settings.CurrentVersion);
+            LorraVex.GetDB().SetBool(GGKeyValueStore.sDidShowOlderAppMessage, settings.ForceUpdate);
+        }
         LorraVex.GetCRMService().SetUserAttributesEnabled(MDConsts.crmUseServerAttributes);
         Debug.Log("Autosave interval is set to: " + MergeDragonsAppConfig.AUTO_SAVE_INTERVAL);
     }
@@ -469,7 +472,7 @@ public class Game : MonoBehaviour
             if (result)
             {
                 Debug.LogWarning("[Game] Initialized game state from local database.");
-                if ((GGSaveLoad.LoadBringHomeData() != null))
+                if ((GGSaveLoad.LoadBringHomeData() != null) && (GGSaveLoad.LoadBringHomeData().m_drawnObjectsData != null))
                 {
                     Component_NGUI_LevelLootWorldButton.CurrentLevelRewardCount = GGSaveLoad.LoadBringHomeData().m_drawnObjectsData.Count;
                 }
