@@ -43,7 +43,7 @@ namespace BrataRen.MergeDragons.UI
                         dict[redeemPayloadId] = new CRMRedeemPayloadData()
                         {
                             id = redeemPayloadId,
-                            amount = dict[redeemPayloadId].amount + 1
+                            amount = dict[redeemPayloadId].amount + redeemPayloadData.amount
                         };
                     }
                     else
