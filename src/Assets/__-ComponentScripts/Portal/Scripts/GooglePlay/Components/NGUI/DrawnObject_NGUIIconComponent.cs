@@ -13,6 +13,7 @@ public class Component_NGUI_DrawnObjectIcon : MonoBehaviour
     bool m_initializedVisibility;
     bool m_started;
     RenderQueueModifierID m_renderQueueModifier;
+    float m_appliedParticleScale = 1.0f;
 
     public DrawnObject DrawnObj
     {
@@ -53,6 +54,7 @@ public class Component_NGUI_DrawnObjectIcon : MonoBehaviour
         m_started = false;
         m_initializedVisibility = false;
         m_renderQueueModifier = renderQueueModifier;
+        m_appliedParticleScale = 1.0f;
         enabled = true;
     }
 
@@ -77,8 +79,11 @@ public class Component_NGUI_DrawnObjectIcon : MonoBehaviour
         if (m_drawInFrontOf != null)
         {
             var renderController =
-                m_drawnObject.Root.GetComponent<Component_RenderQueueModifier>() ??
-                m_drawnObject.Root.AddComponent<Component_RenderQueueModifier>();
+                m_drawnObject.Root.GetComponent<Component_RenderQueueModifier>();
+            if (renderController == null)
+            {
+                renderController = m_drawnObject.Root.AddComponent<Component_RenderQueueModifier>();
+            }
 
             renderController.Init(m_drawInFrontOf, m_renderQueueModifier);
         }
@@ -125,8 +130,11 @@ public class Component_NGUI_DrawnObjectIcon : MonoBehaviour
     void SetAnchor()
     {
         m_anchor =
-            m_drawnObject.Root.transform.parent.gameObject.GetComponent<UIAnchor>() ??
-            m_drawnObject.Root.transform.parent.gameObject.AddComponent<UIAnchor>();
+            m_drawnObject.Root.transform.parent.gameObject.GetComponent<UIAnchor>();
+        if (m_anchor == null)
+        {
+            m_anchor = m_drawnObject.Root.transform.parent.gameObject.AddComponent<UIAnchor>();
+        }
 
         m_anchor.uiCamera = GuiManager.UICamera;
         m_anchor.container = gameObject;
@@ -230,7 +238,8 @@ public class Component_NGUI_DrawnObjectIcon : MonoBehaviour
             return;
         }
 
-        float scaleFactor = m_drawnObject.Root.transform.localScale.x;
+        float scaleFactor = m_drawnObject.Root.transform.localScale.x / m_appliedParticleScale;
+        m_appliedParticleScale = m_drawnObject.Root.transform.localScale.x;
 
         foreach (var ps in particles)
         {
