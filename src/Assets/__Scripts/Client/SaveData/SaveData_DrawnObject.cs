@@ -526,6 +526,8 @@ public class SaveData_DrawnObject : ISyncObject {
 
 		if (format >= 6) {
 			m_isOriginalObjectInitialized = r.Read<bool>();
+		} else {
+			m_isOriginalObjectInitialized = true;
 		}
 	}
 }
