@@ -455,6 +455,7 @@ namespace BrataRen.Framework.Services.CRMService
                     }
                 }
 
+                SaveHistoricOffers();
                 des.Info("Migrated historic offers list.");
             }
 
