@@ -86,6 +86,16 @@ namespace Tests
 			});
 		}
 
+		[Fact]
+		public void TheLastTiersRewardIsReachedAtExactlyItsPoints()
+		{
+			var sample = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(SampleConfig()));
+			string data = sample["experiments"]["md_event_dragon_fest"]["variants"][0]["data"].ToJsonString(); // the event as the server sends it
+			var dragonFest = new GGEventDefinition(Newtonsoft.Json.JsonConvert.DeserializeObject<GGLiveEventResponse>(data)); // tiers at 4, 10 and 20 points
+			Assert.Equal(2, dragonFest.GetEventProgress(19).level);
+			Assert.Equal(dragonFest.GetMaxLevel(), dragonFest.GetEventProgress(20).level); // 10 matches of 2: the egg
+		}
+
 		// into the event's level from the camp, past the camp entry offer and through the event's promo
 		static readonly string[] IntoTheEventLevel = { "frames 1500", "tap CampButton", "tap PlayButton", "frames 300", "tap CloseBox", "frames 30",
 			"SpawnObjectType Dragon_Crimson_2 3", "frames 100", "tap EnterEventButton", "frames 300" }; // the camp's dragon power past 8: the promo shows

@@ -226,7 +226,7 @@ namespace BrataRen.MergeDragons {
                     int pointsPrevTier = tier.scoreThreshold - prevTier.scoreThreshold;
                     int progressInTier = eventCurrency - prevTier.scoreThreshold;
 
-                    if (progressInTier > pointsPrevTier) {
+                    if (progressInTier >= pointsPrevTier) {
                         tierLevel++;
                         progressInTier = pointsPrevTier;
                     }
