@@ -61,7 +61,7 @@ namespace BrataRen.Framework.Services.IDService {
         }
 
         public string GetGameCenterID() {
-            return idMap["apple_gamecenter_id"];
+            return idMap.ContainsKey("apple_gamecenter_id") ? idMap["apple_gamecenter_id"] : null;
         }
 
         public bool AssignGooglePlayID(string i_googlePlayID) {
@@ -69,7 +69,7 @@ namespace BrataRen.Framework.Services.IDService {
         }
 
         public string GetGooglePlayID() {
-            return idMap["google_play_id"];
+            return idMap.ContainsKey("google_play_id") ? idMap["google_play_id"] : null;
         }
 
         public bool AssignFacebookID(string i_facebookID) {
@@ -77,7 +77,7 @@ namespace BrataRen.Framework.Services.IDService {
         }
 
         public string GetFacebookID() {
-            return idMap["facebook_id"];
+            return idMap.ContainsKey("facebook_id") ? idMap["facebook_id"] : null;
         }
 
         public bool AssignAmazonID(string i_amazonID) {
@@ -85,7 +85,7 @@ namespace BrataRen.Framework.Services.IDService {
         }
 
         public string GetAmazonID() {
-            return idMap["amazon_id"];
+            return idMap.ContainsKey("amazon_id") ? idMap["amazon_id"] : null;
         }
 
         public string GetNativeDeviceID() {
