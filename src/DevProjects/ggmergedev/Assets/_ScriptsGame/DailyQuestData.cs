@@ -83,6 +83,7 @@ namespace BrataRen.MergeDragons
 
         private string GetRandomLootItem( LootTable lootTable )
         {
+            if( lootTable == null ) return string.Empty;
             List<string> allLoots = lootTable.GetAllLoots();
             return allLoots[UnityEngine.Random.Range( 0, allLoots.Count )];
         }
