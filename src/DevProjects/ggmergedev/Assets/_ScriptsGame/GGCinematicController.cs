@@ -34,7 +34,10 @@ public class GGCinematicController : MonoBehaviour
     public bool TryStartCinematic(CinematicsData cinematicsData, Action onCinematicComplete)
     {
         // Always setup the callback
-        _onCinematicComplete = onCinematicComplete;
+        if (!_isInCinematicMode)
+        {
+            _onCinematicComplete = onCinematicComplete;
+        }
         ScreenTakeoverUI.SetActive(false);
         InputManager.IsZoomDisabled = true;
 
@@ -113,7 +116,12 @@ public class GGCinematicController : MonoBehaviour
 
     public bool TryStartCinematic(Action onTransitionComplete) 
     {
-        return TryStartCinematic(Vector3.one, onTransitionComplete, false, 1, 0);
+        bool started = TryStartCinematic(Vector3.one, onTransitionComplete, false, 1, 0);
+        if (started && onTransitionComplete != null)
+        {
+            onTransitionComplete();
+        }
+        return started;
     }
 
     public bool TryStartCinematic(Vector3 position, Action onTransitionComplete = null, bool shouldMoveCamera = true, float transitionTime = 1f, float zoom = 0)
@@ -225,6 +233,13 @@ public class GGCinematicController : MonoBehaviour
         HUD.SetActive(true);
         InputManager.IsZoomDisabled = false;
         ReturnToInitialZoom();
+
+        if (_onCinematicComplete != null)
+        {
+            Action onComplete = _onCinematicComplete;
+            _onCinematicComplete = null;
+            onComplete();
+        }
     }
 
     public void StartCustomAnimation(string id)
