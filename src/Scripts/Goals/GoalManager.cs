@@ -50,6 +50,7 @@ public class GoalManager : Singleton<GoalManager>
     #region Load
     public static void LoadGoals()
     {
+        AllGoals.Clear();
         LoadSheet();
     }
     private static void LoadSheet()

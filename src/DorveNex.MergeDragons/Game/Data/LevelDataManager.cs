@@ -38,6 +38,7 @@ public class LevelDataManager
     public static void ReloadFromSave()
     {
         LevelData.Clear();
+        LevelsThatDestroyZomblinTowers.Clear();
         LoadSheet();
 
         ReTallyNumStarsEarned();
