@@ -14,7 +14,7 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
                 // Notice
                 {Phrase.Notice_Title, "注意"},
                 {Phrase.Notice_BodyForNewPlayers, "<color=#91959D>點擊「接受」即表示，你同意{0}的<color=#1078FC><b><link=\"tosLink\">服務條款</link></b></color>並確認遵循{0}的隱<color=#1078FC><b><link=\"privacyPolicyLink\">私權原則</link></b></color>。</color>"},
-                {Phrase.Notice_BodyForExistingPlayers, "<color=#91959D>{0}現在是{1}遊戲系列的一員。點擊「接受」即表示，你同意{1}的<color=#1078FC><b><link=\"tosLink\">服務條款</link></b></color>並確認遵循{0}的隱<color=#1078FC><b><link=\"privacyPolicyLink\">私權原則</link></b></color>。</color>"},
+                {Phrase.Notice_BodyForExistingPlayers, "<color=#91959D>{0}現在是{1}遊戲系列的一員。點擊「接受」即表示，你同意{1}的<color=#1078FC><b><link=\"tosLink\">服務條款</link></b></color>並確認遵循{1}的隱<color=#1078FC><b><link=\"privacyPolicyLink\">私權原則</link></b></color>。</color>"},
                 {Phrase.Notice_Accept, "接受"},
                 
                 // Consent
