@@ -134,7 +134,7 @@ public class Component_RotatesWithMovement : MonoBehaviour
 
 	private void SetYRotation(float newDegrees)
 	{
-		m_drawnObject.transform.Rotate(m_unflippedRotation.eulerAngles.x, newDegrees, m_unflippedRotation.eulerAngles.z);
+		m_drawnObject.transform.Rotate(0f, newDegrees, 0f);
 	}
 
 	void LateUpdate()
