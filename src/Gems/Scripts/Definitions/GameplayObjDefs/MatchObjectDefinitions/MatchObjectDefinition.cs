@@ -208,7 +208,7 @@ public class MatchObjectDefinition
 			PreventSellIfLastInThisCategory = row["Prevent Sell If Last In Category"].Enum<CategoryID>();
 		DisallowAsPrefabLoot = Bool( row, "Disallow As Prefab Loot" );
 		m_dupeChance = Float( row, "Dupe Chance" );
-		m_dupeChanceInEvents = Float( row, "Dupe Chance In Events" );
+		m_dupeChanceInEvents = Str( row, "Dupe Chance In Events" ) == string.Empty ? m_dupeChance : Float( row, "Dupe Chance In Events" );
 		m_dupeCostGems = Int( row, "Dupe Cost Gems" );
 		m_dupeCostGemsInEvents = Str( row, "Dupe Cost Gems In Events" ) == string.Empty ? m_dupeCostGems : Int( row, "Dupe Cost Gems In Events" );
 		TakeHomeCost = Int( row, "Take Home Cost" );
