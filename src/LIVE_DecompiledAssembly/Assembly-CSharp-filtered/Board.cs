@@ -147,7 +147,10 @@ public class Board : Singleton<Board>
 		}
 		foreach (SaveData_Cell current in SaveData_Level.CurrentLoadedData.m_boardData.m_cellsData)
 		{
-			this.CellsThatHadSaveDataWithLastLoad[current.m_xIndex][current.m_yIndex] = true;
+			if (this.InBounds(current.m_xIndex, current.m_yIndex, false))
+			{
+				this.CellsThatHadSaveDataWithLastLoad[current.m_xIndex][current.m_yIndex] = true;
+			}
 		}
 	}
 	public void LoadNewBoard(Level levelOwner, MapData mapData)
@@ -1662,7 +1665,7 @@ public class Board : Singleton<Board>
 			}
 			catch (Exception exception)
 			{
-				GuiManager.ErrorMessage(exception, "ERROR Initializing object from save data. The data loaded fine from the save file, but creating the object failed: " + current.Definition.PrefabName);
+				GuiManager.ErrorMessage(exception, "ERROR Initializing object from save data. The data loaded fine from the save file, but creating the object failed: " + current.m_prefabName);
 			}
 		}
 		List<SaveData_DrawnObject> monstersWithCurrentLevel = OwnedMonsterManager.GetMonstersWithCurrentLevel(this.m_ownerLevel.ID);
