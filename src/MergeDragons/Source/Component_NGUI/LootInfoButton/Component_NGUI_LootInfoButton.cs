@@ -241,7 +241,7 @@ public class Component_NGUI_LootInfoButton : MonoBehaviour
 		foreach (var lootItemChance in loot.GetAllLootPairs())
 		{
 			float p = lootItemChance.DropChanceModifiedByABTest * remainingProbability * baseProbability;
-			remainingProbability *= 1.0f - p;
+			remainingProbability *= 1.0f - lootItemChance.DropChanceModifiedByABTest;
 
 			if (lootItemChance.m_subLootTable != null)
 			{
