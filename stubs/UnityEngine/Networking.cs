@@ -140,6 +140,8 @@ namespace UnityEngine
 		public WWW(string url) { m_request = Networking.UnityWebRequest.Get(url); m_request.SendWebRequest(); }
 		public bool isDone => m_request.isDone;
 		public override bool keepWaiting => !isDone;
+		public string error => m_request.error;
+		public Texture2D texture { get { var tex = new Texture2D(0, 0); tex.LoadImage(m_request.downloadHandler.data); return tex; } }
 		public void Dispose() { }
 		public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
 	}

@@ -63,7 +63,7 @@ public class Component_NGUI_CampProfilePic : MonoBehaviour {
 				yield return null;
 			}
 
-			Texture2D tex = Resources.Load(pictureUrl) as Texture2D;
+			Texture2D tex = string.IsNullOrEmpty(www.error) ? www.texture : null;
 			if (tex != null)
 			{
 				if (ProfilePicture != null)
