@@ -101,15 +101,25 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 			_friendScrollItems.Add (friendScrollItem);
 		}
 
-		InvitedFriendScrollItem = Instantiate (FriendScrollItemPrefab);
-		InvitedFriendScrollItem.gameObject.transform.parent = ScrollView.transform;
-		InvitedFriendScrollItem.transform.localPosition = new Vector3(0f, 155f, 0f);
-		InvitedFriendScrollItem.transform.localScale = 1f * Vector3.one;
+		EnsureInvitedFriendScrollItem ();
 		InvitedFriendScrollItem.gameObject.SetActive (false);
 
 		LayoutScrollItems();
 
 		SetRefreshTime ();
+	}
+
+	private void EnsureInvitedFriendScrollItem()
+	{
+		if (InvitedFriendScrollItem != null)
+		{
+			return;
+		}
+
+		InvitedFriendScrollItem = Instantiate (FriendScrollItemPrefab);
+		InvitedFriendScrollItem.gameObject.transform.parent = ScrollView.transform;
+		InvitedFriendScrollItem.transform.localPosition = new Vector3(0f, 155f, 0f);
+		InvitedFriendScrollItem.transform.localScale = 1f * Vector3.one;
 	}
 
 	private void LayoutScrollItems(bool tweenIntoPosition = false)
@@ -159,6 +169,7 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 
 			if (user != null)
 			{
+				EnsureInvitedFriendScrollItem ();
 				if (user.Tag == LorraVex.GetFriendService().GetMyUserModel().Tag)
 				{
 					InvitedFriendScrollItem.Init (user);
@@ -272,7 +283,7 @@ public class Component_NGUI_FindFriendsTab : MonoBehaviour
 			}
 		}
 
-		if (counter == 0)
+		if (counter == 0 && !(SearchResultsLabel != null && SearchResultsLabel.activeSelf))
 		{
 			SetScrollViewState (ScrollViewState.ComeBackSoon);
 		}
