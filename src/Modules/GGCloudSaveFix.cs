@@ -80,7 +80,7 @@ namespace BrataRen.MergeDragons
                                                          AndroidJavaClass jc =
                                                              new AndroidJavaClass("com.brataren.utilitylibrary.Utilities");
                                                          string androidId = jc.CallStatic<string>("GetAndroidID", currentActivity);
-                                                         string fbID = LorraVex.GetFacebookAdapter().GetCurrentAccessToken();
+                                                         string fbID = LorraVex.GetFacebookAdapter().GetMe()?.Id;
                                                          if (fbID == null) {
                                                              fbID = string.Empty;
                                                          }
