@@ -370,6 +370,7 @@ public class SaveData_Level : IBinarySerialization, ISyncObject
 	{
 		Timer t = new Timer();
 		m_playTimeData = t.GetSaveDataObject();
+		m_enemyDirector_exists = m_enemyDirector != null;
 	}
 
 	private void TryLoadFormat_6_Data(GGBinaryReader r)
