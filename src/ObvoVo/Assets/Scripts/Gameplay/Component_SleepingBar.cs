@@ -86,15 +86,15 @@ public class Component_SleepingBar : MonoBehaviour {
 
 	public void VideoCallBackReward(string code)
 	{
-		if(code != "1")
+		if(code != "1" || showingForHome == null)
 		{
 			return;
 		}
 
-		Monster forMonster = new Component_MonsterHome().GetBestMonster();
+		Monster forMonster = showingForHome.GetBestMonster();
 		if (forMonster != null)
 		{
-			new Component_MonsterHome().ForceWakeUpDragon(forMonster);
+			showingForHome.ForceWakeUpDragon(forMonster);
             Game.Instance.player.IncrementRvDragonSleepCount();
         }
 		showingForHome = null;
