@@ -100,6 +100,8 @@ public class LeanTween : MonoBehaviour
         return Add(new LTDescr(null, 0f, (d, t) => { })).setDelay(delayTime).setOnComplete(callback);
     }
 
+    public static void cancel(GameObject gameObject) { s_tweens.RemoveAll(t => t.m_target == gameObject); }
+
     public static void pause(int uniqueId) { SetPaused(uniqueId, true); }
     public static void resume(int uniqueId) { SetPaused(uniqueId, false); }
 
@@ -123,12 +125,13 @@ public class LeanTween : MonoBehaviour
 // One tween: waits its delay, then runs from 0 to 1 over its time through its ease.
 public class LTDescr
 {
-    readonly GameObject m_target;
+    internal readonly GameObject m_target;
     readonly bool m_hasTarget;
     readonly float m_time;
     // Called with -1 when the tween starts (to take its start values), then with each eased ratio.
     readonly Action<LTDescr, float> m_apply;
     float m_delay, m_passed;
+    int m_pingPongLoops;
     bool m_started, m_pingPong, m_backwards;
     LeanTweenType m_ease = LeanTweenType.linear;
 
@@ -151,6 +154,8 @@ public class LTDescr
     public LTDescr setEase(LeanTweenType easeType) { m_ease = easeType; return this; }
     public LTDescr setEaseInOutQuad() { return setEase(LeanTweenType.easeInOutQuad); }
     public LTDescr setLoopPingPong() { m_pingPong = true; return this; }
+    // Goes there and back the given number of times, then completes.
+    public LTDescr setLoopPingPong(int loops) { m_pingPongLoops = loops; return setLoopPingPong(); }
     public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
     public LTDescr setOnUpdate(Action<float> onUpdate) { this.onUpdate = onUpdate; return this; }
     public LTDescr setOrientToPath2d(bool doesOrient2d) { orientToPath2d = doesOrient2d; return this; }
@@ -166,7 +171,7 @@ public class LTDescr
         float t = m_time > 0f ? Mathf.Clamp01(m_passed / m_time) : 1f;
         m_apply(this, Ease(m_backwards ? 1f - t : t));
         if (t < 1f) return true;
-        if (m_pingPong) { m_backwards = !m_backwards; m_passed = 0f; return true; }
+        if (m_pingPong && !(m_backwards && m_pingPongLoops > 0 && --m_pingPongLoops == 0)) { m_backwards = !m_backwards; m_passed = 0f; return true; }
         finished = true;
         return false;
     }

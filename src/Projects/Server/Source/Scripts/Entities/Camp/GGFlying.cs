@@ -22,6 +22,7 @@ public class GGFlying : MonoBehaviour {
 	public void StopFlying() {
 		enabled = false;
 		StopCoroutine("FlyingLoop");
+		LeanTween.cancel(gameObject);
 	}
 
 	IEnumerator FlyingLoop() {
@@ -32,7 +33,7 @@ public class GGFlying : MonoBehaviour {
 	}
 
 	IEnumerator AnimationLoop() {
-		LTDescr tween = LeanTween.moveLocalY(gameObject, transform.localPosition.y + displacementY, animationDuration).setEase(LeanTweenType.easeInOutQuad ).setLoopPingPong();
+		LTDescr tween = LeanTween.moveLocalY(gameObject, transform.localPosition.y + displacementY, animationDuration).setEase(LeanTweenType.easeInOutQuad ).setLoopPingPong(1);
 		yield return tween.Wait();
 	}
 }
