@@ -111,7 +111,7 @@ public class SleepingTimeData
 
 	public static int GetBaseWorkCapacityAtMasteryLevel( int masteryLevel, WorkCapacityVariant workCapacityVariant )
 	{
-		SleepingTimeData data = _sleepingTimeData[masteryLevel];
+		SleepingTimeData data = _sleepingTimeData[masteryLevel < _sleepingTimeData.Count ? masteryLevel : _sleepingTimeData.Count - 1];
 		int				 count = 0;
 		
 		switch( workCapacityVariant )
