@@ -32,6 +32,7 @@ namespace UnityEngine
 			get => m_parent == null ? localRotation : m_parent.rotation * localRotation;
 			set => localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
 		}
+		public Vector3 TransformVector(Vector3 vector) => rotation * Vector3.Scale(lossyScale, vector);
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = localRotation * Quaternion.Euler(new Vector3(xAngle, yAngle, zAngle));

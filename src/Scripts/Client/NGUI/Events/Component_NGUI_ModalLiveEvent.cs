@@ -169,7 +169,9 @@ public class Component_NGUI_ModalLiveEvent : MonoBehaviour, IModalDialog
         }
 
         rewardDiscs = new Component_NGUI_LiveEvent_RewardDisc[ numberRewards ];
-        float dividerWidth = progressDividers[ 1 ].transform.position.x - progressDividers[ 0 ].transform.position.x;
+        float dividerWidth = progressDividers.Length > 1
+            ? progressDividers[ 1 ].transform.position.x - progressDividers[ 0 ].transform.position.x
+            : progressContainer.transform.TransformVector( new Vector3( dividerDistance, 0, 0 ) ).x;
 
         for ( int i = 0; i < numberRewards; i++ )
         {
