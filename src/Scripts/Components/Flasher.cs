@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,9 @@ public static class Flasher
 {
 	public const float k_flashSeconds = 0.2f;
 	public static readonly Color k_flashColor = new Color(1f, 1f, 1f, 1f);
+
+	private static readonly Dictionary<SpriteRenderer, Color> s_ownColors = new Dictionary<SpriteRenderer, Color>();
+	private static readonly Dictionary<SpriteRenderer, int> s_flashCounts = new Dictionary<SpriteRenderer, int>();
 
 	public static void FlashWhite(DrawnObject drawnObject)
 	{
@@ -20,7 +24,16 @@ public static class Flasher
 	{
 		Color[] own = new Color[sprites.Length];
 		for (int i = 0; i < sprites.Length; i++)
-			own[i] = sprites[i].color;
+		{
+			if (!s_ownColors.TryGetValue(sprites[i], out own[i]))
+			{
+				own[i] = sprites[i].color;
+				s_ownColors[sprites[i]] = own[i];
+			}
+			int n;
+			s_flashCounts.TryGetValue(sprites[i], out n);
+			s_flashCounts[sprites[i]] = n + 1;
+		}
 
 		for (float t = 0f; t < k_flashSeconds; t += Time.deltaTime)
 		{
@@ -39,6 +52,17 @@ public static class Flasher
 		{
 			if (sprites[i] != null)
 				sprites[i].color = own[i];
+			int n;
+			if (s_flashCounts.TryGetValue(sprites[i], out n))
+			{
+				if (n <= 1)
+				{
+					s_flashCounts.Remove(sprites[i]);
+					s_ownColors.Remove(sprites[i]);
+				}
+				else
+					s_flashCounts[sprites[i]] = n - 1;
+			}
 		}
 	}
 }
