@@ -20,6 +20,7 @@ public static class Tween
 		public string ContextId;
 		public Coroutine Coroutine;
 		public Action Restore;
+		public Vector3? BaseScale;
 	}
 
 	// Runs the tweens' coroutines; made on first use, kept across scenes.
@@ -47,8 +48,12 @@ public static class Tween
 			return;
 
 		Stop(go, contextId);
-		Vector3 baseScale = go.transform.localScale;
+		Running other = s_running.Find(r => r.Target == go && r.BaseScale.HasValue);
+		Vector3 baseScale = other != null ? other.BaseScale.Value : go.transform.localScale;
 		Start(go, contextId, () => go.transform.localScale = baseScale, t => go.transform.localScale = baseScale * (1f + amplitude * Mathf.Sin(t * Mathf.PI)), seconds);
+		Running started = Find(go, contextId);
+		if (started != null)
+			started.BaseScale = baseScale;
 	}
 
 	public static void MoveTo(GameObject target, string contextId, bool overrideExisting, float seconds, float x, float y)
