@@ -219,7 +219,7 @@ namespace BrataRen.MergeDragons
             
             foreach (string path in normal)
             {
-                File.Copy(path, pathToBackup + "/" + Path.GetFileName(path));
+                File.Copy(path, pathToBackup + "/" + Path.GetFileName(path), true);
             }
         }
 	}
