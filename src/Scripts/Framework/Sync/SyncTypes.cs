@@ -85,6 +85,8 @@ namespace BrataRen.MergeDragons
 
             _action_counter++;
 
+            Dictionary<string, GGSyncObject> backup = syncType != SyncType.Offline ? CopyTouchedFiles(gameState) : null;
+
             for (int i = 0; i < _payload.Count; i++)
             {
                 var action = _payload[i];
@@ -101,6 +103,11 @@ namespace BrataRen.MergeDragons
                 if (!actionOk && syncType!=SyncType.Offline)
                 {
                     ThrowSyncException("ACTION_FAILED", "Failed to apply action, action was rejected: "+action.ServerActionType);
+                    foreach (var pair in backup)
+                    {
+                        if (pair.Value == null) gameState.Remove(pair.Key);
+                        else gameState[pair.Key] = pair.Value;
+                    }
                     return false;
                 }
             }
@@ -207,6 +214,22 @@ namespace BrataRen.MergeDragons
             {
                 JsonFileQueue.Dequeue();
             }
+        }
+
+        // Copies the files this action's patches touch (null where a file is absent), to put them back if the action is rejected.
+        private Dictionary<string, GGSyncObject> CopyTouchedFiles(Dictionary<string, GGSyncObject> gameState)
+        {
+            var copy = new Dictionary<string, GGSyncObject>();
+            foreach (var action in _payload)
+            {
+                if (action.Patch == null) continue;
+                foreach (var key in action.Patch.Keys)
+                {
+                    GGSyncObject file;
+                    copy[key] = gameState.TryGetValue(key, out file) && file != null ? new GGSyncObject(file) : null;
+                }
+            }
+            return copy;
         }
 
         private static void ThrowSyncException(string errorCode, string errorMessage)
