@@ -360,6 +360,8 @@ namespace BrataRen.Framework.Services.ABTest
 								
 								persistLocalCurrentABTestInstanceData();
 								
+								runCurrentTestClientImplementationRegisterSuccess(abTestUserData.currentInstance);
+								
 								setABTestDataToAnalyticsPayload();
 								
 								finishWithSuccess();
