@@ -105,7 +105,12 @@ namespace BrataRen.MergeDragons
 
             SqliteQueryResult result = _database.QueryTable(query);
             
-            if (result == null || result.rows.Count == 0)
+            if (result == null)
+            {
+                return false;
+            }
+
+            if (result.rows.Count == 0)
             {
                 return true;
             }
@@ -133,7 +138,14 @@ namespace BrataRen.MergeDragons
 
             SqliteQueryResult result = _database.QueryTable(query);
 
-            if (result == null || result.rows.Count == 0)
+            if (result == null)
+            {
+                Debug.LogError("[GGSyncManager] LOAD GAME STATE: query failed!");
+                callback.Invoke(false);
+                return;
+            }
+
+            if (result.rows.Count == 0)
             {
                 Debug.LogWarning("[GGSyncManager] LOAD GAME STATE: no data found in database! Is this a new user?");
                 LoadNewUserGameState(callback);
