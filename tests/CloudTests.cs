@@ -73,6 +73,30 @@ namespace Tests
 				try { Directory.Delete(secondDevice, true); } catch (IOException) { }
 			}
 		}
+
+		[Fact]
+		public void APlayerWhoReconnectsAndChoosesTheCloudGetsItsOwnCloudSaveBack()
+		{
+			using var servers = Servers.BackendServers.Start();
+			Environment.SetEnvironmentVariable("FACEBOOK_USER", "carol");
+			try
+			{
+				string output = RunPlayer("frames 1500", "tap CloudButton", "frames 30", "tap ConnectFacebookButton", "frames 200", "tap Button",
+					"SetCoins 555", "tap CampButton", "tap PlayButton", "frames 300", "tap ExitToWorldButton", "frames 100", // 555 coins in the cloud
+					"tap CloudButton", "frames 30", "tap DisconnectFacebookButton", "frames 200", "tap Button", "SetCoins 111",
+					"tap CloudButton", "frames 30", "tap ConnectFacebookButton", "frames 200", // its own account holds the cloud save
+					"tap Button", "frames 30", "tap RetrieveButton", "frames 30", "tap GreenButton", "frames 30", "tap GreenButton", "frames 300", "quit");
+				Assert.Contains("[CloudSave] Mismatch!", output);
+				Assert.Contains("\"type\":\"retrieve_success\"", output);
+				Boot();
+				Assert.Equal(555, Currencies.GetCurrencyAmount(CurrencyID.Emblems));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("FACEBOOK_USER", null);
+				Facebook.Unity.FB.LogOut();
+			}
+		}
 	
 		// the operator's codes and gifts: the sample file the README shows
 		internal static string SampleConfig()

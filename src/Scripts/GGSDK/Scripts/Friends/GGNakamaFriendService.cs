@@ -911,6 +911,7 @@ namespace BrataRen.MergeDragons.BrataRen.Friends
 
                     case -4:
                         await _LinkFacebook();
+                        callback?.Invoke(true);
                         break;
 
                     default:
