@@ -303,7 +303,7 @@ namespace BrataRen.MergeDragons
             if (_numberOfGiftsLeftToSend <= 0 && !IsGiftingInCooldown())
             {
                 _giftsSent = 0;
-                ownPlayer.GiftRecipients.Clear();
+                ownPlayer?.GiftRecipients.Clear();
                 if (giftSentDuringCooldownUserIDLocalPersistedList == null)
                 {
                     giftSentDuringCooldownUserIDLocalPersistedList = new List<string>();
@@ -329,7 +329,7 @@ namespace BrataRen.MergeDragons
                         StartGiftingCooldown();
                     }
 
-                    sentGiftRequestListLocalCopy.Add(new GGGiftRequestModel(ownPlayer, i_user, string.Empty, i_gift.GiftId));
+                    (sentGiftRequestListLocalCopy ?? (sentGiftRequestListLocalCopy = new List<GGGiftRequestModel>())).Add(new GGGiftRequestModel(ownPlayer, i_user, string.Empty, i_gift.GiftId));
 
                     if (giftSentDuringCooldownUserIDLocalPersistedList == null)
                     {
@@ -478,6 +478,10 @@ namespace BrataRen.MergeDragons
                 {
                     GGUserModel finalResult = convertPlayerProfileROToUserModel<GGUserModel>(response.PlayerProfile);
                     i_successCallback(finalResult);
+                }
+                else
+                {
+                    i_errorCallback();
                 }
             }, error =>
             {
