@@ -13,6 +13,8 @@ namespace BrataRen.MergeDragons.UI
         public UISprite TimerBackground;
 		public UITexture EventIcon;
 
+		private bool m_shown;
+
 		private void Awake()
 		{
             Button.SetActive(false);
@@ -25,9 +27,16 @@ namespace BrataRen.MergeDragons.UI
 
         private IEnumerator UpdateStateCoroutine()
         {
-            yield return new WaitForSeconds(1f);
+            while (true)
+            {
+                yield return new WaitForSeconds(1f);
 
-            UpdateState();
+                // the level's win screen hid it (InLevel_UIEventHandler.HideNonLevelWinUI): leave it hidden
+                if (m_shown && !Button.activeSelf)
+                    yield break;
+
+                UpdateState();
+            }
         }
 
         private void UpdateState()
@@ -63,6 +72,7 @@ namespace BrataRen.MergeDragons.UI
 
 
             Button.SetActive(shouldShow);
+            m_shown = shouldShow;
 
             if (!shouldShow)
             {
