@@ -122,6 +122,7 @@ namespace BrataRen.MergeDragons.UI
 	        if (popup == null)
 	        {
 		        GuiManager.ErrorMessage("Failed to add popup for definition:\n" + JsonUtility.ToJson(top));
+		        ModalDialogs.RemoveFirst();
 		        return;
 	        }
 	        _currentDefinition = top;
@@ -172,7 +173,8 @@ namespace BrataRen.MergeDragons.UI
 		        }
 	        }
 
-	        return NGUITools.AddChild(Singleton<UIPanelManager>.Instance.ModalPanel.gameObject, PrefabDB.GetPrefab(prefabName));
+	        GameObject prefab = PrefabDB.GetPrefab(prefabName);
+	        return prefab == null ? null : NGUITools.AddChild(Singleton<UIPanelManager>.Instance.ModalPanel.gameObject, prefab);
 	    }
 
 	    public static void RemoveFromQueue(string prefabName)
