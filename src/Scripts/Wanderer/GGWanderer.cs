@@ -32,7 +32,7 @@ namespace BrataRen.MergeDragons
 		public void StopWandering( )
 		{
 			enabled = false;
-			StopCoroutine( "Loop" );
+			StopAllCoroutines( );
 		}
 		
 		IEnumerator Loop( )
