@@ -89,18 +89,19 @@ namespace Tests
 			host.Execute("tap SubmitEmailButton");
 			Assert.True(Frames.RunUntil(() => GameObject.Find("ConfirmationDialog") != null, 3000));
 			Assert.Equal("player@mail.test", servers.DataPolicy(user)["email"].GetValue<string>());
-			string LastCode() { lock (log) return Regex.Matches(mail.ToString(), @"GDPR mail to player@mail\.test: your verification code is (\d{6})")[^1].Groups[1].Value; }
-			string code = LastCode();
+			string LastCode(string to) { lock (log) return Regex.Matches(mail.ToString(), "GDPR mail to " + Regex.Escape(to) + @": your verification code is (\d{6})")[^1].Groups[1].Value; }
+			string code = LastCode("player@mail.test");
 			host.Execute("type CodeInput " + (code == "000000" ? "000001" : "000000"));
 			host.Execute("tap SubmitCodeButton");
 			Assert.True(Frames.RunUntil(() => GameObject.Find("ErrorDialog") != null, 3000), "a wrong code was not refused");
 			host.Execute("tap ErrorOkButton");
 			host.Execute("tap PrivacyPolicyButton");
 			host.Execute("tap ShowMyDataButton");
-			host.Execute("type EmailInput player@mail.test");
+			host.Execute("type EmailInput player+dragons@mail.games"); // a plus, and a top-level domain of five letters
 			host.Execute("tap SubmitEmailButton");
 			Assert.True(Frames.RunUntil(() => GameObject.Find("ConfirmationDialog") != null, 3000));
-			host.Execute("type CodeInput " + LastCode());
+			Assert.Equal("player+dragons@mail.games", servers.DataPolicy(user)["email"].GetValue<string>());
+			host.Execute("type CodeInput " + LastCode("player+dragons@mail.games"));
 			host.Execute("tap SubmitCodeButton");
 			Assert.True(Frames.RunUntil(() => GameObject.Find("SuccessDialog") != null, 3000), "the mailed code was not accepted");
 			host.Execute("tap SuccessOkButton");

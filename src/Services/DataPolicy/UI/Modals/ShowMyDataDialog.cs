@@ -101,7 +101,7 @@ public class ShowMyDataDialog : MonoBehaviour, IGDPRControllerAware
 			return false;
 		}
 
-		Regex regex = new Regex(@"^([\w-\.]+@([\w-]+\.)+[\w-]{2,4})?$");
+		Regex regex = new Regex(@"^([\w\.\+-]+@([\w-]+\.)+[\w-]{2,})?$");
         if (!regex.IsMatch(email)) {
 			return false;
 		}
