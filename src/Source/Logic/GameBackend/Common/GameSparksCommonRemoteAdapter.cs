@@ -58,6 +58,7 @@ namespace BrataRen.Framework.Services.GameBackend.Common
         {
             new LogEventRequest()
                 .SetEventKey("getClientIP")
+                .SetEventAttribute("callbackPayload", i_callbackPayload)
                 .Send((response) =>
             {
                 if(!response.HasErrors)
