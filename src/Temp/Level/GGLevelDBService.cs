@@ -27,7 +27,7 @@ namespace BrataRen.MergeDragons
             }
         }
 
-        private UberDictionary<string, LevelDataContainer> levelData;
+        private UberDictionary<string, LevelDataContainer> levelData = new UberDictionary<string, LevelDataContainer>("levelData", "GGLevelDBService.cs");
         private bool isWorldMapLevelsInitialised;
 
         public GGLevelDBService() { }
