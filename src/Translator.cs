@@ -59,9 +59,11 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
             SystemLanguage refSystemLang = (SystemLanguage)Language;
             Dictionary<string, string> translationsDictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonDictionary["languageText"].ToString());
             string jsonSystemLang = translationsDictionary["language"];
+            Dictionary<string, string> targetMap = phraseMap;
             if (refSystemLang.ToString() != jsonSystemLang)
             {
                 SwitchTranslationViaSystemLanguageString(jsonSystemLang);
+                targetMap = Instance.phraseMap;
             }
             foreach (KeyValuePair<string, string> keyValueTranslation in translationsDictionary)
             {
@@ -69,9 +71,9 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
                 {
                     continue;
                 }
-                if (phraseMap.ContainsKey(keyValueTranslation.Key))
+                if (targetMap.ContainsKey(keyValueTranslation.Key))
                 {
-                    phraseMap[keyValueTranslation.Key] = keyValueTranslation.Value;
+                    targetMap[keyValueTranslation.Key] = keyValueTranslation.Value;
                 }
                 else
                 {
