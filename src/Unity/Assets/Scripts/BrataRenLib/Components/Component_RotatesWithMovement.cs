@@ -87,7 +87,7 @@ public class GGRotator : MonoBehaviour
 
 	void SetYRotation( float newDegrees )
 	{
-		transform.Rotate( m_unflippedRotation.eulerAngles.x, newDegrees, m_unflippedRotation.eulerAngles.z );
+		transform.Rotate( 0.0f, newDegrees, 0.0f );
 	}
 
 	void LateUpdate ()
