@@ -423,21 +423,22 @@ namespace BrataRen.MergeDragons
                 listServerActions.Add(sequenceServerAction);
             }
 
+            ReturnCode returnCode = ReturnCode.WaitingForResponse;
             for (int i = 0; i < listServerActions.Count; ++i)
             {
                 ISyncCommand serverAction = listServerActions[i];
                 float requestTime = UnityEngine.Time.time;
                 bool warningThrown = false;
 
-                _returnCode = ReturnCode.WaitingForResponse;
+                returnCode = ReturnCode.WaitingForResponse;
                 _returnResponse = string.Empty;
                 ExecuteSyncCommand(serverAction,
                     (ResponseStatus response, ErrorStatus error) =>
                     {
-                        _returnCode = response.returnCode;
+                        returnCode = response.returnCode;
                         _returnResponse = response.response;
 
-                        if (_returnCode != ReturnCode.Success)
+                        if (returnCode != ReturnCode.Success)
                         {
                             _errorStatus = error;
                         }
@@ -449,7 +450,7 @@ namespace BrataRen.MergeDragons
 
                 if (syncType == SyncType.Synchronous)
                 {
-                    if (_returnCode != ReturnCode.Success)
+                    if (returnCode != ReturnCode.Success)
                     {
                         _updateStatus = UpdateStatus.Error;
                         break;
@@ -457,7 +458,7 @@ namespace BrataRen.MergeDragons
                 }
                 else
                 {
-                    while (_returnCode == ReturnCode.WaitingForResponse)
+                    while (returnCode == ReturnCode.WaitingForResponse)
                     {
                         if (!warningThrown)
                         {
@@ -472,7 +473,7 @@ namespace BrataRen.MergeDragons
                         }
                         else if (Time.time > requestTime + CONNECTION_TIMEOUT_ERROR)
                         {
-                            _returnCode = ReturnCode.TIMEOUT;
+                            returnCode = ReturnCode.TIMEOUT;
                             _errorStatus.code = "TIMEOUT";
                             _errorStatus.message = string.Format("Timed out waiting for response to action: {0}",
                                 serverAction.ActionID);
@@ -489,7 +490,7 @@ namespace BrataRen.MergeDragons
                         OnConnectionWarningEvent.Invoke(false);
                 }
 
-                if (_returnCode == ReturnCode.TIMEOUT)
+                if (returnCode == ReturnCode.TIMEOUT)
                 {
                     _isConnected = false;
                     _disconnectionTime = Time.time;
@@ -524,17 +525,19 @@ namespace BrataRen.MergeDragons
                     Debug.LogWarning("[GGSyncManager] Trying to sync last action again...");
                     continue;
                 }
-                else if (_returnCode != ReturnCode.Success)
+                else if (returnCode != ReturnCode.Success)
                 {
                     _updateStatus = UpdateStatus.Error;
                     break;
                 }
             }
 
+            _returnCode = returnCode;
+
             // Manual requests get a callback after every request is finished.
             if (flushRequest != null)
             {
-                flushRequest(_returnCode == ReturnCode.Success);
+                flushRequest(returnCode == ReturnCode.Success);
             }
         }
 
