@@ -322,7 +322,8 @@ public class Component_NGUI_TimedShopMenu
 		if (IsMysteryItemUnlocked() && NGUI_MysteryItemUnlockPanel != null)
 		{
 			UnityEngine.Object.Destroy(NGUI_MysteryItemUnlockPanel.gameObject);
-			AddItem(smartTimedShopIds[3], true);
+			if (smartTimedShopIds.Count > 3)
+				AddItem(smartTimedShopIds[3], true);
 			InLevel_UIEventHandler.Instance.TimedShopMenu_Grid.enabled = true;
 		}
 	}
