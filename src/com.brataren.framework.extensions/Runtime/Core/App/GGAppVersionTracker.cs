@@ -174,6 +174,9 @@ namespace BrataRen.Framework.Core.App
 					{
 						logger.Info("Running MIGRATE operation for migrator from \"" + i_fromVersion + "\" to \"" + i_toVersion + "\" [" + migrator.GetType().Name + "]");
 						ret = migrator.Migrate();
+						if (!ret){
+							throw new System.Exception("Migrate operation reported failure");
+						}
 					}catch(System.Exception e){
 						logger.Critical("An exception occured during migrator MIGRATE execution with key \"" + migratorKey + "\"!!! [" + migrator.GetType().Name + "]" + "\n\tException: " + e);
 
