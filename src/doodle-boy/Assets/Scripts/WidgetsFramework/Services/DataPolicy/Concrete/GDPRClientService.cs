@@ -180,8 +180,9 @@ namespace BrataRen.Framework.Services.DataPolicy
             {
                 GameObject getNotifierObject = GameObject.Find(APPLICATION_PAUSE_NOTIFIER_NAME) ??
                                                new GameObject(APPLICATION_PAUSE_NOTIFIER_NAME);
-                applicationPauseNotifier = getNotifierObject.GetComponent<ApplicationPauseNotifier>() ??
-                                           getNotifierObject.AddComponent<ApplicationPauseNotifier>();
+                applicationPauseNotifier = getNotifierObject.GetComponent<ApplicationPauseNotifier>();
+                if (applicationPauseNotifier == null)
+                    applicationPauseNotifier = getNotifierObject.AddComponent<ApplicationPauseNotifier>();
             }
             return applicationPauseNotifier;
         } 
@@ -630,6 +631,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                         {
                             dialogController.ShowDialog(GDPRDialogController.DialogType.Success);
                             dialogController.HideLoading();
+                            return;
                         }
 
                         dialogController.ShowDialog(GDPRDialogController.DialogType.Confirmation,
