@@ -469,9 +469,10 @@ namespace BrataRen.MergeDragons
             GGSyncManager.Instance.ClearAllData();
 
             // Save the merged dictionary to local Database
-            SaveAllSyncObjects(mergedDict, callback: success => { });
+            bool succeeded = true;
+            SaveAllSyncObjects(mergedDict, callback: success => { succeeded = success; });
 
-            return true;
+            return succeeded;
         }
 
         public static void SavePlayerData(SaveData_PlayerData data)
