@@ -114,7 +114,7 @@ namespace BrataRen.MergeDragons
 						case GGConstants.AB_TEST_KEY_CHALICE:
 						{
 							ChaliceTestManager.SetChaliceData(data.Value);
-							Context.GetInstance().PutData(GGConstants.CTX_SETTINGS, GGConstants.SETTINGS_KEY_CHALICE_DATA, ChaliceTestManager.GetChaliceData(), true);
+							Context.GetInstance().PutData(GGConstants.CTX_SETTINGS, GGConstants.AB_TEST_KEY_CHALICE, ChaliceTestManager.GetChaliceData(), true);
 							break;
 						}
 						case GGConstants.AB_TEST_KEY_LOCK_BONUS_ENABLED:
@@ -404,6 +404,9 @@ namespace BrataRen.MergeDragons
 
 			bool remoteBundlesEnabled = databaseService.GetBool(ValidateKey(GGConstants.AB_TEST_KEY_REMOTE_BUNDLES_ENABLED), false);
 			Context.GetInstance().PutData(GGConstants.CTX_SETTINGS, GGConstants.AB_TEST_KEY_REMOTE_BUNDLES_ENABLED, remoteBundlesEnabled, true);
+
+			bool tcbEnabled = databaseService.GetBool(ValidateKey(GGConstants.AB_TEST_KEY_TIMED_CHEST_BUNDLES_ENABLED), false);
+			Context.GetInstance().PutData(GGConstants.CTX_SETTINGS, GGConstants.AB_TEST_KEY_TIMED_CHEST_BUNDLES_ENABLED, tcbEnabled, true);
 
 			int timedChestBundlesEnabled = databaseService.GetInt(ValidateKey(GGConstants.AB_TEST_KEY_PREMIUM_TIMED_CHEST_BUNDLES), 0);
 			Context.GetInstance().PutData(GGConstants.CTX_SETTINGS, GGConstants.AB_TEST_KEY_PREMIUM_TIMED_CHEST_BUNDLES, timedChestBundlesEnabled, true);
