@@ -1704,7 +1704,7 @@ public class Level
         Component_NGUI_LevelLootWorldButton.ClearLevelLootCount();
 
         SaveData_BringHome loadedSaveData = GGSaveLoad.LoadBringHomeData();
-        if (loadedSaveData == null)
+        if (loadedSaveData == null || loadedSaveData.m_drawnObjectsData == null)
         {
             return;
         }

@@ -62,7 +62,7 @@ public class SaveLoad
 	{
 		var dataToBank = GGSaveLoad.LoadBringHomeData();
 
-		if (dataToBank == null)
+		if (dataToBank == null || dataToBank.m_drawnObjectsData == null)
 		{
 			dataToBank = new SaveData_BringHome();
 			dataToBank.m_drawnObjectsData = new List<SaveData_DrawnObject>();

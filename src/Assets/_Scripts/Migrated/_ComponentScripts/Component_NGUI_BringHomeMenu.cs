@@ -330,7 +330,7 @@ public class Component_NGUI_BringHomeMenu : MonoBehaviour
 		
 		var data = new SaveData_BringHome();
 		var currentBringHomeData = GGSaveLoad.LoadBringHomeData();
-		if ( currentBringHomeData != null )
+		if ( currentBringHomeData != null && currentBringHomeData.m_drawnObjectsData != null )
 		{
 			data.m_drawnObjectsData = currentBringHomeData.m_drawnObjectsData;
 		}
