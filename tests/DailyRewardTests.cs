@@ -34,6 +34,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AQuestSavedWithoutTheFeatureDoesNotComeBackWithItOnLoad()
+		{
+			Services.LoadCore();
+			if (!LootTable.LootTables.ContainsKey("Loot_Chest_Gold")) LootTable.LoadLootTables();
+			var saved = new SaveData_DailyQuest { numOfTimesPlayerEnteredCamp = 5, hasFeature = false };
+			Assert.False(new BrataRen.MergeDragons.DailyQuestManager(new ExcelTextDatabase("_Data_DailyQuests"), saved).CanEnable());
+		}
+
+		[Fact]
 		public void AfterItsRewardKalasShipWaitsForTheNextQuestWhichComesPastTheRefreshTime()
 		{
 			// the operator's A/B test puts the player in a variant whose refresh time (kala_refresh_time) has passed at once

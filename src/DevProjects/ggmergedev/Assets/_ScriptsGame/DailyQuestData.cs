@@ -109,7 +109,7 @@ namespace BrataRen.MergeDragons
         // Constructor for existing save
         public DailyQuest( SaveData_DailyQuest saveData )
         {
-            this.hasFeature = true;
+            this.hasFeature = saveData.hasFeature;
             this.numOfTimesPlayerEnteredCamp = saveData.numOfTimesPlayerEnteredCamp;
             this.numOfQuestsCompleted = saveData.numOfQuestsCompleted;
             this.isEnabled = saveData.isEnabled;
