@@ -201,7 +201,7 @@ public partial class DrawnObject : MonoBehaviour, IComparable
 						// calculate the min dp to drop T2 proxy based on a multiple of the proxy's minimum DP value
 						var minimumDPForT2Chest = (int)(Globals.k_minDragonPowerMultiplierToDropT2ProxyChest * finalMatchDef.LEVEL_EGG_Proxy_MinDragonPower);
 
-                        if (finalMatchDef.LEVEL_EGG_HomeProxy_Tier2 != string.Empty && TotalDragonPower >= minimumDPForT2Chest && Globals.Chance(k_MatchSwoopDistanceRatioToCoverPer60thSecond))
+                        if (finalMatchDef.LEVEL_EGG_HomeProxy_Tier2 != string.Empty && TotalDragonPower >= minimumDPForT2Chest && Globals.Chance(Globals.k_chanceOfTier2HomeEggProxyChest))
                         {
                             finalMatchDef = MatchObjectDefinition.Definitions[finalMatchDef.LEVEL_EGG_HomeProxy_Tier2];
                         }
