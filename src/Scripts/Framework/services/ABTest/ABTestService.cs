@@ -770,7 +770,7 @@ namespace BrataRen.Framework.Services.ABTest
     		isABTestLoaded  =  true;
 			
     		onRegisterErrorExternalHandler(i_errorCode, i_errorMessage);
-			EventDispatcher.DispatchEvent("ab-register-test-success",
+			EventDispatcher.DispatchEvent("ab-register-test-error",
 				new Dictionary<string, object>() {
 					{"errorCode", i_errorCode},
 					{"errorMessage", i_errorMessage}
