@@ -6,8 +6,8 @@ using BrataRen.MergeDragons;
 public class SyncData_EnemyDirector : GGSyncObject {
     public enum Keys
     {
-        SpawnState                      = 0,    // int
-        OnslaughtState                  = 1,    // int
+        SpawnState                      = 0,    // string
+        OnslaughtState                  = 1,    // string
         SpawnInterval                   = 2,    // float
         NumToSpawnThisInterval          = 3,    // int
         TotalSpawned                    = 4,    // int
@@ -59,8 +59,8 @@ public class SaveData_EnemyDirector : ISyncObject {
     public GGSyncObject Export() {
         GGSyncObject result = new GGSyncObject();
         
-        result.SetValue(SyncData_EnemyDirector.Keys.SpawnState, (int)m_spawnState);
-        result.SetValue(SyncData_EnemyDirector.Keys.OnslaughtState, (int)m_onslaughtState);
+        result.SetValue(SyncData_EnemyDirector.Keys.SpawnState, m_spawnState.ToString());
+        result.SetValue(SyncData_EnemyDirector.Keys.OnslaughtState, m_onslaughtState.ToString());
         result.SetValue(SyncData_EnemyDirector.Keys.SpawnInterval, (float)m_normalSpawnIntervalSeconds);
         result.SetValue(SyncData_EnemyDirector.Keys.NumToSpawnThisInterval, m_numToSpawnThisInterval);
         result.SetValue(SyncData_EnemyDirector.Keys.TotalSpawned, m_totalSpawned_Normal);
@@ -91,8 +91,8 @@ public class SaveData_EnemyDirector : ISyncObject {
     }
     
     public void Import(GGSyncObject syncData) {
-        m_spawnState                        = (EnemyDirectorSpawnStateID)syncData.GetInt(SyncData_EnemyDirector.Keys.SpawnState);
-        m_onslaughtState                    = (OnslaughtStateID)syncData.GetInt(SyncData_EnemyDirector.Keys.OnslaughtState);
+        m_spawnState                        = Globals.GetEnumValue<EnemyDirectorSpawnStateID>(syncData.GetString(SyncData_EnemyDirector.Keys.SpawnState));
+        m_onslaughtState                    = Globals.GetEnumValue<OnslaughtStateID>(syncData.GetString(SyncData_EnemyDirector.Keys.OnslaughtState));
         m_normalSpawnIntervalSeconds        = syncData.GetFloat(SyncData_EnemyDirector.Keys.SpawnInterval);
         m_numToSpawnThisInterval            = syncData.GetInt(SyncData_EnemyDirector.Keys.NumToSpawnThisInterval);
         m_totalSpawned_Normal               = syncData.GetInt(SyncData_EnemyDirector.Keys.TotalSpawned);
