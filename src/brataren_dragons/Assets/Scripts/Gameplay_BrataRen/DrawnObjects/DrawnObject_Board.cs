@@ -504,12 +504,12 @@ public partial class DrawnObject
 		m_uiTarget = uiTarget;
 		m_hitUICallback = (onHitUI == null) ? null : new Game.Delegate_VoidNoParams(onHitUI);
 		VacateMetaCell();
+		SetMatchState(MatchStateID.FlyingToUI);
 		if (uiTarget == null)
 		{
 			ReachedUI();
 			return;
 		}
-		SetMatchState(MatchStateID.FlyingToUI);
 	}
 
 	public void Update_FlyingToUI()
