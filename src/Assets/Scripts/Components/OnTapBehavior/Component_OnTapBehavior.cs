@@ -318,6 +318,7 @@ public class Component_OnTapBehavior : MonoBehaviour
 				InLevel_UIEventHandler.Instance.Obj_EggButtonSpendBannerTransitioner.Show();
 
 			TomeTip.ShowGameTip( GameTipTypeID.Tip_CoinsFull );
+			m_owner.TryReplenishTap();
 			return;
 		}
 
@@ -341,6 +342,7 @@ public class Component_OnTapBehavior : MonoBehaviour
 				InLevel_UIEventHandler.Instance.Obj_EggButtonSpendBannerTransitioner.Show();
 
 			TomeTip.ShowGameTip( GameTipTypeID.Tip_CoinsFull );
+			m_owner.TryReplenishTap();
 			return;
 		}
 
@@ -440,6 +442,7 @@ public class Component_OnTapBehavior : MonoBehaviour
 			FloatingText.CreateInfoText( ScriptLocalization.Script.Storage_StoneFull, InfoTextColorID.Red, m_owner );
 			InLevel_UIEventHandler.Instance.Obj_BuildButtonSpendBannerTransitioner.Show();
 			TomeTip.ShowGameTip( GameTipTypeID.Tip_StoneFull );
+			m_owner.TryReplenishTap();
 			return;
 		}
 		
