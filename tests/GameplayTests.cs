@@ -86,6 +86,46 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ACoinTappedWithFullCoinsWaitsForRoomAndOneOnItsWayToTheBarIsNotSavedAgain()
+		{
+			using var servers = Servers.BackendServers.Start();
+			EnterLevel1();
+			host.Execute("SpawnFromList Coin_1 1");
+			Frames.Run(90);
+			DrawnObject coin = Objects("Coin_1").Single();
+			host.Execute("SetCoins " + Currencies.CurrencyCaps[CurrencyID.Emblems]);
+			Frames.Tap(Screen(coin.Root.transform.position));
+			Frames.Run(30);
+			Assert.Same(coin, Objects("Coin_1").Single()); // no room: the coin stays
+
+			host.Execute("SetCoins 100");
+			Frames.Tap(Screen(coin.Root.transform.position));
+			Frames.Run(2);
+			Assert.True(Currencies.Emblems > 100); // credited at the tap
+			Assert.DoesNotContain(DrawnObject.GetSaveDataForAllDrawnObjects(), d => d.m_guid == coin.GUID); // on its way to the bar, not kept in the level
+			Frames.Run(120);
+			Assert.Empty(Objects("Coin_1"));
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
+		public void ALootOrbLoadedFromTheLevelsSaveCanStillBeDragged()
+		{
+			RunPlayer("frames 1500", "tap Level_1", "tap PlayButton", "frames 300", "tap TomeTipWindow", "frames 100", "SpawnFromList Loot_Orb_1_Root 1", "frames 120", "quit");
+			using var servers = Servers.BackendServers.Start();
+			host.Start(); // back into Level_1, which the quit saved with the orb
+			Assert.True(Frames.RunUntil(() => Game.GameState == GameStateID.InLevel, 3000));
+			Frames.Run(60);
+			DrawnObject orb = Objects("Loot_Orb_1_Root").Single();
+			Vector3 before = orb.Root.transform.position;
+
+			Assert.Equal("dragged " + orb.Root.name + " to Cell_1_4", host.Execute("drag " + orb.Root.name + " Cell_1_4"));
+			Frames.Run(90);
+			Assert.NotEqual(before, orb.Root.transform.position);
+			Assert.Empty(Frames.Exceptions);
+		}
+
+		[Fact]
 		public void ATapOnADragonOffTheGridSelectsIt()
 		{
 			using var servers = Servers.BackendServers.Start();

@@ -128,7 +128,7 @@ public partial class DrawnObject
 	{
 		if (!Definition.Draggable || Dead || !IsInASelectableState())
 			return false;
-		return MatchState == MatchStateID.Idle || MatchState == MatchStateID.PostSwoopStillSelected ||
+		return MatchState == MatchStateID.None || MatchState == MatchStateID.Idle || MatchState == MatchStateID.PostSwoopStillSelected ||
 			   MatchState == MatchStateID.SwoopingToCell || MatchState == MatchStateID.SwoopingToOffGridLocation;
 	}
 
@@ -157,10 +157,10 @@ public partial class DrawnObject
 		return !IsIconOrGone && MatchState != MatchStateID.BeingCarried;
 	}
 
-	// Icons, the dying, fog and fog labels are not kept in the level file (the fog map restores the fog).
+	// Icons, the dying, what flies to the HUD (credited at its tap), fog and fog labels are not kept in the level file (the fog map restores the fog).
 	public bool ShouldSave()
 	{
-		return !IsIconOrGone && !Definition.IsFog && GetComponent<Component_FogArea>() == null;
+		return !IsIconOrGone && MatchState != MatchStateID.FlyingToUI && !Definition.IsFog && GetComponent<Component_FogArea>() == null;
 	}
 
 	public string GetDescriptionForInfoBar()
