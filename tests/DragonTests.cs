@@ -176,6 +176,27 @@ namespace Tests
 
 		static string Named(string prefab) => DrawnObject.GetAllDrawnObjects().First(o => o.Definition.PrefabName == prefab).Root.name;
 
+		[Fact]
+		public void ADragonThatSwoopsOntoDeadLandLivesAgainWhenTheLandIsHealed()
+		{
+			using var servers = Servers.BackendServers.Start();
+			var host = Boot();
+			EnterCamp(host);
+			host.Execute("SpawnObjectType Dragon_Crimson_1 1");
+			DrawnObject dragon = null;
+			Assert.True(Frames.RunUntil(() => (dragon = DrawnObject.GetAllDrawnObjects().SingleOrDefault(o => o.Definition.PrefabName == "Dragon_Crimson_1")) != null && dragon.State == MatchStateID.Idle, 900));
+			Cell dead = Board.Instance.GetCell(6, 3, false, false);
+			Assert.True(dead.Dead);
+
+			dragon.SwoopOffGridTo(dead.transform.position.x, dead.transform.position.y); // as a new dragon swoops off from its merge
+			Frames.Run(90);
+			Assert.True(dragon.Dead); // dead land takes what lands on it
+			host.Execute("HealAllLand");
+			Frames.Run(120);
+			Assert.False(dragon.Dead);
+			Assert.Empty(Frames.Exceptions);
+		}
+
 		static void EnterCamp(Player.Host host)
 		{
 			host.Execute("tap CampButton");

@@ -141,6 +141,11 @@ public class Cell : MonoBehaviour
 			this.m_board.EmptyLivingCells.Add(this);
 		if (this.m_occupant != null)
 			this.m_occupant.TryRemoveDeathComponents();
+		foreach (DrawnObject offGrid in DrawnObject.GetAllDrawnObjects()) // what stands off the grid on this land lives again too
+		{
+			if (offGrid.Dead && !offGrid.RequiresCellPlacement && this.m_board.GetCell(offGrid.X, offGrid.Y) == this)
+				offGrid.TryRemoveDeathComponents();
+		}
 		foreach (Cell neighbor in new Cell[] { this.m_left, this.m_right, this.m_up, this.m_down })
 		{
 			if (neighbor != null && neighbor.Occupied)
